@@ -11,7 +11,7 @@ namespace TorriLia
     /// <summary>
     /// MFT読み込みクラス
     /// </summary>
-    public class clsMft
+    public partial class clsMft
     {
         #region 定数定義
 
@@ -857,21 +857,21 @@ namespace TorriLia
                 // 引数の受信データサイズよりも実際の受信データバッファサイズが小さいので受信未完了
                 if (byteRecvData.Length < nRecvDataSize)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "受信完了判定 : 受信未完了(受信データバッファサイズ不足)");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "受信完了判定 : 受信未完了(受信データバッファサイズ不足)");
                     return false;
                 }
 
                 // ヘッダ切り出し
                 if (nRecvDataSize < 24)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "受信完了判定 : 受信未完了(受信データ固定値サイズ不足)");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "受信完了判定 : 受信未完了(受信データ固定値サイズ不足)");
                     return false;
                 }
 
                 // 受信データの先頭がデリミタか比較
                 if (IsDelimiter(byteRecvData, nRecvDataSize, 0) == false)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "受信完了判定 : 受信未完了(ヘッダデリミタ不正)");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "受信完了判定 : 受信未完了(ヘッダデリミタ不正)");
                     return false;
                 }
 
@@ -886,7 +886,7 @@ namespace TorriLia
                 int nPos = 16 + nSendDataSize;
                 if (IsDelimiter(byteRecvData, nRecvDataSize, nPos) == false)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "受信完了判定 : 受信未完了(末端デリミタ不正)");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "受信完了判定 : 受信未完了(末端デリミタ不正)");
                     return false;
                 }
 
@@ -897,7 +897,7 @@ namespace TorriLia
                 // Exceptions are logged with a new stack trace and become false, so callers only
                 // ever see "not complete" and never an exception.
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite + " : " + ex + Environment.NewLine + stackTrace);
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex + Environment.NewLine + stackTrace);
                 return false;
             }
         }
@@ -935,7 +935,7 @@ namespace TorriLia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite + " : " + ex + Environment.NewLine + stackTrace);
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex + Environment.NewLine + stackTrace);
                 return 255;                
             }
         }
@@ -963,7 +963,7 @@ namespace TorriLia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite + " : " + ex + Environment.NewLine + stackTrace);
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex + Environment.NewLine + stackTrace);
                 return -1;
             }
         }
@@ -1033,7 +1033,7 @@ namespace TorriLia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite + " : " + ex + Environment.NewLine + stackTrace);
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex + Environment.NewLine + stackTrace);
                 return false;
             }
         }

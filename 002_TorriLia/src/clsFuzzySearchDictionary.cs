@@ -238,7 +238,7 @@ namespace TorriLia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString() );
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString() );
             }
         }
 
@@ -258,7 +258,7 @@ namespace TorriLia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
             }
         }
         #endregion 初期化・終了処理
@@ -394,7 +394,7 @@ namespace TorriLia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -649,7 +649,7 @@ namespace TorriLia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return -1;
             }
         }
@@ -744,7 +744,7 @@ namespace TorriLia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -762,7 +762,7 @@ namespace TorriLia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return 0;
             }
         }
@@ -776,7 +776,7 @@ namespace TorriLia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return 0;
             }
         }
@@ -913,7 +913,7 @@ namespace TorriLia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return 0;
             }
 
@@ -985,7 +985,7 @@ namespace TorriLia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return -1;
             }
         }

@@ -126,7 +126,7 @@ namespace TorriLia
                 //---------------------------
                 if ((byteSendDataBuffer == null) || (byteSendDataBuffer.Length < nSendDataBufferBytes))
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "IPC送信エラー（送信データバッファ不正）");
+                    clsLogger.WriteLog(LogLevel.WARNING, "IPC送信エラー（送信データバッファ不正）");
                     return (false);
                 }
 

@@ -197,7 +197,7 @@ namespace TorriLia
                 //--- 受信IPCメッセージバッファバイト数チェック
                 if (byteIpcBuffer == null || byteIpcBuffer.Length < IPC_COMMON_HEADER_BUF_BYTES)
                 {
-                    clsLogger.WriteLog(LogLevel.INFOMATION, "サーババージョン応答 IPCメッセージバッファバイト数不足");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "サーババージョン応答 IPCメッセージバッファバイト数不足");
                     return false;
                 }
 
@@ -213,7 +213,7 @@ namespace TorriLia
                 if (recvMessageType == MESSAGE_TYPE.RESPONSE_MFT_RECORD)
                 {
                     //--- ログ出力
-                    clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "サーババージョン応答受信 : " + "メッセージシーケンス番号=" + nMessageSeqNo);
+                    clsLogger.WriteLog(LogLevel.DEBUG, "サーババージョン応答受信 : " + "メッセージシーケンス番号=" + nMessageSeqNo);
                 }
                 else if (recvMessageType == MESSAGE_TYPE.ERROR_RESPONSE)
                 {
@@ -230,7 +230,7 @@ namespace TorriLia
                         nMessageSeqNo = nErrorSeqNo;
 
                         //--- ログ出力
-                        clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "サーババージョン取得 エラー応答受信 : " +
+                        clsLogger.WriteLog(LogLevel.DEBUG, "サーババージョン取得 エラー応答受信 : " +
                                                     "メッセージシーケンス番号=" + nMessageSeqNo +
                                                     "  エラーメッセージ=" + sErrorMessage);
                     }
@@ -241,7 +241,7 @@ namespace TorriLia
                 else
                 {
                     //--- ログ出力
-                    clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "サーババージョン応答受信 : " + 
+                    clsLogger.WriteLog(LogLevel.DEBUG, "サーババージョン応答受信 : " + 
                                                     "IPCメッセージ種類不整合=" + recvMessageType +
                                                     "  メッセージシーケンス番号=" + nMessageSeqNo);
 
@@ -409,7 +409,7 @@ namespace TorriLia
                 //--- 受信IPCメッセージバッファバイト数チェック
                 if (byteIpcBuffer == null || byteIpcBuffer.Length < IPC_COMMON_HEADER_BUF_BYTES)
                 {
-                    clsLogger.WriteLog(LogLevel.INFOMATION, "サービス起動チェック応答 IPCメッセージバッファバイト数不足");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "サービス起動チェック応答 IPCメッセージバッファバイト数不足");
                     return false;
                 }
 
@@ -425,7 +425,7 @@ namespace TorriLia
                 if (recvMessageType == MESSAGE_TYPE.RESPONSE_MFT_RECORD)
                 {
                     //--- ログ出力
-                    clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "サービス起動チェック応答受信 : " + "メッセージシーケンス番号=" + nMessageSeqNo);
+                    clsLogger.WriteLog(LogLevel.DEBUG, "サービス起動チェック応答受信 : " + "メッセージシーケンス番号=" + nMessageSeqNo);
                 }
                 else if (recvMessageType == MESSAGE_TYPE.ERROR_RESPONSE)
                 {
@@ -442,7 +442,7 @@ namespace TorriLia
                         nMessageSeqNo = nErrorSeqNo;
 
                         //--- ログ出力
-                        clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "サービス起動チェック エラー応答受信 : " +
+                        clsLogger.WriteLog(LogLevel.DEBUG, "サービス起動チェック エラー応答受信 : " +
                                                     "メッセージシーケンス番号=" + nMessageSeqNo +
                                                     "  エラーメッセージ=" + sErrorMessage);
                     }
@@ -453,7 +453,7 @@ namespace TorriLia
                 else
                 {
                     //--- ログ出力
-                    clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "サービス起動チェック応答受信 : " +
+                    clsLogger.WriteLog(LogLevel.DEBUG, "サービス起動チェック応答受信 : " +
                                                     "IPCメッセージ種類不整合=" + recvMessageType +
                                                     "  メッセージシーケンス番号=" + nMessageSeqNo);
 
@@ -597,12 +597,12 @@ namespace TorriLia
                 //--- 受信IPCメッセージバッファバイト数チェック
                 if (byteIpcRecvBuf == null || byteIpcRecvBuf.Length < 270) 
                 {
-                    clsLogger.WriteLog(LogLevel.INFOMATION, "ドライブ別MFTデータ取得 受信IPCメッセージバッファバイト数不足");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ別MFTデータ取得 受信IPCメッセージバッファバイト数不足");
                     return false;
                 }
 
                 //--- ログ出力
-                clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "ドライブ別MFTデータ取得 受信IPCメッセージバッファ : " + byteIpcRecvBuf.Length + "バイト");
+                clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ別MFTデータ取得 受信IPCメッセージバッファ : " + byteIpcRecvBuf.Length + "バイト");
 
 
                 //***************************
@@ -622,7 +622,7 @@ namespace TorriLia
                 }
 
                 //--- ログ出力
-                clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "ドライブ別MFTデータ取得 利用可能サービスモジュールバージョン : " + sServiceModuleVersion);
+                clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ別MFTデータ取得 利用可能サービスモジュールバージョン : " + sServiceModuleVersion);
 
 
                 //***************************
@@ -631,7 +631,7 @@ namespace TorriLia
                 nSharedMemoryCount = byteIpcRecvBuf[268];
 
                 //--- ログ出力
-                clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "ドライブ別MFTデータ取得 共有メモリ件数 : " + nSharedMemoryCount);
+                clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ別MFTデータ取得 共有メモリ件数 : " + nSharedMemoryCount);
 
 
                 //***************************
@@ -640,7 +640,7 @@ namespace TorriLia
                 byteDriveID = byteIpcRecvBuf[269];
 
                 //--- ログ出力
-                clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "ドライブ別MFTデータ取得 取得対象ドライブID : 0x" + byteDriveID.ToString("X"));
+                clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ別MFTデータ取得 取得対象ドライブID : 0x" + byteDriveID.ToString("X"));
 
 
                 //--- 正常終了
@@ -848,7 +848,7 @@ namespace TorriLia
                         bServiceModuleVersionResult = false;
 
                         ///--- ログ出力
-                        clsLogger.WriteLog(LogLevel.INFOMATION, "ドライブ別MFTデータ取得応答バッファ解析 サービスモジュールバージョンチェックエラー");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ別MFTデータ取得応答バッファ解析 サービスモジュールバージョンチェックエラー");
 
                         //--- エラー終了
                         return true;
@@ -867,7 +867,7 @@ namespace TorriLia
                         bGetDriveMftDataResult = false;
 
                         ///--- ログ出力
-                        clsLogger.WriteLog(LogLevel.INFOMATION, "ドライブ別MFTデータ取得応答バッファ解析 MFTデータ取得エラー");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ別MFTデータ取得応答バッファ解析 MFTデータ取得エラー");
 
                         //--- エラー終了
                         return true;
@@ -943,7 +943,7 @@ namespace TorriLia
             try
             {
                 //--- エラーメッセージ
-                clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "エラー応答バッファ作成開始 : " + sErrorMessage);
+                clsLogger.WriteLog(LogLevel.DEBUG, "エラー応答バッファ作成開始 : " + sErrorMessage);
 
 
                 //--- エラーメッセージをbyteに変換
@@ -954,7 +954,7 @@ namespace TorriLia
                 //--- IPC通信共通ヘッダ部
                 //-------------------------
                 //--- ログ出力
-                clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "IPC通信共通ヘッダ部作成");
+                clsLogger.WriteLog(LogLevel.DEBUG, "IPC通信共通ヘッダ部作成");
 
                 //--- IPC通信共通ヘッダ部作成
                 if (!WriteIpcCommonHeaderBuf(MESSAGE_TYPE.ERROR_RESPONSE, 
@@ -969,7 +969,7 @@ namespace TorriLia
 
 
                 //--- ログ出力
-                clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "エラーメッセージバイト数(" + byteErrorMessage.Length + "バイト)書き込み");
+                clsLogger.WriteLog(LogLevel.DEBUG, "エラーメッセージバイト数(" + byteErrorMessage.Length + "バイト)書き込み");
 
                 //--- エラーメッセージバイト数
                 clsByteControl.IntToByte(ref byteErrorBuffer,
@@ -986,7 +986,7 @@ namespace TorriLia
 
 
                 //--- ログ出力
-                clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "エラー応答バッファ作成完了 : " + nErrorBufferBytes + "バイト");
+                clsLogger.WriteLog(LogLevel.DEBUG, "エラー応答バッファ作成完了 : " + nErrorBufferBytes + "バイト");
 
                 //--- 正常終了
                 return true;
@@ -1031,7 +1031,7 @@ namespace TorriLia
                 if (byteIpcBuffer == null || byteIpcBuffer.Length < 260)
                 {
                     ///--- ログ出力
-                    clsLogger.WriteLog(LogLevel.INFOMATION, "エラー応答 IPCメッセージバッファバイト数不足 : " + byteIpcBuffer.Length + "バイト");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "エラー応答 IPCメッセージバッファバイト数不足 : " + byteIpcBuffer.Length + "バイト");
                     return false;
                 }
 
@@ -1052,12 +1052,12 @@ namespace TorriLia
                 if (recvMessageType == MESSAGE_TYPE.ERROR_RESPONSE)
                 {
                     //--- ログ出力
-                    clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "エラー応答受信 : " + "メッセージシーケンス番号=" + nMessageSeqNo); 
+                    clsLogger.WriteLog(LogLevel.DEBUG, "エラー応答受信 : " + "メッセージシーケンス番号=" + nMessageSeqNo); 
                 }
                 else
                 {
                     //--- ログ出力
-                    clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "エラー応答受信 : " +
+                    clsLogger.WriteLog(LogLevel.DEBUG, "エラー応答受信 : " +
                                                     "IPCメッセージ種類不整合=" + recvMessageType +
                                                     "  メッセージシーケンス番号=" + nMessageSeqNo);
 
@@ -1074,7 +1074,7 @@ namespace TorriLia
                     if (byteIpcBuffer == null || byteIpcBuffer.Length < (260 + nErrorMessageBytes))
                     {
                         ///--- ログ出力
-                        clsLogger.WriteLog(LogLevel.INFOMATION, "MFT更新情報取得応答 IPCメッセージバッファバイト数不足（テンポラリファイルパス） : " + byteIpcBuffer.Length + "バイト" +
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "MFT更新情報取得応答 IPCメッセージバッファバイト数不足（テンポラリファイルパス） : " + byteIpcBuffer.Length + "バイト" +
                                                                               "  エラーメッセージバイト数=" + nErrorMessageBytes + "バイト");
                     }
                     else
@@ -1205,7 +1205,7 @@ namespace TorriLia
                 //--- 受信IPCメッセージバッファバイト数チェック
                 if (byteIpcBuffer == null || byteIpcBuffer.Length < 274)
                 {
-                    clsLogger.WriteLog(LogLevel.INFOMATION, "MFT更新情報取得 IPCメッセージバッファバイト数不足");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "MFT更新情報取得 IPCメッセージバッファバイト数不足");
                     return false;
                 }
 
@@ -1423,7 +1423,7 @@ namespace TorriLia
                 if (byteIpcBuffer == null || byteIpcBuffer.Length < 287)
                 {
                     ///--- ログ出力
-                    clsLogger.WriteLog(LogLevel.INFOMATION, "MFT更新情報取得応答 IPCメッセージバッファバイト数不足 : " + byteIpcBuffer.Length + "バイト");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "MFT更新情報取得応答 IPCメッセージバッファバイト数不足 : " + byteIpcBuffer.Length + "バイト");
                     return false;
                 }
 
@@ -1445,7 +1445,7 @@ namespace TorriLia
                 if (recvMessageType == MESSAGE_TYPE.RESPONSE_MFT_UPDATE)
                 {
                     //--- ログ出力
-                    clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "MFT更新情報取得応答受信 : " + "メッセージシーケンス番号=" + nMessageSeqNo);
+                    clsLogger.WriteLog(LogLevel.DEBUG, "MFT更新情報取得応答受信 : " + "メッセージシーケンス番号=" + nMessageSeqNo);
                 }
                 else if (recvMessageType == MESSAGE_TYPE.ERROR_RESPONSE)
                 {
@@ -1459,7 +1459,7 @@ namespace TorriLia
                     else
                     {
                         //--- ログ出力
-                        clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "MFT更新情報取得 エラー応答受信 : " +
+                        clsLogger.WriteLog(LogLevel.DEBUG, "MFT更新情報取得 エラー応答受信 : " +
                                                     "メッセージシーケンス番号=" + nMessageSeqNo +
                                                     "  エラーメッセージ=" + sErrorMessage);
                     }
@@ -1470,7 +1470,7 @@ namespace TorriLia
                 else
                 {
                     //--- ログ出力
-                    clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "MFT更新情報取得応答受信 : " +
+                    clsLogger.WriteLog(LogLevel.DEBUG, "MFT更新情報取得応答受信 : " +
                                                 "IPCメッセージ種類不整合=" + recvMessageType +
                                                 "  メッセージシーケンス番号=" + nMessageSeqNo);
 
@@ -1519,7 +1519,7 @@ namespace TorriLia
                     if (byteIpcBuffer == null || byteIpcBuffer.Length < (287 + nTemporaryPathBytes))
                     {
                         ///--- ログ出力
-                        clsLogger.WriteLog(LogLevel.INFOMATION, "MFT更新情報取得応答 IPCメッセージバッファバイト数不足（テンポラリファイルパス） : " + byteIpcBuffer.Length + "バイト" +
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "MFT更新情報取得応答 IPCメッセージバッファバイト数不足（テンポラリファイルパス） : " + byteIpcBuffer.Length + "バイト" +
                                                                               "  テンポラリファイルパスバイト数=" + nTemporaryPathBytes + "バイト");
                     }
                     else
@@ -1542,7 +1542,7 @@ namespace TorriLia
                             {
                                 byteMftUpdateDataBuf = new byte[nMftUpdateDataBytes];
                             }
-                            clsSharedMemory.ReadSharedMemory("Global\\KODAMA_SEARCH_MFT_UPDATE_MEMORY_NAME",
+                            clsSharedMemory.ReadSharedMemory("Global\\GALVIRO_SEARCH_MFT_UPDATE_MEMORY_NAME",
                                                                 (uint)nMftUpdateDataBytes,
                                                                 ref byteMftUpdateDataBuf);
                         }
@@ -1556,7 +1556,7 @@ namespace TorriLia
                             }
 
                             //--- ログ出力
-                            clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "テンポラリファイル削除 : " + sTemporaryPath);
+                            clsLogger.WriteLog(LogLevel.DEBUG, "テンポラリファイル削除 : " + sTemporaryPath);
 
                             //--- テンポラリファイルの削除
                             File.Delete(sTemporaryPath);
@@ -1704,7 +1704,7 @@ namespace TorriLia
                 //--- 受信IPCメッセージバッファバイト数チェック
                 if (byteIpcBuffer == null || byteIpcBuffer.Length < 271)
                 {
-                    clsLogger.WriteLog(LogLevel.INFOMATION, "MFTレコード取得 IPCメッセージバッファバイト数不足");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "MFTレコード取得 IPCメッセージバッファバイト数不足");
                     return false;
                 }
 
@@ -1847,7 +1847,7 @@ namespace TorriLia
                 if (byteIpcBuffer == null || byteIpcBuffer.Length < 260)
                 {
                     ///--- ログ出力
-                    clsLogger.WriteLog(LogLevel.INFOMATION, "MFTレコード取得応答 IPCメッセージバッファバイト数不足");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "MFTレコード取得応答 IPCメッセージバッファバイト数不足");
                     return false;
                 }
 
@@ -1876,7 +1876,7 @@ namespace TorriLia
                     else
                     {
                         //--- ログ出力
-                        clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "MFTレコード取得 エラー応答受信 : " +
+                        clsLogger.WriteLog(LogLevel.DEBUG, "MFTレコード取得 エラー応答受信 : " +
                                                     "メッセージシーケンス番号=" + nMessageSeqNo +
                                                     "  エラーメッセージ=" + sErrorMessage);
                     }
@@ -1887,7 +1887,7 @@ namespace TorriLia
                 else if (recvMessageType != MESSAGE_TYPE.RESPONSE_MFT_RECORD)
                 {
                     //--- ログ出力
-                    clsLogger.WriteLog(LogLevel.DEBUG_SERVERLOG, "MFTレコード取得応答受信 : " +
+                    clsLogger.WriteLog(LogLevel.DEBUG, "MFTレコード取得応答受信 : " +
                                                 "IPCメッセージ種類不整合=" + recvMessageType +
                                                 "  メッセージシーケンス番号=" + nMessageSeqNo);
 
@@ -1999,7 +1999,7 @@ namespace TorriLia
                 //--- 受信IPCメッセージバッファバイト数チェック
                 if (byteIpcRecvBuf == null || byteIpcRecvBuf.Length < 258)
                 {
-                    clsLogger.WriteLog(LogLevel.INFOMATION, "NTFSドライブ情報取得 受信IPCメッセージバッファバイト数不足");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "NTFSドライブ情報取得 受信IPCメッセージバッファバイト数不足");
                     return "";
                 }
 
@@ -2273,7 +2273,7 @@ namespace TorriLia
                     //--- メッセージサイズチェック
                     if (nOffset >= nIpcBuffer)
                     {
-                        clsLogger.WriteLog(LogLevel.INFOMATION, "NTFSドライブ情報取得応答バッファ解析 MFTレコード格納位置リスト取得バッファサイズエラー : " + nIpcBuffer);
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "NTFSドライブ情報取得応答バッファ解析 MFTレコード格納位置リスト取得バッファサイズエラー : " + nIpcBuffer);
                         break;
                     }
 
@@ -2306,7 +2306,7 @@ namespace TorriLia
                             //--- データの登録
                             if (dicMftRecordStoreList.ContainsKey(nDriveStorePos))
                             {
-                                clsLogger.WriteLog(LogLevel.INFOMATION, "NTFSドライブ情報取得応答バッファ解析 MFTレコード格納位置リストキー重複エラー : " + nDriveStorePos);
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "NTFSドライブ情報取得応答バッファ解析 MFTレコード格納位置リストキー重複エラー : " + nDriveStorePos);
                                 break;
                             }
                             dicMftRecordStoreList.Add(nDriveStorePos, nStoreMftRecordCount);
@@ -2320,7 +2320,7 @@ namespace TorriLia
 
                         if (nStoreRecordCount != nMftRecordCnt)
                         {
-                            clsLogger.WriteLog(LogLevel.INFOMATION, "NTFSドライブ情報取得応答バッファ解析 MFTレコード格納件数登録不一致エラー : " +
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "NTFSドライブ情報取得応答バッファ解析 MFTレコード格納件数登録不一致エラー : " +
                                                                 "登録件数=" + nMftRecordCnt +
                                                                 "  MFTレコード格納位置リスト格納件数=" + nStoreRecordCount);
                         }
@@ -2521,7 +2521,7 @@ namespace TorriLia
                 //--- 受信IPCメッセージバッファバイト数チェック
                 if (byteIpcRecvBuf == null || byteIpcRecvBuf.Length < IPC_COMMON_HEADER_BUF_BYTES)
                 {
-                    clsLogger.WriteLog(LogLevel.INFOMATION, "受信IPCメッセージバッファバイト数不足");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "受信IPCメッセージバッファバイト数不足");
                     return false;
                 }
 
@@ -2561,7 +2561,7 @@ namespace TorriLia
                 //--- 受信IPCメッセージバッファバイト数チェック
                 if (byteIpcRecvBuf == null || byteIpcRecvBuf.Length < IPC_COMMON_HEADER_BUF_BYTES)
                 {
-                    clsLogger.WriteLog(LogLevel.INFOMATION, "受信IPCメッセージバッファバイト数不足");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "受信IPCメッセージバッファバイト数不足");
                     return "";
                 }
 
@@ -2607,7 +2607,7 @@ namespace TorriLia
                 //--- 受信IPCメッセージバッファバイト数チェック
                 if (byteIpcRecvBuf == null || byteIpcRecvBuf.Length < IPC_COMMON_HEADER_BUF_BYTES)
                 {
-                    clsLogger.WriteLog(LogLevel.INFOMATION, "受信IPCメッセージバッファバイト数不足");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "受信IPCメッセージバッファバイト数不足");
                     return false;
                 }
 

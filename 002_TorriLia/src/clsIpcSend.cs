@@ -72,7 +72,7 @@ namespace TorriLia
                     {
                         nLen = byteSendBuffer.Length;
                     }
-                    clsLogger.WriteLog(LogLevel.WARN, "IPCデータ送信 : 送信データバッファサイズ不正  送信データバッファ=" + nLen + "bytes  送信データバッファバイト数=" + nSendBufferByes);
+                    clsLogger.WriteLog(LogLevel.WARNING, "IPCデータ送信 : 送信データバッファサイズ不正  送信データバッファ=" + nLen + "bytes  送信データバッファバイト数=" + nSendBufferByes);
                     return (false);
                 }
 
@@ -84,7 +84,7 @@ namespace TorriLia
                 {
                     if (count >= 1)
                     {
-                        clsLogger.WriteLog(LogLevel.INFO, "IPCデータ送信(" + (count + 1) + "回目) : ipc://" + sIpcChannel + "/message");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "IPCデータ送信(" + (count + 1) + "回目) : ipc://" + sIpcChannel + "/message");
                     }
 
                     try
@@ -99,7 +99,7 @@ namespace TorriLia
                     }
                     catch (RemotingException e)
                     {
-                        clsLogger.WriteLog(LogLevel.NOTICE, "IPCデータ送信エラー(RemotingException) : " + e.ToString());
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "IPCデータ送信エラー(RemotingException) : " + e.ToString());
                         ipcSendResult = true;
                     }
 

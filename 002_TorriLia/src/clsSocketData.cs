@@ -72,7 +72,7 @@ namespace TorriLia
                 //書き込みバッファサイズチェック
                 if (byteWriteBuffer.Length < nWritePos + clsSocketValueConst.DELIMITER_VALUE.Length)
                 {
-                    clsLogger.WriteLog(LogLevel.ALERT, "デリミタ書き込みバッファサイズ不足 : " + byteWriteBuffer.Length.ToString());
+                    clsLogger.WriteLog(LogLevel.ERROR, "デリミタ書き込みバッファサイズ不足 : " + byteWriteBuffer.Length.ToString());
                     return false;
                 }
 

@@ -103,7 +103,7 @@ namespace TorriLia
                         sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_FAILD_MESSAGE";
                         sErrorMessageString = sComputerName;
 
-                        clsLogger.WriteLog(LogLevel.WARN, "IPアドレス取得エラー : " + sComputerName);
+                        clsLogger.WriteLog(LogLevel.WARNING, "IPアドレス取得エラー : " + sComputerName);
                         return false;
                     }
                 }
@@ -115,7 +115,7 @@ namespace TorriLia
                         sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_FAILD_MESSAGE";
                         sErrorMessageString = sComputerName;
 
-                        clsLogger.WriteLog(LogLevel.WARN, "IPアドレス変換エラー : " + sComputerName + "(" + sIpAddress + ")");
+                        clsLogger.WriteLog(LogLevel.WARNING, "IPアドレス変換エラー : " + sComputerName + "(" + sIpAddress + ")");
                         return false;
                     }
                 }
@@ -126,7 +126,7 @@ namespace TorriLia
                     sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_SEND_BREAK_MESSAGE";
                     sErrorMessageString = sComputerName;
 
-                    clsLogger.WriteLog(LogLevel.WARN, "送信中断 : " + sComputerName);
+                    clsLogger.WriteLog(LogLevel.WARNING, "送信中断 : " + sComputerName);
                     return false;
                 }
 
@@ -144,7 +144,7 @@ namespace TorriLia
                             IPEndPoint ipEndpointServer = new IPEndPoint(ipAddressList[i], nPortNo);
                             socketSend = new Socket(ipAddressList[i].AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 
-                            clsLogger.WriteLog(LogLevel.INFO, "接続開始 : " + sComputerName + "(" + ipAddressList[i]?.ToString() + ")");
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "接続開始 : " + sComputerName + "(" + ipAddressList[i]?.ToString() + ")");
                             connectDone.Reset();
                             socketSend.BeginConnect(ipEndpointServer,
                                        new AsyncCallback(CallbackConnect), socketSend);
@@ -153,12 +153,12 @@ namespace TorriLia
                             //接続待機
                             for (int nCount = 0; nCount < WAIT_COUNT; nCount++)
                             {
-                                clsLogger.WriteLog(LogLevel.INFO, "接続待機 : " + nCount.ToString());
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "接続待機 : " + nCount.ToString());
 
                                 if (connectDone.WaitOne(WAIT_TIME, false))
                                 {
                                     //接続成功
-                                    clsLogger.WriteLog(LogLevel.INFO, "接続成功 : " + sComputerName + "(" + ipAddressList[i]?.ToString() + ")");
+                                    clsLogger.WriteLog(LogLevel.INFORMATION, "接続成功 : " + sComputerName + "(" + ipAddressList[i]?.ToString() + ")");
                                     bGetConnect = true;
                                     break;
                                 }
@@ -169,7 +169,7 @@ namespace TorriLia
                                     sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_SEND_BREAK_MESSAGE";
                                     sErrorMessageString = sComputerName;
 
-                                    clsLogger.WriteLog(LogLevel.WARN, "送信中断 : " + sComputerName);
+                                    clsLogger.WriteLog(LogLevel.WARNING, "送信中断 : " + sComputerName);
                                     return false;
                                 }
                             }
@@ -181,7 +181,7 @@ namespace TorriLia
                             else
                             {
                                 //connectタイムアウト
-                                clsLogger.WriteLog(LogLevel.WARN, "接続エラーまたはconnectタイムアウト : " + sComputerName + "(" + ipAddressList[i]?.ToString() + ")");
+                                clsLogger.WriteLog(LogLevel.WARNING, "接続エラーまたはconnectタイムアウト : " + sComputerName + "(" + ipAddressList[i]?.ToString() + ")");
 
                                 //中断チェック
                                 if (!bTerm)
@@ -189,7 +189,7 @@ namespace TorriLia
                                     sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_SEND_BREAK_MESSAGE";
                                     sErrorMessageString = sComputerName;
 
-                                    clsLogger.WriteLog(LogLevel.WARN, "送信中断 : " + sComputerName);
+                                    clsLogger.WriteLog(LogLevel.WARNING, "送信中断 : " + sComputerName);
                                     return false;
                                 }
                             }
@@ -201,12 +201,12 @@ namespace TorriLia
                         //接続成功
                         if (string.IsNullOrEmpty(sErrorMessageCode))
                         {
-                            clsLogger.WriteLog(LogLevel.INFO, "接続開始");
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "接続開始");
                         }
                         else
                         {
                             //接続失敗
-                            clsLogger.WriteLog(LogLevel.INFO, "接続エラー");
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "接続エラー");
                             return false;
                         }
                     }
@@ -216,7 +216,7 @@ namespace TorriLia
                         sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_FAILD_MESSAGE";
                         sErrorMessageString = sComputerName;
 
-                        clsLogger.WriteLog(LogLevel.WARN, "connectタイムアウト : " + sComputerName + "(" + sIpAddress + ")");
+                        clsLogger.WriteLog(LogLevel.WARNING, "connectタイムアウト : " + sComputerName + "(" + sIpAddress + ")");
                         return false;
                     }
                 }
@@ -232,11 +232,11 @@ namespace TorriLia
                 }
 
                 //接続完了
-                clsLogger.WriteLog(LogLevel.INFO, "接続完了");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "接続完了");
 
 
                 //送信処理
-                clsLogger.WriteLog(LogLevel.INFO, "送信開始");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "送信開始");
                 sendDone.Reset();
                 socketSend.BeginSend(byteSendMessage, 0, nSendMessageSize, SocketFlags.None,
                                      new AsyncCallback(CallbackSend),
@@ -246,11 +246,11 @@ namespace TorriLia
                 bool bSend = false;
                 for (int nCount = 0; nCount < WAIT_COUNT; nCount++)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "送信待機 : " + nCount.ToString());
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "送信待機 : " + nCount.ToString());
                     if (sendDone.WaitOne(WAIT_TIME, false))
                     {
                         //送信成功
-                        clsLogger.WriteLog(LogLevel.INFO, "送信成功 : " + sComputerName);
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "送信成功 : " + sComputerName);
                         bSend = true;
                         break;
                     }
@@ -261,7 +261,7 @@ namespace TorriLia
                         sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_SEND_BREAK_MESSAGE";
                         sErrorMessageString = sComputerName;
 
-                        clsLogger.WriteLog(LogLevel.WARN, "送信中断 : " + sComputerName);
+                        clsLogger.WriteLog(LogLevel.WARNING, "送信中断 : " + sComputerName);
                         return false;
                     }
                 }
@@ -272,12 +272,12 @@ namespace TorriLia
                     //送信成功
                     if (string.IsNullOrEmpty(sErrorMessageCode))
                     {
-                        clsLogger.WriteLog(LogLevel.INFO, "送信完了");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "送信完了");
                     }
                     else
                     {
                         //送信失敗
-                        clsLogger.WriteLog(LogLevel.INFO, "送信エラー");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "送信エラー");
                         return false;
                     }
                 }
@@ -287,7 +287,7 @@ namespace TorriLia
                     sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_SEND_ERROR_MESSAGE";
                     sErrorMessageString = sComputerName;
 
-                    clsLogger.WriteLog(LogLevel.INFO, "送信タイムアウト");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "送信タイムアウト");
                     return false;
                 }
 
@@ -295,7 +295,7 @@ namespace TorriLia
                 //シャットダウンまたはタイムアウトするまで受信処理（継続受信）
                 if (bRecv)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "受信開始");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "受信開始");
                     clsRecvData recvData = new clsRecvData();
 
                     recvData.socket = socketSend;
@@ -313,11 +313,11 @@ namespace TorriLia
                     bool bRecieve = false;
                     for (int nCount = 0; nCount < WAIT_COUNT; nCount++)
                     {
-                        clsLogger.WriteLog(LogLevel.INFO, "受信待機 : " + nCount.ToString());
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "受信待機 : " + nCount.ToString());
                         if (receiveDone.WaitOne(WAIT_TIME, false))
                         {
                             //受信成功
-                            clsLogger.WriteLog(LogLevel.INFO, "受信成功 : " + sComputerName);
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "受信成功 : " + sComputerName);
                             bRecieve = true;
                             break;
                         }
@@ -328,7 +328,7 @@ namespace TorriLia
                             sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_SEND_BREAK_MESSAGE";
                             sErrorMessageString = sComputerName;
 
-                            clsLogger.WriteLog(LogLevel.WARN, "送信中断 : " + sComputerName);
+                            clsLogger.WriteLog(LogLevel.WARNING, "送信中断 : " + sComputerName);
                             return false;
                         }
                     }
@@ -340,7 +340,7 @@ namespace TorriLia
                         if (!string.IsNullOrEmpty(sErrorMessageCode))
                         {
                             //受信エラー
-                            clsLogger.WriteLog(LogLevel.INFO, "受信エラー");
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "受信エラー");
                             return false;
                         }
 
@@ -350,12 +350,12 @@ namespace TorriLia
                             sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_SEND_ERROR_MESSAGE";
                             sErrorMessageString = sComputerName;
 
-                            clsLogger.WriteLog(LogLevel.INFO, "受信データなし");
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "受信データなし");
                             return false;
                         }
 
                         //結果データ保持
-                        clsLogger.WriteLog(LogLevel.INFO, "受信結果を保持");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "受信結果を保持");
                         byteRecvResultBuffer = new byte[recvData.nResultSize];
                         nRecvResultBufferSize = recvData.nResultSize;
                         Array.Copy(recvData.byteResult, byteRecvResultBuffer, recvData.nResultSize);
@@ -366,7 +366,7 @@ namespace TorriLia
                         sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_SEND_ERROR_MESSAGE";
                         sErrorMessageString = sComputerName;
 
-                        clsLogger.WriteLog(LogLevel.INFO, "受信タイムアウト");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "受信タイムアウト");
                         return false;
                     }
 
@@ -378,7 +378,7 @@ namespace TorriLia
             catch (SocketException ex)
             {
                 //一般エラー
-                clsLogger.WriteLog(LogLevel.INFO, "Socket送信エラー : " + ex.ToString());
+                clsLogger.WriteLog(LogLevel.INFORMATION, "Socket送信エラー : " + ex.ToString());
                 return false;
             }
             catch (Exception ex)
@@ -396,7 +396,7 @@ namespace TorriLia
                     if (socketSend != null && socketSend.Connected)
                     {
                         //切断処理
-                        clsLogger.WriteLog(LogLevel.WARN, "切断処理");
+                        clsLogger.WriteLog(LogLevel.WARNING, "切断処理");
                         socketSend.Shutdown(SocketShutdown.Both);
     					socketSend.Close();
                     }
@@ -493,7 +493,7 @@ namespace TorriLia
             catch (SocketException ex)
             {
                 //一般エラー
-                clsLogger.WriteLog(LogLevel.INFO, "Socket接続終了エラー : " + ex.ToString());
+                clsLogger.WriteLog(LogLevel.INFORMATION, "Socket接続終了エラー : " + ex.ToString());
                 return false;
             }
             catch (Exception ex)
@@ -519,11 +519,11 @@ namespace TorriLia
             catch (SocketException ex)
             {
                 //一般エラー
-                clsLogger.WriteLog(LogLevel.INFO, "Socket接続エラー : " + ex.ToString());
+                clsLogger.WriteLog(LogLevel.INFORMATION, "Socket接続エラー : " + ex.ToString());
                 sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_FAILD_MESSAGE";
                 sErrorMessageString = sComputerName;
 
-                clsLogger.WriteLog(LogLevel.WARN, "送信処理 connectエラー");
+                clsLogger.WriteLog(LogLevel.WARNING, "送信処理 connectエラー");
                 bTerm = false;
             }
             catch (Exception ex)
@@ -542,18 +542,18 @@ namespace TorriLia
                 Socket socketSend = (Socket)ar.AsyncState;
                 int nResultSize = socketSend.EndSend(ar);
 
-                clsLogger.WriteLog(LogLevel.INFO, "送信コールバック処理 : {0}バイト送信", nResultSize);
+                clsLogger.WriteLog(LogLevel.INFORMATION, "送信コールバック処理 : {0}バイト送信", nResultSize);
 
                 sendDone.Set();
             }
             catch (SocketException ex)
             {
                 //一般エラー
-                clsLogger.WriteLog(LogLevel.INFO, "Socket送信エラー : " + ex.ToString());
+                clsLogger.WriteLog(LogLevel.INFORMATION, "Socket送信エラー : " + ex.ToString());
                 sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_SEND_ERROR_MESSAGE";
                 sErrorMessageString = sComputerName;
 
-                clsLogger.WriteLog(LogLevel.INFO, "送信エラー");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "送信エラー");
                 bTerm = false;
             }
             catch (Exception ex)
@@ -569,13 +569,13 @@ namespace TorriLia
         {
             try
             {
-                clsLogger.WriteLog(LogLevel.INFO, "受信コールバック処理");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "受信コールバック処理");
 
 
                 clsRecvData recvData = (clsRecvData)ar.AsyncState;
                 if (!recvData.socket.Connected)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "未接続のため、受信キャンセル");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "未接続のため、受信キャンセル");
                     return;
                 }
 
@@ -593,24 +593,24 @@ namespace TorriLia
                     recvData.nResultSize = recvData.nResultSize + nReceived;
 
                     //継続受信
-                    clsLogger.WriteLog(LogLevel.INFO, "受信継続");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "受信継続");
                     recvData.socket.BeginReceive(recvData.byteRecvBuffer, 0, recvData.byteRecvBuffer.Length, 0,
                                                  new AsyncCallback(CallbackRecv),
                                                  recvData);
                 }
 
-                clsLogger.WriteLog(LogLevel.INFO, "受信終了");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "受信終了");
                 receiveDone.Set();
 
             }
             catch (SocketException ex)
             {
                 //一般エラー
-                clsLogger.WriteLog(LogLevel.INFO, "Socket受信エラー : " + ex.ToString());
+                clsLogger.WriteLog(LogLevel.INFORMATION, "Socket受信エラー : " + ex.ToString());
                 sErrorMessageCode = "SETTING_DIALOG_NETWORK_COMPUTER_TEST_SEND_ERROR_MESSAGE";
                 sErrorMessageString = sComputerName;
 
-                clsLogger.WriteLog(LogLevel.INFO, "受信エラー");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "受信エラー");
                 bTerm = false;
             }
             catch (Exception ex)

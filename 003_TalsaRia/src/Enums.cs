@@ -127,4 +127,15 @@ namespace TalsaRia
         DENY,
         SHOW_DIALOG
     }
+
+    /// <summary>
+    /// 全ドライブ共通の索引作成工程を示す列挙型です。
+    /// </summary>
+    public enum CREATE_DATA_PROGRESS
+    {
+        /// <summary>
+        /// ソートリスト作成を示します。
+        /// </summary>
+        SORT_LIST
+    }
 }

@@ -529,7 +529,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 // Values already read are discarded. The caller always gets a non-null settings
                 // object.
@@ -620,7 +620,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 return objInitValue;
             }
@@ -725,7 +725,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 return objInitValue;
             }
@@ -781,7 +781,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 return objInitValue;
             }
@@ -808,7 +808,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 // Callers must handle null here.
                 return null;
@@ -871,7 +871,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return "";
             }
         }
@@ -894,7 +894,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }

@@ -60,12 +60,12 @@ namespace TalsaRia
 				if (arrayFuzzyDictionary == null) {
 					// A null or empty table is not an error here. It is logged at INFO level and
 					// an empty list is returned, so callers never receive null.
-					clsLogger.WriteLog(LogLevel.INFO, "あいまい検索文字辞書リスト取得 : 変換前あいまい検索文字辞書配列 未登録");
+					clsLogger.WriteLog(LogLevel.INFORMATION, "あいまい検索文字辞書リスト取得 : 変換前あいまい検索文字辞書配列 未登録");
 					return new List<List<string>>();
 				} else if (arrayFuzzyDictionary.Length == 0) {
 					// An empty outer array gives the same empty result as null. Only the log text
 					// shows which of the two cases occurred.
-					clsLogger.WriteLog(LogLevel.INFO, "あいまい検索文字辞書リスト取得 : 変換前あいまい検索文字辞書配列 0件");
+					clsLogger.WriteLog(LogLevel.INFORMATION, "あいまい検索文字辞書リスト取得 : 変換前あいまい検索文字辞書配列 0件");
 					return new List<List<string>>();
 				}
 				// 登録アイテム数の初期化
@@ -102,7 +102,7 @@ namespace TalsaRia
 				// The log gives two counts: the number of groups kept and the total number of
 				// strings kept. For the built-in table, the space group alone contributes 1 group
 				// and 2 strings.
-				clsLogger.WriteLog(LogLevel.INFO, "あいまい検索文字辞書リスト取得 : " + lstFuzzyDictionary.Count + "件（リスト値" + intItemCnt + "件）");
+				clsLogger.WriteLog(LogLevel.INFORMATION, "あいまい検索文字辞書リスト取得 : " + lstFuzzyDictionary.Count + "件（リスト値" + intItemCnt + "件）");
 				// FUZZY_GROUP_VALUE_MAX_COUNT is not checked here. Group sizes pass through
 				// unchanged.
 				return lstFuzzyDictionary;

@@ -24,7 +24,7 @@ namespace TalsaRia
                 // こだま検索サービスプロセスチェック
                 if (Process.GetProcessesByName(DORVIRA_NAME).Length == 0)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO
+                    clsLogger.WriteLog(LogLevel.INFORMATION
                                         , "こだま検索サービスプロセス未実行のため、60秒まで待機");
 
                     // 60秒間待機
@@ -37,7 +37,7 @@ namespace TalsaRia
 
                         if (Process.GetProcessesByName(DORVIRA_NAME).Length > 0)
                         {
-                            clsLogger.WriteLog(LogLevel.WARN
+                            clsLogger.WriteLog(LogLevel.WARNING
                                                 , "こだま検索サービス起動");
                             bFound = true;
                             break;

@@ -354,7 +354,7 @@ namespace TalsaRia
                             // The buffer grows to the required size plus 1,000,000 bytes of
                             // headroom, so it is not resized again for every record.
                             var nNewSearchResultBufSize = 1000000 + nMessageBytes + nWriteBytes + (int)SEARCH_RESULT_DRIVE_ID_POS.DRIVE_LETTER + byteDriveLetter.Length;
-                            clsLogger.WriteLog(LogLevel.INF, "ドライブIDリストの書き込み 検索結果バッファサイズ拡張 : " + byteSearchResultBuf.Length + "バイト→" + nNewSearchResultBufSize + "バイト");
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブIDリストの書き込み 検索結果バッファサイズ拡張 : " + byteSearchResultBuf.Length + "バイト→" + nNewSearchResultBufSize + "バイト");
                             Array.Resize<byte>(ref byteSearchResultBuf, nNewSearchResultBufSize);
                         }
                         // ドライブ名称バイト数
@@ -399,7 +399,7 @@ namespace TalsaRia
                             if (clsPrepareFolderPath.PreparePath(resultPathInfoRecord.sFolderPath.Trim()).Length <= 0)
                             {
                                 // フォルダパスなしの場合は登録しない
-                                clsLogger.WriteLog(LogLevel.WARN, "フォルダパスなしのため登録対象外 : " + resultPathInfoRecord.nMftRecordNo.ToString());
+                                clsLogger.WriteLog(LogLevel.WARNING, "フォルダパスなしのため登録対象外 : " + resultPathInfoRecord.nMftRecordNo.ToString());
                                 continue;
                             }
 
@@ -407,7 +407,7 @@ namespace TalsaRia
                             if (byteSearchResultBuf.Length < nMessageBytes + nWriteBytes + (int)SEARCH_RESULT_FOLDER_PATH_POS.PATH_NAME + resultPathInfoRecord.sFolderPath.Length * 4)
                             {
                                 var nNewSearchResultBufSize = 1000000 + nMessageBytes + nWriteBytes + (int)SEARCH_RESULT_FOLDER_PATH_POS.PATH_NAME + resultPathInfoRecord.sFolderPath.Length * 4;
-                                clsLogger.WriteLog(LogLevel.INF, "フォルダパス検索結果書き込み 検索結果バッファサイズ拡張 : " + byteSearchResultBuf.Length + "バイト→" + nNewSearchResultBufSize + "バイト");
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "フォルダパス検索結果書き込み 検索結果バッファサイズ拡張 : " + byteSearchResultBuf.Length + "バイト→" + nNewSearchResultBufSize + "バイト");
                                 Array.Resize<byte>(ref byteSearchResultBuf, nNewSearchResultBufSize);
                             }
 
@@ -453,7 +453,7 @@ namespace TalsaRia
                             if (byteSearchResultBuf.Length < nMessageBytes + nWriteBytes + (int)SEARCH_RESULT_FOLDER_INFO_POS.FOLDER_NAME + listResultFolder[nLoop].sFolderName.Length * 4) 
                             {
                                 var nNewSearchResultBufSize = 1000000 + nMessageBytes + nWriteBytes + (int)SEARCH_RESULT_FOLDER_INFO_POS.FOLDER_NAME + listResultFolder[nLoop].sFolderName.Length * 4;
-                                clsLogger.WriteLog(LogLevel.INF, "フォルダ情報検索結果書き込み 検索結果バッファサイズ拡張 : " + byteSearchResultBuf.Length + "バイト→" + nNewSearchResultBufSize + "バイト");
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "フォルダ情報検索結果書き込み 検索結果バッファサイズ拡張 : " + byteSearchResultBuf.Length + "バイト→" + nNewSearchResultBufSize + "バイト");
                                 Array.Resize<byte>(ref byteSearchResultBuf, nNewSearchResultBufSize);
                             }
 
@@ -521,7 +521,7 @@ namespace TalsaRia
                             if (byteSearchResultBuf.Length < nMessageBytes + nWriteBytes + (int)SEARCH_RESULT_FILE_DATA_POS.FILE_NAME + listResultFile[nResultFileOrder[nLoop]].sFileName.Length * 4)
                             {
                                 var nNewSearchResultBufSize = 1000000 + nMessageBytes + nWriteBytes + (int)SEARCH_RESULT_FILE_DATA_POS.FILE_NAME + listResultFile[nResultFileOrder[nLoop]].sFileName.Length * 4;
-                                clsLogger.WriteLog(LogLevel.INF, "ファイル情報検索結果書き込み 検索結果バッファサイズ拡張 : " + byteSearchResultBuf.Length + "バイト→" + nNewSearchResultBufSize + "バイト");
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル情報検索結果書き込み 検索結果バッファサイズ拡張 : " + byteSearchResultBuf.Length + "バイト→" + nNewSearchResultBufSize + "バイト");
                                 Array.Resize<byte>(ref byteSearchResultBuf, nNewSearchResultBufSize);
                             }
 
@@ -600,7 +600,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 // 0 tells the caller that no message was produced.
                 nRet = 0;
             }
@@ -720,7 +720,7 @@ namespace TalsaRia
                     // are only logged.
                     if (dicParentFolderPath[byteDriveID].ContainsKey(nMftRecordNo))
                     {
-                        clsLogger.WriteLog(LogLevel.WARN, "フォルダパス レコード番号重複エラー : " + byteDriveID.ToString() + " " + nMftRecordNo.ToString() + " " + sPathLetter);
+                        clsLogger.WriteLog(LogLevel.WARNING, "フォルダパス レコード番号重複エラー : " + byteDriveID.ToString() + " " + nMftRecordNo.ToString() + " " + sPathLetter);
                     }
                     else
                     {
@@ -731,7 +731,7 @@ namespace TalsaRia
 
                     if (nPathInfoReadBytes > nDataTypeLength)
                     {
-                        clsLogger.WriteLog(LogLevel.WARN, "フォルダパスバイト数不整合エラー : フォルダパスバイト数=" + nDataTypeLength.ToString() + "バイト  レコード読み込み位置=" + nPathInfoReadBytes.ToString());
+                        clsLogger.WriteLog(LogLevel.WARNING, "フォルダパスバイト数不整合エラー : フォルダパスバイト数=" + nDataTypeLength.ToString() + "バイト  レコード読み込み位置=" + nPathInfoReadBytes.ToString());
                         break;
                     }
                 }
@@ -805,7 +805,7 @@ namespace TalsaRia
                     // null, and nFolderInfoCount still reports the declared count.
                     if (nFolderInfoReadBytes > nDataTypeLength)
                     {
-                        clsLogger.WriteLog(LogLevel.WARN, "フォルダ情報バイト数不整合エラー : フォルダ情報バイト数=" + nDataTypeLength.ToString() + "バイト  レコード読み込み位置=" + nFolderInfoReadBytes.ToString());
+                        clsLogger.WriteLog(LogLevel.WARNING, "フォルダ情報バイト数不整合エラー : フォルダ情報バイト数=" + nDataTypeLength.ToString() + "バイト  レコード読み込み位置=" + nFolderInfoReadBytes.ToString());
                         break;
                     }
                 }
@@ -881,7 +881,7 @@ namespace TalsaRia
                     // the declared count.
                     if (nFileInfoReadBytes > nDataTypeLength)
                     {
-                        clsLogger.WriteLog(LogLevel.WARN, "ファイル情報バイト数不整合エラー : ファイル情報バイト数=" + nDataTypeLength.ToString() + "バイト  レコード読み込み位置=" + nFileInfoReadBytes.ToString());
+                        clsLogger.WriteLog(LogLevel.WARNING, "ファイル情報バイト数不整合エラー : ファイル情報バイト数=" + nDataTypeLength.ToString() + "バイト  レコード読み込み位置=" + nFileInfoReadBytes.ToString());
                         break;
                     }
                 }
@@ -898,7 +898,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
 
                 return (false);
             }

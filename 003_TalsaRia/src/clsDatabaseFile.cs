@@ -233,7 +233,7 @@ namespace TalsaRia
                     Directory.CreateDirectory(this.sDataFolderPath);
                 }
 
-                clsLogger.WriteLog(LogLevel.ログ情報, "MFTデータベースファイル 格納フォルダパス : " + this.sDataFolderPath);
+                clsLogger.WriteLog(LogLevel.LOG, "MFTデータベースファイル 格納フォルダパス : " + this.sDataFolderPath);
 
                 // The version is stored as UTF-16 text in "00.00" form. A version below 100 gives
                 // five characters, exactly the 10 bytes reserved at offset 26; for example 20.05
@@ -243,7 +243,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
             }
         }
 
@@ -288,7 +288,7 @@ namespace TalsaRia
                         break;
 
                     default:
-                        clsLogger.WriteLog(LogLevel.エラー, "基準MFTレコード番号桁数取得エラー : " + ((byteCompressBuf[nOffset] & 0xF0) >> 4) + "桁");
+                        clsLogger.WriteLog(LogLevel.ERROR, "基準MFTレコード番号桁数取得エラー : " + ((byteCompressBuf[nOffset] & 0xF0) >> 4) + "桁");
                         return false;
                 }
 
@@ -309,7 +309,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
         }
@@ -342,14 +342,14 @@ namespace TalsaRia
                         return byteCompressBuf[nOffset] + (byteCompressBuf[nOffset + 1] << 8) + (byteCompressBuf[nOffset + 2] << 16) + (byteCompressBuf[nOffset + 3] << 28);
 
                     default:
-                        clsLogger.WriteLog(LogLevel.エラー, "繰り返し数桁数取得エラー : " + nCountBytes + "桁");
+                        clsLogger.WriteLog(LogLevel.ERROR, "繰り返し数桁数取得エラー : " + nCountBytes + "桁");
                         return -1;
                 }
             }
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return -1;
             }
         }
@@ -634,7 +634,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
         }
@@ -652,7 +652,7 @@ namespace TalsaRia
                 Int64 nPosition = nFileNameNgramIndexTotalBytes;
                 if (nAddDataBufBytes <= 0)
                 {
-                    clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックス情報追加なし : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックス情報追加なし : " + byteDriveID);
                     return -1;
                 }
                 // Writing resumes in the last chunk. Chunk keys are contiguous from 0, so Count -
@@ -725,7 +725,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return -1;
             }
         }
@@ -743,16 +743,16 @@ namespace TalsaRia
                 {
                     return true;
                 }
-                clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックスファイル書き込み開始 : " + byteDriveID);
+                clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックスファイル書き込み開始 : " + byteDriveID);
                 if (!dicFileNameNgramIndexFilePath.ContainsKey(byteDriveID))
                 {
-                    clsLogger.WriteLog(LogLevel.エラー, "ファイル名N-gramインデックスファイルパス未登録エラー : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.ERROR, "ファイル名N-gramインデックスファイルパス未登録エラー : " + byteDriveID);
                     return false;
                 }
 
                 String sFilePath = dicFileNameNgramIndexFilePath[byteDriveID];
 
-                clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックス件数更新 : " + nFileNameNgramIndexTotalCount);
+                clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックス件数更新 : " + nFileNameNgramIndexTotalCount);
                 IntToByte(ref byteFileNameNgramIndexBuf[0], (Int32)FILE_NGRAM_INDEX_POS.COUNT, nFileNameNgramIndexTotalCount);
 
                 using (BinaryWriter binWrite = new BinaryWriter(File.Create(sFilePath)))
@@ -772,14 +772,14 @@ namespace TalsaRia
                     }
                 }
 
-                clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックスファイル書き込み完了 : " + byteDriveID);
+                clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックスファイル書き込み完了 : " + byteDriveID);
 
                 return true;
             }
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
             finally
@@ -802,7 +802,7 @@ namespace TalsaRia
                 catch (Exception ex)
                 {
                     StackTrace objST = new StackTrace();
-                    clsLogger.WriteLog(LogLevel.例外エラー, "格納バッファクリア 例外エラー : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                    clsLogger.WriteLog(LogLevel.EXCEPTION, "格納バッファクリア 例外エラー : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 }
             }
         }
@@ -819,7 +819,7 @@ namespace TalsaRia
             Byte[] byteReadBuf = null;
             try
             {
-                clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックスファイル読み込み開始 : " + clsDriveID.GetDriveLetter(byteDriveID));
+                clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックスファイル読み込み開始 : " + clsDriveID.GetDriveLetter(byteDriveID));
 
                 sortedSetMftRecordNoList = null;
 
@@ -856,7 +856,7 @@ namespace TalsaRia
                 {
                     if (!dicFileNameNgramFilePosList.ContainsKey(nFileNameNgramIndex))
                     {
-                        clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックス位置リスト未登録 : 0x" + nFileNameNgramIndex.ToString("X"));
+                        clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックス位置リスト未登録 : 0x" + nFileNameNgramIndex.ToString("X"));
                         if (bUnionAll)
                         {
                             continue;
@@ -873,7 +873,7 @@ namespace TalsaRia
                     Boolean bCacheRead = false;
                     if (dicCacheNgramMftRecordNoList != null && dicCacheNgramMftRecordNoList.ContainsKey(byteDriveID) && dicCacheNgramMftRecordNoList[byteDriveID].ContainsKey(nFileNameNgramIndex))
                     {
-                        clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックス格納MFTレコード番号リストキャッシュ取得 : 0x" + nFileNameNgramIndex.ToString("X") + "  MFTレコード=" + dicCacheNgramMftRecordNoList[byteDriveID][nFileNameNgramIndex].Count + "件");
+                        clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックス格納MFTレコード番号リストキャッシュ取得 : 0x" + nFileNameNgramIndex.ToString("X") + "  MFTレコード=" + dicCacheNgramMftRecordNoList[byteDriveID][nFileNameNgramIndex].Count + "件");
                         // A null or empty result takes the first list as it is, and later lists
                         // are combined with it.
                         if (sortedSetMftRecordNoList == null || sortedSetMftRecordNoList.Count <= 0)
@@ -882,22 +882,22 @@ namespace TalsaRia
                             // never change the set held in the cache.
                             sortedSetMftRecordNoList = new SortedSet<int>();
                             sortedSetMftRecordNoList.UnionWith(dicCacheNgramMftRecordNoList[byteDriveID][nFileNameNgramIndex]);
-                            clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックス格納MFTレコード番号リストキャッシュ MFTレコード番号リスト登録(初回) : 0x" + nFileNameNgramIndex.ToString("X") + "  登録結果=" + sortedSetMftRecordNoList.Count + "件");
+                            clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックス格納MFTレコード番号リストキャッシュ MFTレコード番号リスト登録(初回) : 0x" + nFileNameNgramIndex.ToString("X") + "  登録結果=" + sortedSetMftRecordNoList.Count + "件");
                         }
                         else if (bUnionAll)
                         {
                             sortedSetMftRecordNoList.UnionWith(dicCacheNgramMftRecordNoList[byteDriveID][nFileNameNgramIndex]);
-                            clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックス格納MFTレコード番号リストキャッシュ MFTレコード番号リスト和集合(2回目以降) : 0x" + nFileNameNgramIndex.ToString("X") + "  和集合結果=" + sortedSetMftRecordNoList.Count + "件");
+                            clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックス格納MFTレコード番号リストキャッシュ MFTレコード番号リスト和集合(2回目以降) : 0x" + nFileNameNgramIndex.ToString("X") + "  和集合結果=" + sortedSetMftRecordNoList.Count + "件");
                         }
                         else
                         {
                             sortedSetMftRecordNoList.IntersectWith(dicCacheNgramMftRecordNoList[byteDriveID][nFileNameNgramIndex]);
-                            clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックス格納MFTレコード番号リストキャッシュ MFTレコード番号リスト積集合(2回目以降) : 0x" + nFileNameNgramIndex.ToString("X") + "  積集合結果=" + sortedSetMftRecordNoList.Count + "件");
+                            clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックス格納MFTレコード番号リストキャッシュ MFTレコード番号リスト積集合(2回目以降) : 0x" + nFileNameNgramIndex.ToString("X") + "  積集合結果=" + sortedSetMftRecordNoList.Count + "件");
                             // An empty intersection cannot grow again, so the search stops here
                             // without touching the file.
                             if (sortedSetMftRecordNoList.Count <= 0)
                             {
-                                clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックス格納MFTレコード番号リストキャッシュ取得により、該当MFTレコードなし");
+                                clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックス格納MFTレコード番号リストキャッシュ取得により、該当MFTレコードなし");
                                 sortedSetMftRecordNoList = null;
                                 return true;
                             }
@@ -907,13 +907,13 @@ namespace TalsaRia
                     if (!bCacheRead)
                     {
                         Int64 nPosition = dicFileNameNgramFilePosList[nFileNameNgramIndex];
-                        clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックス DBファイル読込対象追加 : 0x" + nFileNameNgramIndex.ToString("X") + "  位置=" + nPosition);
+                        clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックス DBファイル読込対象追加 : 0x" + nFileNameNgramIndex.ToString("X") + "  位置=" + nPosition);
                         // File reads are ordered by position, so the file is read forward and one
                         // read window can serve neighbouring entries. Two codes at the same
                         // position are logged, and the second is not read.
                         if (sortFileNameNgramFilePosList.ContainsKey(nPosition))
                         {
-                            clsLogger.WriteLog(LogLevel.不整合, "DBファイル読み込み対象ファイル名N-gramインデックスの位置重複発生 : 0x" + nFileNameNgramIndex.ToString("X") + "  位置=" + nPosition);
+                            clsLogger.WriteLog(LogLevel.WARNING, "DBファイル読み込み対象ファイル名N-gramインデックスの位置重複発生 : 0x" + nFileNameNgramIndex.ToString("X") + "  位置=" + nPosition);
                         }
                         else
                         {
@@ -926,23 +926,23 @@ namespace TalsaRia
                 {
                     if (sortedSetMftRecordNoList == null)
                     {
-                        clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックスを全てキャッシュから取得 : MFTレコードリストなし");
+                        clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックスを全てキャッシュから取得 : MFTレコードリストなし");
                     }
                     else
                     {
-                        clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックスを全てキャッシュから取得 : MFTレコードリスト=" + sortedSetMftRecordNoList.Count + "件");
+                        clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックスを全てキャッシュから取得 : MFTレコードリスト=" + sortedSetMftRecordNoList.Count + "件");
                     }
                     return true;
                 }
 
                 if (!dicFileNameNgramIndexFilePath.ContainsKey(byteDriveID))
                 {
-                    clsLogger.WriteLog(LogLevel.エラー, "ファイル名N-gramインデックスファイルパス未登録エラー : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.ERROR, "ファイル名N-gramインデックスファイルパス未登録エラー : " + byteDriveID);
                     return false;
                 }
 
                 String sFilePath = dicFileNameNgramIndexFilePath[byteDriveID];
-                clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックスファイルパス : " + sFilePath);
+                clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックスファイルパス : " + sFilePath);
 
                 byteReadBuf = new Byte[REGIST_BUF_BYTES];
 
@@ -962,7 +962,7 @@ namespace TalsaRia
                             // file disagree, and the whole lookup fails.
                             if (nPosition > binDB.BaseStream.Length)
                             {
-                                clsLogger.WriteLog(LogLevel.エラー, "ファイル名N-gramインデックスファイル 読み込み位置チェックエラー : N-gramインデックス=0x" + nFileNameNgramIndex.ToString("X") + "  読み込み位置=" + nPosition + "  ファイルサイズ=" + binDB.BaseStream.Length);
+                                clsLogger.WriteLog(LogLevel.ERROR, "ファイル名N-gramインデックスファイル 読み込み位置チェックエラー : N-gramインデックス=0x" + nFileNameNgramIndex.ToString("X") + "  読み込み位置=" + nPosition + "  ファイルサイズ=" + binDB.BaseStream.Length);
                                 return false;
                             }
 
@@ -993,7 +993,7 @@ namespace TalsaRia
                                 {
                                     nReadBytes = (Int32)(binDB.BaseStream.Length - nPosition);
                                 }
-                                clsLogger.WriteLog(LogLevel.ログ情報, "DBファイル読み込み : 位置=" + nPosition + "  読み込み=" + nReadBytes + "バイト");
+                                clsLogger.WriteLog(LogLevel.LOG, "DBファイル読み込み : 位置=" + nPosition + "  読み込み=" + nReadBytes + "バイト");
 
                                 binDB.BaseStream.Seek(nPosition, SeekOrigin.Begin);
                                 binDB.Read(byteReadBuf, 0, (Int32)nReadBytes);
@@ -1028,17 +1028,17 @@ namespace TalsaRia
                             // lookup fails.
                             if (clsByteControl.ByteToULong(byteReadBuf, nPos) != nFileNameNgramIndex)
                             {
-                                clsLogger.WriteLog(LogLevel.エラー, "ファイル名N-gramインデックスファイル N-gramインデックス不一致エラー : 0x" + clsByteControl.ByteToULong(byteReadBuf, nPos).ToString("X"));
+                                clsLogger.WriteLog(LogLevel.ERROR, "ファイル名N-gramインデックスファイル N-gramインデックス不一致エラー : 0x" + clsByteControl.ByteToULong(byteReadBuf, nPos).ToString("X"));
                                 return false;
                             }
 
                             Int32 nMftRecordBufBytes = ByteToInt(byteReadBuf, nPos + 8);
                             if (nMftRecordBufBytes <= 0)
                             {
-                                clsLogger.WriteLog(LogLevel.エラー, "ファイル名N-gramインデックスファイル 圧縮MFTレコード番号リストバイト数不正 : 0x" + nFileNameNgramIndex.ToString("X") + "  圧縮MFTレコード番号リストバイト数(不正)=" + nMftRecordBufBytes);
+                                clsLogger.WriteLog(LogLevel.ERROR, "ファイル名N-gramインデックスファイル 圧縮MFTレコード番号リストバイト数不正 : 0x" + nFileNameNgramIndex.ToString("X") + "  圧縮MFTレコード番号リストバイト数(不正)=" + nMftRecordBufBytes);
                                 return false;
                             }
-                            clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックスファイル N-gramインデックス : 0x" + nFileNameNgramIndex.ToString("X") + "  MFTレコード=" + nMftRecordBufBytes + "バイト");
+                            clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックスファイル N-gramインデックス : 0x" + nFileNameNgramIndex.ToString("X") + "  MFTレコード=" + nMftRecordBufBytes + "バイト");
 
                             SortedSet<int> sortedSetFileNameNgramMftRecordNo = new SortedSet<int>();
                             Int64 nReadPos = 0;
@@ -1051,12 +1051,12 @@ namespace TalsaRia
                                 Int32 nReadBytes = 0;
                                 if (!UncompressMftRecordNoCount(byteReadBuf, (Int32)(nReadPos + nPos + 8 + 4), ref nRangeBaseMftRecordNo, ref nRangeCount, ref nReadBytes))
                                 {
-                                    clsLogger.WriteLog(LogLevel.エラー, "圧縮MFTレコード番号／繰り返し数取得エラー : 0x" + nFileNameNgramIndex.ToString("X"));
+                                    clsLogger.WriteLog(LogLevel.ERROR, "圧縮MFTレコード番号／繰り返し数取得エラー : 0x" + nFileNameNgramIndex.ToString("X"));
                                     return false;
                                 }
                                 if (nReadBytes <= 0)
                                 {
-                                    clsLogger.WriteLog(LogLevel.エラー, "圧縮MFTレコード番号／繰り返し数取得 読み込みバイト数エラー : 0x" + nFileNameNgramIndex.ToString("X") + "  バイト数=" + nReadBytes);
+                                    clsLogger.WriteLog(LogLevel.ERROR, "圧縮MFTレコード番号／繰り返し数取得 読み込みバイト数エラー : 0x" + nFileNameNgramIndex.ToString("X") + "  バイト数=" + nReadBytes);
                                     return false;
                                 }
                                 if (nRangeCount <= 0)
@@ -1086,10 +1086,10 @@ namespace TalsaRia
                             }
                             else
                             {
-                                clsLogger.WriteLog(LogLevel.不整合, "ファイル名N-gramインデックス格納レコード番号リストキャッシュ登録済 : 0x" + nFileNameNgramIndex.ToString("X"));
+                                clsLogger.WriteLog(LogLevel.WARNING, "ファイル名N-gramインデックス格納レコード番号リストキャッシュ登録済 : 0x" + nFileNameNgramIndex.ToString("X"));
                             }
 
-                            clsLogger.WriteLog(LogLevel.ログ情報, "MFTレコード番号結合開始");
+                            clsLogger.WriteLog(LogLevel.LOG, "MFTレコード番号結合開始");
                             if (sortedSetMftRecordNoList == null || sortedSetMftRecordNoList.Count <= 0)
                             {
                                 sortedSetMftRecordNoList = new SortedSet<int>();
@@ -1103,7 +1103,7 @@ namespace TalsaRia
                             {
                                 sortedSetMftRecordNoList.IntersectWith(sortedSetFileNameNgramMftRecordNo);
                             }
-                            clsLogger.WriteLog(LogLevel.ログ情報, "MFTレコード番号結合完了 : " + sortedSetMftRecordNoList.Count + "件");
+                            clsLogger.WriteLog(LogLevel.LOG, "MFTレコード番号結合完了 : " + sortedSetMftRecordNoList.Count + "件");
 
                             // In intersection mode an empty result cannot grow again, so reading
                             // stops and null is returned.
@@ -1117,13 +1117,13 @@ namespace TalsaRia
                     }
                 }
 
-                clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名N-gramインデックスファイル読み込み完了 : " + clsDriveID.GetDriveLetter(byteDriveID));
+                clsLogger.WriteLog(LogLevel.LOG, "ファイル名N-gramインデックスファイル読み込み完了 : " + clsDriveID.GetDriveLetter(byteDriveID));
                 return true;
             }
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 sortedSetMftRecordNoList = null;
                 return false;
             }
@@ -1159,7 +1159,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
         }
@@ -1178,7 +1178,7 @@ namespace TalsaRia
             {
                 if (!dicFileNameNgramIndexFilePath.ContainsKey(byteDriveID))
                 {
-                    clsLogger.WriteLog(LogLevel.エラー, "ファイル名N-gramインデックスファイルパス未登録エラー : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.ERROR, "ファイル名N-gramインデックスファイルパス未登録エラー : " + byteDriveID);
                     return false;
                 }
 
@@ -1200,11 +1200,11 @@ namespace TalsaRia
                     ulong nCheckFileNameNgramIndex = clsByteControl.ByteToULong(byteReadBuf, nCurrentIndexPos);
                     if (nFileNameNgramIndex != nCheckFileNameNgramIndex)
                     {
-                        clsLogger.WriteLog(LogLevel.エラー, "ファイル名N-gramインデックスファイル N-gramインデックス不一致エラー : 0x" + nFileNameNgramIndex.ToString("X"));
+                        clsLogger.WriteLog(LogLevel.ERROR, "ファイル名N-gramインデックスファイル N-gramインデックス不一致エラー : 0x" + nFileNameNgramIndex.ToString("X"));
                         return false;
                     }
                     int nMftRecordBufBytes = ByteToInt(byteReadBuf, nCurrentIndexPos + 8);
-                    clsLogger.WriteLog(LogLevel.ログ情報, "圧縮MFTレコード番号リスト展開開始 : 0x" + nFileNameNgramIndex.ToString("X") + "  MFTレコード=" + nMftRecordBufBytes + "バイト");
+                    clsLogger.WriteLog(LogLevel.LOG, "圧縮MFTレコード番号リスト展開開始 : 0x" + nFileNameNgramIndex.ToString("X") + "  MFTレコード=" + nMftRecordBufBytes + "バイト");
 
                     DateTime dtStart = DateTime.Now;
                     Int64 nReadPos = 0;
@@ -1218,12 +1218,12 @@ namespace TalsaRia
                     {
                         if (!UncompressMftRecordNoCount(byteReadBuf, (Int32)(nCurrentIndexPos + 8 + 4 + nReadPos), ref nRangeBaseMftRecordNo, ref nRangeCount, ref nReadBytes))
                         {
-                            clsLogger.WriteLog(LogLevel.エラー, "圧縮MFTレコード番号／繰り返し数取得エラー : 0x" + nFileNameNgramIndex.ToString("X"));
+                            clsLogger.WriteLog(LogLevel.ERROR, "圧縮MFTレコード番号／繰り返し数取得エラー : 0x" + nFileNameNgramIndex.ToString("X"));
                             return false;
                         }
                         if (nReadBytes <= 0)
                         {
-                            clsLogger.WriteLog(LogLevel.エラー, "圧縮MFTレコード番号／繰り返し数取得 読み込みバイト数エラー : " + nReadBytes);
+                            clsLogger.WriteLog(LogLevel.ERROR, "圧縮MFTレコード番号／繰り返し数取得 読み込みバイト数エラー : " + nReadBytes);
                             return false;
                         }
                         if (nRangeCount <= 0)
@@ -1243,15 +1243,15 @@ namespace TalsaRia
                         nMaxTestCount = ts.Seconds;
                     }
 
-                    clsLogger.WriteLog(LogLevel.ログ情報, "圧縮MFTレコード番号リスト展開完了 : " + sortedSetMftRecordNo.Count + "件" + "  処理時間=" + ts.Seconds + "秒");
+                    clsLogger.WriteLog(LogLevel.LOG, "圧縮MFTレコード番号リスト展開完了 : " + sortedSetMftRecordNo.Count + "件" + "  処理時間=" + ts.Seconds + "秒");
                 }
-                clsLogger.WriteLog(LogLevel.ログ情報, "圧縮MFTレコード番号リスト展開 最大処理時間 : " + nMaxTestCount + "秒");
+                clsLogger.WriteLog(LogLevel.LOG, "圧縮MFTレコード番号リスト展開 最大処理時間 : " + nMaxTestCount + "秒");
                 return true;
             }
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
             finally
@@ -1332,7 +1332,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
         }
@@ -1348,7 +1348,7 @@ namespace TalsaRia
                 Int64 nPosition = nExtensionDataTotalBytes;
                 if (nAddDataBufBytes <= 0)
                 {
-                    clsLogger.WriteLog(LogLevel.ログ情報, "拡張子情報追加なし : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.LOG, "拡張子情報追加なし : " + byteDriveID);
                     return -1;
                 }
                 Int32 x = dicExtensionDataBufBytes.Count - 1;
@@ -1407,7 +1407,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return -1;
             }
         }
@@ -1424,16 +1424,16 @@ namespace TalsaRia
                 {
                     return true;
                 }
-                clsLogger.WriteLog(LogLevel.ログ情報, "拡張子ファイル書き込み開始 : " + byteDriveID);
+                clsLogger.WriteLog(LogLevel.LOG, "拡張子ファイル書き込み開始 : " + byteDriveID);
                 if (!dicExtensionDataFilePath.ContainsKey(byteDriveID))
                 {
-                    clsLogger.WriteLog(LogLevel.エラー, "拡張子ファイルパス未登録エラー : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.ERROR, "拡張子ファイルパス未登録エラー : " + byteDriveID);
                     return false;
                 }
 
                 String sFilePath = dicExtensionDataFilePath[byteDriveID];
 
-                clsLogger.WriteLog(LogLevel.ログ情報, "拡張子件数更新 : " + nExtensionDataTotalCount + "件");
+                clsLogger.WriteLog(LogLevel.LOG, "拡張子件数更新 : " + nExtensionDataTotalCount + "件");
                 IntToByte(ref byteExtensionDataBuf[0], (Int32)FILE_EXTENSION_POS.COUNT, nExtensionDataTotalCount);
 
                 using (BinaryWriter binWrite = new BinaryWriter(File.Create(sFilePath)))
@@ -1451,14 +1451,14 @@ namespace TalsaRia
                     }
                 }
 
-                clsLogger.WriteLog(LogLevel.ログ情報, "拡張子ファイル書き込み完了 : " + byteDriveID);
+                clsLogger.WriteLog(LogLevel.LOG, "拡張子ファイル書き込み完了 : " + byteDriveID);
 
                 return true;
             }
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
             finally
@@ -1481,7 +1481,7 @@ namespace TalsaRia
                 catch (Exception ex)
                 {
                     StackTrace objST = new StackTrace();
-                    clsLogger.WriteLog(LogLevel.例外エラー, "格納バッファクリア 例外エラー : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                    clsLogger.WriteLog(LogLevel.EXCEPTION, "格納バッファクリア 例外エラー : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 }
             }
         }
@@ -1525,7 +1525,7 @@ namespace TalsaRia
 
                 if (!dicExtensionDataFilePath.ContainsKey(byteDriveID))
                 {
-                    clsLogger.WriteLog(LogLevel.エラー, "拡張子ファイルパス未登録エラー : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.ERROR, "拡張子ファイルパス未登録エラー : " + byteDriveID);
                     return false;
                 }
 
@@ -1607,7 +1607,7 @@ namespace TalsaRia
 
                             if (nExtensionFilePos > binDB.BaseStream.Length)
                             {
-                                clsLogger.WriteLog(LogLevel.エラー, "拡張子情報ファイル 位置チェックエラー : 拡張子=" + sortExtensionFilePosList[nExtensionFilePos] + "  読み込み位置=" + nExtensionFilePos + "  ファイルサイズ=" + binDB.BaseStream.Length);
+                                clsLogger.WriteLog(LogLevel.ERROR, "拡張子情報ファイル 位置チェックエラー : 拡張子=" + sortExtensionFilePosList[nExtensionFilePos] + "  読み込み位置=" + nExtensionFilePos + "  ファイルサイズ=" + binDB.BaseStream.Length);
                                 return false;
                             }
 
@@ -1643,7 +1643,7 @@ namespace TalsaRia
                                 {
                                     // 読み込みエリア整備
                                     Int32 nReadSize = nCheckExtensionBytes;
-                                    clsLogger.WriteLog(LogLevel.ログ情報, "拡張子情報ファイル バッファサイズ拡張 : " + byteReadBuf.Length + "バイト→" + nReadSize + "バイト");
+                                    clsLogger.WriteLog(LogLevel.LOG, "拡張子情報ファイル バッファサイズ拡張 : " + byteReadBuf.Length + "バイト→" + nReadSize + "バイト");
                                     Array.Resize(ref byteReadBuf, nReadSize);
 
                                     nReadBytes = byteReadBuf.Length;
@@ -1667,7 +1667,7 @@ namespace TalsaRia
                             // disagree, and the search fails.
                             if (!sortExtensionFilePosList[nExtensionFilePos].Equals(sReadBufExtensionHexString))
                             {
-                                clsLogger.WriteLog(LogLevel.エラー, "拡張子情報ファイル あいまい検索拡張子文字列チェックエラー : 拡張子=" + sortExtensionFilePosList[nExtensionFilePos] + "  読み込み位置=" + nExtensionFilePos);
+                                clsLogger.WriteLog(LogLevel.ERROR, "拡張子情報ファイル あいまい検索拡張子文字列チェックエラー : 拡張子=" + sortExtensionFilePosList[nExtensionFilePos] + "  読み込み位置=" + nExtensionFilePos);
                                 return false;
                             }
 
@@ -1692,12 +1692,12 @@ namespace TalsaRia
                                 if (!UncompressMftRecordNoCount(byteReadBuf, (Int32)FILE_EXTENSION_DETAIL_POS.EXTENSION_STRING + nStrExtensionBytes + (Int32)nReadPos + 4 + nPos,
                                     ref nRangeBaseMftRecordNo, ref nRangeCount, ref nReadBytes))
                                 {
-                                    clsLogger.WriteLog(LogLevel.エラー, "圧縮MFTレコード番号／繰り返し数取得エラー : " + sortExtensionFilePosList[nExtensionFilePos]);
+                                    clsLogger.WriteLog(LogLevel.ERROR, "圧縮MFTレコード番号／繰り返し数取得エラー : " + sortExtensionFilePosList[nExtensionFilePos]);
                                     return false;
                                 }
                                 if (nReadBytes <= 0)
                                 {
-                                    clsLogger.WriteLog(LogLevel.エラー, "圧縮MFTレコード番号／繰り返し数取得 読み込みバイト数エラー : " + sortExtensionFilePosList[nExtensionFilePos] + "  バイト数=" + nReadBytes);
+                                    clsLogger.WriteLog(LogLevel.ERROR, "圧縮MFTレコード番号／繰り返し数取得 読み込みバイト数エラー : " + sortExtensionFilePosList[nExtensionFilePos] + "  バイト数=" + nReadBytes);
                                     return false;
                                 }
                                 if (nRangeCount <= 0)
@@ -1737,7 +1737,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
             finally
@@ -1772,7 +1772,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
         }
@@ -1915,7 +1915,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
         }
@@ -1932,7 +1932,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return 0;
             }
         }
@@ -1949,12 +1949,12 @@ namespace TalsaRia
             {
                 if (nMftRecordPosBytes <= 0)
                 {
-                    clsLogger.WriteLog(LogLevel.ログ情報, "MFTレコード位置なし : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.LOG, "MFTレコード位置なし : " + byteDriveID);
                     return true;
                 }
                 else if (!dicMftRecordDataFilePath.ContainsKey(byteDriveID))
                 {
-                    clsLogger.WriteLog(LogLevel.エラー, "MFTレコード格納情報ファイルパス未登録エラー : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.ERROR, "MFTレコード格納情報ファイルパス未登録エラー : " + byteDriveID);
                     return false;
                 }
 
@@ -1969,7 +1969,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
         }
@@ -1985,12 +1985,12 @@ namespace TalsaRia
             {
                 if (nMftRecordBufBytes <= 0)
                 {
-                    clsLogger.WriteLog(LogLevel.ログ情報, "MFTレコード格納情報追加なし : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.LOG, "MFTレコード格納情報追加なし : " + byteDriveID);
                     return 0;
                 }
                 if (!dicMftRecordDataFilePath.ContainsKey(byteDriveID))
                 {
-                    clsLogger.WriteLog(LogLevel.エラー, "MFTレコード格納情報ファイルパス未登録エラー : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.ERROR, "MFTレコード格納情報ファイルパス未登録エラー : " + byteDriveID);
                     return -1;
                 }
 
@@ -2012,7 +2012,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return -1;
             }
         }
@@ -2028,7 +2028,7 @@ namespace TalsaRia
             {
                 if (!dicMftRecordDataFilePath.ContainsKey(byteDriveID))
                 {
-                    clsLogger.WriteLog(LogLevel.エラー, "MFTレコード情報更新 MFTレコード格納情報ファイルパス未登録エラー : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.ERROR, "MFTレコード情報更新 MFTレコード格納情報ファイルパス未登録エラー : " + byteDriveID);
                     return false;
                 }
 
@@ -2042,7 +2042,7 @@ namespace TalsaRia
                     binRead.BaseStream.Seek(((Int32)FILE_MFT_RECORD_POS.MFT_RECORD_POS + (nMftRecordNo * 8)), SeekOrigin.Begin);
                     if (binRead.Read(byteWork, 0, 8) != 8)
                     {
-                        clsLogger.WriteLog(LogLevel.エラー, "レコード情報更新 MFTレコード格納位置読み込みエラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  MFTレコード番号=" + nMftRecordNo);
+                        clsLogger.WriteLog(LogLevel.ERROR, "レコード情報更新 MFTレコード格納位置読み込みエラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  MFTレコード番号=" + nMftRecordNo);
                         return false;
                     }
 
@@ -2051,7 +2051,7 @@ namespace TalsaRia
 
                     if (nPosition <= 0)
                     {
-                        clsLogger.WriteLog(LogLevel.不整合, "レコード情報更新 レコード格納位置不正エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo + "  レコード格納位置=" + nPosition);
+                        clsLogger.WriteLog(LogLevel.WARNING, "レコード情報更新 レコード格納位置不正エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo + "  レコード格納位置=" + nPosition);
                         return false;
                     }
                 }
@@ -2085,7 +2085,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
         }
@@ -2112,7 +2112,7 @@ namespace TalsaRia
                 if (byteMftRecordBuf.Length < (nMftRecordBufOffset + 34 + nFuzzyFileNameBytes + 4 + nFileNameBytes))
                 {
                     nWriteMftRecordBytes = (nMftRecordBufOffset + 34 + nFuzzyFileNameBytes + 4 + nFileNameBytes) * 2;     // FileAttribute 2バイト  CreateTime 4バイト  UpdateTime 4バイト  FileSize 8バイト
-                    clsLogger.WriteLog(LogLevel.ログ情報, "MFTレコード情報バッファ拡張 : " + byteMftRecordBuf.Length + "バイト→" + nWriteMftRecordBytes + "バイト");
+                    clsLogger.WriteLog(LogLevel.LOG, "MFTレコード情報バッファ拡張 : " + byteMftRecordBuf.Length + "バイト→" + nWriteMftRecordBytes + "バイト");
                     Array.Resize(ref byteMftRecordBuf, nWriteMftRecordBytes);
                     nWriteMftRecordBytes = 0;
                 }
@@ -2187,13 +2187,13 @@ namespace TalsaRia
             }
             catch (ThreadAbortException)
             {
-                clsLogger.WriteLog(LogLevel.不整合, "スレッド中断");
+                clsLogger.WriteLog(LogLevel.WARNING, "スレッド中断");
                 return false;
             }
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
         }
@@ -2220,7 +2220,7 @@ namespace TalsaRia
 
                 if (!dicMftRecordDataFilePath.ContainsKey(byteDriveID))
                 {
-                    clsLogger.WriteLog(LogLevel.エラー, "MFTレコード格納情報ファイルパス未登録エラー : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.ERROR, "MFTレコード格納情報ファイルパス未登録エラー : " + byteDriveID);
                     return false;
                 }
 
@@ -2233,13 +2233,13 @@ namespace TalsaRia
                     byteReadBuf = new Byte[10000];
                     if (binDB.Read(byteReadBuf, 0, 8) != 8)
                     {
-                        clsLogger.WriteLog(LogLevel.エラー, "MFTレコード格納位置読み込みエラー : " + nMftRecordNo);
+                        clsLogger.WriteLog(LogLevel.ERROR, "MFTレコード格納位置読み込みエラー : " + nMftRecordNo);
                         return false;
                     }
                     Int64 nPosition = clsByteControl.ByteToLong(byteReadBuf, 0);
                     if (nPosition == -1)
                     {
-                        clsLogger.WriteLog(LogLevel.ログ情報, "複数ファイル名情報 : " + nMftRecordNo);
+                        clsLogger.WriteLog(LogLevel.LOG, "複数ファイル名情報 : " + nMftRecordNo);
                         nParentMftRecordNo = -1;
                         nFileAttribute = 0;
                         nCreateTime = 0;
@@ -2252,7 +2252,7 @@ namespace TalsaRia
 
                     if (nPosition <= 0 || nPosition > binDB.BaseStream.Length)
                     {
-                        clsLogger.WriteLog(LogLevel.ログ情報, "MFTレコード格納情報ファイル読み込み MFTレコード格納位置未登録 : " + nMftRecordNo + "  MFTレコード格納位置=" + nPosition);
+                        clsLogger.WriteLog(LogLevel.LOG, "MFTレコード格納情報ファイル読み込み MFTレコード格納位置未登録 : " + nMftRecordNo + "  MFTレコード格納位置=" + nPosition);
                         return false;
                     }
 
@@ -2263,7 +2263,7 @@ namespace TalsaRia
                         // Fewer than 34 bytes left means the fixed fields cannot all be present.
                         if (nReadBytes < 34)
                         {
-                            clsLogger.WriteLog(LogLevel.エラー, "読み込みバイト数エラー（MFTレコード位置またはMFTレコード格納情報ファイルが不正） : " + nMftRecordNo + "  読み込みバイト数=" + nReadBytes + "  MFTレコード位置=" + nPosition + "  MFTレコード格納情報ファイルバイト数=" + binDB.BaseStream.Length + "バイト");
+                            clsLogger.WriteLog(LogLevel.ERROR, "読み込みバイト数エラー（MFTレコード位置またはMFTレコード格納情報ファイルが不正） : " + nMftRecordNo + "  読み込みバイト数=" + nReadBytes + "  MFTレコード位置=" + nPosition + "  MFTレコード格納情報ファイルバイト数=" + binDB.BaseStream.Length + "バイト");
                             return false;
                         }
                     }
@@ -2275,14 +2275,14 @@ namespace TalsaRia
                     // one; a mismatch fails the read.
                     if (ByteToInt(byteReadBuf, (Int32)FILE_MFT_RECORD_DETAIL_POS.MFT_RECORD_NO) != nMftRecordNo)
                     {
-                        clsLogger.WriteLog(LogLevel.ログ情報, "レコード格納情報ファイル読み込み レコード番号不一致エラー : ドライブID=" + byteDriveID + "  レコード番号=" + nMftRecordNo + "  読み込み位置=" + nPosition);
+                        clsLogger.WriteLog(LogLevel.LOG, "レコード格納情報ファイル読み込み レコード番号不一致エラー : ドライブID=" + byteDriveID + "  レコード番号=" + nMftRecordNo + "  読み込み位置=" + nPosition);
                         return false;
                     }
 
                     nFuzzyFileNameBytes = ByteToInt(byteReadBuf, (Int32)FILE_MFT_RECORD_DETAIL_POS.FUZZY_FILENAME_BYTES);
                     if (nFuzzyFileNameBytes <= 0)
                     {
-                        clsLogger.WriteLog(LogLevel.エラー, "MFTレコード格納情報ファイル あいまい検索ファイル名バイト数不正 : " +
+                        clsLogger.WriteLog(LogLevel.ERROR, "MFTレコード格納情報ファイル あいまい検索ファイル名バイト数不正 : " +
                             "ドライブID=" + byteDriveID + "  レコード番号=" + nMftRecordNo + "  読み込み位置=" + nPosition + "  あいまい検索ファイル名バイト数=" + nFuzzyFileNameBytes);
                         return false;
                     }
@@ -2291,7 +2291,7 @@ namespace TalsaRia
                     {
                         // 読み込みエリア整備
                         Int32 nReadSize = (Int32)FILE_MFT_RECORD_DETAIL_POS.FUZZY_FILENAME_BYTES + nFuzzyFileNameBytes + 4 + nFuzzyFileNameBytes;
-                        clsLogger.WriteLog(LogLevel.ログ情報, "あいまい検索ファイル名読み込みサイズ拡張 : " + nReadBytes + "バイト→" + nReadSize + "バイト");
+                        clsLogger.WriteLog(LogLevel.LOG, "あいまい検索ファイル名読み込みサイズ拡張 : " + nReadBytes + "バイト→" + nReadSize + "バイト");
                         Array.Resize(ref byteReadBuf, nReadSize);
 
                         binDB.BaseStream.Seek(nPosition, SeekOrigin.Begin);
@@ -2307,7 +2307,7 @@ namespace TalsaRia
                     Int32 nFileNameBytes = ByteToInt(byteReadBuf, (Int32)FILE_MFT_RECORD_DETAIL_POS.FUZZY_FILENAME + nFuzzyFileNameBytes);
                     if (nFileNameBytes <= 0)
                     {
-                        clsLogger.WriteLog(LogLevel.エラー, "MFTレコード格納情報ファイル ファイル名バイト数不正 : " +
+                        clsLogger.WriteLog(LogLevel.ERROR, "MFTレコード格納情報ファイル ファイル名バイト数不正 : " +
                             "ドライブID=" + byteDriveID + "  レコード番号=" + nMftRecordNo + "  読み込み位置=" + nPosition + "  ファイル名バイト数=" + nFileNameBytes);
                         return false;
                     }
@@ -2316,7 +2316,7 @@ namespace TalsaRia
                     {
                         // 読み込みエリア整備
                         Int32 nReadSize = (Int32)FILE_MFT_RECORD_DETAIL_POS.FUZZY_FILENAME_BYTES + nFuzzyFileNameBytes + 4 + nFileNameBytes;
-                        clsLogger.WriteLog(LogLevel.ログ情報, "ファイル名読み込みサイズ拡張 : " + nReadBytes + "バイト→" + nReadSize + "バイト");
+                        clsLogger.WriteLog(LogLevel.LOG, "ファイル名読み込みサイズ拡張 : " + nReadBytes + "バイト→" + nReadSize + "バイト");
 
                         Array.Resize(ref byteReadBuf, nReadSize);
 
@@ -2341,7 +2341,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
             finally
@@ -2371,7 +2371,7 @@ namespace TalsaRia
                     sortedSetMftRecordNoList.Add(nMftRecordNo);
                     if (!LoadCacheFuzzyFileNameFunction(byteDriveID, sortedSetMftRecordNoList))
                     {
-                        clsLogger.WriteLog(LogLevel.エラー, "あいまい検索ファイル名キャッシュ読み込みエラー : " + byteDriveID);
+                        clsLogger.WriteLog(LogLevel.ERROR, "あいまい検索ファイル名キャッシュ読み込みエラー : " + byteDriveID);
                         return false;
                     }
                     sortedSetMftRecordNoList.Clear();
@@ -2379,7 +2379,7 @@ namespace TalsaRia
                     // below), and false is returned.
                     if (!dicCacheFuzzyFileNamePosList.ContainsKey(nCachePos))
                     {
-                        clsLogger.WriteLog(LogLevel.不整合, "あいまい検索ファイル名キャッシュ読み込み対象なし : ドライブID=" + byteDriveID + "  レコード番号=" + nMftRecordNo);
+                        clsLogger.WriteLog(LogLevel.WARNING, "あいまい検索ファイル名キャッシュ読み込み対象なし : ドライブID=" + byteDriveID + "  レコード番号=" + nMftRecordNo);
                         nFuzzyFileNameBytes = 0;
                         return false;
                     }
@@ -2388,7 +2388,7 @@ namespace TalsaRia
                 nFuzzyFileNameBytes = ByteToInt(byteCacheFuzzyFileName, dicCacheFuzzyFileNamePosList[nCachePos] + (int)FUZZY_FILE_NAME_CACHE_POS.FUZZY_FILE_NAME_BYTES);
                 if (nFuzzyFileNameBytes <= 0)
                 {
-                    clsLogger.WriteLog(LogLevel.不整合, "あいまい検索ファイル名 : " + nFuzzyFileNameBytes + "バイト");
+                    clsLogger.WriteLog(LogLevel.WARNING, "あいまい検索ファイル名 : " + nFuzzyFileNameBytes + "バイト");
                     return true;
                 }
 
@@ -2403,7 +2403,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 nFuzzyFileNameBytes = 0;
                 return false;
             }
@@ -2418,13 +2418,13 @@ namespace TalsaRia
             // shared cache.
             try
             {
-                clsLogger.WriteLog(LogLevel.ログ情報, "あいまい検索ファイル名キャッシュ読み込み開始 : " + clsDriveID.GetDriveLetter(byteDriveID));
+                clsLogger.WriteLog(LogLevel.LOG, "あいまい検索ファイル名キャッシュ読み込み開始 : " + clsDriveID.GetDriveLetter(byteDriveID));
                 if (!LoadCacheFuzzyFileNameFunction(byteDriveID, sortedSetFileMftRecordNo))
                 {
-                    clsLogger.WriteLog(LogLevel.エラー, "あいまい検索ファイル名キャッシュ読み込みエラー : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.ERROR, "あいまい検索ファイル名キャッシュ読み込みエラー : " + byteDriveID);
                     return -1;
                 }
-                clsLogger.WriteLog(LogLevel.ログ情報, "あいまい検索ファイル名キャッシュ読み込み完了 : " + clsDriveID.GetDriveLetter(byteDriveID));
+                clsLogger.WriteLog(LogLevel.LOG, "あいまい検索ファイル名キャッシュ読み込み完了 : " + clsDriveID.GetDriveLetter(byteDriveID));
 
                 Regex regexSearchWord = new Regex(sSearchHexString, RegexOptions.Compiled);
 
@@ -2485,14 +2485,14 @@ namespace TalsaRia
                     clsMatchFuzzyFileNameThreadValueList[nThreadNo].nCheckMftRecordNoList = sortedSetCheckMftRecordNoList.ToArray();
                 }
 
-                clsLogger.WriteLog(LogLevel.ログ情報, "あいまい検索ファイル名判定スレッド実行開始 : " + clsDriveID.GetDriveLetter(byteDriveID));
+                clsLogger.WriteLog(LogLevel.LOG, "あいまい検索ファイル名判定スレッド実行開始 : " + clsDriveID.GetDriveLetter(byteDriveID));
                 // Slots that are still null, or that hold no records, return at once, so running
                 // all nThreadCount iterations is harmless.
                 Parallel.For(0, nThreadCount, nThreadNo1 =>
                 {
                     MatchFuzzyFileNameThread(nThreadNo1, regexSearchWord, byteDriveID, ref clsMatchFuzzyFileNameThreadValueList);
                 });
-                clsLogger.WriteLog(LogLevel.ログ情報, "あいまい検索ファイル名判定スレッド実行完了 : " + clsDriveID.GetDriveLetter(byteDriveID));
+                clsLogger.WriteLog(LogLevel.LOG, "あいまい検索ファイル名判定スレッド実行完了 : " + clsDriveID.GetDriveLetter(byteDriveID));
 
                 SortedSet<int> sortedSetResultMftRecordNoList = new SortedSet<int>();
                 // Merging happens after Parallel.For has returned, so all workers have finished.
@@ -2503,7 +2503,7 @@ namespace TalsaRia
                         sortedSetResultMftRecordNoList.UnionWith(clsMatchFuzzyFileNameThreadValueList[nThread].sortedSetContainMftRecordNoList);
                     }
                 }
-                clsLogger.WriteLog(LogLevel.ログ情報, "あいまい検索ファイル名判定スレッド結果結合 : " + sortedSetResultMftRecordNoList.Count + "件");
+                clsLogger.WriteLog(LogLevel.LOG, "あいまい検索ファイル名判定スレッド結果結合 : " + sortedSetResultMftRecordNoList.Count + "件");
                 // Clearing before reassigning also empties the set object the caller passed in.
                 // When something matched, the caller's reference is then replaced by a new set
                 // rather than filtered in place.
@@ -2518,7 +2518,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return -1;
             }
         }
@@ -2549,14 +2549,14 @@ namespace TalsaRia
                     threadValue[nThreadNo].nFileNamePos = (UInt64)threadValue[nThreadNo].nMftRecordNo + ((UInt64)byteDriveID << 32);
                     if (!dicCacheFuzzyFileNamePosList.ContainsKey(threadValue[nThreadNo].nFileNamePos))
                     {
-                        clsLogger.WriteLog(LogLevel.不整合, "あいまい検索ファイル名キャッシュ未登録エラー : キー = 0x" + threadValue[nThreadNo].nFileNamePos.ToString("X") + "  ドライブID=" + byteDriveID + "    レコード番号=" + threadValue[nThreadNo].nMftRecordNo);
+                        clsLogger.WriteLog(LogLevel.WARNING, "あいまい検索ファイル名キャッシュ未登録エラー : キー = 0x" + threadValue[nThreadNo].nFileNamePos.ToString("X") + "  ドライブID=" + byteDriveID + "    レコード番号=" + threadValue[nThreadNo].nMftRecordNo);
                     }
                     else
                     {
                         threadValue[nThreadNo].nFuzzyFileNameBytes = ByteToInt(byteCacheFuzzyFileName, dicCacheFuzzyFileNamePosList[threadValue[nThreadNo].nFileNamePos] + (int)FUZZY_FILE_NAME_CACHE_POS.FUZZY_FILE_NAME_BYTES);
                         if (threadValue[nThreadNo].nFuzzyFileNameBytes <= 0)
                         {
-                            clsLogger.WriteLog(LogLevel.情報, "あいまい検索ファイル名キャッシュ あいまい検索ファイル名 0バイト : ドライブID=" + byteDriveID + "  レコード番号=" + threadValue[nThreadNo].nMftRecordNo);
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "あいまい検索ファイル名キャッシュ あいまい検索ファイル名 0バイト : ドライブID=" + byteDriveID + "  レコード番号=" + threadValue[nThreadNo].nMftRecordNo);
                         }
                         else
                         {
@@ -2583,7 +2583,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
         }
@@ -2617,14 +2617,14 @@ namespace TalsaRia
                 }
                 if (bTarget)
                 {
-                    clsLogger.WriteLog(LogLevel.ログ情報, "あいまい検索ファイル名キャッシュ読み込み : 取得対象のレコードがキャッシュに全てキャッシュに登録済み");
+                    clsLogger.WriteLog(LogLevel.LOG, "あいまい検索ファイル名キャッシュ読み込み : 取得対象のレコードがキャッシュに全てキャッシュに登録済み");
                     return true;
                 }
 
 
                 if (!dicMftRecordDataFilePath.ContainsKey(byteDriveID))
                 {
-                    clsLogger.WriteLog(LogLevel.不整合, "レコード格納情報ファイルパス未登録 : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.WARNING, "レコード格納情報ファイルパス未登録 : " + byteDriveID);
                     return true;
                 }
 
@@ -2641,7 +2641,7 @@ namespace TalsaRia
                         // skipped.
                         if (nMftRecordNo < 0)
                         {
-                            clsLogger.WriteLog(LogLevel.不整合, "あいまい検索ファイル名キャッシュ読み込み 不正レコード番号=" + nMftRecordNo);
+                            clsLogger.WriteLog(LogLevel.WARNING, "あいまい検索ファイル名キャッシュ読み込み 不正レコード番号=" + nMftRecordNo);
                             continue;
                         }
                         UInt64 nCacheFuzzyFileNamePos = (UInt64)nMftRecordNo + ((UInt64)byteDriveID << 32);
@@ -2656,26 +2656,26 @@ namespace TalsaRia
 
                         if (binSRead.Read(byteReadBuf, 0, 8) != 8)
                         {
-                            clsLogger.WriteLog(LogLevel.エラー, "検索ファイル名キャッシュ読み込み レコード格納位置読み込みエラー : " + nMftRecordNo);
+                            clsLogger.WriteLog(LogLevel.ERROR, "検索ファイル名キャッシュ読み込み レコード格納位置読み込みエラー : " + nMftRecordNo);
                             return false;
                         }
 
                         Int64 nPosition = clsByteControl.ByteToLong(byteReadBuf, 0);
                         if (nPosition <= 0)
                         {
-                            clsLogger.WriteLog(LogLevel.ログ情報, "検索ファイル名キャッシュ読み込み MFTレコード未登録 : " + clsDriveID.GetDriveLetter(byteDriveID) + "  MFTレコード番号=" + nMftRecordNo + "  MFTレコード格納位置=" + nPosition);
+                            clsLogger.WriteLog(LogLevel.LOG, "検索ファイル名キャッシュ読み込み MFTレコード未登録 : " + clsDriveID.GetDriveLetter(byteDriveID) + "  MFTレコード番号=" + nMftRecordNo + "  MFTレコード格納位置=" + nPosition);
                             continue;
                         }
                         else if (nPosition == -1)
                         {
-                            clsLogger.WriteLog(LogLevel.ログ情報, "検索ファイル名キャッシュ読み込み 複数ファイル名情報リストに格納 : " + nMftRecordNo);
+                            clsLogger.WriteLog(LogLevel.LOG, "検索ファイル名キャッシュ読み込み 複数ファイル名情報リストに格納 : " + nMftRecordNo);
                             continue;
                         }
                         // Records are read in file order. When two records point at one position,
                         // this is logged and only the first is loaded.
                         if (sortDBLocation.ContainsKey(nPosition))
                         {
-                            clsLogger.WriteLog(LogLevel.不整合, "検索ファイル名キャッシュ読み込み レコード位置リスト登録済み : レコード番号=" + nMftRecordNo + "  MFTレコード格納位置=" + nPosition);
+                            clsLogger.WriteLog(LogLevel.WARNING, "検索ファイル名キャッシュ読み込み レコード位置リスト登録済み : レコード番号=" + nMftRecordNo + "  MFTレコード格納位置=" + nPosition);
                         }
                         else
                         {
@@ -2692,7 +2692,7 @@ namespace TalsaRia
 
                         if (nLocation > binSRead.BaseStream.Length)
                         {
-                            clsLogger.WriteLog(LogLevel.エラー, "検索ファイル名キャッシュ読み込み あいまい検索ファイル名位置チェックエラー : MFTレコード番号=" + nMftRecordNo + "  読み込み位置=" + nLocation + "  ファイルサイズ=" + binSRead.BaseStream.Length);
+                            clsLogger.WriteLog(LogLevel.ERROR, "検索ファイル名キャッシュ読み込み あいまい検索ファイル名位置チェックエラー : MFTレコード番号=" + nMftRecordNo + "  読み込み位置=" + nLocation + "  ファイルサイズ=" + binSRead.BaseStream.Length);
                             return false;
                         }
 
@@ -2715,7 +2715,7 @@ namespace TalsaRia
                         {
                             if (byteReadBuf.Length < nPos + (int)FILE_MFT_RECORD_DETAIL_POS.FUZZY_FILENAME)
                             {
-                                clsLogger.WriteLog(LogLevel.ログ情報, "読み込み済みバッファにあいまい検索ファイル名バイト数まで格納されていない場合、再読込 : バッファ位置=" + nPos);
+                                clsLogger.WriteLog(LogLevel.LOG, "読み込み済みバッファにあいまい検索ファイル名バイト数まで格納されていない場合、再読込 : バッファ位置=" + nPos);
                                 nPos = 0;
                             }
                             else
@@ -2723,7 +2723,7 @@ namespace TalsaRia
                                 Int32 nBufFuzzyFileNameBytes = ByteToInt(byteReadBuf, nPos + (int)FILE_MFT_RECORD_DETAIL_POS.FUZZY_FILENAME_BYTES);
                                 if (byteReadBuf.Length < nPos + (int)FILE_MFT_RECORD_DETAIL_POS.FUZZY_FILENAME + nBufFuzzyFileNameBytes)
                                 {
-                                    clsLogger.WriteLog(LogLevel.ログ情報, "読み込み済みバッファにあいまい検索ファイル名の末尾まで格納されていない場合、再読込 : バッファ位置=" + nPos);
+                                    clsLogger.WriteLog(LogLevel.LOG, "読み込み済みバッファにあいまい検索ファイル名の末尾まで格納されていない場合、再読込 : バッファ位置=" + nPos);
                                     nPos = 0;
                                 }
                             }
@@ -2749,14 +2749,14 @@ namespace TalsaRia
                         // read for; otherwise loading stops with false.
                         if (ByteToInt(byteReadBuf, nPos) != nMftRecordNo)
                         {
-                            clsLogger.WriteLog(LogLevel.エラー, "検索ファイル名キャッシュ読み込み MFTレコード番号不一致エラー : MFTレコード番号=" + nMftRecordNo + "  読み込み位置=" + nLocation);
+                            clsLogger.WriteLog(LogLevel.ERROR, "検索ファイル名キャッシュ読み込み MFTレコード番号不一致エラー : MFTレコード番号=" + nMftRecordNo + "  読み込み位置=" + nLocation);
                             return false;
                         }
 
                         int nFuzzyFileNameBytes = ByteToInt(byteReadBuf, nPos + (int)FILE_MFT_RECORD_DETAIL_POS.FUZZY_FILENAME_BYTES);
                         if (nFuzzyFileNameBytes <= 0)
                         {
-                            clsLogger.WriteLog(LogLevel.エラー, "検索ファイル名キャッシュ読み込み あいまい検索ファイル名バイト数不正 : MFTレコード番号=" + nMftRecordNo + "  読み込み位置=" + nLocation + "  あいまい検索ファイル名バイト数=" + nFuzzyFileNameBytes);
+                            clsLogger.WriteLog(LogLevel.ERROR, "検索ファイル名キャッシュ読み込み あいまい検索ファイル名バイト数不正 : MFTレコード番号=" + nMftRecordNo + "  読み込み位置=" + nLocation + "  あいまい検索ファイル名バイト数=" + nFuzzyFileNameBytes);
                             return false;
                         }
 
@@ -2764,7 +2764,7 @@ namespace TalsaRia
                         // window is refused rather than read with a larger buffer.
                         if (nPos + (int)FILE_MFT_RECORD_DETAIL_POS.FUZZY_FILENAME + nFuzzyFileNameBytes > byteReadBuf.Length)
                         {
-                            clsLogger.WriteLog(LogLevel.エラー, "検索ファイル名キャッシュ読み込み あいまい検索ファイル名バイト数不正 : MFTレコード番号=" + nMftRecordNo + "  読み込み位置=" + nLocation + "  あいまい検索ファイル名バイト数=" + nFuzzyFileNameBytes);
+                            clsLogger.WriteLog(LogLevel.ERROR, "検索ファイル名キャッシュ読み込み あいまい検索ファイル名バイト数不正 : MFTレコード番号=" + nMftRecordNo + "  読み込み位置=" + nLocation + "  あいまい検索ファイル名バイト数=" + nFuzzyFileNameBytes);
                             return false;
                         }
 
@@ -2781,7 +2781,7 @@ namespace TalsaRia
                         if(byteCacheFuzzyFileName.Length < (nCacheFuzzyFileNameBytes + (int)FUZZY_FILE_NAME_CACHE_POS.FUZZY_FILE_NAME + nFuzzyFileNameBytes))
                         {
                             int nCacheResizeBytes = byteCacheFuzzyFileName.Length + nCacheFuzzyFileNameBytes + (int)FUZZY_FILE_NAME_CACHE_POS.FUZZY_FILE_NAME + nFuzzyFileNameBytes;
-                            clsLogger.WriteLog(LogLevel.ログ情報, "あいまい検索ファイル名キャッシュバッファ領域サイズ拡張 : " + byteCacheFuzzyFileName.Length + "バイト→" + nCacheResizeBytes + "バイト");
+                            clsLogger.WriteLog(LogLevel.LOG, "あいまい検索ファイル名キャッシュバッファ領域サイズ拡張 : " + byteCacheFuzzyFileName.Length + "バイト→" + nCacheResizeBytes + "バイト");
                             Array.Resize(ref byteCacheFuzzyFileName, nCacheResizeBytes);
                         }
 
@@ -2813,7 +2813,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
             finally
@@ -2841,7 +2841,7 @@ namespace TalsaRia
 
                 if (!LoadCacheFuzzyFileNameFunction(byteDriveID, listMftRecordNo))
                 {
-                    clsLogger.WriteLog(LogLevel.エラー, "あいまい検索ファイル名キャッシュ読み込みエラー");
+                    clsLogger.WriteLog(LogLevel.ERROR, "あいまい検索ファイル名キャッシュ読み込みエラー");
                     return false;
                 }
 
@@ -2850,14 +2850,14 @@ namespace TalsaRia
                     UInt64 nCacheFuzzyFileNamePos = (UInt64)nMftRecordNo + ((UInt64)byteDriveID << 32);
                     if (!dicCacheFuzzyFileNamePosList.ContainsKey(nCacheFuzzyFileNamePos))
                     {
-                        clsLogger.WriteLog(LogLevel.不整合, "検索ファイル名キャッシュ位置未登録エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo);
+                        clsLogger.WriteLog(LogLevel.WARNING, "検索ファイル名キャッシュ位置未登録エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo);
                         continue;
                     }
 
                     Int32 nFuzzyFileNameBytes = ByteToInt(byteCacheFuzzyFileName, dicCacheFuzzyFileNamePosList[nCacheFuzzyFileNamePos] + (int)FUZZY_FILE_NAME_CACHE_POS.FUZZY_FILE_NAME_BYTES);
                     if (nFuzzyFileNameBytes <= 0)
                     {
-                        clsLogger.WriteLog(LogLevel.情報, "検索ファイル名キャッシュ あいまい検索ファイル名 0バイト : " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo);
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "検索ファイル名キャッシュ あいまい検索ファイル名 0バイト : " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo);
                         continue;
                     }
 
@@ -2868,7 +2868,7 @@ namespace TalsaRia
 
                     if (dicFuzzyFileNameCachePos[byteDriveID].ContainsKey(nMftRecordNo))
                     {
-                        clsLogger.WriteLog(LogLevel.情報, "検索ファイル名キャッシュ位置登録済 : " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo);
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "検索ファイル名キャッシュ位置登録済 : " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo);
                         continue;
                     }
 
@@ -2900,7 +2900,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
         }
@@ -2912,7 +2912,7 @@ namespace TalsaRia
             // record data files.
             try
             {
-                clsLogger.WriteLog(LogLevel.ログ情報, "あいまい検索ファイル名キャッシュクリア");
+                clsLogger.WriteLog(LogLevel.LOG, "あいまい検索ファイル名キャッシュクリア");
                 if (dicCacheFuzzyFileNamePosList != null)
                 {
                     dicCacheFuzzyFileNamePosList.Clear();
@@ -2925,7 +2925,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace objST = new StackTrace();
-                clsLogger.WriteLog(LogLevel.例外エラー, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + objST.ToString());
                 return false;
             }
         }

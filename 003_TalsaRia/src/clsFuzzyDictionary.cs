@@ -102,7 +102,7 @@ namespace TalsaRia
 					//あいまい文字コード表登録
 					if (RegistFuzzyDictionaryFunction(Program.mainData.GetCollateRuleList()) == false)
 					{
-						clsLogger.WriteLog(LogLevel.Error, "検索文字変換コード表登録 : カスタム照合ルール登録エラー");
+						clsLogger.WriteLog(LogLevel.ERROR, "検索文字変換コード表登録 : カスタム照合ルール登録エラー");
 					}
 				}
 				else
@@ -110,7 +110,7 @@ namespace TalsaRia
 					//あいまい文字コード表登録
 					if (RegistFuzzyDictionaryFunction(clsCollateRuleSetting.GetInitCollateRuleSetting()) == false)
 					{
-						clsLogger.WriteLog(LogLevel.Error, "検索文字変換コード表登録 : デフォルト照合ルール登録エラー");
+						clsLogger.WriteLog(LogLevel.ERROR, "検索文字変換コード表登録 : デフォルト照合ルール登録エラー");
 					}
 				}
 
@@ -118,7 +118,7 @@ namespace TalsaRia
 			catch (Exception ex)
 			{
 				StackTrace stackTrace = new StackTrace();
-				clsLogger.WriteLog(LogLevel.Fatal, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+				clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
 			}
 
 		}
@@ -169,7 +169,7 @@ namespace TalsaRia
 			catch (Exception ex)
 			{
 				StackTrace stackTrace = new StackTrace();
-				clsLogger.WriteLog(LogLevel.Fatal, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+				clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
 			}
 		}
 
@@ -266,7 +266,7 @@ namespace TalsaRia
 						//登録対象外文字コードチェック
 						if (nCharCode == nPeriodCode && sConvertChar.Length == 1)
 						{
-							clsLogger.WriteLog(LogLevel.Warning, "あいまい検索文字グループリスト登録 : 登録対象外文字コード(ピリオド) : 0x" + nCharCode.ToString("X"));
+							clsLogger.WriteLog(LogLevel.WARNING, "あいまい検索文字グループリスト登録 : 登録対象外文字コード(ピリオド) : 0x" + nCharCode.ToString("X"));
 						}
 						//単一登録
 						else if (dicFuzzyCodeDictionary.ContainsKey(nCharCode) == false && sConvertChar.Length == 1)
@@ -329,7 +329,7 @@ namespace TalsaRia
 					//あいまい検索コード登録数チェック
 					if (nCurrentCharCode > 0xF8FF)
 					{
-						clsLogger.WriteLog(LogLevel.Error, "あいまい文字コード 最大登録数オーバー : " + nCurrentCharCode.ToString());
+						clsLogger.WriteLog(LogLevel.ERROR, "あいまい文字コード 最大登録数オーバー : " + nCurrentCharCode.ToString());
 						return false;
 					}
 				}
@@ -339,7 +339,7 @@ namespace TalsaRia
 			catch (Exception ex)
 			{
 				StackTrace stackTrace = new StackTrace();
-				clsLogger.WriteLog(LogLevel.Fatal, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+				clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
 				return false;
 			}
 		}
@@ -396,7 +396,7 @@ namespace TalsaRia
 					//サロゲートペア前チェック
 					if (byteSrcFileName.Length < nSrcFileNamePos + nCheckCharPos + 1)
 					{
-						clsLogger.WriteLog(LogLevel.Warning, "ファイル名バッファ 長さ不足発生 : " + byteSrcFileName.Length.ToString());
+						clsLogger.WriteLog(LogLevel.WARNING, "ファイル名バッファ 長さ不足発生 : " + byteSrcFileName.Length.ToString());
 						break;
 					}
 
@@ -446,12 +446,12 @@ namespace TalsaRia
 						//照合コード辞書登録チェック
 						if (dicMultiFuzzyCode.ContainsKey(nCharCode) == false)
 						{
-							clsLogger.WriteLog(LogLevel.Warning, "複数文字コード辞書 未登録エラー : " + nCharCode.ToString());
+							clsLogger.WriteLog(LogLevel.WARNING, "複数文字コード辞書 未登録エラー : " + nCharCode.ToString());
 						}
 						//照合コードバイト数辞書登録チェック
 						else if (dicMultiFuzzyCodeMaxBytes.ContainsKey(nCharCode) == false)
 						{
-							clsLogger.WriteLog(LogLevel.Warning, "複数文字コード最大バイト数辞書 未登録エラー : " + nCharCode.ToString());
+							clsLogger.WriteLog(LogLevel.WARNING, "複数文字コード最大バイト数辞書 未登録エラー : " + nCharCode.ToString());
 						}
 						else
 						{
@@ -542,7 +542,7 @@ namespace TalsaRia
 			catch (Exception ex)
 			{
 				StackTrace stackTrace = new StackTrace();
-				clsLogger.WriteLog(LogLevel.Fatal, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+				clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
 				return false;
 			}
 		}
@@ -682,13 +682,13 @@ namespace TalsaRia
 			{
 				// An aborted thread yields 0 so the sort treats the pair as equal instead of
 				// passing the abort on.
-				clsLogger.WriteLog(LogLevel.Warning, "スレッド中断");
+				clsLogger.WriteLog(LogLevel.WARNING, "スレッド中断");
 				return 0;
 			}
 			catch (Exception ex)
 			{
 				StackTrace stackTrace = new StackTrace();
-				clsLogger.WriteLog(LogLevel.Fatal, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+				clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
 				return 0;
 			}
 		}
@@ -786,7 +786,7 @@ namespace TalsaRia
 			catch (Exception ex)
 			{
 				StackTrace stackTrace = new StackTrace();
-				clsLogger.WriteLog(LogLevel.Fatal, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+				clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
 			}
 			return (0);
 		}

@@ -81,7 +81,7 @@ namespace TalsaRia
             // check it for null.
             try
             {
-                clsLogger.WriteLog(LogLevel.TRACE, "メインデータ作成");
+                clsLogger.WriteLog(LogLevel.DEBUG, "メインデータ作成");
 
                 // This builds the roaming application-data folder plus two fixed subfolders. The
                 // trailing separator is required because later code appends file names by plain
@@ -91,7 +91,7 @@ namespace TalsaRia
                 {
                     System.IO.Directory.CreateDirectory(sSettingFileFolder);
                 }
-                clsLogger.WriteLog(LogLevel.TRACE, "メインデータ作成 : 設定データファイル保存フォルダ=" + sSettingFileFolder);
+                clsLogger.WriteLog(LogLevel.DEBUG, "メインデータ作成 : 設定データファイル保存フォルダ=" + sSettingFileFolder);
 
                 xmlSettingFileSave = new clsXmlFile(setting.GetType());
 
@@ -101,12 +101,12 @@ namespace TalsaRia
                     // Settings are read before any drive is examined, because
                     // CheckDriveStatusFunction decides each drive's status from the search,
                     // no-search and ignore lists held in them.
-                    clsLogger.WriteLog(LogLevel.TRACE, "メインデータ作成 : 設定情報ファイル=" + sSettingFileFolder + "ServerSetting.xml");
+                    clsLogger.WriteLog(LogLevel.DEBUG, "メインデータ作成 : 設定情報ファイル=" + sSettingFileFolder + "ServerSetting.xml");
 
                     //設定情報の読込
                     setting = clsServerSettingLoad.LoadFile(clsPrepareFolderPath.GetFolderAndFilePath(sSettingFileFolder, "ServerSetting.xml"));
 
-                    clsLogger.WriteLog(LogLevel.TRACE, "メインデータ作成 : 設定情報 Ver." + setting.nVersionNumber.ToString("0.00"));
+                    clsLogger.WriteLog(LogLevel.DEBUG, "メインデータ作成 : 設定情報 Ver." + setting.nVersionNumber.ToString("0.00"));
 
                     //バージョン情報更新
                     if (setting.nVersionNumber <= 0.01)
@@ -115,10 +115,10 @@ namespace TalsaRia
                         // below. It runs before the version number is overwritten below, so that
                         // old files still match. It is persisted only when SaveData is called
                         // later.
-                        clsLogger.WriteLog(LogLevel.DETAIL, "設定情報 Ver." + setting.nVersionNumber.ToString("0.00") + "更新 : 処理パフォーマンスレベル LOW→HIGH");
+                        clsLogger.WriteLog(LogLevel.LOG, "設定情報 Ver." + setting.nVersionNumber.ToString("0.00") + "更新 : 処理パフォーマンスレベル LOW→HIGH");
                         setting.ProcPerformanceLevel = PROC_PERFORMANCE_TYPE.HIGH;
 
-                        clsLogger.WriteLog(LogLevel.DETAIL, "設定情報 Ver." + setting.nVersionNumber.ToString("0.00") + "更新 : 共有メモリ件数 " + 10.ToString() + "件");
+                        clsLogger.WriteLog(LogLevel.LOG, "設定情報 Ver." + setting.nVersionNumber.ToString("0.00") + "更新 : 共有メモリ件数 " + 10.ToString() + "件");
                         setting.nSharedMemoryCount = 10;
                     }
                     //アセンブリバージョン取得
@@ -129,7 +129,7 @@ namespace TalsaRia
                         // The assembly version is reduced to a double as Major + Minor/10 +
                         // Build/100. For example, 1.2.3 becomes 1 + 0.2 + 0.03 = 1.23. Minor and
                         // build values are therefore read as single decimal digits.
-                        clsLogger.WriteLog(LogLevel.TRACE, "設定情報バージョン更新 Ver." + setting.nVersionNumber.ToString("0.00") + " → Ver." + dVersion.ToString("0.00"));
+                        clsLogger.WriteLog(LogLevel.DEBUG, "設定情報バージョン更新 Ver." + setting.nVersionNumber.ToString("0.00") + " → Ver." + dVersion.ToString("0.00"));
                         setting.nVersionNumber = dVersion;
                     }
 
@@ -144,11 +144,11 @@ namespace TalsaRia
                         try
                         {
                             object loadData = null;
-                            if (clsXmlFile.Load(fileName, listFuzzyDictionarySetting.GetType(), ref loadData))
+                            if (clsXmlFile.Load(fileName, listFuzzyDictionarySetting.GetType(), out loadData))
                             {
                                 listFuzzyDictionarySetting = (List<List<string>>)loadData;
                                 loadResult = true;
-                                clsLogger.WriteLog(LogLevel.TRACE, "検索辞書ファイル読込 : " + listFuzzyDictionarySetting.Count.ToString() + "件");
+                                clsLogger.WriteLog(LogLevel.DEBUG, "検索辞書ファイル読込 : " + listFuzzyDictionarySetting.Count.ToString() + "件");
 
                                 // An empty dictionary that loads successfully is kept as it is and
                                 // does not trigger the default set; it is only logged.
@@ -160,7 +160,7 @@ namespace TalsaRia
                         }
                         catch (Exception ex)
                         {
-                            clsLogger.WriteLog(LogLevel.WARN, "検索辞書ファイル読込エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString());
+                            clsLogger.WriteLog(LogLevel.WARNING, "検索辞書ファイル読込エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString());
                         }
                     }
                     if (!loadResult)
@@ -174,7 +174,7 @@ namespace TalsaRia
 
                         if (!xmlFuzzyDictionarySettingFileSave.Save(fileName, listFuzzyDictionarySetting))
                         {
-                            clsLogger.WriteLog(LogLevel.WARN, "検索辞書ファイル保存エラー : " + sSettingFileFolder + "MatchRuleDictionary.xml");
+                            clsLogger.WriteLog(LogLevel.WARNING, "検索辞書ファイル保存エラー : " + sSettingFileFolder + "MatchRuleDictionary.xml");
                         }
                     }
                 }
@@ -197,7 +197,7 @@ namespace TalsaRia
                     if (!string.IsNullOrEmpty(clsDriveID.GetDriveLetter(key)) && dicDriveStatus[key].driveStatus != DRIVE_STATUS.INIT
                         && dicDriveStatus[key].driveStatus == DRIVE_STATUS.IGNORE_DRIVE)
                     {
-                        clsLogger.WriteLog(LogLevel.DETAIL, clsDriveID.GetDriveLetter(key).Substring(0, 1) + "ドライブ 検索対象外");
+                        clsLogger.WriteLog(LogLevel.LOG, clsDriveID.GetDriveLetter(key).Substring(0, 1) + "ドライブ 検索対象外");
                     }
                 }
             }
@@ -369,14 +369,14 @@ namespace TalsaRia
                         // either list here.
                         if (clsDriveStatus.IsNtfsDrive(drive, ref fileSystem))
                         {
-                            if (setting.newDrivePermissionType == NEW_DRIVE_PERMISSION_TYPE.SEARCH_ENABLE)
+                            if (setting.newDrivePermissionType == NEW_DRIVE_PERMISSION_TYPE.ALLOW)
                             {
-                                clsLogger.WriteLog(LogLevel.TRACE, "検索対象ドライブ全更新 : 新規ドライブ " + sDriveLetter + " 検索対象リスト追加");
+                                clsLogger.WriteLog(LogLevel.DEBUG, "検索対象ドライブ全更新 : 新規ドライブ " + sDriveLetter + " 検索対象リスト追加");
                                 sSearchDriveNewList.Add(sDriveLetter);
                             }
                             else
                             {
-                                clsLogger.WriteLog(LogLevel.TRACE, "検索対象ドライブ全更新 : 新規ドライブ " + sDriveLetter + " 検索対象外リスト追加");
+                                clsLogger.WriteLog(LogLevel.DEBUG, "検索対象ドライブ全更新 : 新規ドライブ " + sDriveLetter + " 検索対象外リスト追加");
                                 sNoSearchDriveNewList.Add(sDriveLetter);
                             }
                         }
@@ -422,11 +422,11 @@ namespace TalsaRia
                     dstValue.bEnableDrive = clsDriveStatus.IsNtfsDrive(driveInfo, ref fileSystem);
                     if (dstValue.bEnableDrive)
                     {
-                        clsLogger.WriteLog(LogLevel.DETAIL, "検索対象ドライブステータス : " + sDrivePath + "  ステータス=" + dstValue.driveStatus.ToString());
+                        clsLogger.WriteLog(LogLevel.LOG, "検索対象ドライブステータス : " + sDrivePath + "  ステータス=" + dstValue.driveStatus.ToString());
                     }
                     else
                     {
-                        clsLogger.WriteLog(LogLevel.DETAIL, "検索対象外ドライブステータス : " + sDrivePath + "  ステータス=" + dstValue.driveStatus.ToString());
+                        clsLogger.WriteLog(LogLevel.LOG, "検索対象外ドライブステータス : " + sDrivePath + "  ステータス=" + dstValue.driveStatus.ToString());
                     }
                 }
 
@@ -496,7 +496,7 @@ namespace TalsaRia
 
                 if (dicDriveStatus.Count <= 0)
                 {
-                    clsLogger.WriteLog(LogLevel.TRACE, "ドライブ情報リスト未登録");
+                    clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ情報リスト未登録");
                     return 0xFF;
                 }
 
@@ -504,7 +504,7 @@ namespace TalsaRia
                 {
                     if ((byte)dicDriveStatus[key].driveStatus == (byte)DRIVE_STATUS.INIT)
                     {
-                        clsLogger.WriteLog(LogLevel.TRACE, "レコード情報取得開始 : " + key.ToString());
+                        clsLogger.WriteLog(LogLevel.DEBUG, "レコード情報取得開始 : " + key.ToString());
                         dicDriveStatus[key].driveStatus = DRIVE_STATUS.LOAD;
                         return key;
                     }
@@ -533,7 +533,7 @@ namespace TalsaRia
                 // does not count. Callers pass the time their MFT load started.
                 if (dtLastNtfsDriveAddRemove.CompareTo(dtBeforeMftDataLoad) > 0)
                 {
-                    clsLogger.WriteLog(LogLevel.TRACE, "ドライブ追加／削除発生  最終NTFSドライブ追加／削除日時=" + dtLastNtfsDriveAddRemove.ToLongTimeString() + "  前回MFTデータ取得完了日時=" + dtBeforeMftDataLoad.ToLongTimeString());
+                    clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ追加／削除発生  最終NTFSドライブ追加／削除日時=" + dtLastNtfsDriveAddRemove.ToLongTimeString() + "  前回MFTデータ取得完了日時=" + dtBeforeMftDataLoad.ToLongTimeString());
                     return true;
                 }
                 return false;
@@ -562,7 +562,7 @@ namespace TalsaRia
                 }
                 else if (dicDriveStatus.Count <= 0)
                 {
-                    clsLogger.WriteLog(LogLevel.TRACE, "ドライブ情報リスト未登録");
+                    clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ情報リスト未登録");
                     return 0xFF;
                 }
 
@@ -570,7 +570,7 @@ namespace TalsaRia
                 // recorded MFT update (see IsLastMftUpdateFunction).
                 if (!IsLastMftUpdateFunction())
                 {
-                    clsLogger.WriteLog(LogLevel.DETAIL, "ドライブ更新反映中");
+                    clsLogger.WriteLog(LogLevel.LOG, "ドライブ更新反映中");
                     return 0xFF;
                 }
 
@@ -585,7 +585,7 @@ namespace TalsaRia
                 {
                     //検索ウィンドウが5分以内にアクティブだった場合は、チェック間隔を1にする
                     bActiveFormFlag = true;
-                    clsLogger.WriteLog(LogLevel.TRACE, "MFT更新チェックドライブ取得 : 検索ウィンドウアクティブ");
+                    clsLogger.WriteLog(LogLevel.DEBUG, "MFT更新チェックドライブ取得 : 検索ウィンドウアクティブ");
                 }
 
                 var nMinMftUpdateCheck = int.MaxValue;
@@ -596,7 +596,7 @@ namespace TalsaRia
                     // with lower IDs have already been decremented on this call and are not reset.
                     if ((byte)dicDriveStatus[key].driveStatus == (byte)DRIVE_STATUS.INIT)
                     {
-                        clsLogger.WriteLog(LogLevel.TRACE, "初期状態ドライブあり : " + dicDriveStatus[key].sDisplayName);
+                        clsLogger.WriteLog(LogLevel.DEBUG, "初期状態ドライブあり : " + dicDriveStatus[key].sDisplayName);
                         return key;
                     }
                     if (dicDriveStatus[key].driveStatus == DRIVE_STATUS.READY)
@@ -619,7 +619,7 @@ namespace TalsaRia
 
                 if (byteMftUpdateCheckDrive != 0xFF)
                 {
-                    clsLogger.WriteLog(LogLevel.TRACE, "MFT更新チェックドライブ取得 : チェック対象ドライブ=" + clsDriveID.GetDriveLetter(byteMftUpdateCheckDrive) + "  検索ウィンドウアクティブ化判定=" + bActiveFormFlag.ToString());
+                    clsLogger.WriteLog(LogLevel.DEBUG, "MFT更新チェックドライブ取得 : チェック対象ドライブ=" + clsDriveID.GetDriveLetter(byteMftUpdateCheckDrive) + "  検索ウィンドウアクティブ化判定=" + bActiveFormFlag.ToString());
                     if (!bActiveFormFlag)
                     {
                         // Outside active mode the winner's countdown restarts from its current
@@ -706,7 +706,7 @@ namespace TalsaRia
                     return true;
                 }
                 //不許可
-                clsLogger.WriteLog(LogLevel.TRACE, "最終MFT更新日時判定 : 更新不可（最終MFT更新日時から10分以内）");
+                clsLogger.WriteLog(LogLevel.DEBUG, "最終MFT更新日時判定 : 更新不可（最終MFT更新日時から10分以内）");
                 return false;
             }
             catch (Exception ex)
@@ -810,7 +810,7 @@ namespace TalsaRia
                     dicDriveStatus[byteDriveID].nDriveLoadProgress = nProgress;
                 }
 
-                clsLogger.WriteLog(LogLevel.TRACE, "ドライブ別進捗率更新 : " + dicDriveStatus[byteDriveID].sDrivePath + " " + dicDriveStatus[byteDriveID].nDriveLoadProgress.ToString() + "%");
+                clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ別進捗率更新 : " + dicDriveStatus[byteDriveID].sDrivePath + " " + dicDriveStatus[byteDriveID].nDriveLoadProgress.ToString() + "%");
 
                 // Each progress report counts as MFT activity. It refreshes dtLastGetMft, which
                 // keeps the status form visible, and sets bLoadingDrive, which blocks update
@@ -998,7 +998,7 @@ namespace TalsaRia
                 // cleared by ResetMftUpdateRetryCount and SetInitDrive.
                 dicDriveStatus[byteDriveID].nMftUpdateRetryCount += 1;
 
-                clsLogger.WriteLog(LogLevel.TRACE, "ドライブ更新情報取得エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + " リトライ=" + dicDriveStatus[byteDriveID].nMftUpdateRetryCount.ToString() + "回");
+                clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ更新情報取得エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + " リトライ=" + dicDriveStatus[byteDriveID].nMftUpdateRetryCount.ToString() + "回");
 
                 return dicDriveStatus[byteDriveID].nMftUpdateRetryCount;
             }
@@ -1087,7 +1087,7 @@ namespace TalsaRia
                         dicDriveStatus[byteDriveID].nMftUpdateCheckInterval = MFT_UPDATE_CHECK_INTERVAL_MAX;
                     }
                 }
-                clsLogger.WriteLog(LogLevel.TRACE, "MFT更新チェック間隔 : " + dicDriveStatus[byteDriveID].sDisplayName + " : " + dicDriveStatus[byteDriveID].nMftUpdateCheckInterval.ToString() + "秒");
+                clsLogger.WriteLog(LogLevel.DEBUG, "MFT更新チェック間隔 : " + dicDriveStatus[byteDriveID].sDisplayName + " : " + dicDriveStatus[byteDriveID].nMftUpdateCheckInterval.ToString() + "秒");
 
                 // The countdown restarts from the new interval, so the next check of this drive
                 // follows the adjusted rate.
@@ -1136,7 +1136,7 @@ namespace TalsaRia
                         //最終MFT取得日時から一定時間経過で非表示
                         if (System.DateTime.Now.CompareTo(dtLastGetMft.AddSeconds(DRIVE_STATUS_FORM_HIDE_INTERVAL)) > 0)
                         {
-                            clsLogger.WriteLog(LogLevel.TRACE, "最終MFT取得日時(" + dtLastGetMft.ToString("yyyy/MM/dd HH:mm:ss") + ")から" + DRIVE_STATUS_FORM_HIDE_INTERVAL.ToString() + "秒経過したため、ドライブ情報を非表示");
+                            clsLogger.WriteLog(LogLevel.DEBUG, "最終MFT取得日時(" + dtLastGetMft.ToString("yyyy/MM/dd HH:mm:ss") + ")から" + DRIVE_STATUS_FORM_HIDE_INTERVAL.ToString() + "秒経過したため、ドライブ情報を非表示");
                             return false;
                         }
                     }
@@ -1145,7 +1145,7 @@ namespace TalsaRia
                         //最終操作日時から一定時間経過で非表示
                         if (System.DateTime.Now.CompareTo(dtDriveStatusFormLastControl.AddSeconds(DRIVE_STATUS_FORM_HIDE_INTERVAL)) > 0)
                         {
-                            clsLogger.WriteLog(LogLevel.TRACE, "ドライブ情報フォーム 最終操作日時(" + dtDriveStatusFormLastControl.ToString("yyyy/MM/dd HH:mm:ss") + ")から" + DRIVE_STATUS_FORM_HIDE_INTERVAL.ToString() + "秒経過したため、ドライブ情報を非表示");
+                            clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ情報フォーム 最終操作日時(" + dtDriveStatusFormLastControl.ToString("yyyy/MM/dd HH:mm:ss") + ")から" + DRIVE_STATUS_FORM_HIDE_INTERVAL.ToString() + "秒経過したため、ドライブ情報を非表示");
                             return false;
                         }
                     }
@@ -1158,7 +1158,7 @@ namespace TalsaRia
 
                     if (dtLastGetMft.CompareTo(dtDriveStatusFormHide) > 0)
                     {
-                        clsLogger.WriteLog(LogLevel.TRACE, "ドライブ情報表示(最終MFT取得更新) : " + dtLastGetMft.ToString("yyyy/MM/dd HH:mm:ss"));
+                        clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ情報表示(最終MFT取得更新) : " + dtLastGetMft.ToString("yyyy/MM/dd HH:mm:ss"));
                         return true;
                     }
 
@@ -1167,7 +1167,7 @@ namespace TalsaRia
                     {
                         // For example, MFT activity at t followed by a hide at t+3s: the check
                         // above fails, but this still returns true until t+5s.
-                        clsLogger.WriteLog(LogLevel.TRACE, "最終MFT取得日時(" + dtLastGetMft.ToString("yyyy/MM/dd HH:mm:ss") + ")から" + DRIVE_STATUS_FORM_HIDE_INTERVAL.ToString() + "秒間はドライブ情報を表示");
+                        clsLogger.WriteLog(LogLevel.DEBUG, "最終MFT取得日時(" + dtLastGetMft.ToString("yyyy/MM/dd HH:mm:ss") + ")から" + DRIVE_STATUS_FORM_HIDE_INTERVAL.ToString() + "秒間はドライブ情報を表示");
                         return true;
                     }
 
@@ -1255,13 +1255,13 @@ namespace TalsaRia
                         byteDriveID = clsDriveID.GetDriveID(orgDrv.Name);
                         if (!dicDriveStatus.ContainsKey(byteDriveID))
                         {
-                            clsLogger.WriteLog(LogLevel.DETAIL, "ドライブ追加 : " + orgDrv.Name);
+                            clsLogger.WriteLog(LogLevel.LOG, "ドライブ追加 : " + orgDrv.Name);
 
                             //ドライブ別情報追加
                             byte byteAddDriveID = AddDriveStatus(orgDrv, ref dicDriveStatus);
                             if (byteAddDriveID == 0xFF)
                             {
-                                clsLogger.WriteLog(LogLevel.WARN, "追加ドライブ登録エラー : " + orgDrv.Name);
+                                clsLogger.WriteLog(LogLevel.WARNING, "追加ドライブ登録エラー : " + orgDrv.Name);
                             }
                             else
                             {
@@ -1303,7 +1303,7 @@ namespace TalsaRia
                                         bEnableProcAnimation = false;
                                     }
                                 }
-                                clsLogger.WriteLog(LogLevel.TRACE, "ドライブステータスコントロール追加 : " + orgDrv.Name);
+                                clsLogger.WriteLog(LogLevel.DEBUG, "ドライブステータスコントロール追加 : " + orgDrv.Name);
                                 Program.driveStatusForm.AddDriveInfoPanelControl(byteAddDriveID, dicDriveStatus[byteAddDriveID].sDrivePath, dicDriveStatus[byteAddDriveID].sDisplayName, dicDriveStatus[byteAddDriveID].sVolumeLabel, bShowDriveFlag, bEnableProcAnimation);
 
                                 //ドライブ追加は有効ドライブ追加の処理が動くようフラグ立て
@@ -1314,7 +1314,7 @@ namespace TalsaRia
                                     // actually be searched. Adding an ignored drive does not
                                     // interrupt a running load.
                                     dtLastNtfsDriveAddRemove = DateTime.Now;
-                                    clsLogger.WriteLog(LogLevel.TRACE, "最終NTFSドライブ追加／削除日時 更新（有効ドライブ追加） : " + dtLastNtfsDriveAddRemove.ToLongTimeString());
+                                    clsLogger.WriteLog(LogLevel.DEBUG, "最終NTFSドライブ追加／削除日時 更新（有効ドライブ追加） : " + dtLastNtfsDriveAddRemove.ToLongTimeString());
                                 }
                             }
                         }
@@ -1330,7 +1330,7 @@ namespace TalsaRia
                     {
                         if (!ftSampleGetDrives.Contains(key))
                         {
-                            clsLogger.WriteLog(LogLevel.TRACE, "削除ドライブ発生 : " + clsDriveID.GetDriveLetter(key));
+                            clsLogger.WriteLog(LogLevel.DEBUG, "削除ドライブ発生 : " + clsDriveID.GetDriveLetter(key));
                             ftDeleteDrv.Add(key);
                         }
                     }
@@ -1344,16 +1344,16 @@ namespace TalsaRia
                             if ((byte)dicDriveStatus[key].driveStatus == (byte)DRIVE_STATUS.INIT || dicDriveStatus[key].driveStatus == DRIVE_STATUS.LOAD
                                 || dicDriveStatus[key].driveStatus == DRIVE_STATUS.INDEX || dicDriveStatus[key].driveStatus == DRIVE_STATUS.READY)
                             {
-                                clsLogger.WriteLog(LogLevel.TRACE, "有効ドライブ削除 : " + clsDriveID.GetDriveLetter(key));
+                                clsLogger.WriteLog(LogLevel.DEBUG, "有効ドライブ削除 : " + clsDriveID.GetDriveLetter(key));
                                 bDelFlag = true;
                             }
-                            clsLogger.WriteLog(LogLevel.DETAIL, "ドライブ削除 : " + clsDriveID.GetDriveLetter(key));
+                            clsLogger.WriteLog(LogLevel.LOG, "ドライブ削除 : " + clsDriveID.GetDriveLetter(key));
 
                             //ドライブ別管理情報から該当ドライブIDを削除
                             dicDriveStatus.Remove(key);
 
                             //ドライブ情報ウィンドウコントロール削除
-                            clsLogger.WriteLog(LogLevel.TRACE, "ドライブステータスコントロール削除 : " + clsDriveID.GetDriveLetter(key));
+                            clsLogger.WriteLog(LogLevel.DEBUG, "ドライブステータスコントロール削除 : " + clsDriveID.GetDriveLetter(key));
                             // The panel row is removed under the same key as the table entry, so
                             // the form and the table stay in step.
                             Program.driveStatusForm.RemoveDriveInfoPanelControl(key);
@@ -1363,7 +1363,7 @@ namespace TalsaRia
                         if (bDelFlag)
                         {
                             dtLastNtfsDriveAddRemove = DateTime.Now;
-                            clsLogger.WriteLog(LogLevel.TRACE, "最終NTFSドライブ追加／削除日時 更新（有効ドライブ削除） : " + dtLastNtfsDriveAddRemove.ToLongTimeString());
+                            clsLogger.WriteLog(LogLevel.DEBUG, "最終NTFSドライブ追加／削除日時 更新（有効ドライブ削除） : " + dtLastNtfsDriveAddRemove.ToLongTimeString());
                         }
 
                         if (ftDeleteDrv != null)
@@ -1389,7 +1389,7 @@ namespace TalsaRia
                 if (dtChangeSearchFolderUpdateTime.CompareTo(dtLastGetMft) > 0)
                 {
                     //フォルダリスト更新
-                    clsLogger.WriteLog(LogLevel.TRACE, "対象外フォルダ判定（対象外フォルダリスト更新時）");
+                    clsLogger.WriteLog(LogLevel.DEBUG, "対象外フォルダ判定（対象外フォルダリスト更新時）");
 
                     // This runs only when the folder or drive lists changed after the last MFT
                     // retrieval. At the end the change time is set equal to dtLastGetMft, so it
@@ -1448,7 +1448,7 @@ namespace TalsaRia
                             }
                             if (!bSearchEnabledFlag)
                             {
-                                if (setting.newDrivePermissionType == NEW_DRIVE_PERMISSION_TYPE.SEARCH_ENABLE)
+                                if (setting.newDrivePermissionType == NEW_DRIVE_PERMISSION_TYPE.ALLOW)
                                 {
                                     bSearchNoFlag = false;
                                 }
@@ -1490,7 +1490,7 @@ namespace TalsaRia
                             if (!bIgnoreFlag)
                             {
                                 //検索対象ドライブステータスを変更
-                                clsLogger.WriteLog(LogLevel.TRACE, "ドライブ追加／削除判定 対象外ドライブから有効ドライブに変更 : " + dicDriveStatus[key].sDrivePath);
+                                clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ追加／削除判定 対象外ドライブから有効ドライブに変更 : " + dicDriveStatus[key].sDrivePath);
 
                                 dicDriveStatus[key].driveStatus = DRIVE_STATUS.INIT;
 
@@ -1507,7 +1507,7 @@ namespace TalsaRia
                                 if (dicDriveStatus[key].driveStatus != DRIVE_STATUS.IGNORE_DRIVE)
                                 {
                                     //検索対象ドライブステータスを変更
-                                    clsLogger.WriteLog(LogLevel.TRACE, "ドライブ追加／削除判定 対象外ドライブに変更 : " + dicDriveStatus[key].sDrivePath);
+                                    clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ追加／削除判定 対象外ドライブに変更 : " + dicDriveStatus[key].sDrivePath);
 
                                     dicDriveStatus[key].driveStatus = DRIVE_STATUS.IGNORE_DRIVE;
 
@@ -1622,10 +1622,10 @@ namespace TalsaRia
         {
             try
             {
-                clsLogger.WriteLog(LogLevel.DETAIL, "設定データファイル保存");
+                clsLogger.WriteLog(LogLevel.LOG, "設定データファイル保存");
                 if (!xmlSettingFileSave.Save(sSettingFileFolder + "ServerSetting.xml", setting))
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "設定データファイル保存 設定情報保存エラー");
+                    clsLogger.WriteLog(LogLevel.WARNING, "設定データファイル保存 設定情報保存エラー");
                     return false;
                 }
 
@@ -1635,7 +1635,7 @@ namespace TalsaRia
                 xmlFuzzyDictionarySettingFileSave = new clsXmlFile(listFuzzyDictionarySetting.GetType());
                 if (!xmlFuzzyDictionarySettingFileSave.Save(sFileName, listFuzzyDictionarySetting))
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "検索辞書ファイル保存エラー : " + sSettingFileFolder + "MatchRuleDictionary.xml");
+                    clsLogger.WriteLog(LogLevel.WARNING, "検索辞書ファイル保存エラー : " + sSettingFileFolder + "MatchRuleDictionary.xml");
                 }
 
                 return true;
@@ -1761,7 +1761,7 @@ namespace TalsaRia
                 //前回検索実行から10分経過している場合は検索実行日時を初期化する
                 if (dtRunSearchTime.Ticks > 0)
                 {
-                    clsLogger.WriteLog(LogLevel.DETAIL, "検索実行日時をリセット : " + dtRunSearchTime.ToShortTimeString());
+                    clsLogger.WriteLog(LogLevel.LOG, "検索実行日時をリセット : " + dtRunSearchTime.ToShortTimeString());
                     dtRunSearchTime = new DateTime(0);
                 }
 
@@ -1838,14 +1838,14 @@ namespace TalsaRia
             {
                 if (string.IsNullOrWhiteSpace(driveInfoValue.Name))
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "ドライブステータス追加 ドライブレター無効エラー");
+                    clsLogger.WriteLog(LogLevel.WARNING, "ドライブステータス追加 ドライブレター無効エラー");
                     return 0xFF;
                 }
 
                 byte byteDriveID = clsDriveID.GetDriveID(clsPrepareFolderPath.PreparePath(driveInfoValue.Name.ToUpper().Trim()));
                 if (byteDriveID == 0xFF)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "ドライブステータス追加 ドライブID取得エラー : " + driveInfoValue.Name);
+                    clsLogger.WriteLog(LogLevel.WARNING, "ドライブステータス追加 ドライブID取得エラー : " + driveInfoValue.Name);
                     return 0xFF;
                 }
 
@@ -1870,12 +1870,12 @@ namespace TalsaRia
                 // counters all start again from their defaults.
                 if (!dicDriveStatus.ContainsKey(byteDriveID))
                 {
-                    clsLogger.WriteLog(LogLevel.TRACE, "ドライブ別ステータス追加 : " + sDriveStatusObject.sDrivePath);
+                    clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ別ステータス追加 : " + sDriveStatusObject.sDrivePath);
                     dicDriveStatus.Add(byteDriveID, sDriveStatusObject);
                 }
                 else
                 {
-                    clsLogger.WriteLog(LogLevel.TRACE, "ドライブ別ステータス更新 : " + sDriveStatusObject.sDrivePath);
+                    clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ別ステータス更新 : " + sDriveStatusObject.sDrivePath);
                     dicDriveStatus[byteDriveID] = sDriveStatusObject;
                 }
 
@@ -1904,7 +1904,7 @@ namespace TalsaRia
                 var fileSystem = "";
                 if (!clsDriveStatus.IsNtfsDrive(driveInfoValue, ref fileSystem))
                 {
-                    clsLogger.WriteLog(LogLevel.TRACE, "ドライブ状態判定 : " + driveInfoValue.Name + " 対象外ドライブ(NTFS以外)");
+                    clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ状態判定 : " + driveInfoValue.Name + " 対象外ドライブ(NTFS以外)");
                     return DRIVE_STATUS.IGNORE_DRIVE;
                 }
 
@@ -1943,14 +1943,14 @@ namespace TalsaRia
                     {
                         if (clsPrepareFolderPath.PreparePath(sIgnoreFolderItem.ToUpper().Trim()).Equals(sDrivePath))
                         {
-                            clsLogger.WriteLog(LogLevel.TRACE, "ドライブ状態判定 : " + sDrivePath + " 対象外フォルダ登録済み=" + sIgnoreFolderItem);
+                            clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ状態判定 : " + sDrivePath + " 対象外フォルダ登録済み=" + sIgnoreFolderItem);
                             bSearchDriveFlag = false;
                             bIgnoreDriveFlag = true;
                             break;
                         }
                     }
                 }
-                clsLogger.WriteLog(LogLevel.TRACE, "ドライブ状態判定 : " + sDrivePath + " 対象ドライブ判定=" + bSearchDriveFlag.ToString() + "  対象外ドライブ判定=" + bIgnoreDriveFlag.ToString());
+                clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ状態判定 : " + sDrivePath + " 対象ドライブ判定=" + bSearchDriveFlag.ToString() + "  対象外ドライブ判定=" + bIgnoreDriveFlag.ToString());
 
                 if (bIgnoreDriveFlag)
                 {
@@ -1966,7 +1966,7 @@ namespace TalsaRia
 
                 // A drive that neither list decides on is searched if new drives are enabled or if
                 // bBeforeNewDriveEnableFlag is set. Otherwise it is ignored.
-                if (setting.newDrivePermissionType == NEW_DRIVE_PERMISSION_TYPE.SEARCH_ENABLE)
+                if (setting.newDrivePermissionType == NEW_DRIVE_PERMISSION_TYPE.ALLOW)
                 {
                     return DRIVE_STATUS.INIT;
                 }
@@ -2179,6 +2179,16 @@ namespace TalsaRia
         public bool SetCreateIndex(byte byteDriveID, int nProgress)
         {
             return SetCreateIndexFunction(byteDriveID, nProgress);
+        }
+
+        /// <summary>
+        /// 全ドライブ共通の工程の進捗を、ロード中・索引作成中の全ドライブ(ID 0xFE)に設定する
+        /// </summary>
+        /// <param name="progressType">工程</param>
+        /// <param name="nProgress">進捗</param>
+        public bool SetCreateIndex(CREATE_DATA_PROGRESS progressType, int nProgress)
+        {
+            return SetCreateIndexFunction(0xFE, nProgress);
         }
 
         /// <summary>

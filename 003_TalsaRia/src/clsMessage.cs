@@ -573,7 +573,7 @@ namespace TalsaRia {
             try {
                 // 指定したメッセージIDが登録されていない場合は””を返す。
                 if (dictionaryMessage.ContainsKey(sMessageID) == false) {
-                    common.clsLogger.WriteLog(common.LogLevel.WARN
+                    common.clsLogger.WriteLog(common.LogLevel.WARNING
                                                     , "メッセージID未登録 : " + sMessageID);
                     return "";
                 }

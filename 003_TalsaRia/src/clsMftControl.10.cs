@@ -4,8 +4,6 @@ using System.Text;
 using Microsoft.Win32.SafeHandles;
 using System.IO;
 using System.Threading;
-using TorriLia.SearchData;
-using TalsaRia.Setting;
 
 namespace TalsaRia
 {
@@ -365,7 +363,7 @@ namespace TalsaRia
                 // The worker starts before dicMftDriveValue is created just below, so DoWork can
                 // run while that field is still null. Do not move the creation later without
                 // keeping that in mind.
-                common.clsLogger.WriteLog(common.LogLevel.INFO, "MFT取得バックグラウンド処理開始");
+                common.clsLogger.WriteLog(common.LogLevel.INFORMATION, "MFT取得バックグラウンド処理開始");
 
                 //ドライブ情報リスト生成
                 dicMftDriveValue = new Dictionary<byte, clsMftDriveValue>();
@@ -375,7 +373,7 @@ namespace TalsaRia
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
 
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
             }
         }
         #endregion
@@ -397,7 +395,7 @@ namespace TalsaRia
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
 
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 return;
             }
         }
@@ -1168,7 +1166,7 @@ namespace TalsaRia
                     if (Program.mainData.IsTalsaRiaExit() == true || bCancelGetMft == true
                         || Program.mainData.GetUpdateSettingDate().CompareTo(dtReadStart) > 0)
                     {
-                        common.clsLogger.WriteLog(common.LogLevel.INFO, "ショートパスファイルリスト変換スレッド処理中断");
+                        common.clsLogger.WriteLog(common.LogLevel.INFORMATION, "ショートパスファイルリスト変換スレッド処理中断");
                         // Shutdown, cancellation or a settings change made after dtReadStart
                         // returns false, so the caller treats the conversion as failed and
                         // discards the partial buffers.
@@ -1178,7 +1176,7 @@ namespace TalsaRia
                     //処理中断 : ドライブ追加or削除orドライブ種類の変更を検知
                     if (Program.mainData.IsNtfsDriveAddRemove(dtReadStart) == true)
                     {
-                        common.clsLogger.WriteLog(common.LogLevel.INFO, "ショートパスファイルリスト変換スレッド処理中断 : ドライブ追加／削除発生");
+                        common.clsLogger.WriteLog(common.LogLevel.INFORMATION, "ショートパスファイルリスト変換スレッド処理中断 : ドライブ追加／削除発生");
                         // A drive add or remove returns true, unlike the other interrupts, so the
                         // caller cannot tell this early exit from a finished run by the return
                         // value alone.
@@ -1329,7 +1327,7 @@ namespace TalsaRia
                         {
                             // When the fuzzy conversion fails, the entry keeps its long name but
                             // gets no fuzzy, title or extension records.
-                            common.clsLogger.WriteLog(common.LogLevel.WARN, "ショートパスファイルリスト変換スレッド 検索ファイル名取得エラー : " + dicJoinShortPathFile[threadValue[nThreadNo].nWorkValueIndex].nMftRecordNo.ToString() + "  " + threadValue[nThreadNo].sFileName);
+                            common.clsLogger.WriteLog(common.LogLevel.WARNING, "ショートパスファイルリスト変換スレッド 検索ファイル名取得エラー : " + dicJoinShortPathFile[threadValue[nThreadNo].nWorkValueIndex].nMftRecordNo.ToString() + "  " + threadValue[nThreadNo].sFileName);
                         }
                         else if (threadValue[nThreadNo].nWorkFuzzyFileNameBytes <= 0)
                         {
@@ -1425,7 +1423,7 @@ namespace TalsaRia
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
 
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 // Any other exception also returns false. The buffers already filled in
                 // threadValue are left as they are, so the caller must not use them after a false
                 // result.

@@ -19,7 +19,7 @@ namespace TalsaRia
 	/// count from different bases, either the record start or the current attribute header, so
 	/// check which base a member uses before adding them together.
 	/// </summary>
-	public class clsMftControl
+	public partial class clsMftControl
 	{
 		// MFT解析定数値
 		public enum MFT_RECORD_POS

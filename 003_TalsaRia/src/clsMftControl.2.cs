@@ -69,7 +69,7 @@ namespace TalsaRia
                 }
                 if (Program.terminalServer.SendIpcData("DorviRaIpcChannel", byteSendBuff, nSendBuffBytes) == false)
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.MINOR, "MFT更新情報取得送信エラー : " + strDriveLetter + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.WARNING, "MFT更新情報取得送信エラー : " + strDriveLetter + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
                     return false;
                 }
                 common.clsLogger.WriteLog(common.LogLevel.DEBUG, "MFT更新情報取得送信完了 : " + strDriveLetter + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
@@ -129,7 +129,7 @@ namespace TalsaRia
                                                                                               ref byteMftReadBuffer, ref nMftReadBufferBytes, ref strErrMessage) == false)
                             {
                                 // レスポンス電文の解析に失敗した場合
-                                common.clsLogger.WriteLog(common.LogLevel.MINOR, "MFT更新情報取得応答電文解析エラー : " + strDriveLetter + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
+                                common.clsLogger.WriteLog(common.LogLevel.WARNING, "MFT更新情報取得応答電文解析エラー : " + strDriveLetter + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
                                 // Only the local copies of the previous USN and journal ID change
                                 // here; they are passed by value, so the caller never sees them.
                                 nBeforeLastUsn = nNowLastUsn;
@@ -143,7 +143,7 @@ namespace TalsaRia
                                 // サービスプロセス側の実行結果がエラーの場合
                                 if (bSuccess == false)
                                 {
-                                    common.clsLogger.WriteLog(common.LogLevel.MINOR, "MFT更新情報取得 エラー応答受信 : " + strDriveLetter + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
+                                    common.clsLogger.WriteLog(common.LogLevel.WARNING, "MFT更新情報取得 エラー応答受信 : " + strDriveLetter + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
 
                                     // リトライ回数以内の場合は応答待ちを終了する
                                     if (Program.mainData.AddMftUpdateRetryCount(byteDriveID) <= 3)
@@ -153,7 +153,7 @@ namespace TalsaRia
                                     else
                                     {
                                         // MFT更新情報取得に失敗したドライブをエラー状態にする
-                                        common.clsLogger.WriteLog(common.LogLevel.MINOR, "MFT更新情報取得応答電文解析 : " + strDriveLetter + "  ドライブステータス:エラー");
+                                        common.clsLogger.WriteLog(common.LogLevel.WARNING, "MFT更新情報取得応答電文解析 : " + strDriveLetter + "  ドライブステータス:エラー");
                                         Program.mainData.SetErrorMftLoadDrive(byteDriveID);
                                         break;
                                     }
@@ -172,7 +172,7 @@ namespace TalsaRia
                                     // メッセージシーケンス番号が不一致の場合
                                     if (nResMessageSeqNo != nMessageSeqNo)
                                     {
-                                        common.clsLogger.WriteLog(common.LogLevel.MINOR, "受信メッセージシーケンス番号不一致 : " + strDriveLetter + "  MFT更新情報取得応答メッセージシーケンス番号=" + nMessageSeqNo.ToString() + "  受信メッセージシーケンス番号=" + nResMessageSeqNo.ToString());
+                                        common.clsLogger.WriteLog(common.LogLevel.WARNING, "受信メッセージシーケンス番号不一致 : " + strDriveLetter + "  MFT更新情報取得応答メッセージシーケンス番号=" + nMessageSeqNo.ToString() + "  受信メッセージシーケンス番号=" + nResMessageSeqNo.ToString());
                                         // A reply whose sequence number does not match clears the
                                         // record count and byte count but does not stop the wait,
                                         // so the loop keeps polling for the matching reply.
@@ -218,7 +218,7 @@ namespace TalsaRia
                 // The stack trace is captured here so the log shows the call path as well as the
                 // exception's own trace.
                 System.Diagnostics.StackTrace objStackTrace = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
                 return false;
 
             }

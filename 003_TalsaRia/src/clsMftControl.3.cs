@@ -179,7 +179,7 @@ namespace TalsaRia {
 							}
 						// 複数ファイルの場合
 						} else {
-							common.clsLogger.WriteLog( LogLevel.WARN, "更新MFTジャーナルデータ反映 複数ファイル名更新情報に削除情報追加 : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  レコード番号=" + nUpdateMftRecordNo.ToString() );
+							common.clsLogger.WriteLog( LogLevel.WARNING, "更新MFTジャーナルデータ反映 複数ファイル名更新情報に削除情報追加 : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  レコード番号=" + nUpdateMftRecordNo.ToString() );
 
 							// The drive goes in the upper 32 bits and the record number in the
 							// lower 32, as elsewhere for this dictionary.
@@ -269,7 +269,7 @@ namespace TalsaRia {
 						fileType = FILE_TYPE.FOLDER;
 					} else {
 						// 異常データ読込防止
-						common.clsLogger.WriteLog( LogLevel.WARN, "更新MFTジャーナルデータ反映 ファイル種類 ファイル・フォルダ以外 : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  レコード番号=" + nUpdateMftRecordNo.ToString() );
+						common.clsLogger.WriteLog( LogLevel.WARNING, "更新MFTジャーナルデータ反映 ファイル種類 ファイル・フォルダ以外 : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  レコード番号=" + nUpdateMftRecordNo.ToString() );
 						return false;
 					}
 
@@ -278,7 +278,7 @@ namespace TalsaRia {
 					// The first-attribute offset must fall inside the 1024-byte record that this
 					// parser assumes. The loop below scans only up to nReadPos + 1024.
 					if ( nNextReadPos < 0 || nNextReadPos >= 1024 ) {
-						common.clsLogger.WriteLog( LogLevel.WARN, "更新MFTジャーナルデータ反映 MFT属性開始位置不正 : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  レコード番号=" + nUpdateMftRecordNo.ToString() + "  属性開始位置=" + nNextReadPos.ToString() );
+						common.clsLogger.WriteLog( LogLevel.WARNING, "更新MFTジャーナルデータ反映 MFT属性開始位置不正 : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  レコード番号=" + nUpdateMftRecordNo.ToString() + "  属性開始位置=" + nNextReadPos.ToString() );
 						return false;
 					}
 					nNextReadPos += nReadPos;
@@ -301,7 +301,7 @@ namespace TalsaRia {
 							// An attribute length of zero or less would never advance the cursor,
 							// so the record is rejected before the loop can spin.
 							if ( nMftAttributeSize <= 0 ) {
-								common.clsLogger.WriteLog( LogLevel.WARN, "更新MFTジャーナルデータ反映 MFT属性データバイト数取得不正 : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  レコード番号=" + nUpdateMftRecordNo.ToString() + " : 属性データバイト数=" + nMftAttributeSize.ToString() );
+								common.clsLogger.WriteLog( LogLevel.WARNING, "更新MFTジャーナルデータ反映 MFT属性データバイト数取得不正 : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  レコード番号=" + nUpdateMftRecordNo.ToString() + " : 属性データバイト数=" + nMftAttributeSize.ToString() );
 								return false;
 							}
 
@@ -507,7 +507,7 @@ namespace TalsaRia {
 							// MFTレコードバッファ読み込む際、次の属性位置が解析済み位置になっていないか判定
 							if ( nMftRecordStartPoint >= nNextReadPos ) {
 								// 無限ループの防止
-								common.clsLogger.WriteLog( LogLevel.WARN, "更新MFTジャーナルデータ反映 前回読み込み位置より前を読込のため、レコード内部解析中断 : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  レコード番号=" + nUpdateMftRecordNo.ToString() );
+								common.clsLogger.WriteLog( LogLevel.WARNING, "更新MFTジャーナルデータ反映 前回読み込み位置より前を読込のため、レコード内部解析中断 : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  レコード番号=" + nUpdateMftRecordNo.ToString() );
 								break;
 							}
 						}
@@ -656,7 +656,7 @@ namespace TalsaRia {
 						// 変更前のフォルダー情報を取得
 						if ( Program.mftDatabase.GetFolderInfo( byteDriveID, nUpdateMftRecordNo, ref nOldParentMftRecordNo, ref nOldAttribute, ref nOldCreateTime, ref nOldUpdateTime,
 																ref sOldBeforeFileName, ref byteOldBeforeFuzzyFileName, ref nOldBeforeFuzzyFileNameBytes ) == false ) {
-							common.clsLogger.WriteLog( LogLevel.WARN, "更新MFTレコードDB反映 フォルダ情報取得エラー : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  MFTレコード番号=" + nUpdateMftRecordNo.ToString() );
+							common.clsLogger.WriteLog( LogLevel.WARNING, "更新MFTレコードDB反映 フォルダ情報取得エラー : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  MFTレコード番号=" + nUpdateMftRecordNo.ToString() );
 							return false;
 						}
 
@@ -708,7 +708,7 @@ namespace TalsaRia {
 
 						// MFTレコードデータ内にファイル名取得
 						if ( listUpdateMftJournalDatas == null || listUpdateMftJournalDatas.Count <= 0 ) {
-							common.clsLogger.WriteLog( LogLevel.WARN, "更新MFTレコード情報 ハードリンク変更情報未登録" );
+							common.clsLogger.WriteLog( LogLevel.WARNING, "更新MFTレコード情報 ハードリンク変更情報未登録" );
 						} else {
 							common.clsLogger.WriteLog( LogLevel.DEBUG, "更新MFTレコード情報 複数ファイル名更新情報リスト追加 : " + listUpdateMftJournalDatas.Count.ToString() + "件  " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  MFTレコード番号=" + nUpdateMftRecordNo.ToString() );
 
@@ -825,7 +825,7 @@ namespace TalsaRia {
 								}
 							} else {
 								//--- 複数ファイル名の場合は複数ファイル名更新情報に登録
-								common.clsLogger.WriteLog( LogLevel.INFO, "登録済みファイル情報に複数ファイル名発生（ハードリンク変更なし） : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  MFTレコード番号=" + nUpdateMftRecordNo.ToString() + "  追加件数=" + listUpdateMftJournalDatas.Count.ToString() + "件" );
+								common.clsLogger.WriteLog( LogLevel.INFORMATION, "登録済みファイル情報に複数ファイル名発生（ハードリンク変更なし） : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  MFTレコード番号=" + nUpdateMftRecordNo.ToString() + "  追加件数=" + listUpdateMftJournalDatas.Count.ToString() + "件" );
 
 								// 複数ファイル情報登録
 								foreach ( clsUpdateMftJournalValue dispData in listUpdateMftJournalDatas ) {
@@ -860,7 +860,7 @@ namespace TalsaRia {
 
 			} catch ( Exception e ) {
 				System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-				common.clsLogger.WriteLog( LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString() );
+				common.clsLogger.WriteLog( LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString() );
 				// After an exception no bytes are reported as consumed, and false stops the
 				// caller.
 				nReadBytes = 0;

@@ -117,7 +117,7 @@ namespace TalsaRia
                         nMaxProcThread = 1;
                         break;
                     default:
-                        clsLogger.WriteLog(LogLevel.WARN, "未対応パフォーマンスレベル : " + Program.mainData.GetProcPerformanceLevel());
+                        clsLogger.WriteLog(LogLevel.WARNING, "未対応パフォーマンスレベル : " + Program.mainData.GetProcPerformanceLevel());
                         nMaxProcThread = 1;
                         break;
                 }
@@ -149,12 +149,12 @@ namespace TalsaRia
                     // number. Every shared-memory block must carry that same sequence number.
                     if (!SendServiceGetMftData(
                         nSharedMemoryCount, byteDriveID,
-                        out mftDataValue.nDriveMftRecordCount,
-                        out nSectorByte,
-                        out nMftStartSectorCount,
-                        out nMftRecordTotalSize,
-                        out bServiceModuleVersionResult,
-                        out nMessageSeqNo))
+                        ref mftDataValue.nDriveMftRecordCount,
+                        ref nSectorByte,
+                        ref nMftStartSectorCount,
+                        ref nMftRecordTotalSize,
+                        ref bServiceModuleVersionResult,
+                        ref nMessageSeqNo))
                     {
                         clsLogger.WriteLog(LogLevel.ERROR, "ドライブデータ取得エラー : " + sDriveLetter);
                         return false;
@@ -166,7 +166,7 @@ namespace TalsaRia
                     // null and no database is initialised for it.
                     if (mftDataValue.nDriveMftRecordCount <= 0)
                     {
-                        clsLogger.WriteLog(LogLevel.WARN, "ドライブデータなし : " + sDriveLetter);
+                        clsLogger.WriteLog(LogLevel.WARNING, "ドライブデータなし : " + sDriveLetter);
                         return true;
                     }
 
@@ -281,7 +281,7 @@ namespace TalsaRia
                         // 設定データが更新された場合は処理を抜ける。
                         if (Program.mainData.GetUpdateSettingDate().CompareTo(StartDate) > 0)
                         {
-                            clsLogger.WriteLog(LogLevel.INFO, "ドライブデータ取得（MFTレコードデータ読み込み） : 設定データ更新発生のため、取得中止");
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブデータ取得（MFTレコードデータ読み込み） : 設定データ更新発生のため、取得中止");
                             // Returning true ends the read thread as a normal finish, so a
                             // settings change is not reported as an error. The database built so
                             // far is incomplete.
@@ -289,7 +289,7 @@ namespace TalsaRia
                         }
                         if (Program.mainData.IsNtfsDriveAddRemove(StartDate))
                         {
-                            clsLogger.WriteLog(LogLevel.INFO, "ドライブデータ取得（MFTレコードデータ読み込み） : ドライブ追加／削除発生のため、取得中止");
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブデータ取得（MFTレコードデータ読み込み） : ドライブ追加／削除発生のため、取得中止");
                             return true;    // スレッド処理を終了するため、falseではなくtrueとする。
                         }
 
@@ -350,18 +350,18 @@ namespace TalsaRia
                             // 中止チェック
                             if (Program.mainData.IsTalsaRiaExit() || bCancelGetMft == true)
                             {
-                                clsLogger.WriteLog(LogLevel.INFO, "ドライブデータ取得処理中断");
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブデータ取得処理中断");
                                 return false;
                             }
                             // 設定データが更新された場合は処理を抜ける。
                             if (Program.mainData.GetUpdateSettingDate().CompareTo(StartDate) > 0)
                             {
-                                clsLogger.WriteLog(LogLevel.INFO, "ドライブデータ取得（共有メモリ読み込み） : 設定データ更新発生のため、取得中止");
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブデータ取得（共有メモリ読み込み） : 設定データ更新発生のため、取得中止");
                                 return true;    // スレッド処理を終了するため、falseではなくtrueとする。
                             }
                             if (Program.mainData.IsNtfsDriveAddRemove(StartDate))
                             {
-                                clsLogger.WriteLog(LogLevel.INFO, "ドライブデータ取得（共有メモリ読み込み） : ドライブ追加／削除発生のため、取得中止");
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブデータ取得（共有メモリ読み込み） : ドライブ追加／削除発生のため、取得中止");
                                 return true;    // スレッド処理を終了するため、falseではなくtrueとする。
                             }
                         }
@@ -413,7 +413,7 @@ namespace TalsaRia
                             while (nStartRecordCount < nGetMftRecordCount)
                             {
                                 if (!SetAnalyzeThreadValue(
-                                    nMaxProcThread, byteDriveID, nAnalyzeMftRecordCount, nGetMftRecordCount, cRW, ref nStartRecordCount, ref analyzeThreadValue, out nAnalyzeThreadCount))
+                                    nMaxProcThread, byteDriveID, nAnalyzeMftRecordCount, nGetMftRecordCount, cRW, ref nStartRecordCount, ref analyzeThreadValue, ref nAnalyzeThreadCount))
                                 {
                                     clsLogger.WriteLog(LogLevel.ERROR, "解析スレッド値設定エラー");
                                     return false;
@@ -437,14 +437,14 @@ namespace TalsaRia
                                 if (!JoinThreadValue(
                                     nAnalyzeThreadCount, byteDriveID, ref analyzeThreadValue,
                                     ref dicTemporaryFolderInfo,
-                                    sTemporaryJoinNgramIndexPath, ref nTemporaryJoinNgramIndexBytes, out dicTemporaryJoinNgramIndexPos, ref byteJoinNgramIndexBuf, ref dicJoinNgramIndexBufBytes, ref nJoinNgramIndexBufCount, ref dicJoinNgramIndexBytes,
+                                    sTemporaryJoinNgramIndexPath, ref nTemporaryJoinNgramIndexBytes, ref dicTemporaryJoinNgramIndexPos, ref byteJoinNgramIndexBuf, ref dicJoinNgramIndexBufBytes, ref nJoinNgramIndexBufCount, ref dicJoinNgramIndexBytes,
                                     mftDataValue.sTemporaryFuzzyFileNamePath, ref mftDataValue.nTemporaryFuzzyFileNameBytes, ref mftDataValue.byteFuzzyFileNamePosList,
                                     ref byteJoinExtensionBuf, ref dicJoinExtensionBufBytes, ref nJoinExtensionBufCount, ref dicJoinExtensionRegistBytes,
                                     ref hashJoinNoStdAttributeFolderList, ref dicJoinNoStdAttributeFileList,
                                     ref dicJoinShortPathFileList,
                                     ref byteJoinMftRecordPosList,
                                     ref mftDataValue.byteFolderMftRecordNoList, ref mftDataValue.nFolderMftRecordNoListCount, ref mftDataValue.byteFileMftRecordNoList, ref mftDataValue.nFileMftRecordNoListCount,
-                                    out mftDataValue.dicFuzzyFolderNameHeadCount, out mftDataValue.dicFuzzyFileNameHeadCount))
+                                    ref mftDataValue.dicFuzzyFolderNameHeadCount, ref mftDataValue.dicFuzzyFileNameHeadCount))
                                 {
                                     clsLogger.WriteLog(LogLevel.ERROR, "解析スレッド値設定エラー");
                                     return false;
@@ -453,7 +453,7 @@ namespace TalsaRia
                                 // 中止チェック
                                 if (Program.mainData.IsTalsaRiaExit() || bCancelGetMft == true)
                                 {
-                                    clsLogger.WriteLog(LogLevel.INFO, "ドライブデータ取得処理中断");
+                                    clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブデータ取得処理中断");
                                     // This break leaves only the per-block loop. The block's
                                     // record count is still added below, and the outer loop
                                     // carries on.
@@ -480,7 +480,7 @@ namespace TalsaRia
                         // 進捗率が100%かつ読み込みレコード件数が未達の場合は534件の読込データがドライブデータ件数未達のまま取得完了する事態になったため、処理を中断する。
                         if (100 <= cProgress && nBeforeMftRecordCount < mftDataValue.nDriveMftRecordCount)
                         {
-                            clsLogger.WriteLog(LogLevel.WARN, "進捗率100%かつ読み込み合計件数未達 : ドライブ内レコード=" + mftDataValue.nDriveMftRecordCount + "件  読込済=" + nBeforeMftRecordCount + "件");
+                            clsLogger.WriteLog(LogLevel.WARNING, "進捗率100%かつ読み込み合計件数未達 : ドライブ内レコード=" + mftDataValue.nDriveMftRecordCount + "件  読込済=" + nBeforeMftRecordCount + "件");
                             break;
                         }
 
@@ -513,7 +513,7 @@ namespace TalsaRia
                     // with the drive letter alone as its name.
                     driveFolderInfo.nParentMftRecordNo = 5;    // 便宜上の値
                     driveFolderInfo.sFolderName = clsDriveID.GetDriveLetter(byteDriveID);                   // ドライブレターのみとする。
-                    driveFolderInfo.nFileAttribute = (uint)FileAttributes.Directory;
+                    driveFolderInfo.nFileAttribute = (ushort)FileAttributes.Directory;
                     driveFolderInfo.nCreateTime = 0;                      // フォルダ作成日時はドライブ作成日時になるため、0とする。
                     driveFolderInfo.nUpdateTime = 0;   // フォルダ更新日時は取得できないため、0とする。
                     // The root is registered before the other folders so that any folder whose
@@ -567,11 +567,11 @@ namespace TalsaRia
                             ref mftDataValue.dicFuzzyFolderNameHeadCount, ref mftDataValue.dicFuzzyFileNameHeadCount,
                             ref byteJoinMftRecordPosList))
                         {
-                            clsLogger.WriteLog(LogLevel.WARN, "ショートパスファイルリスト変換エラー : " + clsDriveID.GetDriveLetter(byteDriveID));
+                            clsLogger.WriteLog(LogLevel.WARNING, "ショートパスファイルリスト変換エラー : " + clsDriveID.GetDriveLetter(byteDriveID));
                         }
                         else
                         {
-                            clsLogger.WriteLog(LogLevel.INFO, "ショートパスファイル変換 : " + sDriveLetter + "  " + dicJoinShortPathFileList.Count + "件");
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "ショートパスファイル変換 : " + sDriveLetter + "  " + dicJoinShortPathFileList.Count + "件");
                         }
                     }
 
@@ -602,7 +602,7 @@ namespace TalsaRia
                     byte[] byteMultiFileInfoRecordNoList = null;
                     int nMultiFileInfoRecordNoListByte = 0;
                     int nMultiFileInfoRecordCount = 0;
-                    if (Program.mftDatabase.GetMultiFileInfoRecordNoList(byteDriveID, out byteMultiFileInfoRecordNoList, out nMultiFileInfoRecordNoListByte, out nMultiFileInfoRecordCount))
+                    if (Program.mftDatabase.GetMultiFileInfoRecordNoList(byteDriveID, ref byteMultiFileInfoRecordNoList, ref nMultiFileInfoRecordNoListByte, ref nMultiFileInfoRecordCount))
                     {
                         // The file list holds 10 bytes per entry, so the multi-file-name entries
                         // go at count × 10. For example, 1,000 entries put the append at offset
@@ -628,7 +628,7 @@ namespace TalsaRia
                 catch (Exception ex)
                 {
                     StackTrace stackTrace = new StackTrace();
-                    clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                    clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                     return false;
                 }
                 finally
@@ -767,20 +767,20 @@ namespace TalsaRia
                     catch (Exception ex)
                     {
                         StackTrace stackTrace = new StackTrace();
-                        clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                        clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                     }
                 }
             }
             catch (ThreadAbortException)
             {
-                clsLogger.WriteLog(LogLevel.WARN, "スレッド中断");
+                clsLogger.WriteLog(LogLevel.WARNING, "スレッド中断");
 
                 return false;
             }
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 return false;
             }
@@ -886,7 +886,7 @@ namespace TalsaRia
                 catch (Exception ex)
                 {
                     StackTrace stackTrace = new StackTrace();
-                    clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                    clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 }
             }
 

@@ -115,7 +115,7 @@ namespace TalsaRia
                                                                     , nSendBufferBytes
                         ) == false)
                     {
-                        common.clsLogger.WriteLog(common.LogLevel.WARN
+                        common.clsLogger.WriteLog(common.LogLevel.WARNING
                              , "ドライブデータ取得送信エラー : "
                              + common.clsDriveID.GetDriveLetter(byteDriveID)
                              + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
@@ -204,7 +204,7 @@ namespace TalsaRia
                                                                 , ref strGetErrMessage
                         ) == false)
                         {
-                            common.clsLogger.WriteLog(common.LogLevel.WARN,
+                            common.clsLogger.WriteLog(common.LogLevel.WARNING,
                                 "ドライブデータ取得応答電文解析エラー（再受信待ち） : "
                                 + common.clsDriveID.GetDriveLetter(byteDriveID)
                                 + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
@@ -212,7 +212,7 @@ namespace TalsaRia
                         }
                         else if (nOutRecvMessageSeqNo != nMessageSeqNo)
                         {
-                            common.clsLogger.WriteLog(common.LogLevel.WARN,
+                            common.clsLogger.WriteLog(common.LogLevel.WARNING,
                                  "受信メッセージシーケンス番号不一致（再受信待ち） : "
                                 + common.clsDriveID.GetDriveLetter(byteDriveID)
                                 + "  ドライブデータ取得メッセージシーケンス番号=" + nMessageSeqNo.ToString()
@@ -276,13 +276,13 @@ namespace TalsaRia
             }
             catch (System.Threading.ThreadAbortException)
             {
-                common.clsLogger.WriteLog(common.LogLevel.WARN, "スレッド中断");
+                common.clsLogger.WriteLog(common.LogLevel.WARNING, "スレッド中断");
                 return false;
             }
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : "
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : "
                     + ex.TargetSite.ToString() + " : " + ex.ToString()
                     + Environment.NewLine + st.ToString());
 
@@ -393,7 +393,7 @@ namespace TalsaRia
                         ) == false)
                     {
 
-                        common.clsLogger.WriteLog(common.LogLevel.WARN
+                        common.clsLogger.WriteLog(common.LogLevel.WARNING
                              , "NTFSドライブ情報取得送信エラー : "
                              + sDriveLetter
                              + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
@@ -455,7 +455,7 @@ namespace TalsaRia
                                                                       , ref dicMftRecordStoreList
                                 ) == false)
                                 {
-                                    common.clsLogger.WriteLog(common.LogLevel.WARN,
+                                    common.clsLogger.WriteLog(common.LogLevel.WARNING,
                                         "NTFSドライブ情報取得応答電文解析エラー : "
                                         + sDriveLetter
                                         + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
@@ -467,7 +467,7 @@ namespace TalsaRia
                                 {
                                     if (nOutRecvMessageSeqNo != nMessageSeqNo)
                                     {
-                                        common.clsLogger.WriteLog(common.LogLevel.WARN,
+                                        common.clsLogger.WriteLog(common.LogLevel.WARNING,
                                             "受信メッセージシーケンス番号不一致 : "
                                             + sDriveLetter
                                             + "  NTFSドライブ情報取得メッセージシーケンス番号=" + nMessageSeqNo.ToString()
@@ -501,13 +501,13 @@ namespace TalsaRia
             }
             catch (System.Threading.ThreadAbortException)
             {
-                common.clsLogger.WriteLog(common.LogLevel.WARN, "スレッド中断");
+                common.clsLogger.WriteLog(common.LogLevel.WARNING, "スレッド中断");
                 return false;
             }
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : "
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : "
                     + ex.TargetSite.ToString() + " : " + ex.ToString()
                     + Environment.NewLine + st.ToString());
 
@@ -573,7 +573,7 @@ namespace TalsaRia
                                                                    , nSendBufferBytes
                         ) == false)
                     {
-                        common.clsLogger.WriteLog(common.LogLevel.WARN
+                        common.clsLogger.WriteLog(common.LogLevel.WARNING
                             , "ドライブデータ取得送信エラー : "
                             + sDriveLetter
                             + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
@@ -591,7 +591,7 @@ namespace TalsaRia
 
                     if (Program.mainData.IsTalsaRiaExit() || bCancelGetMft == true)
                     {
-                        common.clsLogger.WriteLog(common.LogLevel.INFO, "ドライブデータ取得処理中断");
+                        common.clsLogger.WriteLog(common.LogLevel.INFORMATION, "ドライブデータ取得処理中断");
                         return false;
                     }
                 }
@@ -605,13 +605,13 @@ namespace TalsaRia
             }
             catch (System.Threading.ThreadAbortException)
             {
-                common.clsLogger.WriteLog(common.LogLevel.WARN, "スレッド中断");
+                common.clsLogger.WriteLog(common.LogLevel.WARNING, "スレッド中断");
                 return false;
             }
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : "
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : "
                     + ex.TargetSite.ToString() + " : " + ex.ToString()
                     + Environment.NewLine + st.ToString());
 
@@ -696,14 +696,14 @@ namespace TalsaRia
                                         , ref strNtfsBootSectorErrMessage
                             ) == false)
                             {
-                                common.clsLogger.WriteLog(common.LogLevel.WARN,
+                                common.clsLogger.WriteLog(common.LogLevel.WARNING,
                                       "ドライブデータ取得応答電文解析エラー : "
                                     + sDriveLetter + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString()
                                     + "  エラーメッセージ=" + strNtfsBootSectorErrMessage);
                             }
                             else if (nOutRecvMessageSeqNo != nMessageSeqNo)
                             {
-                                common.clsLogger.WriteLog(common.LogLevel.WARN,
+                                common.clsLogger.WriteLog(common.LogLevel.WARNING,
                                     "受信メッセージシーケンス番号不一致 : "
                                     + sDriveLetter
                                     + "  ドライブデータ取得メッセージシーケンス番号=" + nMessageSeqNo.ToString()
@@ -750,7 +750,7 @@ namespace TalsaRia
                 // read.
                 if (string.IsNullOrEmpty(strMemoryName ))
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.WARN,
+                    common.clsLogger.WriteLog(common.LogLevel.WARNING,
                           "共有メモリ番号エラー : " + nGetMftSharedMemoryNo.ToString());
                             return false;
                 }
@@ -764,7 +764,7 @@ namespace TalsaRia
                                 , ref byteMftReadBuffer
                     ) == false)
                 {
-                   common.clsLogger.WriteLog(common.LogLevel.WARN,
+                   common.clsLogger.WriteLog(common.LogLevel.WARNING,
                           "共有メモリ読み込みエラー : " + strMemoryName);
                     return false;
                 }
@@ -777,7 +777,7 @@ namespace TalsaRia
                 if (nUseMessageSeqNo != nMessageSeqNo)
                 {
                     // 不正や再利用によるその他処理結果メッセージを受信した想定
-                    common.clsLogger.WriteLog(common.LogLevel.WARN,
+                    common.clsLogger.WriteLog(common.LogLevel.WARNING,
                               "共有メモリ格納メッセージシーケンス番号不一致 : "
                             + sDriveLetter
                             + "  ドライブデータ取得メッセージシーケンス番号=" + nMessageSeqNo.ToString()
@@ -796,7 +796,7 @@ namespace TalsaRia
                               byteMftReadBuffer
                             , 16L
                             );
-                common.clsLogger.WriteLog(common.LogLevel.INFO, "ドライブデータ取得応答受信 : "
+                common.clsLogger.WriteLog(common.LogLevel.INFORMATION, "ドライブデータ取得応答受信 : "
                     + sDriveLetter
                     + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString()
                     + "  データバイト数=" + string.Format("{0:#,0}" , nMftRecordBufferBytes) + "バイト"
@@ -806,13 +806,13 @@ namespace TalsaRia
             }
             catch (System.Threading.ThreadAbortException)
             {
-                common.clsLogger.WriteLog(common.LogLevel.WARN, "スレッド中断");
+                common.clsLogger.WriteLog(common.LogLevel.WARNING, "スレッド中断");
                 return false;
             }
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : "
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : "
                     + ex.TargetSite.ToString() + " : " + ex.ToString()
                     + Environment.NewLine + st.ToString());
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Text;
 using System.Threading;
-using static common.CommonConstants;
 
 namespace TalsaRia
 {
@@ -348,7 +347,7 @@ namespace TalsaRia
                         if (analyzeThreadValue[nLoopCounter].nReadMftRecordCount < 0)
                         {
                             // エラーログ
-                            clsLogger.WriteLog(LogLevel.Error, "割り当てエラー発生 : 受信MMFTレコード格納件数=" +
+                            clsLogger.WriteLog(LogLevel.ERROR, "割り当てエラー発生 : 受信MMFTレコード格納件数=" +
                                                 nRecvCount.ToString() +
                                                 "  割り当て済み件数=" + nReadCount.ToString(),
                                                 new object[0]);
@@ -369,7 +368,7 @@ namespace TalsaRia
                     {
                         // ログファイルへ書き込み
                         clsLogger.WriteLog(
-                            LogLevel.Information,
+                            LogLevel.INFORMATION,
                             "開始MFTレコード番号が先頭レコード番号(17)以前の場合、取得対象を17～" + THREAD_ASSIGN_MFT_RECORD_COUNT.ToString() + "に変更",
                             new object[0]);
                         // The offset is set straight to START_RECORD_NO and not shifted by
@@ -391,7 +390,7 @@ namespace TalsaRia
                 if (nBeforeReadCount >= nReadCount)
                 {
                     // エラーログ
-                    clsLogger.WriteLog(LogLevel.Critical, "読込済受信MFTレコード件数チェックエラー : 割り当て前=" +
+                    clsLogger.WriteLog(LogLevel.CRITICAL, "読込済受信MFTレコード件数チェックエラー : 割り当て前=" +
                                                             nBeforeReadCount.ToString() +
                                                             "件  割り当て後=" + nReadCount.ToString() + "件", new object[0]);
 
@@ -400,7 +399,7 @@ namespace TalsaRia
                 }
 
                 // ログファイルへ書き込み
-                clsLogger.WriteLog(LogLevel.Information, "読み込みスレッド数=" + nReadThreadCount.ToString(), new object[0]);
+                clsLogger.WriteLog(LogLevel.INFORMATION, "読み込みスレッド数=" + nReadThreadCount.ToString(), new object[0]);
 
                 // 処理成功
                 return true;
@@ -409,7 +408,7 @@ namespace TalsaRia
             catch (System.Threading.ThreadAbortException)
             {
                 // エラーログ
-                clsLogger.WriteLog(LogLevel.Error, "スレッド中断", new object[0]);
+                clsLogger.WriteLog(LogLevel.ERROR, "スレッド中断", new object[0]);
 
                 // 処理失敗
                 return false;
@@ -422,7 +421,7 @@ namespace TalsaRia
 
                 // エラーログ
                 clsLogger.WriteLog(
-                    LogLevel.Emergency,
+                    LogLevel.CRITICAL,
                     "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString(),
                     new object[0]);
 

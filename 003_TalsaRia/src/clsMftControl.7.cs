@@ -62,7 +62,7 @@ namespace TalsaRia
                                 if (dicJoinFolderInfo.ContainsKey(nFolderMftRecordNo) == true)
                                 {
                                     //存在した場合、警告ログ出力
-                                    clsLogger.WriteLog(LogLevel.Warn, "フォルダ情報結合 レコード番号重複発生 : " + clsDriveID.GetDriveLetter(byteDriveID) + " : " + nFolderMftRecordNo.ToString());
+                                    clsLogger.WriteLog(LogLevel.WARNING, "フォルダ情報結合 レコード番号重複発生 : " + clsDriveID.GetDriveLetter(byteDriveID) + " : " + nFolderMftRecordNo.ToString());
                                 }
                                 else
                                 {
@@ -138,7 +138,7 @@ namespace TalsaRia
                         {
                             // A failed extension append stops the whole merge and returns false,
                             // so threads after this one are left unmerged.
-                            clsLogger.WriteLog(LogLevel.Error, "拡張子リスト結合エラー : " + byteDriveID.ToString());
+                            clsLogger.WriteLog(LogLevel.ERROR, "拡張子リスト結合エラー : " + byteDriveID.ToString());
                             return false;
                         }
 
@@ -183,7 +183,7 @@ namespace TalsaRia
                                 //存在チェック
                                 if (dicJoinNoStdAttributeFileList.ContainsKey(lNoStdAttributeFileKey) == true)
                                 {
-                                    clsLogger.WriteLog(LogLevel.Warn, "MFT属性 STANDARDINFORMATION（ファイル属性／作成日時／更新日時）未登録ファイルリスト 結合 キー重複エラー : 0x" + lNoStdAttributeFileKey.ToString("X"));
+                                    clsLogger.WriteLog(LogLevel.WARNING, "MFT属性 STANDARDINFORMATION（ファイル属性／作成日時／更新日時）未登録ファイルリスト 結合 キー重複エラー : 0x" + lNoStdAttributeFileKey.ToString("X"));
                                 }
                                 else
                                 {
@@ -219,7 +219,7 @@ namespace TalsaRia
                         // file, and the merge stops here.
                         if (lMftRecordLocationPos < 0)
                         {
-                            clsLogger.WriteLog(LogLevel.Error, "DBファイル MFTレコード情報追加エラー : " + byteDriveID.ToString());
+                            clsLogger.WriteLog(LogLevel.ERROR, "DBファイル MFTレコード情報追加エラー : " + byteDriveID.ToString());
                             return false;
                         }
 
@@ -338,7 +338,7 @@ namespace TalsaRia
                                     if (analyzeThreadValue[nLoopCount].dicFuzzyFileNamePosList.Count > 0)
                                     {
                                         //位置情報は登録されているが、ファイルサイズが空バッファの場合
-                                        clsLogger.WriteLog(LogLevel.Warn, "あいまい検索ファイル名位置リストに未使用データ登録 : " + analyzeThreadValue[nLoopCount].dicFuzzyFileNamePosList.Count.ToString() + "件  スレッド番号=" + nLoopCount.ToString());
+                                        clsLogger.WriteLog(LogLevel.WARNING, "あいまい検索ファイル名位置リストに未使用データ登録 : " + analyzeThreadValue[nLoopCount].dicFuzzyFileNamePosList.Count.ToString() + "件  スレッド番号=" + nLoopCount.ToString());
                                     }
                                 }
                                 else
@@ -359,7 +359,7 @@ namespace TalsaRia
                                             // Records past the end of the list are logged and
                                             // skipped. Other records in the same block are still
                                             // stored.
-                                            clsLogger.WriteLog(LogLevel.Error, "あいまい検索ファイル名位置リストバッファ領域不足 : " + byteDriveID.ToString() + "  MFTレコード番号=" + nRecordNo.ToString());
+                                            clsLogger.WriteLog(LogLevel.ERROR, "あいまい検索ファイル名位置リストバッファ領域不足 : " + byteDriveID.ToString() + "  MFTレコード番号=" + nRecordNo.ToString());
                                         }
                                         else
                                         {
@@ -394,7 +394,7 @@ namespace TalsaRia
                 StackTrace stackTrace = new StackTrace();
                 // Any exception is logged with the current stack and turned into a false result.
                 // Thread values that were already merged stay cleared.
-                clsLogger.WriteLog(LogLevel.Abend, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -440,7 +440,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Abend, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -519,7 +519,7 @@ namespace TalsaRia
                             //再格納
                             if (WriteCompressMftRecordNoBuffer(nThreadNo, ref analyzeThreadValue) == false)
                             {
-                                clsLogger.WriteLog(LogLevel.Error, "ファイルN-gramインデックス格納バッファ格納エラー(連続)");
+                                clsLogger.WriteLog(LogLevel.ERROR, "ファイルN-gramインデックス格納バッファ格納エラー(連続)");
                             }
 
                             //格納完了したので格納バッファから削除
@@ -562,7 +562,7 @@ namespace TalsaRia
                             analyzeThreadValue[nThreadNo].workThreadValue.nFileNameIndexCount = 0;
                             if (WriteCompressMftRecordNoBuffer(nThreadNo, ref analyzeThreadValue) == false)
                             {
-                                clsLogger.WriteLog(LogLevel.Error, "ファイルN-gramインデックス格納バッファ格納エラー(前回)");
+                                clsLogger.WriteLog(LogLevel.ERROR, "ファイルN-gramインデックス格納バッファ格納エラー(前回)");
                             }
 
                             //次の処理待ち
@@ -588,13 +588,13 @@ namespace TalsaRia
             {
                 // A thread abort is logged as a warning only. The rolling sets may be left partly
                 // updated.
-                clsLogger.WriteLog(LogLevel.Warn, "スレッド中断");
+                clsLogger.WriteLog(LogLevel.WARNING, "スレッド中断");
                 return false;
             }
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Abend, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }

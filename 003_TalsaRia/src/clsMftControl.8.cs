@@ -30,7 +30,7 @@ namespace TalsaRia
                     // ending at nBeforeMftRecordNo. Example: previous record 1005 with a run count
                     // of 6 gives base 1000. A run count of 0 or 1 keeps the previous record as the
                     // base.
-                    analyzeThreadValue[nThreadNo].workThreadValue.nBaseMftRecordNo = analyzeThreadValue[nThreadNo].workThreadValue.nBeforeMftRecordNo - Convert.ToUInt32(analyzeThreadValue[nThreadNo].workThreadValue.nFileNameIndexCount - 1);
+                    analyzeThreadValue[nThreadNo].workThreadValue.nBaseMftRecordNo = (int)(analyzeThreadValue[nThreadNo].workThreadValue.nBeforeMftRecordNo - Convert.ToUInt32(analyzeThreadValue[nThreadNo].workThreadValue.nFileNameIndexCount - 1));
                 }
                 // Smallest width that holds the base record number. Values above 2147483647 are
                 // refused so the 4-byte form always stays within the signed 32-bit range.
@@ -198,7 +198,7 @@ namespace TalsaRia
                 // The log keeps both the exception and the current stack, so the caller chain is
                 // recorded even when the exception came from deeper code.
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -389,7 +389,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 result = false;
             }
             return result;

@@ -37,7 +37,7 @@ namespace TalsaRia
             {
                 if (analyzeThreadValue == null)
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.WARNNING, "MFT取得解析スレッド値リスト未登録");
+                    common.clsLogger.WriteLog(common.LogLevel.WARNING, "MFT取得解析スレッド値リスト未登録");
                     return (false);
                 }
 
@@ -144,13 +144,13 @@ namespace TalsaRia
             catch (ThreadAbortException)
             {
                 // スレッド停止の場合
-                common.clsLogger.WriteLog(common.LogLevel.WARNNING, "スレッド中断");
+                common.clsLogger.WriteLog(common.LogLevel.WARNING, "スレッド中断");
                 return (false);
             }
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return (false);
             }
         }
@@ -193,7 +193,7 @@ namespace TalsaRia
                         nExtensionBytes = byteJoinExtensionBuf[nThreadCnt][nExtensionBufCnt] * 2;  // UNICODEなので2倍
                         if (nExtensionBytes < 0)
                         {
-                            common.clsLogger.WriteLog(common.LogLevel.WARNNING, "拡張子バイト数不正 : " + nExtensionBytes.ToString() + "  取得位置[" + nThreadCnt.ToString() + "][" + nExtensionBufCnt.ToString() + "]");
+                            common.clsLogger.WriteLog(common.LogLevel.WARNING, "拡張子バイト数不正 : " + nExtensionBytes.ToString() + "  取得位置[" + nThreadCnt.ToString() + "][" + nExtensionBufCnt.ToString() + "]");
                             break;
                         }
                         nExtensionBufCnt += 1;
@@ -217,7 +217,7 @@ namespace TalsaRia
                         sExtension = common.clsByteControl.BytesToHexString(byteExtensionBuf, 0, nExtensionBytes);
                         if (!dicJoinExtensionRegistBytes.ContainsKey(sExtension))
                         {
-                            common.clsLogger.WriteLog(common.LogLevel.WARNNING, "拡張子別登録バイト数取得エラー : " + sExtension);
+                            common.clsLogger.WriteLog(common.LogLevel.WARNING, "拡張子別登録バイト数取得エラー : " + sExtension);
                             // This break leaves only the current thread's buffer. The outer loop
                             // then goes on with the next thread's buffer, and the records this one
                             // had not yet read are never registered.
@@ -307,12 +307,12 @@ namespace TalsaRia
                 // logged as a count only and then dropped, not written.
                 if (dicExtension.Count > 0)
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.WARNNING, "拡張子登録漏れあり : " + dicExtension.Count.ToString() + "件");
+                    common.clsLogger.WriteLog(common.LogLevel.WARNING, "拡張子登録漏れあり : " + dicExtension.Count.ToString() + "件");
                 }
                 dicExtension.Clear();
                 if (dicExtensionCount.Count > 0)
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.WARNNING, "拡張子(登録件数)登録漏れあり : " + dicExtensionCount.Count.ToString() + "件");
+                    common.clsLogger.WriteLog(common.LogLevel.WARNING, "拡張子(登録件数)登録漏れあり : " + dicExtensionCount.Count.ToString() + "件");
                 }
                 dicExtensionCount.Clear();
                 byteExtensionBuf = null;
@@ -330,13 +330,13 @@ namespace TalsaRia
             catch (ThreadAbortException)
             {
                 // スレッド停止の場合
-                common.clsLogger.WriteLog(common.LogLevel.WARNNING, "スレッド中断");
+                common.clsLogger.WriteLog(common.LogLevel.WARNING, "スレッド中断");
                 return (false);
             }
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return (false);
             }
         }
@@ -361,18 +361,18 @@ namespace TalsaRia
 
                 if (string.IsNullOrEmpty(sTemporaryJoinNgramIndexPath))
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.WARNNING, "結合ファイル名N-gramインデックステンポラリファイルパス未登録");
+                    common.clsLogger.WriteLog(common.LogLevel.WARNING, "結合ファイル名N-gramインデックステンポラリファイルパス未登録");
                     return (false);
                 }
                 if (!File.Exists(sTemporaryJoinNgramIndexPath))
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.WARNNING, "結合ファイル名N-gramインデックステンポラリファイル未格納 : " + sTemporaryJoinNgramIndexPath);
+                    common.clsLogger.WriteLog(common.LogLevel.WARNING, "結合ファイル名N-gramインデックステンポラリファイル未格納 : " + sTemporaryJoinNgramIndexPath);
                     return (false);
                 }
 
                 if (dicTemporaryJoinNgramIndexPos == null)
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.WARNNING, "結合ファイル名N-gramインデックステンポラリファイル格納位置リスト未登録");
+                    common.clsLogger.WriteLog(common.LogLevel.WARNING, "結合ファイル名N-gramインデックステンポラリファイル格納位置リスト未登録");
                     return (false);
                 }
                 if (dicTemporaryJoinNgramIndexPos.Count <= 0)
@@ -419,7 +419,7 @@ namespace TalsaRia
                             // インデックス別登録バイト数取得
                             if (!dicJoinNgramIndexBytes.ContainsKey(nNgramIndex))
                             {
-                                common.clsLogger.WriteLog(common.LogLevel.WARNNING, "ファイル名N-gramインデックス別登録バイト数取得エラー : " + nNgramIndex.ToString());
+                                common.clsLogger.WriteLog(common.LogLevel.WARNING, "ファイル名N-gramインデックス別登録バイト数取得エラー : " + nNgramIndex.ToString());
                                 // This break stops only the current block. Reading goes on at the
                                 // next offset, and indexes partly collected so far stay unwritten.
                                 break;
@@ -501,13 +501,13 @@ namespace TalsaRia
             catch (ThreadAbortException)
             {
                 // スレッド停止の場合
-                common.clsLogger.WriteLog(common.LogLevel.WARNNING, "スレッド中断");
+                common.clsLogger.WriteLog(common.LogLevel.WARNING, "スレッド中断");
                 return (false);
             }
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return (false);
             }
             finally

@@ -284,7 +284,7 @@ namespace TalsaRia
         // MFT取得結果リスト（Nグラム登録なし／ファイル数0件ドライブの除く）
         SortedDictionary<byte, clsMftDatabase.clsGetMftDataValue> dicGetMftData = null;
 
-        clsLogger.WriteLog(LogLevel.INFO, "こだま検索サービス起動チェック開始");
+        clsLogger.WriteLog(LogLevel.INFORMATION, "こだま検索サービス起動チェック開始");
 
         // こだま検索サービス起動チェック開始
         string sOutMessage = "";
@@ -311,7 +311,7 @@ namespace TalsaRia
           clsWinAPI.PostMessage(intptrWinHandle, clsSearchDatabaseMessage.KODAMA_COMMAND_MESSAGE, 99, 0);
           return;
         }
-        clsLogger.WriteLog(LogLevel.INFO, "こだま検索サービス起動チェック完了");
+        clsLogger.WriteLog(LogLevel.INFORMATION, "こだま検索サービス起動チェック完了");
         // 中断フラグクリア
         bCancelGetMft = false;
 
@@ -388,7 +388,7 @@ namespace TalsaRia
               // failure. It is left out of dicGetMftData, so it never gets a sort list.
               if (bReadDriveMftRecord && clsGetMftDataValue.nDriveMftRecordCount <= 0)
               {
-                clsLogger.WriteLog(LogLevel.WARN, "レコード件数=0件 : " + clsDriveID.GetDriveLetter(byteMftLoadDrive));
+                clsLogger.WriteLog(LogLevel.WARNING, "レコード件数=0件 : " + clsDriveID.GetDriveLetter(byteMftLoadDrive));
                 bReadDriveMftRecord = false;
               }
               if (!bReadDriveMftRecord)
@@ -403,7 +403,7 @@ namespace TalsaRia
                   clsWinAPI.PostMessage(intptrWinHandle, clsSearchDatabaseMessage.KODAMA_COMMAND_MESSAGE, 99, 0);
                   break;
                 }
-                clsLogger.WriteLog(LogLevel.WARN, "ドライブ情報取得エラー : " + clsDriveID.GetDriveLetter(byteMftLoadDrive).Substring(0, 1) + "ドライブ MFT取得エラー");
+                clsLogger.WriteLog(LogLevel.WARNING, "ドライブ情報取得エラー : " + clsDriveID.GetDriveLetter(byteMftLoadDrive).Substring(0, 1) + "ドライブ MFT取得エラー");
                 Program.mainData.SetErrorMftLoadDrive(byteMftLoadDrive);
               }
               else
@@ -431,13 +431,13 @@ namespace TalsaRia
               }
 
               // ガベージコレクション実行
-              clsLogger.WriteLog(LogLevel.INFO, "ガベージコレクション実行（" + clsDriveID.GetDriveLetter(byteMftLoadDrive) + " MFT取得完了） " + "メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
+              clsLogger.WriteLog(LogLevel.INFORMATION, "ガベージコレクション実行（" + clsDriveID.GetDriveLetter(byteMftLoadDrive) + " MFT取得完了） " + "メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
             }
             else
             {
               if (dicGetMftData == null || dicGetMftData.Count <= 0)
               {
-                clsLogger.WriteLog(LogLevel.WARN, "ドライブ情報なし");
+                clsLogger.WriteLog(LogLevel.WARNING, "ドライブ情報なし");
               }
               else
               {
@@ -492,7 +492,7 @@ namespace TalsaRia
                   if (!string.IsNullOrEmpty(dicGetMftData[byteDriveID].sTemporaryFuzzyFileNamePath)
                   && File.Exists(dicGetMftData[byteDriveID].sTemporaryFuzzyFileNamePath))
                   {
-                    clsLogger.WriteLog(LogLevel.INFO, "あいまい検索ファイル名テンポラリファイル削除 : " + dicGetMftData[byteDriveID].sTemporaryFuzzyFileNamePath);
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "あいまい検索ファイル名テンポラリファイル削除 : " + dicGetMftData[byteDriveID].sTemporaryFuzzyFileNamePath);
                     File.Delete(dicGetMftData[byteDriveID].sTemporaryFuzzyFileNamePath);
                   }
                   // 取得格納したフォルダ名／ファイル名＋ソートリストの位置を整理するためのデータを解放
@@ -516,7 +516,7 @@ namespace TalsaRia
                 UpdateSharedMemoryCount(nAllDriveSharedMemoryWaitCount);
 
                 // ガベージコレクション実行
-                clsLogger.WriteLog(LogLevel.INFO, "ガベージコレクション実行（インデックス作成完了） " + "メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ガベージコレクション実行（インデックス作成完了） " + "メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
               }
 
               dicGetMftData = null;
@@ -548,7 +548,7 @@ namespace TalsaRia
           // ドライブ情報チェック
           else if (Program.mainData.IsRunSearch())
           {
-            clsLogger.WriteLog(LogLevel.INFO, "ドライブ追加／削除、MFT更新チェック 一時停止（検索中）");
+            clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ追加／削除、MFT更新チェック 一時停止（検索中）");
           }
           else
           {
@@ -571,7 +571,7 @@ namespace TalsaRia
             // A value of 255 again means no drive is due for a journal check on this pass.
             if (byteMftLoadDrive != (byte)255)
             {
-              clsLogger.WriteLog(LogLevel.INFO, "MFT更新チェック実行開始 : " + clsDriveID.GetDriveLetter(byteMftLoadDrive));
+              clsLogger.WriteLog(LogLevel.INFORMATION, "MFT更新チェック実行開始 : " + clsDriveID.GetDriveLetter(byteMftLoadDrive));
               if (CheckMftUpdate(byteMftLoadDrive, ref bMftUpdateSuccess, ref nMftUpdateCount))
               {
                 // Only an accepted update marks the drive complete and records its count. A
@@ -583,28 +583,28 @@ namespace TalsaRia
                 }
                 else
                 {
-                  clsLogger.WriteLog(LogLevel.INFO, "MFT更新チェック実行 : " + clsDriveID.GetDriveLetter(byteMftLoadDrive) + "  MFT更新エラー受信");
+                  clsLogger.WriteLog(LogLevel.INFORMATION, "MFT更新チェック実行 : " + clsDriveID.GetDriveLetter(byteMftLoadDrive) + "  MFT更新エラー受信");
                 }
               }
               else
               {
                 Program.mainData.SetErrorMftLoadDrive(byteMftLoadDrive);
               }
-              clsLogger.WriteLog(LogLevel.INFO, "MFT更新チェック実行終了 : " + clsDriveID.GetDriveLetter(byteMftLoadDrive));
+              clsLogger.WriteLog(LogLevel.INFORMATION, "MFT更新チェック実行終了 : " + clsDriveID.GetDriveLetter(byteMftLoadDrive));
             }
           }
 
           // UIスレッドからバックグラウンド処理中止
           if (worker.CancellationPending)
           {
-            clsLogger.WriteLog(LogLevel.INFO, "bgwReadMft_DoWorkバックグラウンド処理キャンセル");
+            clsLogger.WriteLog(LogLevel.INFORMATION, "bgwReadMft_DoWorkバックグラウンド処理キャンセル");
             break;
           }
 
           // 検索画面フォルダ全取得から中断
           if (bCancelGetMft)
           {
-            clsLogger.WriteLog(LogLevel.INFO, "bgwReadMft_DoWorkMFT取得キャンセル");
+            clsLogger.WriteLog(LogLevel.INFORMATION, "bgwReadMft_DoWorkMFT取得キャンセル");
             break;
           }
 
@@ -615,7 +615,7 @@ namespace TalsaRia
       catch (Exception ex)
       {
         StackTrace objStackTrace = new StackTrace();
-        clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
+        clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
       }
     }
 
@@ -644,7 +644,7 @@ namespace TalsaRia
       catch (Exception ex)
       {
         StackTrace objStackTrace = new StackTrace();
-        clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
+        clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
         return false;
       }
     }
@@ -678,7 +678,7 @@ namespace TalsaRia
           if (DRIVE_STATUS.IGNORE_DRIVE == Program.mainData.GetDriveStatus(byteCheckDrive))
           {
             // ドライブ追加／削除判定 : 現在未登録／無効ドライブ
-            clsLogger.WriteLog(LogLevel.INFO, "ドライブ追加／削除判定 : 現在未登録／無効ドライブ " + sDriveLetter);
+            clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ追加／削除判定 : 現在未登録／無効ドライブ " + sDriveLetter);
 
             if (Program.mainData.CheckDriveStatus(item) != DRIVE_STATUS.IGNORE_DRIVE)
             {
@@ -714,7 +714,7 @@ namespace TalsaRia
             {
               clsLogger.WriteLog(LogLevel.DEBUG, "ドライブ追加／削除判定 : " + clsDriveID.GetDriveLetter(byteDriveID).Substring(0, 1) + "ドライブ削除検出");
             }
-            clsLogger.WriteLog(LogLevel.INFO, "ドライブ追加／削除判定 : 未登録ドライブID=" + byteDriveID.ToString());
+            clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ追加／削除判定 : 未登録ドライブID=" + byteDriveID.ToString());
             return true;
           }
         }
@@ -724,7 +724,7 @@ namespace TalsaRia
       catch (Exception ex)
       {
         StackTrace objStackTrace = new StackTrace();
-        clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
+        clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
         // After an exception this reports no change, so the finished index is kept.
         return false;
       }
@@ -769,7 +769,7 @@ namespace TalsaRia
       catch (Exception ex)
       {
         StackTrace objStackTrace = new StackTrace();
-        clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
+        clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
         // After an exception the minimum of 2 is used.
         return 2;
       }
@@ -807,7 +807,7 @@ namespace TalsaRia
         {
           byteSharedMemroyCount = 10;
         }
-        clsLogger.WriteLog(LogLevel.INFO, "設定データ MFT取得共有メモリ件数更新 : " + byteSharedMemroyCount.ToString() + "件");
+        clsLogger.WriteLog(LogLevel.INFORMATION, "設定データ MFT取得共有メモリ件数更新 : " + byteSharedMemroyCount.ToString() + "件");
         Program.mainData.SetSharedMemoryCount(byteSharedMemroyCount);
 
         return true;
@@ -815,7 +815,7 @@ namespace TalsaRia
       catch (Exception ex)
       {
         StackTrace objStackTrace = new StackTrace();
-        clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
+        clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
         return false;
       }
     }
@@ -877,7 +877,7 @@ namespace TalsaRia
       catch (Exception ex)
       {
         StackTrace objStackTrace = new StackTrace();
-        clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
+        clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
         return false;
       }
     }
@@ -899,7 +899,7 @@ namespace TalsaRia
         if (this.dicMftDriveValue == null || !this.dicMftDriveValue.ContainsKey(byteDriveID))
         {
           // MFT更新チェック ドライブ情報未登録
-          clsLogger.WriteLog(LogLevel.INFO, "MFT更新チェック ドライブ情報未登録 : " + byteDriveID.ToString());
+          clsLogger.WriteLog(LogLevel.INFORMATION, "MFT更新チェック ドライブ情報未登録 : " + byteDriveID.ToString());
           return false;
         }
 
@@ -918,7 +918,7 @@ namespace TalsaRia
         if (!bMftUpdateSuccess)
         {
           // MFT更新エラー
-          clsLogger.WriteLog(LogLevel.INFO, "MFT更新エラー発生 : " + clsDriveID.GetDriveLetter(byteDriveID));
+          clsLogger.WriteLog(LogLevel.INFORMATION, "MFT更新エラー発生 : " + clsDriveID.GetDriveLetter(byteDriveID));
           return true;
         }
 
@@ -927,14 +927,14 @@ namespace TalsaRia
         if (nUpdateLastUsn == this.dicMftDriveValue[byteDriveID].nLastUsn || nReadAllBytes <= 0)
         {
           // 更新発生なし
-          clsLogger.WriteLog(LogLevel.INFO, "MFT更新なし : " + clsDriveID.GetDriveLetter(byteDriveID));
+          clsLogger.WriteLog(LogLevel.INFORMATION, "MFT更新なし : " + clsDriveID.GetDriveLetter(byteDriveID));
           return true;
         }
 
         Program.mainData.SetLastMftUpdate();
 
         clsLogger.WriteLog(
-          LogLevel.INFO
+          LogLevel.INFORMATION
           , clsDriveID.GetDriveLetter(byteDriveID).Substring(0, 1) + "ドライブ 更新受信 : USN=0x" + string.Format("{0, 8:X8}", dicMftDriveValue[byteDriveID].nLastUsn) + "～0x" + string.Format("{0, 8:X8}", nUpdateLastUsn));
 
         // ファイル検索リストに更新が必要なファイルがあった場合
@@ -956,7 +956,7 @@ namespace TalsaRia
             , ref lstUpdateSortListFolder, ref lstUpdateSortListFile, ref dicUpdateMultiFile))
           {
             // ドライブ更新チェック 更新MFTレコードDB反映エラー : 取得位置
-            clsLogger.WriteLog(LogLevel.WARN, "MFT更新チェック 更新MFTレコードDB反映エラー : " + "取得位置=" + nReadBytes.ToString() + "バイト目");
+            clsLogger.WriteLog(LogLevel.WARNING, "MFT更新チェック 更新MFTレコードDB反映エラー : " + "取得位置=" + nReadBytes.ToString() + "バイト目");
           }
           // A non-positive record length would leave nReadBytes unchanged and loop forever.
           // Stopping here keeps whatever was already gathered, and the lists below are still
@@ -978,12 +978,12 @@ namespace TalsaRia
           // ドライブ更新チェック　更新MFTレコードDB反映 読み込み件数オーバー : 受信件数
           if (nCount > nMftUpdateCount)
           {
-            clsLogger.WriteLog(LogLevel.WARN, "MFT更新チェック 更新MFTレコードDB反映 読み込み件数オーバー : " + "受信件数=" + nMftUpdateCount.ToString() + "件");
+            clsLogger.WriteLog(LogLevel.WARNING, "MFT更新チェック 更新MFTレコードDB反映 読み込み件数オーバー : " + "受信件数=" + nMftUpdateCount.ToString() + "件");
           }
         }
 
         clsLogger.WriteLog(
-          LogLevel.INFO
+          LogLevel.INFORMATION
           , clsDriveID.GetDriveLetter(byteDriveID).Substring(0, 1) + "ドライブ更新発生 更新件数=" + nMftUpdateCount.ToString() + "件 USN=0x" + string.Format("{0, 8:X8}", dicMftDriveValue[byteDriveID].nLastUsn) + "～0x" + string.Format("{0, 8:X8}", nUpdateLastUsn));
 
         // 移動で受け取ったMFTレコード番号のフォルダの親フォルダパスを更新
@@ -991,14 +991,14 @@ namespace TalsaRia
         {
           if (clsUpdateSortListItem.nParentMftRecordNo != clsUpdateSortListItem.nBeforeParentMftRecordNo)
           {
-            clsLogger.WriteLog(LogLevel.INFO, "MFT更新チェック 新規登録／移動フォルダの親フォルダパスリスト更新 : " + clsUpdateSortListItem.nMftRecordNo.ToString() + "  " + clsUpdateSortListItem.nBeforeParentMftRecordNo.ToString() + "→" + clsUpdateSortListItem.nParentMftRecordNo.ToString());
+            clsLogger.WriteLog(LogLevel.INFORMATION, "MFT更新チェック 新規登録／移動フォルダの親フォルダパスリスト更新 : " + clsUpdateSortListItem.nMftRecordNo.ToString() + "  " + clsUpdateSortListItem.nBeforeParentMftRecordNo.ToString() + "→" + clsUpdateSortListItem.nParentMftRecordNo.ToString());
             if (!Program.mftDatabase.SetParentFolderPath(clsUpdateSortListItem.byteDriveID, clsUpdateSortListItem.nMftRecordNo))
             {
-              clsLogger.WriteLog(LogLevel.WARN, "ドライブ更新チェック 親フォルダパスレコード番号リスト更新エラー : " + clsUpdateSortListItem.nMftRecordNo.ToString());
+              clsLogger.WriteLog(LogLevel.WARNING, "ドライブ更新チェック 親フォルダパスレコード番号リスト更新エラー : " + clsUpdateSortListItem.nMftRecordNo.ToString());
             }
           }
 
-          clsLogger.WriteLog(LogLevel.INFO, "MFT更新結果フォルダ : " + clsUpdateSortListItem.nMftRecordNo.ToString() + " : " + Program.mftDatabase.GetFolderPath(clsUpdateSortListItem.byteDriveID, clsUpdateSortListItem.nMftRecordNo));
+          clsLogger.WriteLog(LogLevel.INFORMATION, "MFT更新結果フォルダ : " + clsUpdateSortListItem.nMftRecordNo.ToString() + " : " + Program.mftDatabase.GetFolderPath(clsUpdateSortListItem.byteDriveID, clsUpdateSortListItem.nMftRecordNo));
         }
 
         if (lstUpdateSortListFolder != null && lstUpdateSortListFolder.Count > 0)
@@ -1020,7 +1020,7 @@ namespace TalsaRia
           if (!Program.mftDatabase.UpdateMultiFileList(dicUpdateMultiFile, ref lstUpdateSortListFile))
           {
             // ドライブ更新チェック 複数ファイル名更新情報リスト反映エラー
-            clsLogger.WriteLog(LogLevel.WARN, "MFT更新チェック 複数ファイル名更新情報リスト反映エラー");
+            clsLogger.WriteLog(LogLevel.WARNING, "MFT更新チェック 複数ファイル名更新情報リスト反映エラー");
           }
         }
 
@@ -1063,7 +1063,7 @@ namespace TalsaRia
       catch (Exception ex)
       {
         StackTrace objStackTrace = new StackTrace();
-        clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
+        clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
         return false;
       }
     }

@@ -53,7 +53,7 @@ namespace TalsaRia
                         if (Program.mainData.IsTalsaRiaExit() || bCancelGetMft == true)
                         {
                             // キャンセル
-                            clsLogger.WriteLog(LogLevel.INFO, "ドライブデータ取得解析スレッド[" + nThreadNo.ToString() + "]中断");
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブデータ取得解析スレッド[" + nThreadNo.ToString() + "]中断");
                             // Cancellation is checked once per record, so a stop takes effect
                             // between records. The pending N-gram and extension runs are not
                             // flushed on this path.
@@ -70,7 +70,7 @@ namespace TalsaRia
                             // The buffer is too short for even the four signature bytes at this
                             // position. No later slot can fit either, so the rest of the slice is
                             // abandoned rather than skipped record by record.
-                            clsLogger.WriteLog(LogLevel.WARN,
+                            clsLogger.WriteLog(LogLevel.WARNING,
                                 "ドライブデータ取得解析スレッド MFTレコード読み込み位置不正 : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordReadPos.ToString() + "  byteMftReadBuffer=" + byteMftReadBuffer.Length + "バイト");
                             break;
                         }
@@ -150,7 +150,7 @@ namespace TalsaRia
                             if (analyzeThreadValue[nThreadNo].workThreadValue.nUpdateSeqOffset < 0 ||
                                 analyzeThreadValue[nThreadNo].workThreadValue.nUpdateSeqOffset >= 1024)
                             {
-                                clsLogger.WriteLog(LogLevel.WARN, 
+                                clsLogger.WriteLog(LogLevel.WARNING, 
                                     "ドライブデータ取得解析スレッド アップデートシーケンスのオフセット不正 : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo.ToString());
                                 analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordPos++;
                                 continue;
@@ -202,7 +202,7 @@ namespace TalsaRia
                                 // only the earlier run and nothing from the current record.
                                 if (SetFileNameNgramIndex(nThreadNo, ref analyzeThreadValue) == false)
                                 {
-                                    clsLogger.WriteLog(LogLevel.WARN, 
+                                    clsLogger.WriteLog(LogLevel.WARNING, 
                                         "ドライブデータ取得解析スレッド 前回までのファイル名N-gramインデックス格納エラー : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo.ToString());
                                 }
                                 // These three collections hold the run across records. Clearing
@@ -225,7 +225,7 @@ namespace TalsaRia
                         if (analyzeThreadValue[nThreadNo].workThreadValue.nMftAttribute_ReadPos < 0 ||
                             analyzeThreadValue[nThreadNo].workThreadValue.nMftAttribute_ReadPos >= 1024)
                         {
-                            clsLogger.WriteLog(LogLevel.WARN, 
+                            clsLogger.WriteLog(LogLevel.WARNING, 
                                 "ドライブデータ取得解析スレッド MFT属性開始位置不正 : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo.ToString());
                             analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordPos++;
                             continue;
@@ -263,7 +263,7 @@ namespace TalsaRia
                             // this record stops here. What was collected so far is still used.
                             if (analyzeThreadValue[nThreadNo].workThreadValue.nMftAttribute_Bytes <= 0)
                             {
-                                clsLogger.WriteLog(LogLevel.WARN, 
+                                clsLogger.WriteLog(LogLevel.WARNING, 
                                     "ドライブデータ取得解析スレッド MFT属性データバイト数取得不正 : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo.ToString() + " : MFT属性データバイト数=" + analyzeThreadValue[nThreadNo].workThreadValue.nMftAttribute_Bytes.ToString());
                                 break;
                             }
@@ -486,7 +486,7 @@ namespace TalsaRia
                                         analyzeThreadValue[nThreadNo].workThreadValue.bMftAttributeShortFileNameFlag == true)
                                     {
                                         // DOSファイル名の登録
-                                        clsLogger.WriteLog(LogLevel.INFO, 
+                                        clsLogger.WriteLog(LogLevel.INFORMATION, 
                                             "短縮ファイルの複数ファイル名発生 : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo.ToString());
                                     }else{
                                         // Once a long name is taken, the record is no longer
@@ -575,7 +575,7 @@ namespace TalsaRia
                                 // the position of the last attribute would be reached again and
                                 // loop forever, so parsing of this record stops with what was
                                 // gathered.
-                                clsLogger.WriteLog(LogLevel.WARN, 
+                                clsLogger.WriteLog(LogLevel.WARNING, 
                                     "ドライブデータ取得解析スレッド 前回読み込み位置より前を読込のため、MFTレコード内部解析中断 : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo.ToString());
                                 break;
                             }
@@ -594,7 +594,7 @@ namespace TalsaRia
                                 analyzeThreadValue[nThreadNo].workThreadValue.listFileNameNgramIndex.Clear();
                                 if (SetFileNameNgramIndex(nThreadNo, ref analyzeThreadValue) == false)
                                 {
-                                    clsLogger.WriteLog(LogLevel.WARN, 
+                                    clsLogger.WriteLog(LogLevel.WARNING, 
                                         "ドライブデータ取得解析スレッド 前回までのファイル名N-gramインデックス格納エラー : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo.ToString());
                                 }
                                 analyzeThreadValue[nThreadNo].workThreadValue.listBeforeFileNameNgramIndex.Clear();
@@ -751,7 +751,7 @@ namespace TalsaRia
                                     {
                                         // An empty fuzzy name cannot be indexed or stored, so the
                                         // remaining names of this record are skipped.
-                                        clsLogger.WriteLog(LogLevel.WARN, 
+                                        clsLogger.WriteLog(LogLevel.WARNING, 
                                             "ドライブデータ取得解析スレッド 検索ファイル名0バイトエラー : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo.ToString());
                                         break;
                                     }
@@ -900,7 +900,7 @@ namespace TalsaRia
                                                 // A record number already present is logged and not
                                                 // written again, so each record has one buffer
                                                 // offset.
-                                                clsLogger.WriteLog(LogLevel.WARN,
+                                                clsLogger.WriteLog(LogLevel.WARNING,
                                                     "MFTレコード情報位置リスト登録済エラー : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo.ToString());
                                             }
                                             else
@@ -931,7 +931,7 @@ namespace TalsaRia
                                                     ref analyzeThreadValue[nThreadNo].workThreadValue.nWriteMftRecordBytes
                                                     ) == false)
                                                 {
-                                                    clsLogger.WriteLog(LogLevel.WARN,
+                                                    clsLogger.WriteLog(LogLevel.WARNING,
                                                         "MFTレコード情報バッファ書き込みエラー : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo.ToString());
                                                     analyzeThreadValue[nThreadNo].dicMftRecordInfoPosList.Remove(analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo);
 
@@ -1073,7 +1073,7 @@ namespace TalsaRia
                                                 // 作業用基準拡張子文字列バッファが不足していたら増設
                                                 if (analyzeThreadValue[nThreadNo].workThreadValue.byteBaseExtensionString.Length < analyzeThreadValue[nThreadNo].workThreadValue.nExtensionBytes)
                                                 {
-                                                    clsLogger.WriteLog(LogLevel.WARN, "作業用基準拡張子文字列バッファサイズ更新 : " + analyzeThreadValue[nThreadNo].workThreadValue.nExtensionBytes.ToString());
+                                                    clsLogger.WriteLog(LogLevel.WARNING, "作業用基準拡張子文字列バッファサイズ更新 : " + analyzeThreadValue[nThreadNo].workThreadValue.nExtensionBytes.ToString());
                                                     // Growing the buffer discards its old contents. That
                                                     // is harmless, because the copy below overwrites the
                                                     // part that is used. The 1024-byte slack limits how
@@ -1102,7 +1102,7 @@ namespace TalsaRia
                                         // marked -1 above.
                                         if (analyzeThreadValue[nThreadNo].dicFuzzyFileNamePosList.ContainsKey(analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo))
                                         {
-                                            clsLogger.WriteLog(LogLevel.WARN,
+                                            clsLogger.WriteLog(LogLevel.WARNING,
                                                 "あいまい検索ファイル名登録 : レコード番号重複発生 : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo.ToString());
                                         }
                                         else
@@ -1113,7 +1113,7 @@ namespace TalsaRia
                                                 // The buffer grows with one million bytes of slack
                                                 // past what this entry needs, so it does not resize
                                                 // for every name.
-                                                clsLogger.WriteLog(LogLevel.INFO, 
+                                                clsLogger.WriteLog(LogLevel.INFORMATION, 
                                                     "あいまい検索ファイル名バッファ不足時にバッファ拡張 : " + analyzeThreadValue[nThreadNo].nFuzzyFileNameBufBytes.ToString() + "バイト");
                                                 Array.Resize(ref analyzeThreadValue[nThreadNo].byteFuzzyFileNameBuf, 1000000 + 4 + analyzeThreadValue[nThreadNo].nFuzzyFileNameBufBytes + analyzeThreadValue[nThreadNo].workThreadValue.nFuzzyFileNameBytes);
                                             }
@@ -1198,7 +1198,7 @@ namespace TalsaRia
                                 // listFileNameNgramIndex for the run logic.
                                 if (SetFileNameNgramIndex(nThreadNo, ref analyzeThreadValue) == false)
                                 {
-                                    clsLogger.WriteLog(LogLevel.WARN, "ファイル名N-gramインデックス格納エラー : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo.ToString());
+                                    clsLogger.WriteLog(LogLevel.WARNING, "ファイル名N-gramインデックス格納エラー : " + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordNo.ToString());
                                 }
                             }
                         }
@@ -1210,7 +1210,7 @@ namespace TalsaRia
                     catch (ThreadAbortException)
                     {
                         // A thread abort ends the worker at once. Pending runs are not flushed.
-                        clsLogger.WriteLog(LogLevel.WARN, "MFTレコード読み込み スレッド中断");
+                        clsLogger.WriteLog(LogLevel.WARNING, "MFTレコード読み込み スレッド中断");
                         return false;
                     }
                     catch (Exception ex)
@@ -1219,7 +1219,7 @@ namespace TalsaRia
                         // next record. That record's partial additions to the shared lists stay in
                         // place.
                         StackTrace objMyStackTrace = new StackTrace();
-                        clsLogger.WriteLog(LogLevel.FATAL, "MFTレコード読み込み 例外エラー : " + ex.ToString() + Environment.NewLine + objMyStackTrace.ToString());
+                        clsLogger.WriteLog(LogLevel.EXCEPTION, "MFTレコード読み込み 例外エラー : " + ex.ToString() + Environment.NewLine + objMyStackTrace.ToString());
                     }
 
                     // 次のレコードの解析へ
@@ -1231,7 +1231,7 @@ namespace TalsaRia
                 analyzeThreadValue[nThreadNo].workThreadValue.listFileNameNgramIndex.Clear();
                 if (SetFileNameNgramIndex(nThreadNo, ref analyzeThreadValue) == false)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "ファイル名N-gramインデックス格納（スレッド別後処理）エラー");
+                    clsLogger.WriteLog(LogLevel.WARNING, "ファイル名N-gramインデックス格納（スレッド別後処理）エラー");
                 }
 
                 // 前回登録分の拡張子カウント用を登録する
@@ -1246,7 +1246,7 @@ namespace TalsaRia
             }
             catch (ThreadAbortException)
             {
-                clsLogger.WriteLog(LogLevel.WARN, "スレッド中断");
+                clsLogger.WriteLog(LogLevel.WARNING, "スレッド中断");
                 return false;
             }
             catch (Exception ex)
@@ -1254,7 +1254,7 @@ namespace TalsaRia
                 StackTrace objMyStackTrace = new StackTrace();
                 // An error outside the per-record handler ends the worker with false.
                 // ex.TargetSite may be null, in which case this log line itself throws.
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objMyStackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objMyStackTrace.ToString());
                 return false;
             }
         }

@@ -124,7 +124,7 @@ namespace TalsaRia
                                     else
                                     {
                                         // 処理不能の OR 存在しない場合
-                                        clsLogger.WriteLog(LogLevel.WARN, "削除対象MFTレコード 参照位置不正 : あいまい検索ファイル名見出し=0x" + ulFuzzyHead.ToString("X") + "  レコード=" + updateValue.byteDriveID.ToString() + " " + updateValue.nBeforeParentMftRecordNo.ToString() + " " + updateValue.nMftRecordNo.ToString() + "  参照位置=" + j.ToString() + "  レコード番号リストバッファバイト数=" + nMftRecordNoListBytes.ToString() + "バイト");
+                                        clsLogger.WriteLog(LogLevel.WARNING, "削除対象MFTレコード 参照位置不正 : あいまい検索ファイル名見出し=0x" + ulFuzzyHead.ToString("X") + "  レコード=" + updateValue.byteDriveID.ToString() + " " + updateValue.nBeforeParentMftRecordNo.ToString() + " " + updateValue.nMftRecordNo.ToString() + "  参照位置=" + j.ToString() + "  レコード番号リストバッファバイト数=" + nMftRecordNoListBytes.ToString() + "バイト");
                                     }
 
                                     bFind = true;
@@ -137,7 +137,7 @@ namespace TalsaRia
 
                             if (bFind == false)
                             {
-                                clsLogger.WriteLog(LogLevel.WARN, "削除対象MFTレコード未登録 : あいまい検索ファイル名見出し=0x" + ulFuzzyHead.ToString("X") + "  MFTレコード=" + updateValue.byteDriveID.ToString() + " " + updateValue.nBeforeParentMftRecordNo.ToString() + " " + updateValue.nMftRecordNo.ToString());
+                                clsLogger.WriteLog(LogLevel.WARNING, "削除対象MFTレコード未登録 : あいまい検索ファイル名見出し=0x" + ulFuzzyHead.ToString("X") + "  MFTレコード=" + updateValue.byteDriveID.ToString() + " " + updateValue.nBeforeParentMftRecordNo.ToString() + " " + updateValue.nMftRecordNo.ToString());
                             }
                         }
 
@@ -291,7 +291,7 @@ namespace TalsaRia
                             // after this point are not copied.
                             if ((byteDriveID == dicAddFuzzyHeadList[ulFuzzyHead][nAddFuzzyHeadListKeys[nListPos2]].byteDriveID) && (nMftRecordNo == dicAddFuzzyHeadList[ulFuzzyHead][nAddFuzzyHeadListKeys[nListPos2]].nMftRecordNo))
                             {
-                                clsLogger.WriteLog(LogLevel.WARN, "追加対象MFTレコード登録済 : 0x" + ulFuzzyHead.ToString("X") + "  " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo.ToString());
+                                clsLogger.WriteLog(LogLevel.WARNING, "追加対象MFTレコード登録済 : 0x" + ulFuzzyHead.ToString("X") + "  " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo.ToString());
                                 break;
                             }
 
@@ -440,7 +440,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally
@@ -505,7 +505,7 @@ namespace TalsaRia
                         // returns true.
                         if (GetSortFileNameMftRecordBuf(ulFuzzyHead, ref byteSortFolderList, ref nMftRecordNoListBytes) == false)
                         {
-                            clsLogger.WriteLog(LogLevel.WARN, "ファイル名順ソートファイルリストバッファ レコード番号リスト取得エラー : 0x" + ulFuzzyHead.ToString("X"));
+                            clsLogger.WriteLog(LogLevel.WARNING, "ファイル名順ソートファイルリストバッファ レコード番号リスト取得エラー : 0x" + ulFuzzyHead.ToString("X"));
                             continue;
                         }
 
@@ -519,7 +519,7 @@ namespace TalsaRia
                             {
                                 if (RemoveMftRecordList(SORT_LIST_TYPE.FILENAME, dicRemoveFuzzyHeadList[ulFuzzyHead][nGuideCode].byteDriveID, dicRemoveFuzzyHeadList[ulFuzzyHead][nGuideCode].nBeforeParentMftRecordNo, dicRemoveFuzzyHeadList[ulFuzzyHead][nGuideCode].nMftRecordNo, dicRemoveFuzzyHeadList[ulFuzzyHead][nGuideCode].byteBeforeMultiFileNameIndex, ref byteSortFolderList, ref nMftRecordNoListBytes) == false)
                                 {
-                                    clsLogger.WriteLog(LogLevel.WARN, "ファイル名順ソートファイルリスト削除エラー : " + dicRemoveFuzzyHeadList[ulFuzzyHead][nGuideCode].nMftRecordNo.ToString());
+                                    clsLogger.WriteLog(LogLevel.WARNING, "ファイル名順ソートファイルリスト削除エラー : " + dicRemoveFuzzyHeadList[ulFuzzyHead][nGuideCode].nMftRecordNo.ToString());
                                     continue;
                                 }
                             }
@@ -529,7 +529,7 @@ namespace TalsaRia
                         {
                             if (AddMftRecordList(SORT_LIST_TYPE.FILENAME, dicAddFuzzyHeadList[ulFuzzyHead], ref byteSortFolderList, ref nMftRecordNoListBytes, 0) == false)
                             {
-                                clsLogger.WriteLog(LogLevel.WARN, "パス順ソートファイルリスト追加エラー : 0x" + ulFuzzyHead.ToString("X"));
+                                clsLogger.WriteLog(LogLevel.WARNING, "パス順ソートファイルリスト追加エラー : 0x" + ulFuzzyHead.ToString("X"));
                                 // If the insert fails, the key's list is not written back, so its
                                 // deletes are discarded as well.
                                 continue;
@@ -538,7 +538,7 @@ namespace TalsaRia
 
                         if (UpdateSortFileNameMftRecordBuf(ulFuzzyHead, byteSortFolderList, nMftRecordNoListBytes) == false)
                         {
-                            clsLogger.WriteLog(LogLevel.WARN, "パス順ソートファイルリスト MFTレコードバッファ反映エラー : 0x" + ulFuzzyHead.ToString("X"));
+                            clsLogger.WriteLog(LogLevel.WARNING, "パス順ソートファイルリスト MFTレコードバッファ反映エラー : 0x" + ulFuzzyHead.ToString("X"));
                             continue;
                         }
 
@@ -552,7 +552,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally

@@ -147,7 +147,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace objStackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
                 return false;
             }
         }
@@ -261,7 +261,7 @@ namespace TalsaRia
                             nLoopCount++;
                             if (nLoopCount > nLoopLimit)
                             {
-                                clsLogger.WriteLog(LogLevel.WARN, "レコード番号リスト追加 コムソート 最大ループエラー : " + nLoopCount.ToString());
+                                clsLogger.WriteLog(LogLevel.WARNING, "レコード番号リスト追加 コムソート 最大ループエラー : " + nLoopCount.ToString());
                                 break;    // 異常終了
                             }
 
@@ -354,7 +354,7 @@ namespace TalsaRia
                             // あいまい検索ファイル名格納先取得元（新）に指定MFTレコードのキャッシュを要求
                             if (!databaseFile.LoadCacheFuzzyFileName(byteDriveID, dicTargetIDMftRecordNo[byteDriveID]))
                             {
-                                clsLogger.WriteLog(LogLevel.WARN, "比較先あいまい検索ファイル名の先読みキャッシュ登録エラー");
+                                clsLogger.WriteLog(LogLevel.WARNING, "比較先あいまい検索ファイル名の先読みキャッシュ登録エラー");
                             }
                         }
                         dicTargetIDMftRecordNo.Clear();
@@ -442,7 +442,7 @@ namespace TalsaRia
                             )
 
                         {
-                            clsLogger.WriteLog(LogLevel.WARN, "追加対象MFTレコード登録済 : " + clsDriveID.GetDriveLetter(byteLoadedDriveID) + "  親MFTレコード番号=" + nLoadedParentMftRecordNo.ToString() + "  MFTレコード番号=" + nLoadedMftRecordNo.ToString());
+                            clsLogger.WriteLog(LogLevel.WARNING, "追加対象MFTレコード登録済 : " + clsDriveID.GetDriveLetter(byteLoadedDriveID) + "  親MFTレコード番号=" + nLoadedParentMftRecordNo.ToString() + "  MFTレコード番号=" + nLoadedMftRecordNo.ToString());
                             q++;    // 次の追加リストに対して比較
                             nFuzzyFileNameBytes = 0;
                             nSkipCount++;
@@ -533,7 +533,7 @@ namespace TalsaRia
                                 if (nMfrCompare == 0)
                                 {
                                     // 親フォルダない場合は比較結果が終了しないため結果をここで通知
-                                    clsLogger.WriteLog(LogLevel.WARN, "パス順ソートフォルダリストに比較元／比較先フォルダ未登録 : " + dicAddValueList[nSortKey[q]].nMftRecordNo.ToString() + "  " + dicAddValueList[nSortKey[q]].sFileName);
+                                    clsLogger.WriteLog(LogLevel.WARNING, "パス順ソートフォルダリストに比較元／比較先フォルダ未登録 : " + dicAddValueList[nSortKey[q]].nMftRecordNo.ToString() + "  " + dicAddValueList[nSortKey[q]].sFileName);
                                 }
                             }
                         }
@@ -644,7 +644,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace objStackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
                 return false;   // 異常終了
             }
             finally
@@ -748,7 +748,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace objStackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
                 return false;
             }
             finally

@@ -43,7 +43,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return 0;
             }
         }
@@ -74,7 +74,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return -1;
             }
         }
@@ -99,7 +99,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -145,7 +145,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -173,7 +173,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -197,7 +197,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return -1;
             }
         }
@@ -246,7 +246,7 @@ namespace TalsaRia
                         {
                             // 参照中のドライブ + 親フォルダ情報が登録されていない
 
-                            clsLogger.WriteLog(LogLevel.WARN, "パス順ソートファイルリスト登録 未登録フォルダ : " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nParentMftRecordNo.ToString());
+                            clsLogger.WriteLog(LogLevel.WARNING, "パス順ソートファイルリスト登録 未登録フォルダ : " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nParentMftRecordNo.ToString());
 
                             // Up to five unknown parent folders in a row are logged and skipped; a
                             // sixth in a row aborts the registration. Any matched folder resets
@@ -293,7 +293,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -315,7 +315,7 @@ namespace TalsaRia
                 if (nFileInfoPos < 0)
                 {
                     // 親フォルダ情報未登録
-                    clsLogger.WriteLog(LogLevel.WARN, "パス順ソートファイルリスト 親フォルダ情報未登録 : " + clsDriveID.GetDriveLetter(byteParentDriveID) + " 親レコード番号=" + nParentMftRecordNo.ToString());
+                    clsLogger.WriteLog(LogLevel.WARNING, "パス順ソートファイルリスト 親フォルダ情報未登録 : " + clsDriveID.GetDriveLetter(byteParentDriveID) + " 親レコード番号=" + nParentMftRecordNo.ToString());
                     nCount = 0;
                     return true;
                 }
@@ -332,7 +332,7 @@ namespace TalsaRia
                 if (nCount < 0)
                 {
                     // ファイル格納なしエラー
-                    clsLogger.WriteLog(LogLevel.WARN, "パス順ソートファイルリスト ファイル未登録 : " + clsDriveID.GetDriveLetter(byteParentDriveID) + " 親レコード番号=" + nParentMftRecordNo.ToString() + " 登録件数=" + nCount.ToString() + "件");
+                    clsLogger.WriteLog(LogLevel.WARNING, "パス順ソートファイルリスト ファイル未登録 : " + clsDriveID.GetDriveLetter(byteParentDriveID) + " 親レコード番号=" + nParentMftRecordNo.ToString() + " 登録件数=" + nCount.ToString() + "件");
                     return true;
                 }
 
@@ -353,7 +353,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -384,7 +384,7 @@ namespace TalsaRia
                     // 親MFTレコード番号比較
                     if (byteParentDriveID != this.byteSortPathFileList[nFileInfoPos + 0] || nParentMftRecordNo != clsByteControl.ByteToInt(this.byteSortPathFileList, nFileInfoPos + 1))
                     {
-                        clsLogger.WriteLog(LogLevel.WARN, "親フォルダレコード番号不一致エラー : " + clsDriveID.GetDriveLetter(byteParentDriveID) + "  親レコード番号=" + nParentMftRecordNo.ToString());
+                        clsLogger.WriteLog(LogLevel.WARNING, "親フォルダレコード番号不一致エラー : " + clsDriveID.GetDriveLetter(byteParentDriveID) + "  親レコード番号=" + nParentMftRecordNo.ToString());
                         nFileInfoPos = -1;
                     }
                     else
@@ -465,7 +465,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -499,7 +499,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -547,7 +547,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -558,7 +558,7 @@ namespace TalsaRia
             {
                 if (nMftRecordNoListBytes <= 0)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "ファイル名順ソートフォルダリスト MFTレコード番号リスト更新 : MFTレコード番号リスト0バイトエラー");
+                    clsLogger.WriteLog(LogLevel.WARNING, "ファイル名順ソートフォルダリスト MFTレコード番号リスト更新 : MFTレコード番号リスト0バイトエラー");
                     return false;
                 }
                 int nMftRecordNoListCount = 0;
@@ -569,7 +569,7 @@ namespace TalsaRia
                     nMftRecordNoListCount = nMftRecordNoListBytes / 10;
                 }
 
-                clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートフォルダリスト MFTレコード番号リスト更新 : 見出し=0x" + nFuzzyHeadCode.ToString("X") + "  バイト数=" + nMftRecordNoListBytes.ToString() + "バイト  MFTレコード番号リスト件数=" + nMftRecordNoListCount.ToString());
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートフォルダリスト MFTレコード番号リスト更新 : 見出し=0x" + nFuzzyHeadCode.ToString("X") + "  バイト数=" + nMftRecordNoListBytes.ToString() + "バイト  MFTレコード番号リスト件数=" + nMftRecordNoListCount.ToString());
 
                 int nFolderNameDecBytes = -1;
                 // The original offset is kept separately because nFolderNameDecBytes is reused for
@@ -586,7 +586,7 @@ namespace TalsaRia
 
                     if (nFuzzyHeadCode != clsByteControl.ByteToULong(this.byteSortFolderNameList, nFolderNameDecBytes))
                     {
-                        clsLogger.WriteLog(LogLevel.WARN, "あいまい検索見出しコードチェックエラー : 0x" + nFuzzyHeadCode.ToString("X") + "  格納値=0x" + clsByteControl.ByteToULong(this.byteSortFolderNameList, nFolderNameDecBytes).ToString("X"));
+                        clsLogger.WriteLog(LogLevel.WARNING, "あいまい検索見出しコードチェックエラー : 0x" + nFuzzyHeadCode.ToString("X") + "  格納値=0x" + clsByteControl.ByteToULong(this.byteSortFolderNameList, nFolderNameDecBytes).ToString("X"));
                         nFolderNameDecBytes = -1;
                     }
                     // 登録済みバッファ＋格納サイズ
@@ -619,7 +619,7 @@ namespace TalsaRia
                     }
 
                     // ファイル名見出しコード
-                    clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートフォルダリスト 新規登録 : あいまい検索ファイル名見出し=0x" + nFuzzyHeadCode.ToString("X") + "  格納領域件数=" + nStoreMftRecordCount + "件  格納件数=" + nMftRecordNoListCount + "件");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートフォルダリスト 新規登録 : あいまい検索ファイル名見出し=0x" + nFuzzyHeadCode.ToString("X") + "  格納領域件数=" + nStoreMftRecordCount + "件  格納件数=" + nMftRecordNoListCount + "件");
                     clsByteControl.ULongToByte(ref this.byteSortFolderNameList, nFolderNameDecBytes, (ulong)nFuzzyHeadCode);
 
                     // 格納領域件数
@@ -647,7 +647,7 @@ namespace TalsaRia
                         // written.
                         if (!(this.InsertFuzzyHeadCodeList((ulong)nFuzzyHeadCode, false, ref this.nFuzzyFolderNameHeadCodeList)))
                         {
-                            clsLogger.WriteLog(LogLevel.WARN, "あいまい検索フォルダ名見出しコードリスト挿入エラー : 0x" + nFuzzyHeadCode.ToString("X"));
+                            clsLogger.WriteLog(LogLevel.WARNING, "あいまい検索フォルダ名見出しコードリスト挿入エラー : 0x" + nFuzzyHeadCode.ToString("X"));
                         }
                     }
 
@@ -655,7 +655,7 @@ namespace TalsaRia
                     this.nSortFolderNameListBytes = nFolderNameDecBytes + nTempBufferSize;
                 }
 
-                clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートフォルダリスト MFTレコード番号リスト書き込み : あいまい検索ファイル名見出し=0x" + nFuzzyHeadCode.ToString("X") + "  位置=" + nFolderNameDecBytes + "  バイト数=" + (16 + nMftRecordNoListBytes) + "bytes  格納件数=" + nMftRecordNoListCount + "件  MFTレコード番号リスト=" + nMftRecordNoListBytes + "バイト");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートフォルダリスト MFTレコード番号リスト書き込み : あいまい検索ファイル名見出し=0x" + nFuzzyHeadCode.ToString("X") + "  位置=" + nFolderNameDecBytes + "  バイト数=" + (16 + nMftRecordNoListBytes) + "bytes  格納件数=" + nMftRecordNoListCount + "件  MFTレコード番号リスト=" + nMftRecordNoListBytes + "バイト");
                 clsByteControl.IntToByte(ref this.byteSortFolderNameList, nFolderNameDecBytes + 12, nMftRecordNoListCount);
                 if (nMftRecordNoListBytes > 0)
                 {
@@ -669,7 +669,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -703,7 +703,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -722,7 +722,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return 0;
             }
         }

@@ -6,8 +6,6 @@ using System.Diagnostics;
 using common;
 using TorriLia;
 
-using static TorriLia.clsAllExtensionInfo;
-using static TorriLia.clsDokanyEverythingLauncher;
 using static common.clsLogger;
 
 namespace TalsaRia
@@ -96,7 +94,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new System.Diagnostics.StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
 
@@ -242,7 +240,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new System.Diagnostics.StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             #endregion
@@ -381,7 +379,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new System.Diagnostics.StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             #endregion
@@ -416,7 +414,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new System.Diagnostics.StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             #endregion
@@ -458,7 +456,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new System.Diagnostics.StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             #endregion
@@ -504,7 +502,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new System.Diagnostics.StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             #endregion
@@ -616,7 +614,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new System.Diagnostics.StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally
@@ -715,7 +713,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new System.Diagnostics.StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             #endregion
@@ -811,7 +809,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new System.Diagnostics.StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             #endregion
@@ -873,7 +871,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new System.Diagnostics.StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
 

@@ -29,7 +29,7 @@ namespace TalsaRia
                 {
                     // Each N-gram code may be stored only once per drive. Writing it again would
                     // append a second copy to the index file and orphan the first position.
-                    common.clsLogger.WriteLog(common.LogLevel.Error, "ファイル名N-gramインデックスファイル格納位置リスト登録済みエラー : 0x" + nNgramIndexCode.ToString("X"));
+                    common.clsLogger.WriteLog(common.LogLevel.ERROR, "ファイル名N-gramインデックスファイル格納位置リスト登録済みエラー : 0x" + nNgramIndexCode.ToString("X"));
                     return false;
                 }
 
@@ -40,7 +40,7 @@ namespace TalsaRia
                 // never accepted as a valid storage location.
                 if (lFileNameNgramFileAddPos <= 0)
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Error, "ファイル名N-gramインデックスファイル追加登録エラー : 0x" + nNgramIndexCode.ToString("X"));
+                    common.clsLogger.WriteLog(common.LogLevel.ERROR, "ファイル名N-gramインデックスファイル追加登録エラー : 0x" + nNgramIndexCode.ToString("X"));
                     return false;
                 }
 
@@ -52,7 +52,7 @@ namespace TalsaRia
             catch (System.Exception ex)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Critical, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.CRITICAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 return false;
             }
 
@@ -80,7 +80,7 @@ namespace TalsaRia
             catch (System.Exception ex)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Critical, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.CRITICAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 return false;
             }
 
@@ -109,7 +109,7 @@ namespace TalsaRia
                 // 拡張子ファイル格納位置リストに登録済みかチェックする
                 if (mftDataValue[byteDriveID].dicExtensionFilePosList.ContainsKey(sHexExtensionString))
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Error, "拡張子ファイル格納位置リスト登録済みエラー : " + sHexExtensionString);
+                    common.clsLogger.WriteLog(common.LogLevel.ERROR, "拡張子ファイル格納位置リスト登録済みエラー : " + sHexExtensionString);
                     return false;
                 }
 
@@ -120,7 +120,7 @@ namespace TalsaRia
                 // the position list.
                 if (lExtensionFilePos <= 0)
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Error, "拡張子ファイル追加登録エラー : " + sHexExtensionString);
+                    common.clsLogger.WriteLog(common.LogLevel.ERROR, "拡張子ファイル追加登録エラー : " + sHexExtensionString);
                     return false;
                 }
 
@@ -132,7 +132,7 @@ namespace TalsaRia
             catch (System.Exception ex)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Critical, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.CRITICAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 return false;
             }
 
@@ -172,7 +172,7 @@ namespace TalsaRia
             catch (System.Exception ex)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Critical, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.CRITICAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 return false;
             }
 
@@ -209,7 +209,7 @@ namespace TalsaRia
             catch (System.Exception ex)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Critical, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.CRITICAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 return false;
             }
 
@@ -233,7 +233,7 @@ namespace TalsaRia
                     (mftDataValue[byteDriveID].dicFolderInfo == null)
                     )
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Debug, "フォルダ情報リスト 親フォルダパス全更新 ドライブデータ未登録 : " + byteDriveID.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.DEBUG, "フォルダ情報リスト 親フォルダパス全更新 ドライブデータ未登録 : " + byteDriveID.ToString());
                     return false;
                 }
 
@@ -245,7 +245,7 @@ namespace TalsaRia
                     // keep their new paths and the rest keep whatever they had.
                     if (!SetParentFolderPathFunction(byteDriveID, nMftRecordNo))
                     {
-                        common.clsLogger.WriteLog(common.LogLevel.Error, "フォルダ情報リスト 親フォルダパス全更新エラー : " + nMftRecordNo.ToString());
+                        common.clsLogger.WriteLog(common.LogLevel.ERROR, "フォルダ情報リスト 親フォルダパス全更新エラー : " + nMftRecordNo.ToString());
                         return false;
                     }
                 }
@@ -253,7 +253,7 @@ namespace TalsaRia
             catch (System.Exception ex)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Critical, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.CRITICAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 return false;
             }
 
@@ -276,7 +276,7 @@ namespace TalsaRia
                     (mftDataValue[byteDriveID].dicFolderInfo == null)
                     )
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Debug, "フォルダ情報リスト 親フォルダパス更新 ドライブデータ取得 : " + byteDriveID.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.DEBUG, "フォルダ情報リスト 親フォルダパス更新 ドライブデータ取得 : " + byteDriveID.ToString());
                     return false;
                 }
 
@@ -285,7 +285,7 @@ namespace TalsaRia
                 if (!mftDataValue[byteDriveID].dicFolderInfo.ContainsKey(nMftRecordNo))
                 {
                     // 親取得対象フォルダは特殊なファイル（MFTレコード番号0～）も登録されてない場合があるので、Warnだけにしておく
-                    common.clsLogger.WriteLog(common.LogLevel.Warn, "フォルダ情報リスト 親フォルダパスMFTレコード番号リスト更新 フォルダ未登録 : " + nMftRecordNo.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.WARNING, "フォルダ情報リスト 親フォルダパスMFTレコード番号リスト更新 フォルダ未登録 : " + nMftRecordNo.ToString());
                     // An unregistered folder is not an error here, because low-numbered special
                     // records may be absent. The call succeeds and stores nothing.
                     return true;
@@ -314,7 +314,7 @@ namespace TalsaRia
                     if (listParentFolderPathMftRecordNo.Contains(nParentRecordNo))
                     {
                         // 途中で登録済みの親フォルダを検出したらループエラー
-                        common.clsLogger.WriteLog(common.LogLevel.Debug, "親フォルダの重複(ループ)発生 : " + nMftRecordNo.ToString() + "  ループした親フォルダ=" + nParentRecordNo.ToString());
+                        common.clsLogger.WriteLog(common.LogLevel.DEBUG, "親フォルダの重複(ループ)発生 : " + nMftRecordNo.ToString() + "  ループした親フォルダ=" + nParentRecordNo.ToString());
                         // -1 marks "no connected chain", so the folder's path is set to null below
                         // rather than partly filled.
                         nTempCount = -1;
@@ -330,7 +330,7 @@ namespace TalsaRia
                     // ディクショナリ上に指定のフォルダがなければエラー終了
                     if (!mftDataValue[byteDriveID].dicFolderInfo.ContainsKey(listTemp[i]))
                     {
-                        common.clsLogger.WriteLog(common.LogLevel.Warn, "次の上位フォルダ未登録 : " + nMftRecordNo.ToString() + "  上位フォルダ=" + listTemp[i].ToString());
+                        common.clsLogger.WriteLog(common.LogLevel.WARNING, "次の上位フォルダ未登録 : " + nMftRecordNo.ToString() + "  上位フォルダ=" + listTemp[i].ToString());
                         // An ancestor missing from the dictionary breaks the chain, so the folder
                         // gets a null path.
                         nTempCount = -1;
@@ -388,7 +388,7 @@ namespace TalsaRia
             catch (System.Exception ex)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Critical, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.CRITICAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 return false;
             }
 
@@ -411,13 +411,13 @@ namespace TalsaRia
                     (mftDataValue[byteDriveID].dicFolderInfo == null)
                     )
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Debug, "フォルダ情報属性更新 ドライブデータ取得 : " + common.clsDriveID.GetDriveLetter(byteDriveID));
+                    common.clsLogger.WriteLog(common.LogLevel.DEBUG, "フォルダ情報属性更新 ドライブデータ取得 : " + common.clsDriveID.GetDriveLetter(byteDriveID));
                     return false;
                 }
 
                 if (!mftDataValue[byteDriveID].dicFolderInfo.ContainsKey(nFolderMftRecordNo))
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Debug, "フォルダ情報属性更新 フォルダ情報未登録 : " + common.clsDriveID.GetDriveLetter(byteDriveID) + "  フォルダレコード番号=" + nFolderMftRecordNo.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.DEBUG, "フォルダ情報属性更新 フォルダ情報未登録 : " + common.clsDriveID.GetDriveLetter(byteDriveID) + "  フォルダレコード番号=" + nFolderMftRecordNo.ToString());
                     return false;
                 }
 
@@ -457,7 +457,7 @@ namespace TalsaRia
             catch (System.Exception ex)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Critical, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.CRITICAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 return false;
             }
 
@@ -479,7 +479,7 @@ namespace TalsaRia
                     (!mftDataValue.ContainsKey(byteDriveID))
                     )
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Debug, "ファイル情報更新 ドライブデータ取得 : " + byteDriveID.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.DEBUG, "ファイル情報更新 ドライブデータ取得 : " + byteDriveID.ToString());
                     return false;
                 }
 
@@ -502,7 +502,7 @@ namespace TalsaRia
                     }
                     // The file is known as a multi-name record but has no entry under this parent.
                     // In this case the database file is not tried as a fallback.
-                    common.clsLogger.WriteLog(common.LogLevel.Debug, "ファイル情報更新 複数ファイル名情報リスト未登録エラー : " + common.clsDriveID.GetDriveLetter(byteDriveID) + "  親レコード番号=" + nParentMftRecordNo.ToString() + "  レコード番号=" + nFileMftRecordNo.ToString() + "  ファイル属性=0x" + nFileAttribute.ToString("X") + "  作成日時=" + nCreateTime.ToString() + "  更新日時=" + nUpdateTime.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.DEBUG, "ファイル情報更新 複数ファイル名情報リスト未登録エラー : " + common.clsDriveID.GetDriveLetter(byteDriveID) + "  親レコード番号=" + nParentMftRecordNo.ToString() + "  レコード番号=" + nFileMftRecordNo.ToString() + "  ファイル属性=0x" + nFileAttribute.ToString("X") + "  作成日時=" + nCreateTime.ToString() + "  更新日時=" + nUpdateTime.ToString());
                     return false;
                 }
 
@@ -513,7 +513,7 @@ namespace TalsaRia
             catch (System.Exception ex)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Critical, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.CRITICAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 return false;
             }
 
@@ -533,7 +533,7 @@ namespace TalsaRia
                     (!mftDataValue.ContainsKey(byteDriveID))
                     )
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Debug, "データベース STANDARDINFORMATION登録 ドライブデータ未登録 : " + byteDriveID.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.DEBUG, "データベース STANDARDINFORMATION登録 ドライブデータ未登録 : " + byteDriveID.ToString());
                     return false;
                 }
 
@@ -551,7 +551,7 @@ namespace TalsaRia
             catch (System.Exception ex)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Critical, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.CRITICAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 return false;
             }
 
@@ -573,7 +573,7 @@ namespace TalsaRia
                     (!mftDataValue.ContainsKey(byteDriveID))
                     )
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Debug, "データベース STANDARDINFORMATION登録 ドライブデータ未登録 : " + byteDriveID.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.DEBUG, "データベース STANDARDINFORMATION登録 ドライブデータ未登録 : " + byteDriveID.ToString());
                     return false;
                 }
 
@@ -592,7 +592,7 @@ namespace TalsaRia
             catch (System.Exception ex)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Critical, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.CRITICAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 return false;
             }
 
@@ -616,19 +616,19 @@ namespace TalsaRia
                 // 引数チェックする
                 if ((byteSearchWord == null) || (nSearchWordBytes <= 0) || (byteSearchWord.Length < nSearchWordBytes))
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Error, "フォルダMFTレコード番号抽出 引数チェックエラー（検索語句） : " + byteDriveID.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.ERROR, "フォルダMFTレコード番号抽出 引数チェックエラー（検索語句） : " + byteDriveID.ToString());
                     return false;
                 }
 
                 if ((mftDataValue == null) || (!mftDataValue.ContainsKey(byteDriveID)))
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Error, "フォルダMFTレコード番号抽出 引数チェックエラー（ドライブレター） : " + byteDriveID.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.ERROR, "フォルダMFTレコード番号抽出 引数チェックエラー（ドライブレター） : " + byteDriveID.ToString());
                     return false;
                 }
 
                 if (mftDataValue[byteDriveID].dicFolderNameNgramIndex == null)
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Error, "フォルダMFTレコード番号抽出 引数チェックエラー（フォルダN-gramインデックス） : " + byteDriveID.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.ERROR, "フォルダMFTレコード番号抽出 引数チェックエラー（フォルダN-gramインデックス） : " + byteDriveID.ToString());
                     return false;
                 }
 
@@ -653,7 +653,7 @@ namespace TalsaRia
                     ushort nCharCode = (ushort)(byteSearchWord[0] | (byteSearchWord[1] << 8));
                     if (!mftDataValue[byteDriveID].dicFolderCharIndexList.ContainsKey(nCharCode))
                     {
-                        common.clsLogger.WriteLog(common.LogLevel.Warn, "フォルダMFTレコード番号抽出 : N-gramインデックスキー未登録");
+                        common.clsLogger.WriteLog(common.LogLevel.WARNING, "フォルダMFTレコード番号抽出 : N-gramインデックスキー未登録");
                         // The character is never indexed, so no folder can match. This is reported
                         // as success with a null result.
                         sortedSetFolderMftRecordNo = null;
@@ -666,7 +666,7 @@ namespace TalsaRia
                     {
                         if (mftDataValue[byteDriveID].dicFolderNameNgramIndex.ContainsKey(nNgramIndexCode))
                         {
-                            common.clsLogger.WriteLog(common.LogLevel.Warn, "フォルダMFTレコード番号結合（和集合） : 0x" + nNgramIndexCode.ToString("X") + "  " + mftDataValue[byteDriveID].dicFolderNameNgramIndex[nNgramIndexCode].Count.ToString() + "件");
+                            common.clsLogger.WriteLog(common.LogLevel.WARNING, "フォルダMFTレコード番号結合（和集合） : 0x" + nNgramIndexCode.ToString("X") + "  " + mftDataValue[byteDriveID].dicFolderNameNgramIndex[nNgramIndexCode].Count.ToString() + "件");
                             sortedSetFolderMftRecordNo.UnionWith(mftDataValue[byteDriveID].dicFolderNameNgramIndex[nNgramIndexCode]);
                         }
                     }
@@ -685,14 +685,14 @@ namespace TalsaRia
                     nNgramIndexCode += (ulong)byteSearchWord[3] << 24;
                     if (!mftDataValue[byteDriveID].dicFolderNameNgramIndex.ContainsKey(nNgramIndexCode))
                     {
-                        common.clsLogger.WriteLog(common.LogLevel.Warn, "フォルダMFTレコード番号抽出 : N-gramインデックスキー未登録");
+                        common.clsLogger.WriteLog(common.LogLevel.WARNING, "フォルダMFTレコード番号抽出 : N-gramインデックスキー未登録");
                         sortedSetFolderMftRecordNo = null;
                         return true;
                     }
                     // The index set is copied so that later changes to the result never alter the
                     // index.
                     sortedSetFolderMftRecordNo = new System.Collections.Generic.SortedSet<int>(mftDataValue[byteDriveID].dicFolderNameNgramIndex[nNgramIndexCode]);
-                    common.clsLogger.WriteLog(common.LogLevel.Warn, "フォルダMFTレコード番号取得 : 0x" + nNgramIndexCode.ToString("X") + "  " + sortedSetFolderMftRecordNo.Count.ToString() + "件");
+                    common.clsLogger.WriteLog(common.LogLevel.WARNING, "フォルダMFTレコード番号取得 : 0x" + nNgramIndexCode.ToString("X") + "  " + sortedSetFolderMftRecordNo.Count.ToString() + "件");
                     return true;
                 }
 
@@ -716,11 +716,11 @@ namespace TalsaRia
                         // null result.
                         if (!mftDataValue[byteDriveID].dicFolderNameNgramIndex.ContainsKey(nNgramIndexCode))
                         {
-                            common.clsLogger.WriteLog(common.LogLevel.Warn, "フォルダMFTレコード番号結合 : フォルダ名N-gramインデックス=0x" + nNgramIndexCode.ToString("X") + "  該当レコードなし");
+                            common.clsLogger.WriteLog(common.LogLevel.WARNING, "フォルダMFTレコード番号結合 : フォルダ名N-gramインデックス=0x" + nNgramIndexCode.ToString("X") + "  該当レコードなし");
                             sortedSetFolderMftRecordNo = null;
                             break;
                         }
-                        common.clsLogger.WriteLog(common.LogLevel.Warn, "フォルダMFTレコード番号結合 : フォルダ名N-gramインデックス=0x" + nNgramIndexCode.ToString("X") + "  " + mftDataValue[byteDriveID].dicFolderNameNgramIndex[nNgramIndexCode].Count.ToString() + "件");
+                        common.clsLogger.WriteLog(common.LogLevel.WARNING, "フォルダMFTレコード番号結合 : フォルダ名N-gramインデックス=0x" + nNgramIndexCode.ToString("X") + "  " + mftDataValue[byteDriveID].dicFolderNameNgramIndex[nNgramIndexCode].Count.ToString() + "件");
 
                         //----------------
                         // 前回の結果と比較（結合）して絞り込む
@@ -737,7 +737,7 @@ namespace TalsaRia
                             // the loop stops early with a null result.
                             if (sortedSetFolderMftRecordNo.Count <= 0)
                             {
-                                common.clsLogger.WriteLog(common.LogLevel.Warn, "フォルダMFTレコード番号結合後 該当レコードなし");
+                                common.clsLogger.WriteLog(common.LogLevel.WARNING, "フォルダMFTレコード番号結合後 該当レコードなし");
                                 sortedSetFolderMftRecordNo = null;
                                 break;
                             }
@@ -749,7 +749,7 @@ namespace TalsaRia
             catch (System.Exception ex)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Critical, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.CRITICAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + st.ToString());
                 // On an exception the caller gets a null set together with false, so no partial
                 // result is returned.
                 sortedSetFolderMftRecordNo = null;

@@ -276,7 +276,7 @@ namespace TalsaRia
                             mftDataValue[byteDriveID].dicFileNameNgramFilePosList, ref sortedSetFileMftRecordNo))
                         {
                             // エラーログ出力
-                            clsLogger.WriteLog(LogLevel.WARN, "ファイル名N-gramインデックスファイル読み込み（積集合）エラー : " + clsDriveID.GetDriveLetter(byteDriveID));
+                            clsLogger.WriteLog(LogLevel.WARNING, "ファイル名N-gramインデックスファイル読み込み（積集合）エラー : " + clsDriveID.GetDriveLetter(byteDriveID));
                         }
                         else if (sortedSetFileMftRecordNo == null)
                         {
@@ -383,7 +383,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 // On an exception the out set is cleared so a caller never sees a partly merged
                 // result.
                 sortedSetFileMftRecordNo = null;
@@ -473,7 +473,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 sortedSetExtension = null;
                 return false;
             }
@@ -509,7 +509,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;   // 例外発生の場合には、フォルダ判定False
             }
         }
@@ -575,7 +575,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 return "";
             }
         }
@@ -602,28 +602,28 @@ namespace TalsaRia
                 if (mftDataValue == null)
                 {
                     // エラーログ出力
-                    clsLogger.WriteLog(LogLevel.WARN, "データベース未登録");
+                    clsLogger.WriteLog(LogLevel.WARNING, "データベース未登録");
                     return false;
                 }
 
                 if (!mftDataValue.ContainsKey(byteDriveID))
                 {
                     // エラーログ出力
-                    clsLogger.WriteLog(LogLevel.WARN, "ドライブデータ未登録 : " + clsDriveID.GetDriveLetter(byteDriveID));
+                    clsLogger.WriteLog(LogLevel.WARNING, "ドライブデータ未登録 : " + clsDriveID.GetDriveLetter(byteDriveID));
                     return false;
                 }
 
                 if (mftDataValue[byteDriveID].dicFolderInfo == null)
                 {
                     // エラーログ出力
-                    clsLogger.WriteLog(LogLevel.WARN, "フォルダ情報データベース未登録 : " + clsDriveID.GetDriveLetter(byteDriveID));
+                    clsLogger.WriteLog(LogLevel.WARNING, "フォルダ情報データベース未登録 : " + clsDriveID.GetDriveLetter(byteDriveID));
                     return false;
                 }
 
                 if (!mftDataValue[byteDriveID].dicFolderInfo.ContainsKey(nFolderMftRecordNo))
                 {
                     // エラーログ出力
-                    clsLogger.WriteLog(LogLevel.WARN, "フォルダ情報未登録 : " + clsDriveID.GetDriveLetter(byteDriveID) + "  フォルダMFTレコード番号=" + nFolderMftRecordNo.ToString());
+                    clsLogger.WriteLog(LogLevel.WARNING, "フォルダ情報未登録 : " + clsDriveID.GetDriveLetter(byteDriveID) + "  フォルダMFTレコード番号=" + nFolderMftRecordNo.ToString());
                     return false;
                 }
 
@@ -642,7 +642,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -688,7 +688,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -722,7 +722,7 @@ namespace TalsaRia
                 if (!mftDataValue[byteDriveID].dicFolderInfo.ContainsKey(nFolderMftRecordNo))
                 {
                     // エラーログ出力
-                    clsLogger.WriteLog(LogLevel.WARN, "フォルダ階層取得 親フォルダ未登録 : レコード番号=" + nFolderMftRecordNo.ToString());
+                    clsLogger.WriteLog(LogLevel.WARNING, "フォルダ階層取得 親フォルダ未登録 : レコード番号=" + nFolderMftRecordNo.ToString());
 
                     // フォルダ階層取得に失敗した場合には、異常値を返す
                     return -1;
@@ -731,7 +731,7 @@ namespace TalsaRia
                 if (mftDataValue[byteDriveID].dicFolderInfo[nFolderMftRecordNo].listParentFolderPathMftRecordNo == null)
                 {
                     // エラーログ出力
-                    clsLogger.WriteLog(LogLevel.WARN, "フォルダ階層取得 親フォルダパス レコード番号リスト未登録 : " + mftDataValue[byteDriveID].dicFolderInfo[nFolderMftRecordNo].sFolderName);
+                    clsLogger.WriteLog(LogLevel.WARNING, "フォルダ階層取得 親フォルダパス レコード番号リスト未登録 : " + mftDataValue[byteDriveID].dicFolderInfo[nFolderMftRecordNo].sFolderName);
 
                     // フォルダ階層取得に失敗した場合には、異常値を返す
                     return -1;
@@ -744,7 +744,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 // フォルダ階層取得に失敗した場合には、異常値を返す
                 return -1;
@@ -822,7 +822,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }

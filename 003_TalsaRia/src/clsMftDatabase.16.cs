@@ -37,7 +37,7 @@ namespace TalsaRia
                 {
                     // Paths shorter than a drive root such as "C:\" cannot be split into a drive
                     // part, so they are rejected before Substring(0, 3), which would throw.
-                    clsLogger.WriteLog(LogLevel.WARN, "フォルダレコード番号取得 無効フォルダパス : " + sFolderPath, new object[] { });
+                    clsLogger.WriteLog(LogLevel.WARNING, "フォルダレコード番号取得 無効フォルダパス : " + sFolderPath, new object[] { });
                     return false;
                 }
 
@@ -49,7 +49,7 @@ namespace TalsaRia
                 {
                     // An unrecognised drive returns true with record number 0. Callers therefore
                     // cannot tell it apart from success by the return value alone.
-                    clsLogger.WriteLog(LogLevel.MSG, "フォルダレコード番号取得 無効ドライブ : " + clsDriveID.GetDriveLetter((int)byteDriveID) + " : " + sFolderPath, new object[] { });
+                    clsLogger.WriteLog(LogLevel.LOG, "フォルダレコード番号取得 無効ドライブ : " + clsDriveID.GetDriveLetter((int)byteDriveID) + " : " + sFolderPath, new object[] { });
                     return true;
                 }
 
@@ -67,7 +67,7 @@ namespace TalsaRia
                 // 有効なドライブIDでは無ければ終了
                 if (!mftDataValue.ContainsKey(byteDriveID))
                 {
-                    clsLogger.WriteLog(LogLevel.MSG, "フォルダレコード番号取得 ドライブ未登録 : " + sFolderPath, new object[] { });
+                    clsLogger.WriteLog(LogLevel.LOG, "フォルダレコード番号取得 ドライブ未登録 : " + sFolderPath, new object[] { });
                     // For an unregistered drive the output is -1, unlike the 0 left by the other
                     // failures.
                     nFolderMftRecordNo = -1;
@@ -77,7 +77,7 @@ namespace TalsaRia
                 // フォルダ情報が無ければ終了
                 if (mftDataValue[byteDriveID].dicFolderInfo == null)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "フォルダレコード番号取得 フォルダ情報未登録 : " + sFolderPath, new object[] { });
+                    clsLogger.WriteLog(LogLevel.WARNING, "フォルダレコード番号取得 フォルダ情報未登録 : " + sFolderPath, new object[] { });
                     nFolderMftRecordNo = -1;
                     return false;
                 }
@@ -90,7 +90,7 @@ namespace TalsaRia
                 {
                     // A path that yields no segment after the drive part is treated as invalid,
                     // and the output stays 0.
-                    clsLogger.WriteLog(LogLevel.MSG, "フォルダレコード番号取得 フォルダパス無効 : " + sFolderPath, new object[] { });
+                    clsLogger.WriteLog(LogLevel.LOG, "フォルダレコード番号取得 フォルダパス無効 : " + sFolderPath, new object[] { });
                     return false;
                 }
 
@@ -165,7 +165,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.ERR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
                 return false;
             }
         }
@@ -196,7 +196,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.ERR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
                 return -1;
             }
         }
@@ -243,7 +243,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.ERR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
                 return false;
             }
         }
@@ -266,14 +266,14 @@ namespace TalsaRia
                 // 有効なドライブIDでは無ければ終了
                 if (!(mftDataValue.ContainsKey(byteDriveID)))
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "全フォルダMFTレコード番号リスト取得 ドライブ未登録 : ドライブID=" + byteDriveID.ToString(), new object[] { });
+                    clsLogger.WriteLog(LogLevel.WARNING, "全フォルダMFTレコード番号リスト取得 ドライブ未登録 : ドライブID=" + byteDriveID.ToString(), new object[] { });
                     return false;
                 }
 
                 // フォルダ情報が無ければ終了
                 if (mftDataValue[byteDriveID].dicFolderInfo == null)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "全フォルダMFTレコード番号リスト取得 フォルダ情報未登録 : ドライブID=" + byteDriveID.ToString(), new object[] { });
+                    clsLogger.WriteLog(LogLevel.WARNING, "全フォルダMFTレコード番号リスト取得 フォルダ情報未登録 : ドライブID=" + byteDriveID.ToString(), new object[] { });
                     return false;
                 }
 
@@ -290,7 +290,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.ERR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
                 return false;
             }
         }
@@ -315,14 +315,14 @@ namespace TalsaRia
                 // 有効なドライブIDでは無ければ終了
                 if (!(mftDataValue.ContainsKey(byteDriveID)))
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "全配下フォルダレコード番号リスト取得 ドライブ未登録 : ドライブID=" + byteDriveID.ToString() + "  フォルダレコード番号=" + nFolderMftRecordNo.ToString(), new object[] { });
+                    clsLogger.WriteLog(LogLevel.WARNING, "全配下フォルダレコード番号リスト取得 ドライブ未登録 : ドライブID=" + byteDriveID.ToString() + "  フォルダレコード番号=" + nFolderMftRecordNo.ToString(), new object[] { });
                     return false;
                 }
 
                 // フォルダ情報が無ければ終了
                 if (mftDataValue[byteDriveID].dicFolderInfo == null)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "全配下フォルダレコード番号リスト取得 フォルダ情報未登録 : ドライブID=" + byteDriveID.ToString() + "  フォルダレコード番号=" + nFolderMftRecordNo.ToString(), new object[] { });
+                    clsLogger.WriteLog(LogLevel.WARNING, "全配下フォルダレコード番号リスト取得 フォルダ情報未登録 : ドライブID=" + byteDriveID.ToString() + "  フォルダレコード番号=" + nFolderMftRecordNo.ToString(), new object[] { });
                     return false;
                 }
 
@@ -357,7 +357,7 @@ namespace TalsaRia
                         // fails.
                         if (nFolderRank <= 0)
                         {
-                            clsLogger.WriteLog(LogLevel.WARN, "全配下フォルダレコード番号リスト取得 配下階層取得エラー : ドライブID=" + byteDriveIDTemp.ToString() + "  フォルダレコード番号=" + nFolderMftRecordNoTemp.ToString(), new object[] { });
+                            clsLogger.WriteLog(LogLevel.WARNING, "全配下フォルダレコード番号リスト取得 配下階層取得エラー : ドライブID=" + byteDriveIDTemp.ToString() + "  フォルダレコード番号=" + nFolderMftRecordNoTemp.ToString(), new object[] { });
                             return false;
                         }
                         // 走査終了条件
@@ -416,7 +416,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.ERR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
                 return false;
             }
         }
@@ -478,7 +478,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.ERR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
                 return false;
             }
         }
@@ -613,7 +613,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.ERR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
                 return false;
             }
         }
@@ -636,19 +636,19 @@ namespace TalsaRia
                 // 有効なドライブIDでは無ければ終了
                 if (!(mftDataValue.ContainsKey(byteDriveID)))
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "全ファイルMFTレコード番号リスト取得 ドライブ未登録 : ドライブID=" + byteDriveID.ToString(), new object[] { });
+                    clsLogger.WriteLog(LogLevel.WARNING, "全ファイルMFTレコード番号リスト取得 ドライブ未登録 : ドライブID=" + byteDriveID.ToString(), new object[] { });
                     return false;
                 }
 
                 // フォルダ情報が無ければ終了
                 if (mftDataValue[byteDriveID].dicFolderInfo == null)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "全ファイルMFTレコード番号リスト取得 フォルダ情報未登録 : ドライブID=" + byteDriveID.ToString(), new object[] { });
+                    clsLogger.WriteLog(LogLevel.WARNING, "全ファイルMFTレコード番号リスト取得 フォルダ情報未登録 : ドライブID=" + byteDriveID.ToString(), new object[] { });
                     return false;
                 }
 
                 //あいまい検索ファイル名別件数リストを走査
-                clsLogger.WriteLog(LogLevel.MSG, "全ファイルMFTレコード番号リスト取得 ファイル名順ソートファイル名リスト走査開始 : " + byteDriveID.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.LOG, "全ファイルMFTレコード番号リスト取得 ファイル名順ソートファイル名リスト走査開始 : " + byteDriveID.ToString(), new object[] { });
                 // This block assumes dicFuzzyFileNameHeadCodePosList maps each key to a byte
                 // offset in byteSortFileNameList. At that offset the layout is: 8 bytes not read
                 // here, a 4-byte stored capacity at +8, a 4-byte used count at +12, then 10-byte
@@ -667,7 +667,7 @@ namespace TalsaRia
                     nStoreFiles += byteSortFileNameList[lngReadPos + 8 + 3] << 24;
                     if (nStoreFiles < 0)
                     {
-                        clsLogger.WriteLog(LogLevel.FATAL, "格納件数エラー : " + (nStoreFiles.ToString() + "  読み込み位置=" + lngReadPos.ToString()), new object[] { });
+                        clsLogger.WriteLog(LogLevel.EXCEPTION, "格納件数エラー : " + (nStoreFiles.ToString() + "  読み込み位置=" + lngReadPos.ToString()), new object[] { });
                         return false;
                     }
 
@@ -680,7 +680,7 @@ namespace TalsaRia
                     // corrupt and the whole listing fails.
                     if (nCountFiles < 0 || nStoreFiles < nCountFiles)
                     {
-                        clsLogger.WriteLog(LogLevel.FATAL, "件数エラー : 格納件数=" + nStoreFiles.ToString() + "件  件数=" + (nCountFiles.ToString() + "件  " + "読み込み位置=" + lngReadPos.ToString()), new object[] { });
+                        clsLogger.WriteLog(LogLevel.EXCEPTION, "件数エラー : 格納件数=" + nStoreFiles.ToString() + "件  件数=" + (nCountFiles.ToString() + "件  " + "読み込み位置=" + lngReadPos.ToString()), new object[] { });
                         return false;
                     }
 
@@ -694,7 +694,7 @@ namespace TalsaRia
                         }
                     }
                 }
-                clsLogger.WriteLog(LogLevel.MSG, "全ファイルMFTレコード番号リスト取得 ファイル名順ソートファイル名リスト走査完了 : " + byteDriveID.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.LOG, "全ファイルMFTレコード番号リスト取得 ファイル名順ソートファイル名リスト走査完了 : " + byteDriveID.ToString(), new object[] { });
 
                 // 複数ファイル名リストを走査
                 if (mftDataValue[byteDriveID].dicMultiFileInfoList != null)
@@ -714,7 +714,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.ERR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
                 return false;
             }
         }
@@ -822,7 +822,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.ERR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
                 return false;
             }
         }
@@ -893,7 +893,7 @@ namespace TalsaRia
 
                 // A missing alternate name is logged but still returns true with a null name and 0
                 // bytes.
-                clsLogger.WriteLog(LogLevel.WARN, "あいまい検索ファイル名取得 複数ファイル名未登録 : " + clsDriveID.GetDriveLetter((int)byteDriveID) + " MFTレコード番号=" + nMftRecordNo.ToString() + "  複数ファイル名情報インデックス=" + byteMultiFileNameIndex.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.WARNING, "あいまい検索ファイル名取得 複数ファイル名未登録 : " + clsDriveID.GetDriveLetter((int)byteDriveID) + " MFTレコード番号=" + nMftRecordNo.ToString() + "  複数ファイル名情報インデックス=" + byteMultiFileNameIndex.ToString(), new object[] { });
                 byteFuzzyFileName = null;
                 nFuzzyFileNameBytes = 0;
                 return true;
@@ -902,7 +902,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.ERR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
                 return false;
             }
         }
@@ -975,7 +975,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.ERR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
+                clsLogger.WriteLog(LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString(), new object[] { });
                 return -1;
             }
         }

@@ -77,7 +77,7 @@ namespace TalsaRia
                     // title length, which would be passed on as a byte count.
                     if (nThisFuzzyFileNameTitleBytes < 0) { nThisFuzzyFileNameTitleBytes = 0; }
                 }
-                lcl.WriteLog(lv.TRACE, "あいまい検索ファイル名タイトルバイト数 : " + nThisFuzzyFileNameTitleBytes.ToString());
+                lcl.WriteLog(lv.DEBUG, "あいまい検索ファイル名タイトルバイト数 : " + nThisFuzzyFileNameTitleBytes.ToString());
 
                 //-----------------------------
                 // 前回あいまい検索ファイル名
@@ -96,7 +96,7 @@ namespace TalsaRia
                         nBeforeFuzzyFileNameBytes = updateFileInfo[byteDriveID].dicUpdateFileInfoValueList[nMftRecordNo].nFuzzyFileNameBytes;
                     }
                 }
-                lcl.WriteLog(lv.TRACE, "前回あいまい検索ファイル名バイト数 : " + nBeforeFuzzyFileNameBytes.ToString());
+                lcl.WriteLog(lv.DEBUG, "前回あいまい検索ファイル名バイト数 : " + nBeforeFuzzyFileNameBytes.ToString());
 
                 // 前回あいまい検索ファイル名タイトルバイト数
                 int nBeforeFuzzyFileNameTitleBytes = 0;
@@ -113,7 +113,7 @@ namespace TalsaRia
                         if (nBeforeFuzzyFileNameTitleBytes < 0) { nBeforeFuzzyFileNameTitleBytes = 0; }
                     }
                 }
-                lcl.WriteLog(lv.TRACE, "前回あいまい検索ファイル名タイトルバイト数 : " + nBeforeFuzzyFileNameTitleBytes.ToString());
+                lcl.WriteLog(lv.DEBUG, "前回あいまい検索ファイル名タイトルバイト数 : " + nBeforeFuzzyFileNameTitleBytes.ToString());
 
                 // 前回あいまい検索拡張子バイト数
                 int nBeforeExtensionBytes = 0;
@@ -124,7 +124,7 @@ namespace TalsaRia
                         nBeforeExtensionBytes = updateFileInfo[byteDriveID].dicUpdateFileInfoValueList[nMftRecordNo].nExtensionBytes;
                     }
                 }
-                lcl.WriteLog(lv.TRACE, "前回あいまい検索拡張子バイト数 : " + nBeforeExtensionBytes.ToString());
+                lcl.WriteLog(lv.DEBUG, "前回あいまい検索拡張子バイト数 : " + nBeforeExtensionBytes.ToString());
 
                 // 前回あいまい検索拡張子(16進数文字列)
                 string strBeforeExtension16 = "";
@@ -134,7 +134,7 @@ namespace TalsaRia
                     // name, so both hex strings are comparable keys in dicUpdateExtensionList.
                     strBeforeExtension16 = lcid.BytesToHexString(updateFileInfo[byteDriveID].dicUpdateFileInfoValueList[nMftRecordNo].byteFuzzyFileName, nBeforeFuzzyFileNameTitleBytes + 2, nBeforeExtensionBytes);
                 }
-                lcl.WriteLog(lv.TRACE, "前回あいまい検索拡張子(16進数文字列) : " + strBeforeExtension16);
+                lcl.WriteLog(lv.DEBUG, "前回あいまい検索拡張子(16進数文字列) : " + strBeforeExtension16);
 
                 //--------------------------------
                 // Ngramインデックス対象バイト作成
@@ -156,7 +156,7 @@ namespace TalsaRia
                         nBeforeNgramIndexList = new HashSet<ulong>();
                     }
                 }
-                lcl.WriteLog(lv.TRACE, "登録済あいまい検索ファイル名のN-gramインデックス : " + nBeforeNgramIndexList.Count.ToString() + "件");
+                lcl.WriteLog(lv.DEBUG, "登録済あいまい検索ファイル名のN-gramインデックス : " + nBeforeNgramIndexList.Count.ToString() + "件");
 
                 // 今回のあいまい検索ファイル名からNgramインデックスリストを取得
                 string strThisExtension16 = "";
@@ -178,8 +178,8 @@ namespace TalsaRia
                     }
                 }
 
-                lcl.WriteLog(lv.TRACE, "新規／更新対象のあいまい検索ファイル名のN-gramインデックス : " + nAfterNgramIndexList.Count.ToString() + "件");
-                lcl.WriteLog(lv.TRACE, "新規／更新対象のあいまい検索拡張子(16進数文字列) : " + strThisExtension16);
+                lcl.WriteLog(lv.DEBUG, "新規／更新対象のあいまい検索ファイル名のN-gramインデックス : " + nAfterNgramIndexList.Count.ToString() + "件");
+                lcl.WriteLog(lv.DEBUG, "新規／更新対象のあいまい検索拡張子(16進数文字列) : " + strThisExtension16);
 
                 // 今回／前回あいまい検索ファイル名のバイトデータ比較
                 bool bSameFuzzyFileName = false;
@@ -202,7 +202,7 @@ namespace TalsaRia
                         }
                     }
                 }
-                lcl.WriteLog(lv.TRACE, "前回／今回あいまい検索ファイル名の同一チェック : " + bSameFuzzyFileName.ToString());
+                lcl.WriteLog(lv.DEBUG, "前回／今回あいまい検索ファイル名の同一チェック : " + bSameFuzzyFileName.ToString());
 
                 if (bSameFuzzyFileName == false)
                 {
@@ -226,14 +226,14 @@ namespace TalsaRia
                             {
                                 if (updateFileInfo[byteDriveID].dicUpdateFileNameNgramIndex.ContainsKey(nNgramIndex) == false)
                                 {
-                                    lcl.WriteLog(lv.TRACE, "あいまい検索ファイル名Ngramインデックス未登録 : 0x" + nNgramIndex.ToString("X"));
+                                    lcl.WriteLog(lv.DEBUG, "あいまい検索ファイル名Ngramインデックス未登録 : 0x" + nNgramIndex.ToString("X"));
                                     //----------------------
                                     // 未登録なので処理なし
                                     //----------------------
                                 }
                                 else if (updateFileInfo[byteDriveID].dicUpdateFileNameNgramIndex[nNgramIndex].Contains(nMftRecordNo) == true)
                                 {
-                                    lcl.WriteLog(lv.TRACE, "削除Ngramインデックス : 0x" + nNgramIndex.ToString("X") + "  MFTレコード番号=" + nMftRecordNo.ToString());
+                                    lcl.WriteLog(lv.DEBUG, "削除Ngramインデックス : 0x" + nNgramIndex.ToString("X") + "  MFTレコード番号=" + nMftRecordNo.ToString());
                                     updateFileInfo[byteDriveID].dicUpdateFileNameNgramIndex[nNgramIndex].Remove(nMftRecordNo); // Ngramインデックスからレコード番号要素を削除
                                 }
                             }
@@ -250,7 +250,7 @@ namespace TalsaRia
                                 if ((updateFileInfo[byteDriveID].dicUpdateExtensionList.ContainsKey(strBeforeExtension16) == true) && (updateFileInfo[byteDriveID].dicUpdateExtensionList[strBeforeExtension16].Contains(nMftRecordNo) == true))
                                 {
                                     updateFileInfo[byteDriveID].dicUpdateExtensionList[strBeforeExtension16].Remove(nMftRecordNo);
-                                    lcl.WriteLog(lv.TRACE, "削除更新拡張子 : " + strBeforeExtension16);
+                                    lcl.WriteLog(lv.DEBUG, "削除更新拡張子 : " + strBeforeExtension16);
                                 }
                             }
                         }
@@ -288,7 +288,7 @@ namespace TalsaRia
                                 // SortedSet, so adding a record number that is already present is
                                 // a no-op.
                                 updateFileInfo[byteDriveID].dicUpdateFileNameNgramIndex[nNgramIndex].Add(nMftRecordNo);
-                                lcl.WriteLog(lv.TRACE, "登録Ngramインデックス : 0x" + nNgramIndex.ToString("X"));
+                                lcl.WriteLog(lv.DEBUG, "登録Ngramインデックス : 0x" + nNgramIndex.ToString("X"));
                             }
                         }
 
@@ -316,7 +316,7 @@ namespace TalsaRia
                             // The record number is added after the character map is built. Calling
                             // this again with the same extension leaves both sets unchanged.
                             updateFileInfo[byteDriveID].dicUpdateExtensionList[strThisExtension16].Add(nMftRecordNo);
-                            lcl.WriteLog(lv.TRACE, "更新拡張子リスト登録 : " + strThisExtension16);
+                            lcl.WriteLog(lv.DEBUG, "更新拡張子リスト登録 : " + strThisExtension16);
                         }
                     }
                 }
@@ -327,7 +327,7 @@ namespace TalsaRia
             {
                 StackTrace stackTrace = new StackTrace();
 
-                lcl.WriteLog(lv.FATAL_ERR, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
             finally
@@ -372,7 +372,7 @@ namespace TalsaRia
             {
                 StackTrace stackTrace = new StackTrace();
 
-                lcl.WriteLog(lv.FATAL_ERR, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -461,14 +461,14 @@ namespace TalsaRia
             catch (System.Threading.ThreadAbortException)
             {
                 // スレッド中断エラー
-                lcl.WriteLog(lv.INFO, "スレッド中断");
+                lcl.WriteLog(lv.INFORMATION, "スレッド中断");
 
                 return false;
             }
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                lcl.WriteLog(lv.FATAL_ERR, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 return false;
             }
@@ -611,14 +611,14 @@ namespace TalsaRia
             catch (System.Threading.ThreadAbortException)
             {
                 // スレッド中断エラー
-                lcl.WriteLog(lv.INFO, "スレッド中断");
+                lcl.WriteLog(lv.INFORMATION, "スレッド中断");
 
                 return false;
             }
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                lcl.WriteLog(lv.FATAL_ERR, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 return false;
             }
@@ -644,7 +644,7 @@ namespace TalsaRia
                     //----------
                     // 未初期化
                     //----------
-                    lcl.WriteLog(lv.INFO, "圧縮済レコード番号リストバッファ未登録");
+                    lcl.WriteLog(lv.INFORMATION, "圧縮済レコード番号リストバッファ未登録");
                     return false;
                 }
                 // The byte count must fit in the array. Otherwise the decoding loop would read
@@ -654,7 +654,7 @@ namespace TalsaRia
                     //----------
                     // バイト数以下
                     //----------
-                    lcl.WriteLog(lv.INFO, "圧縮済レコード番号リストバッファサイズ不足 : " + nCompressMftRecordNoListBytes.ToString());
+                    lcl.WriteLog(lv.INFORMATION, "圧縮済レコード番号リストバッファサイズ不足 : " + nCompressMftRecordNoListBytes.ToString());
                     return false;
                 }
 
@@ -684,7 +684,7 @@ namespace TalsaRia
                     if ((nMftRecordNoBytes <= 0) || (nMftRecordNoBytes >= 5))
                     {
                         // エラー
-                        lcl.WriteLog(lv.INFO, "基準レコード番号バイト数範囲エラー : " + nMftRecordNoBytes.ToString());
+                        lcl.WriteLog(lv.INFORMATION, "基準レコード番号バイト数範囲エラー : " + nMftRecordNoBytes.ToString());
                         return false;
                     }
 
@@ -695,7 +695,7 @@ namespace TalsaRia
                     if ((nNumberCountBytes < 0) || (nNumberCountBytes >= 5))
                     {
                         // エラー
-                        lcl.WriteLog(lv.INFO, "繰り返し数バイト数範囲エラー : " + nNumberCountBytes.ToString());
+                        lcl.WriteLog(lv.INFORMATION, "繰り返し数バイト数範囲エラー : " + nNumberCountBytes.ToString());
                         return false;
                     }
 
@@ -748,14 +748,14 @@ namespace TalsaRia
             catch (System.Threading.ThreadAbortException)
             {
                 // スレッド中断エラー
-                lcl.WriteLog(lv.INFO, "スレッド中断");
+                lcl.WriteLog(lv.INFORMATION, "スレッド中断");
 
                 return false;
             }
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                lcl.WriteLog(lv.FATAL_ERR, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 return false;
             }
@@ -824,7 +824,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                lcl.WriteLog(lv.FATAL_ERR, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 // On failure the list is null. Callers replace it with an empty set.
                 nNgramIndexList = null;
@@ -897,7 +897,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                lcl.WriteLog(lv.FATAL_ERR, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -916,7 +916,7 @@ namespace TalsaRia
                 byte nDriveID = 0;
                 int nMftRecordNo = 0;
 
-                lcl.WriteLog(lv.TRACE, "パス順ソートフォルダリスト出力開始");
+                lcl.WriteLog(lv.DEBUG, "パス順ソートフォルダリスト出力開始");
                 // Each entry is 5 bytes: a drive ID byte followed by a 4-byte record number. Only
                 // the first nSortPathFolderListBytes bytes of the buffer are read.
                 for (int i = 0; i < nSortPathFolderListBytes; i = i + 5)  // 5バイト毎（DriveID1バイト＋レコード番号4バイト）
@@ -930,16 +930,16 @@ namespace TalsaRia
                     //-------------------------------
                     // パス順ソートフォルダリスト出力
                     //-------------------------------
-                    lcl.WriteLog(lv.TRACE, "  " + nDriveID.ToString() + " : " + nMftRecordNo.ToString() + " : " + Program.mftDatabase.GetFolderPath(nDriveID, nMftRecordNo));
+                    lcl.WriteLog(lv.DEBUG, "  " + nDriveID.ToString() + " : " + nMftRecordNo.ToString() + " : " + Program.mftDatabase.GetFolderPath(nDriveID, nMftRecordNo));
                 }
-                lcl.WriteLog(lv.TRACE, "パス順ソートフォルダリスト出力完了");
+                lcl.WriteLog(lv.DEBUG, "パス順ソートフォルダリスト出力完了");
 
                 return true;
             }
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                lcl.WriteLog(lv.FATAL_ERR, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }

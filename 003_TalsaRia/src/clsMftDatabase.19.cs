@@ -21,7 +21,7 @@ namespace TalsaRia
 		{
 			try
 			{
-				clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートフォルダリスト出力開始");
+				clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートフォルダリスト出力開始");
 
 				int nReadPos = 0;
 				while (nReadPos < nSortFolderNameListBytes)
@@ -36,7 +36,7 @@ namespace TalsaRia
 					nListInfoCount += (byteSortFolderNameList[nReadPos + 8 + 3] << 24);
 					if (nListInfoCount < 0)
 					{
-						clsLogger.WriteLog(LogLevel.FAILED, "格納件数エラー : " + nListInfoCount.ToString() + "  読み込み位置=" + nReadPos.ToString());
+						clsLogger.WriteLog(LogLevel.ERROR, "格納件数エラー : " + nListInfoCount.ToString() + "  読み込み位置=" + nReadPos.ToString());
 						return false;
 					}
 					int nInfoCount = byteSortFolderNameList[nReadPos + 12];
@@ -45,7 +45,7 @@ namespace TalsaRia
 					nInfoCount += (byteSortFolderNameList[nReadPos + 12 + 3] << 24);
 					if (nInfoCount < 0)
 					{
-						clsLogger.WriteLog(LogLevel.FAILED, "件数エラー : " + nInfoCount.ToString() + "  読み込み位置=" + nReadPos.ToString());
+						clsLogger.WriteLog(LogLevel.ERROR, "件数エラー : " + nInfoCount.ToString() + "  読み込み位置=" + nReadPos.ToString());
 						return false;
 					}
 					// Only the filled entries are printed. Each entry is 10 bytes starting at
@@ -70,7 +70,7 @@ namespace TalsaRia
 						// goes on past unknown records.
 						string sFolderPath = Program.mftDatabase.GetFolderPath(byteDriveID, nMftRecordNo);
 
-						clsLogger.WriteLog(LogLevel.INFO,
+						clsLogger.WriteLog(LogLevel.INFORMATION,
 																"  " + byteDriveID.ToString() + " : " + nMftRecordNo.ToString() + " : " + sFolderPath);
 					}
 
@@ -78,7 +78,7 @@ namespace TalsaRia
 					// example, capacity 5 gives 16 + 10 * 5 = 66 bytes, whatever the filled count.
 					nReadPos += 16 + 10 * nListInfoCount;
 				}
-				clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートフォルダリスト出力完了");
+				clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートフォルダリスト出力完了");
 				return true;
 			}
 			catch (Exception exception)
@@ -110,7 +110,7 @@ namespace TalsaRia
 
 				string sFolderPath = "";
 
-				clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートファイルリスト出力開始");
+				clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートファイルリスト出力開始");
 
 				int nReadPos = 0;
 				while (nReadPos < nSortFileNameListBytes)
@@ -121,7 +121,7 @@ namespace TalsaRia
 					nListInfoCount += (byteSortFileNameList[nReadPos + 8 + 3] << 24);
 					if (nListInfoCount < 0)
 					{
-						clsLogger.WriteLog(LogLevel.FAILED, "格納件数エラー : " + nListInfoCount.ToString() + "  読み込み位置=" + nReadPos.ToString());
+						clsLogger.WriteLog(LogLevel.ERROR, "格納件数エラー : " + nListInfoCount.ToString() + "  読み込み位置=" + nReadPos.ToString());
 						return false;
 					}
 
@@ -131,7 +131,7 @@ namespace TalsaRia
 					nInfoCount += (byteSortFileNameList[nReadPos + 12 + 3] << 24);
 					if (nInfoCount < 0)
 					{
-						clsLogger.WriteLog(LogLevel.FAILED, "件数エラー : " + nInfoCount.ToString() + "  読み込み位置=" + nReadPos.ToString());
+						clsLogger.WriteLog(LogLevel.ERROR, "件数エラー : " + nInfoCount.ToString() + "  読み込み位置=" + nReadPos.ToString());
 						return false;
 					}
 					for (int nInfoNo = 0; nInfoNo < nInfoCount; nInfoNo++)
@@ -157,13 +157,13 @@ namespace TalsaRia
 						// output here.
 						if (string.IsNullOrEmpty(sFolderPath))
 						{
-							clsLogger.WriteLog(LogLevel.FAILED,
+							clsLogger.WriteLog(LogLevel.ERROR,
 																 "フォルダパス取得エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  親MFTレコード番号=" + nParentFolderMftRecordNo.ToString());
 							return false;
 						}
 						// The root directory gets no added separator. Every other folder has one
 						// appended before the file name is joined on.
-						if (nParentFolderMftRecordNo != GalviroSearchParameterValue.mftRecordNoRootDirectory)
+						if (nParentFolderMftRecordNo != clsMft.ROOT_FOLDER_INDEX)
 						{
 							sFolderPath = sFolderPath + Path.DirectorySeparatorChar;
 						}
@@ -177,19 +177,19 @@ namespace TalsaRia
 																								ref nFileAttribute, ref nCreateTime, ref nUpdateTime, ref nFileSize,
 																								ref nExtensionBytes, ref sRecordFileName, ref byteFuzzyFileName, ref nFuzzyFileNameBytes))
 						{
-							clsLogger.WriteLog(LogLevel.FAILED,
+							clsLogger.WriteLog(LogLevel.ERROR,
 																 "ファイル名取得エラー : MFTレコード番号=" + nMftRecordNo.ToString());
 							return false;
 						}
 
-						clsLogger.WriteLog(LogLevel.INFO,
+						clsLogger.WriteLog(LogLevel.INFORMATION,
 																"  " + byteDriveID.ToString() + " : " + nMftRecordNo.ToString() + " : " + sFolderPath + sRecordFileName);
 					}
 
 					// Advances by block capacity, the same way as the folder list.
 					nReadPos += (16 + 10 * nListInfoCount);
 				}
-				clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートファイルリスト出力完了");
+				clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートファイルリスト出力完了");
 				return true;
 			}
 			catch (Exception exception)
@@ -214,20 +214,20 @@ namespace TalsaRia
 				// file system walk.
 				if (string.IsNullOrEmpty(clsDriveID.GetDriveLetter(byteDriveID)))
 				{
-					clsLogger.WriteLog(LogLevel.WARN, "全ファイルDB登録チェック : 無効ドライブID=" + byteDriveID.ToString());
+					clsLogger.WriteLog(LogLevel.WARNING, "全ファイルDB登録チェック : 無効ドライブID=" + byteDriveID.ToString());
 					return false;
 				}
 
 				//フォルダ一覧，ファイル一覧の取得
-				clsLogger.WriteLog(LogLevel.INFO, "ドライブ内全ファイル一覧取得開始 : " + clsDriveID.GetDriveLetter(byteDriveID));
+				clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ内全ファイル一覧取得開始 : " + clsDriveID.GetDriveLetter(byteDriveID));
 				SortedSet<string> sortedSetAllFolderPath = new SortedSet<string>();
 				SortedSet<string> sortedSetAllFilePath = new SortedSet<string>();
 				if (!clsAllFileList.GetAllFileList(clsDriveID.GetDriveLetter(byteDriveID), ref sortedSetAllFolderPath, ref sortedSetAllFilePath))
 				{
-					clsLogger.WriteLog(LogLevel.WARN, "全ファイルDB登録チェック : ドライブ内全ファイル一覧取得エラー");
+					clsLogger.WriteLog(LogLevel.WARNING, "全ファイルDB登録チェック : ドライブ内全ファイル一覧取得エラー");
 					return false;
 				}
-				clsLogger.WriteLog(LogLevel.INFO, "ドライブ内全ファイル一覧取得完了");
+				clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ内全ファイル一覧取得完了");
 
 				CancellationTokenSource searchCancel = new CancellationTokenSource();
 
@@ -256,7 +256,7 @@ namespace TalsaRia
 				//フォルダ名リストのチェック
 				foreach (string sFolderPath in sortedSetAllFolderPath)
 				{
-					clsLogger.WriteLog(LogLevel.INFO, "フォルダ名 MFTデータベース検索 : " + sFolderPath);
+					clsLogger.WriteLog(LogLevel.INFORMATION, "フォルダ名 MFTデータベース検索 : " + sFolderPath);
 					// The result limit is Int32.MaxValue so that a common name with many hits is
 					// not cut off before the matching path is found.
 					if (!Program.mftSearch.SearchMftDatabase(
@@ -276,7 +276,7 @@ namespace TalsaRia
 					{
 						// A failed search is only logged. The code goes on to analyze byteData and
 						// nDataBytes as they stand after the call.
-						clsLogger.WriteLog(LogLevel.WARN, "MFTデータベース検索実行エラー : " + sFolderPath);
+						clsLogger.WriteLog(LogLevel.WARNING, "MFTデータベース検索実行エラー : " + sFolderPath);
 					}
 
 					//検索結果バッファ解析
@@ -302,7 +302,7 @@ namespace TalsaRia
 																	ref nSearchResultDataFileInfoCount,
 																	ref bCheckedComplete))
 					{
-						clsLogger.WriteLog(LogLevel.WARN,
+						clsLogger.WriteLog(LogLevel.WARNING,
 																	"フォルダ検索結果バッファ解析エラー : " + sFolderPath);
 					}
 					else
@@ -317,7 +317,7 @@ namespace TalsaRia
 							// loop stops at the first such hit.
 							if (sFolderPath.Contains(sSearchResultFolderPath))
 							{
-								clsLogger.WriteLog(LogLevel.INFO, "全ファイルDB登録チェック フォルダ一致 : " + sFolderPath);
+								clsLogger.WriteLog(LogLevel.INFORMATION, "全ファイルDB登録チェック フォルダ一致 : " + sFolderPath);
 
 								bRegistered = true;
 								nFolderRegistMatch++;
@@ -328,7 +328,7 @@ namespace TalsaRia
 						// the final listing comes out in path order with no duplicates.
 						if (!bRegistered)
 						{
-							clsLogger.WriteLog(LogLevel.INFO, "全ファイルDB登録チェック フォルダ不一致 : " + sFolderPath);
+							clsLogger.WriteLog(LogLevel.INFORMATION, "全ファイルDB登録チェック フォルダ不一致 : " + sFolderPath);
 
 							nFolderRegistNonMatch++;
 							sortedSetCheckErrorPath.Add(sFolderPath);
@@ -341,7 +341,7 @@ namespace TalsaRia
 				{
 					// File names go through the same search and analysis as the folder names
 					// above, but only the file entries of the result are checked.
-					clsLogger.WriteLog(LogLevel.INFO, "ファイル名 MFTデータベース検索 : " + sFilePath);
+					clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名 MFTデータベース検索 : " + sFilePath);
 					if (!Program.mftSearch.SearchMftDatabase(
 																				Path.GetFileName(sFilePath),
 																				SEARCH_SORT_COLUMN_TYPE.FILENAME,
@@ -357,7 +357,7 @@ namespace TalsaRia
 																				ref bCompleteSearchDatabase,
 																				ref searchCancel))
 					{
-						clsLogger.WriteLog(LogLevel.WARN, "MFTデータベース検索実行エラー : " + sFilePath);
+						clsLogger.WriteLog(LogLevel.WARNING, "MFTデータベース検索実行エラー : " + sFilePath);
 					}
 
 					//検索結果バッファ解析
@@ -381,7 +381,7 @@ namespace TalsaRia
 																ref nSearchResultDataFileInfoCount,
 																ref bCheckedComplete))
 					{
-						clsLogger.WriteLog(LogLevel.WARN,
+						clsLogger.WriteLog(LogLevel.WARNING,
 																	"ファイル検索結果バッファ解析エラー : " + sFilePath);
 					}
 					else
@@ -397,7 +397,7 @@ namespace TalsaRia
 							// the real path counts as a match.
 							if (sFilePath.Contains(sSearchResultFilePath))
 							{
-								clsLogger.WriteLog(LogLevel.INFO, "全ファイルDB登録チェック ファイル一致 : " + sFilePath);
+								clsLogger.WriteLog(LogLevel.INFORMATION, "全ファイルDB登録チェック ファイル一致 : " + sFilePath);
 
 								bRegistered = true;
 								nFileRegistMatch++;
@@ -406,7 +406,7 @@ namespace TalsaRia
 						}
 						if (!bRegistered)
 						{
-							clsLogger.WriteLog(LogLevel.INFO, "全ファイルDB登録チェック ファイル不一致 : " + sFilePath);
+							clsLogger.WriteLog(LogLevel.INFORMATION, "全ファイルDB登録チェック ファイル不一致 : " + sFilePath);
 
 							nFileRegistNonMatch++;
 							sortedSetCheckErrorPath.Add(sFilePath);
@@ -414,7 +414,7 @@ namespace TalsaRia
 					}
 				}
 
-				clsLogger.WriteLog(LogLevel.INFO, "全ファイルDB登録チェック結果 : " + clsDriveID.GetDriveLetter(byteDriveID) +
+				clsLogger.WriteLog(LogLevel.INFORMATION, "全ファイルDB登録チェック結果 : " + clsDriveID.GetDriveLetter(byteDriveID) +
 															"  フォルダ一致件数=" + nFolderRegistMatch.ToString() + "件" +
 															"  フォルダ不一致件数=" + nFolderRegistNonMatch.ToString() + "件" +
 															"  ファイル一致件数=" + nFileRegistMatch.ToString() + "件" +
@@ -423,7 +423,7 @@ namespace TalsaRia
 				// sorted list.
 				foreach (string sErrorPath in sortedSetCheckErrorPath)
 				{
-					clsLogger.WriteLog(LogLevel.INFO, "全ファイルDB登録チェック結果 : 不一致パス=" + sErrorPath);
+					clsLogger.WriteLog(LogLevel.INFORMATION, "全ファイルDB登録チェック結果 : 不一致パス=" + sErrorPath);
 				}
 
 				return true;

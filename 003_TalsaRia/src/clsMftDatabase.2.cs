@@ -20,7 +20,7 @@ namespace TalsaRia {
     private bool MatchNameSortFolderListThread(int nThreadNo, System.Collections.Generic.Dictionary<byte, System.Collections.Generic.SortedSet<int>> dicFolderMftRecordNoList, int nTotalCount, ref clsMatchFolderNameThreadValue[] threadValue)
     {
       try {
-        clsLogger.WriteLog(LogLevel.TRACE, "ファイル名順ソートフォルダリストマッチング（マルチスレッド） : スレッド番号=" + nThreadNo.ToString() + "  開始位置=" + threadValue[nThreadNo].nFuzzyHeadListStartPos.ToString() +  "  処理件数=" + threadValue[nThreadNo].nFuzzyHeadListCount.ToString() + "件");
+        clsLogger.WriteLog(LogLevel.DEBUG, "ファイル名順ソートフォルダリストマッチング（マルチスレッド） : スレッド番号=" + nThreadNo.ToString() + "  開始位置=" + threadValue[nThreadNo].nFuzzyHeadListStartPos.ToString() +  "  処理件数=" + threadValue[nThreadNo].nFuzzyHeadListCount.ToString() + "件");
 
         // スレッド値初期化
         if (threadValue[nThreadNo].nFuzzyHeadListCount <= 0) {
@@ -99,7 +99,7 @@ namespace TalsaRia {
         StackTrace objStackTrace = new StackTrace();
         // Any exception is logged as FATAL and reported as false, and the caller has to check the
         // result. Bytes already written for this thread stay in its slot.
-        clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
+        clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
         return false;
       }
     }
@@ -129,7 +129,7 @@ namespace TalsaRia {
         /*
          * あいまい検索ファイル名キャッシュ取得対象ドライブリスト／「あいまい検索ファイル名判定」実施対象MFTレコード番号リスト作成処理
          */
-        clsLogger.WriteLog(LogLevel.TRACE, "ソート済ファイル情報リスト作成 : あいまい検索ファイル名判定対象／読み込み対象MFTレコード番号リスト作成開始");
+        clsLogger.WriteLog(LogLevel.DEBUG, "ソート済ファイル情報リスト作成 : あいまい検索ファイル名判定対象／読み込み対象MFTレコード番号リスト作成開始");
         System.Collections.Generic.Dictionary<byte, System.Collections.Generic.SortedSet<int>> dicFuzzyFileNameCacheDrive = new System.Collections.Generic.Dictionary<byte, System.Collections.Generic.SortedSet<int>>();  // あいまい検索ファイル名キャッシュ取得対象ドライブリスト
         // The list can never get longer than the input, because it only keeps or drops 10-byte
         // entries.
@@ -195,7 +195,7 @@ namespace TalsaRia {
             }
           }
         }
-        clsLogger.WriteLog(LogLevel.TRACE, "ソート済ファイル情報リスト作成 : あいまい検索ファイル名判定対象／読み込み対象MFTレコード番号リスト作成完了");
+        clsLogger.WriteLog(LogLevel.DEBUG, "ソート済ファイル情報リスト作成 : あいまい検索ファイル名判定対象／読み込み対象MFTレコード番号リスト作成完了");
 
         /*
          * あいまい検索ファイル名判定処理
@@ -215,7 +215,7 @@ namespace TalsaRia {
           /*
            * あいまい検索ファイル名キャッシュ取得処理
            */
-          clsLogger.WriteLog(LogLevel.TRACE, "ソート済ファイル情報リスト作成 : あいまい検索ファイル名キャッシュ取得開始");
+          clsLogger.WriteLog(LogLevel.DEBUG, "ソート済ファイル情報リスト作成 : あいまい検索ファイル名キャッシュ取得開始");
           nFuzzyFileNameCacheBufBytes = 0;  // あいまい検索ファイル名キャッシュ取得領域使用バイト数初期化
           int nBeforeFuzzyFileNameCacheBufBytes;
           // Every drive's cache is added to one shared buffer.
@@ -234,7 +234,7 @@ namespace TalsaRia {
           }
           dicFuzzyFileNameCacheDrive.Clear();  // あいまい検索ファイル名キャッシュ取得対象削除
           dicFuzzyFileNameCacheDrive = null;
-          clsLogger.WriteLog(LogLevel.TRACE, "ソート済ファイル情報リスト作成 : あいまい検索ファイル名キャッシュ取得完了 : " + nFuzzyFileNameCacheBufBytes.ToString() + "バイト");
+          clsLogger.WriteLog(LogLevel.DEBUG, "ソート済ファイル情報リスト作成 : あいまい検索ファイル名キャッシュ取得完了 : " + nFuzzyFileNameCacheBufBytes.ToString() + "バイト");
 
           /*
            * あいまい検索ファイル名 正規表現作成
@@ -274,7 +274,7 @@ namespace TalsaRia {
             nReadCount += matchFuzzyFileNameThreadValueList[nIndex].nReadCount;  // 読込件数更新
           }
 
-          clsLogger.WriteLog(LogLevel.TRACE, "あいまい検索ファイル名判定スレッド実行開始 : スレッド数=" + nTaskListCount.ToString() + "件");
+          clsLogger.WriteLog(LogLevel.DEBUG, "あいまい検索ファイル名判定スレッド実行開始 : スレッド数=" + nTaskListCount.ToString() + "件");
 
           /*
            * スレッド実行
@@ -284,7 +284,7 @@ namespace TalsaRia {
             this.CreateResultFileInfoThread(nThreadNo, ref matchFuzzyFileNameThreadValueList, regexSearchWord, byteMatchMftRecordList, nMatchMftRecordListBytes, byteFuzzyFileNameCacheBuf, nFuzzyFileNameCacheBufBytes, dicFuzzyFileNameCachePos);
           });
 
-          clsLogger.WriteLog(LogLevel.TRACE, "あいまい検索ファイル名判定スレッド実行完了");
+          clsLogger.WriteLog(LogLevel.DEBUG, "あいまい検索ファイル名判定スレッド実行完了");
 
 
           // Cancellation is checked only before and after the parallel match, not while it runs.
@@ -295,7 +295,7 @@ namespace TalsaRia {
           /*
            * スレッド値結合
            */
-          clsLogger.WriteLog(LogLevel.TRACE, "あいまい検索ファイル名判定スレッド値結合開始 : スレッド数=" + nTaskListCount.ToString() + "件");
+          clsLogger.WriteLog(LogLevel.DEBUG, "あいまい検索ファイル名判定スレッド値結合開始 : スレッド数=" + nTaskListCount.ToString() + "件");
           // Results are joined in thread-index order. Every thread covers a range that comes after
           // the previous thread's range, so the input's name-sorted order is kept.
           for (int nIndex = 0; nIndex < nTaskListCount; nIndex++) {
@@ -304,7 +304,7 @@ namespace TalsaRia {
               nMatchFileNameSortListBytes += matchFuzzyFileNameThreadValueList[nIndex].nMatchFileNameSortListBytes;
             }
           }
-          clsLogger.WriteLog(LogLevel.TRACE, "あいまい検索ファイル名判定スレッド値結合完了 : 検索結果格納領域バイト数=" + nMatchFileNameSortListBytes.ToString() + "バイト");
+          clsLogger.WriteLog(LogLevel.DEBUG, "あいまい検索ファイル名判定スレッド値結合完了 : 検索結果格納領域バイト数=" + nMatchFileNameSortListBytes.ToString() + "バイト");
         }
 
         /* 
@@ -317,20 +317,20 @@ namespace TalsaRia {
          */
         if (searchSortColumnType == SEARCH_SORT_COLUMN_TYPE.PARENT_FOLDER) {
           // フォルダ上下関係→その他項目順で表示
-          clsLogger.WriteLog(LogLevel.TRACE, "ファイルリストパス順ソート開始 : リスト件数=" + nFileCount.ToString() + "件");
+          clsLogger.WriteLog(LogLevel.DEBUG, "ファイルリストパス順ソート開始 : リスト件数=" + nFileCount.ToString() + "件");
 
           // If the path sort fails, the search still goes on with a partly sorted list.
           if (SortPathFileList(nFileCount, ref byteMatchFileNameSortList) == false) {
             clsLogger.WriteLog(LogLevel.ERROR, "パス順ソートエラー発生 : リスト件数=" + nFileCount.ToString() + "件");
             // エラー発生時も処理中断しないで、途中までソート済のものを返す
           }
-          clsLogger.WriteLog(LogLevel.TRACE, "ファイルリストパス順ソート完了 : リスト件数=" + nFileCount.ToString() + "件");
+          clsLogger.WriteLog(LogLevel.DEBUG, "ファイルリストパス順ソート完了 : リスト件数=" + nFileCount.ToString() + "件");
         }
 
         /*
          * ファイル情報リスト展開
          */
-        clsLogger.WriteLog(LogLevel.TRACE, "検索結果格納領域 ファイル情報リスト展開開始");
+        clsLogger.WriteLog(LogLevel.DEBUG, "検索結果格納領域 ファイル情報リスト展開開始");
         if (nFileCount > 0) {
           // This is sized for every match, but only the first nListFileInfoCount slots are valid
           // when the loop ends. An entry that fails a filter leaves its slot to be overwritten by
@@ -455,7 +455,7 @@ namespace TalsaRia {
               nListFileInfoCount++;  // 一覧表示ファイル件数更新
             }
           }
-          clsLogger.WriteLog(LogLevel.TRACE, "検索結果格納領域 ファイル情報リスト展開完了");
+          clsLogger.WriteLog(LogLevel.DEBUG, "検索結果格納領域 ファイル情報リスト展開完了");
 
           /*
            * 並び順配列初期化
@@ -469,7 +469,7 @@ namespace TalsaRia {
             // A comb sort is used. It keeps the name-sorted order for ties only as far as equal
             // keys are then compared by name, drive and folder order.
             if (nListFileInfoCount >= 2) {  // ソート対象件数が2以上の場合
-              clsLogger.WriteLog(LogLevel.TRACE, "ファイル情報リストソート開始");
+              clsLogger.WriteLog(LogLevel.DEBUG, "ファイル情報リストソート開始");
               int nFirstCount;  // 比較間隔
               int nOriginalFirstCount;  // 初回比較間隔（ソート進捗計算用）
               long nLoopCount = 0;  // コムソートループ数
@@ -495,7 +495,7 @@ namespace TalsaRia {
               while (true) {
                 nLoopCount++;  // コムソートループ数更新
                 if (nLoopCount > nMaxLoopCount) {  // 想定回数以上ループしていないか確認
-                  clsLogger.WriteLog(LogLevel.WARN, "コムソート 最大ループエラー : " + nLoopCount.ToString());
+                  clsLogger.WriteLog(LogLevel.WARNING, "コムソート 最大ループエラー : " + nLoopCount.ToString());
                   break;
                 }
 
@@ -587,14 +587,14 @@ namespace TalsaRia {
                   }
                 } else {
                   nFirstCount = (int)(Math.Floor(nFirstCount * 10d / 13d));  // 間隔縮小
-                  clsLogger.WriteLog(LogLevel.TRACE, "間隔更新 : " + nFirstCount.ToString());
+                  clsLogger.WriteLog(LogLevel.DEBUG, "間隔更新 : " + nFirstCount.ToString());
                 }
 
                 // ソート進捗率算出
                 double nProcProgressRate = Math.Round(((double)(nOriginalFirstCount - nFirstCount) / (double)(nOriginalFirstCount)) * 70d);
-                clsLogger.WriteLog(LogLevel.TRACE, "ソート進捗率 : " + nProcProgressRate.ToString() + "%");
+                clsLogger.WriteLog(LogLevel.DEBUG, "ソート進捗率 : " + nProcProgressRate.ToString() + "%");
 
-                clsLogger.WriteLog(LogLevel.TRACE, "コムソート : ループ数=" + (nLoopCount).ToString() + "  ギャップ=" + nFirstCount.ToString() + "  交換回数=" + nDirtyFlag.ToString());
+                clsLogger.WriteLog(LogLevel.DEBUG, "コムソート : ループ数=" + (nLoopCount).ToString() + "  ギャップ=" + nFirstCount.ToString() + "  交換回数=" + nDirtyFlag.ToString());
               }
 
               if (dicFolderOrderNumberListTemp != null) {
@@ -602,7 +602,7 @@ namespace TalsaRia {
                 dicFolderOrderNumberListTemp = null;
               }
 
-              clsLogger.WriteLog(LogLevel.TRACE, "ファイル情報リストソート完了");
+              clsLogger.WriteLog(LogLevel.DEBUG, "ファイル情報リストソート完了");
             }
           }
 
@@ -611,13 +611,13 @@ namespace TalsaRia {
            */
           if (!bSortOrderAsc) {  // 並び順が降順の場合
             if (nListFileInfoCount >= 2) {
-              clsLogger.WriteLog(LogLevel.TRACE, "並び順変換（降順）開始 : " + nListFileInfoCount.ToString() + "件");
+              clsLogger.WriteLog(LogLevel.DEBUG, "並び順変換（降順）開始 : " + nListFileInfoCount.ToString() + "件");
               for (int nCount = 0; nCount < (int)(nListFileInfoCount / 2); nCount++) {
                 int nTemp = nSortOrder[nListFileInfoCount - nCount - 1];
                 nSortOrder[nListFileInfoCount - nCount - 1] = nSortOrder[nCount];
                 nSortOrder[nCount] = nTemp;
               }
-              clsLogger.WriteLog(LogLevel.TRACE, "並び順変換（降順）完了");
+              clsLogger.WriteLog(LogLevel.DEBUG, "並び順変換（降順）完了");
             }
           }
         }
@@ -627,7 +627,7 @@ namespace TalsaRia {
         return nListFileInfoCount;
       } catch (System.Exception ex) {
         StackTrace objStackTrace = new StackTrace();
-        clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
+        clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + objStackTrace.ToString());
         return -1;
       } finally {
         // The finally block releases the large buffers on every path, including cancellation and

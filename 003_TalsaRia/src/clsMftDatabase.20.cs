@@ -13,44 +13,36 @@ namespace TalsaRia
         /// <summary>
         /// パスフォルダソートリストサイズ（バイト数）
         /// </summary>
-        private int nSortPathFolderListBytes;
 
         /// <summary>
         /// パスファイルソートリストサイズ（バイト数）
         /// </summary>
-        private int nSortPathFileListBytes;
 
         /// <summary>
         /// フォルダ名ソートリストサイズ（バイト数）
         /// </summary>
-        private int nSortFolderNameListBytes;
 
         /// <summary>
         /// ファイル名ソートリストサイズ（バイト数）
         /// </summary>
-        private int nSortFileNameListBytes;
 
         /// <summary>
         /// MFTデータ
         /// DriveID, mftDataValue
         /// </summary>
-        private SortedDictionary<byte, clsMftDataValue> mftDataValue;
 
         /// <summary>
         /// 開始変換コードからあいまいファイル名へ変換するためのディクショナリ
         /// </summary>
-        private clsFuzzyDictionary fuzzyDictionary;
 
         /// <summary>
         /// データベースファイルクラス
         /// </summary>
-        private clsDatabaseFile databaseFile;
 
         /// <summary>
         /// 更新ファイル情報
         /// DriveID, updateFileInfo
         /// </summary>
-        SortedDictionary<byte, clsUpdateFileInfo> updateFileInfo;
 
         /// <summary>
         /// スレッド同期用ロックオブジェクト
@@ -91,7 +83,7 @@ namespace TalsaRia
                 // StackTrace is built here, in the catch block, so it shows the path that led into
                 // this constructor. The path inside the failing call is already held in
                 // e.ToString().
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
             }
 
             // Construction always ends here, whether or not an exception was caught.
@@ -124,7 +116,7 @@ namespace TalsaRia
                 StackTrace stackTrace = new StackTrace();
 
                 // The same logging format as the constructor's catch, at FATAL level.
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
             }
 
             // The finalizer always returns here, whether or not an exception was caught.

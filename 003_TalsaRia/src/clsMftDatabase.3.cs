@@ -121,7 +121,7 @@ namespace TalsaRia {
                     // is not counted as a failure, so the thread still returns true.
                     if (threadValue[nThreadNo].nWorkFuzzyFileNameBufBytes <= 0) {
                         //ファイル名逆引き情報の抽出に失敗した場合
-                        clsLogger.WriteLog(LogLevel.Level4, "ファイル名ソートリストマッチング 検索ファイル名未登録 : スレッド番号=" + nThreadNo.ToString() + "  ドライブID=" + threadValue[nThreadNo].byteWorkDriveID.ToString() + "  MFTレコード番号=" + threadValue[nThreadNo].nWorkMftRecordNo.ToString());
+                        clsLogger.WriteLog(LogLevel.WARNING, "ファイル名ソートリストマッチング 検索ファイル名未登録 : スレッド番号=" + nThreadNo.ToString() + "  ドライブID=" + threadValue[nThreadNo].byteWorkDriveID.ToString() + "  MFTレコード番号=" + threadValue[nThreadNo].nWorkMftRecordNo.ToString());
                         //スキップして次
                     } else {
                         //ファイル名逆引き情報の抽出に成功した場合
@@ -157,7 +157,7 @@ namespace TalsaRia {
                     threadValue[nThreadNo].nWorkReadPos += 10;
                 } //パス順・ファイル名順ソートファイルリスト突合結果抽出バッファ繰り返し処理
 
-                clsLogger.WriteLog(LogLevel.Level2, "ファイル名ソートリストマッチング完了 : スレッド番号=" + nThreadNo.ToString());
+                clsLogger.WriteLog(LogLevel.LOG, "ファイル名ソートリストマッチング完了 : スレッド番号=" + nThreadNo.ToString());
 
                 // The scratch buffer is released only on the normal path. After an exception it
                 // stays attached to the thread value.
@@ -166,7 +166,7 @@ namespace TalsaRia {
                 return true;
             } catch (Exception ex) {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Level7, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
 
@@ -182,7 +182,7 @@ namespace TalsaRia {
             try {
 
                 if (nAssignCount <= 0) {
-                    clsLogger.WriteLog(LogLevel.Level5, "ファイル名順ソートファイルリスト読み込み対象割り当て 割当件数不正 : " + nAssignCount.ToString());
+                    clsLogger.WriteLog(LogLevel.ERROR, "ファイル名順ソートファイルリスト読み込み対象割り当て 割当件数不正 : " + nAssignCount.ToString());
                     return false;
                 }
 
@@ -204,7 +204,7 @@ namespace TalsaRia {
                     // A head code that has no stored position is skipped, and it does not use up a
                     // slot in the current worker's quota.
                     if (dicFuzzyFileNameHeadCodePosList.ContainsKey(nFuzzyFileNameHeadCodePos) == false) {
-                        clsLogger.WriteLog(LogLevel.Level4, "あいまい検索ファイル名見出し別格納位置取得エラー : 0x" + nFuzzyFileNameHeadCodePos.ToString("X"));
+                        clsLogger.WriteLog(LogLevel.WARNING, "あいまい検索ファイル名見出し別格納位置取得エラー : 0x" + nFuzzyFileNameHeadCodePos.ToString("X"));
                         continue;
                     }
                     // Inner key is the order of the position within the worker, starting at 0. The
@@ -220,7 +220,7 @@ namespace TalsaRia {
                 return true;
             } catch (Exception ex) {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Level7, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -264,13 +264,13 @@ namespace TalsaRia {
                         // excluded ancestor, so each folder is logged and added at most once.
                         if (listIgnoreFolderMftRecordNo[byteDriveID].Contains(nFolderMftRecordNo)) {
                             //フォルダ自身が対象外に指定されていた場合
-                            clsLogger.WriteLog(LogLevel.Level2, "対象外フォルダ(直接指定) : " + nFolderMftRecordNo.ToString() + " : " + GetFolderPath(byteDriveID, nFolderMftRecordNo));
+                            clsLogger.WriteLog(LogLevel.LOG, "対象外フォルダ(直接指定) : " + nFolderMftRecordNo.ToString() + " : " + GetFolderPath(byteDriveID, nFolderMftRecordNo));
                             bolIgnoreTarget = true;
                         } else {
                             foreach (int nParentFolderPathMftRecordNo in mftDataValue[byteDriveID].dicFolderInfo[nFolderMftRecordNo].listParentFolderPathMftRecordNo) {
                                 if (listIgnoreFolderMftRecordNo[byteDriveID].Contains(nParentFolderPathMftRecordNo)) {
                                     //親フォルダのいずれかが対象外に指定されていた場合
-                                    clsLogger.WriteLog(LogLevel.Level2, "対象外フォルダ(配下) : " + nFolderMftRecordNo.ToString() + " : " + GetFolderPath(byteDriveID, nFolderMftRecordNo));
+                                    clsLogger.WriteLog(LogLevel.LOG, "対象外フォルダ(配下) : " + nFolderMftRecordNo.ToString() + " : " + GetFolderPath(byteDriveID, nFolderMftRecordNo));
                                     bolIgnoreTarget = true;
                                     break;
                                 }
@@ -288,7 +288,7 @@ namespace TalsaRia {
                 return true;
             } catch (Exception ex) {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Level7, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -300,12 +300,12 @@ namespace TalsaRia {
         /// <returns>true=正常、false=異常</returns>
         private bool InitFuzzyDictionaryFunction(ushort nUserStartConvCode) {
             try {
-                clsLogger.WriteLog(LogLevel.Level2, "あいまい検索辞書初期化");
+                clsLogger.WriteLog(LogLevel.LOG, "あいまい検索辞書初期化");
                 fuzzyDictionary = new clsFuzzyDictionary(nUserStartConvCode);
                 return true;
             } catch (Exception ex) {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Level7, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -355,7 +355,7 @@ namespace TalsaRia {
                             // no files under it in the path sorted list. That is logged and
                             // skipped.
                             if (nSubSortPathFileListPos < 0 || nSubSortPathFileListPos > nSortPathFileListBytes) {
-                                clsLogger.WriteLog(LogLevel.Level2, "パス順ソートファイルリスト 配下ファイル未登録 : 親フォルダドライブID=" + byteFolderDriveID.ToString() + "  親フォルダMFTレコード番号=" + nFolderRecordNo.ToString() + "  パス順ソートファイルリストバッファ読み込み位置=" + nSubSortPathFileListPos.ToString());
+                                clsLogger.WriteLog(LogLevel.LOG, "パス順ソートファイルリスト 配下ファイル未登録 : 親フォルダドライブID=" + byteFolderDriveID.ToString() + "  親フォルダMFTレコード番号=" + nFolderRecordNo.ToString() + "  パス順ソートファイルリストバッファ読み込み位置=" + nSubSortPathFileListPos.ToString());
                             } else {
                                 byteFileDriveID = byteSortPathFileList[nSubSortPathFileListPos];
                                 nFileRecoordNo = byteSortPathFileList[nSubSortPathFileListPos + 1];
@@ -366,7 +366,7 @@ namespace TalsaRia {
                                 // folder's drive ID and record number. A mismatch means the
                                 // position is stale, so the whole block is ignored.
                                 if (byteFileDriveID != byteFolderDriveID || nFileRecoordNo != nFolderRecordNo) {
-                                    clsLogger.WriteLog(LogLevel.Level4, "パス順ソートファイルリスト 親フォルダドライブID／レコード番号不一致 : " + byteFolderDriveID.ToString() + "." + nFolderRecordNo.ToString() + "  " + byteFileDriveID.ToString() + "." + nFileRecoordNo.ToString());
+                                    clsLogger.WriteLog(LogLevel.WARNING, "パス順ソートファイルリスト 親フォルダドライブID／レコード番号不一致 : " + byteFolderDriveID.ToString() + "." + nFolderRecordNo.ToString() + "  " + byteFileDriveID.ToString() + "." + nFileRecoordNo.ToString());
                                 } else {
                                     // Block layout: header of 13 bytes (drive ID 1, folder record
                                     // 4, 4 bytes not read here, entry count 4 at offset 9), then
@@ -387,7 +387,7 @@ namespace TalsaRia {
                                                 //ドライブID,MFTレコード番号が一致した場合
                                                 if (byteResultBuf.Length <= (nMatchTopDataLen + 10)) {
                                                     int tempExtendSize = nMatchTopDataLen + 1000000;
-                                                    clsLogger.WriteLog(LogLevel.Level3, "パス順ソートファイルリストマッチング 検索結果格納領域サイズ拡張 : " + byteResultBuf.Length.ToString() + "バイト→" + tempExtendSize.ToString() + "バイト");
+                                                    clsLogger.WriteLog(LogLevel.INFORMATION, "パス順ソートファイルリストマッチング 検索結果格納領域サイズ拡張 : " + byteResultBuf.Length.ToString() + "バイト→" + tempExtendSize.ToString() + "バイト");
                                                     Array.Resize(ref byteResultBuf, tempExtendSize);
                                                 }
                                                 // Each result uses the 10-byte join layout. It holds
@@ -413,11 +413,11 @@ namespace TalsaRia {
                 // append the missing ones. When that fails the count is rolled back, though any
                 // bytes it may already have written stay in the buffer.
                 if (nMatchFileCount != nMatchFileTopCount) {
-                    clsLogger.WriteLog(LogLevel.Level4, "パス順ソートファイルリストマッチング件数不整合発生 : 抽出件数=" + nMatchFileTopCount.ToString() + "件  マッチング件数=" + nMatchFileCount.ToString() + "件");
+                    clsLogger.WriteLog(LogLevel.WARNING, "パス順ソートファイルリストマッチング件数不整合発生 : 抽出件数=" + nMatchFileTopCount.ToString() + "件  マッチング件数=" + nMatchFileCount.ToString() + "件");
                     if (nMatchFileCount < nMatchFileTopCount) {
                         int nTempMatchFileCount = nMatchFileCount;
                         if (AddUnregisteredRecord(dicFileMftRecordNoList, ref byteResultBuf, ref nMatchTopDataLen, ref nMatchFileCount) == false) {
-                            clsLogger.WriteLog(LogLevel.Level4, "パス順ソートフォルダリストマッチング 未登録レコード追加エラー");
+                            clsLogger.WriteLog(LogLevel.WARNING, "パス順ソートフォルダリストマッチング 未登録レコード追加エラー");
                             nMatchFileCount = nTempMatchFileCount;
                         }
                     }
@@ -425,7 +425,7 @@ namespace TalsaRia {
 
             } catch (Exception ex) {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Level7, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return -1;
             }
 
@@ -478,7 +478,7 @@ namespace TalsaRia {
                 //見出しが一致したﾌｧｲﾙ名順ｿｰﾄﾃﾞｰﾀと見出しを一致させたデータを１件ずつ順番に処理する
                 foreach (ulong nFuzzyFileNameHeadCode in nFuzzyFileNameHeadCodeList) {
                     if (dicFuzzyFileNameHeadCodePosList.ContainsKey(nFuzzyFileNameHeadCode) == false) {
-                        clsLogger.WriteLog(LogLevel.Level4, "あいまい検索ファイル名見出し別格納位置取得エラー : 0x" + nFuzzyFileNameHeadCode.ToString("X"));
+                        clsLogger.WriteLog(LogLevel.WARNING, "あいまい検索ファイル名見出し別格納位置取得エラー : 0x" + nFuzzyFileNameHeadCode.ToString("X"));
                         continue;
                     }
                     nFileFuzzyHeadCodePos = dicFuzzyFileNameHeadCodePosList[nFuzzyFileNameHeadCode];
@@ -495,7 +495,7 @@ namespace TalsaRia {
                     nFileFuzzyHead += (((ulong)byteSortFileNameList[nFileFuzzyHeadCodePos + 6]) << 48);
                     nFileFuzzyHead += (((ulong)byteSortFileNameList[nFileFuzzyHeadCodePos + 7]) << 56);
                     if (nFileFuzzyHead != nFuzzyFileNameHeadCode) {
-                        clsLogger.WriteLog(LogLevel.Level4, "あいまい検索ファイル名見出し不一致 : あいまい検索ファイル名見出し別格納位置=0x" + nFuzzyFileNameHeadCode.ToString("X") + "  ファイル名順ソートファイルリスト=0x" + nFileFuzzyHead.ToString("X"));
+                        clsLogger.WriteLog(LogLevel.WARNING, "あいまい検索ファイル名見出し不一致 : あいまい検索ファイル名見出し別格納位置=0x" + nFuzzyFileNameHeadCode.ToString("X") + "  ファイル名順ソートファイルリスト=0x" + nFileFuzzyHead.ToString("X"));
                     } else {
                         //見出しが正しく取得できた場合
                         nMatchCount = byteSortFileNameList[nFileFuzzyHeadCodePos + 12];
@@ -508,7 +508,7 @@ namespace TalsaRia {
                                 // 1). This check only logs, and the read that follows still runs,
                                 // so an out-of-range index throws and the method returns -1.
                                 if (byteSortFileNameList.Length < (nFileFuzzyHeadCodePos + (8 + 4 + 4) + (1 + 4 + 4 + 1) * j + (1 + 4) + 3)) {
-                                    clsLogger.WriteLog(LogLevel.Level4, "ファイル名順ソートファイルリストマッチング レコード番号位置不正");
+                                    clsLogger.WriteLog(LogLevel.WARNING, "ファイル名順ソートファイルリストマッチング レコード番号位置不正");
                                 }
                                 byteMatchDriveID = byteSortFileNameList[nFileFuzzyHeadCodePos + (8 + 4 + 4) + (1 + 4 + 4 + 1) * j];
                                 nMatchRecordNo = byteSortFileNameList[nFileFuzzyHeadCodePos + (8 + 4 + 4) + (1 + 4 + 4 + 1) * j + (1 + 4)];
@@ -525,7 +525,7 @@ namespace TalsaRia {
                                             // (twice the used length + 1 MB), while the multi name
                                             // path below adds only 1 MB.
                                             int tempExtendSize = nMatchTopDataLen + nMatchTopDataLen + 1000000;
-                                            clsLogger.WriteLog(LogLevel.Level3, "ファイル名順ソートファイルリストマッチング 検索結果格納領域サイズ拡張 : " + byteResultBuf.Length.ToString() + "バイト→" + tempExtendSize.ToString() + "バイト");
+                                            clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートファイルリストマッチング 検索結果格納領域サイズ拡張 : " + byteResultBuf.Length.ToString() + "バイト→" + tempExtendSize.ToString() + "バイト");
                                             Array.Resize(ref byteResultBuf, tempExtendSize);
                                         }
                                         // Matched entries are copied unchanged, so the result
@@ -540,7 +540,7 @@ namespace TalsaRia {
                                         //ドライブID,MFTレコード番号,マルチファイル名インデックスが一致した場合
                                         if (byteResultBuf.Length <= nMatchTopDataLen) {
                                             int tempExtendSize = nMatchTopDataLen + 1000000;
-                                            clsLogger.WriteLog(LogLevel.Level4, "ファイル名順ソートファイルリストマッチング 検索結果格納領域サイズ拡張 : " + byteResultBuf.Length.ToString() + "バイト→" + tempExtendSize.ToString() + "バイト");
+                                            clsLogger.WriteLog(LogLevel.WARNING, "ファイル名順ソートファイルリストマッチング 検索結果格納領域サイズ拡張 : " + byteResultBuf.Length.ToString() + "バイト→" + tempExtendSize.ToString() + "バイト");
                                             Array.Resize(ref byteResultBuf, tempExtendSize);
                                         }
                                         Array.Copy(byteSortFileNameList, nFileFuzzyHeadCodePos + (8 + 4 + 4) + (1 + 4 + 4 + 1) * j, byteResultBuf, nMatchTopDataLen, 1 + 4 + 4 + 1);
@@ -555,11 +555,11 @@ namespace TalsaRia {
                 hashSetTargetFileMftRecordNo.Clear();
 
                 if (nMatchFileCount != nMatchFileTopCount) {
-                    clsLogger.WriteLog(LogLevel.Level4, "ファイル名順ソートファイルリストマッチング件数不整合発生 : 抽出件数=" + nMatchFileTopCount.ToString() + "件  マッチング件数=" + nMatchFileCount.ToString() + "件");
+                    clsLogger.WriteLog(LogLevel.WARNING, "ファイル名順ソートファイルリストマッチング件数不整合発生 : 抽出件数=" + nMatchFileTopCount.ToString() + "件  マッチング件数=" + nMatchFileCount.ToString() + "件");
                     if (nMatchFileCount < nMatchFileTopCount) {
                         int nTempMatchFileCount = nMatchFileCount;
                         if (AddUnregisteredRecord(dicFileMftRecordNoList, ref byteResultBuf, ref nMatchTopDataLen, ref nMatchFileCount) == false) {
-                            clsLogger.WriteLog(LogLevel.Level4, "ファイル名順ソートファイルリストマッチング 未登録レコード追加エラー");
+                            clsLogger.WriteLog(LogLevel.WARNING, "ファイル名順ソートファイルリストマッチング 未登録レコード追加エラー");
                             nMatchFileCount = nTempMatchFileCount;
                         }
                     }
@@ -568,11 +568,11 @@ namespace TalsaRia {
                 // GC.GetTotalMemory(true) forces a full collection before it returns. This is the
                 // point where the large temporary buffers from matching get freed, and the log
                 // shows memory before and after.
-                clsLogger.WriteLog(LogLevel.Level2, "ガベージコレクション実行（ファイル名順ソートファイルリストマッチング完了） メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
+                clsLogger.WriteLog(LogLevel.LOG, "ガベージコレクション実行（ファイル名順ソートファイルリストマッチング完了） メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
 
             } catch (Exception ex) {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Level7, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return -1;
             }
 

@@ -62,7 +62,7 @@ namespace TalsaRia
                 int nSortListCount = MatchPathSortFolderList(dicNoSortFolderNoList, ref byteSortFolderNoList);
                 if (nSortListCount < 0)
                 {
-                    WriteLog(LogLevel.WARN, "ファイルリストパス順ソート : パス順ソートフォルダリストマッチングエラー");
+                    WriteLog(LogLevel.WARNING, "ファイルリストパス順ソート : パス順ソートフォルダリストマッチングエラー");
                     return false;
                 }
 
@@ -76,13 +76,13 @@ namespace TalsaRia
                         // ドライブIDが未登録の場合はエラー（ありえないケース）
                         if (!dicNoSortFolderNoCount.ContainsKey(byteDriveID))
                         {
-                            WriteLog(LogLevel.WARN, "ファイルリストパス順ソート : フォルダ内ファイル数 ドライブID未登録 : " + byteDriveID.ToString());
+                            WriteLog(LogLevel.WARNING, "ファイルリストパス順ソート : フォルダ内ファイル数 ドライブID未登録 : " + byteDriveID.ToString());
                             return false;
                         }
                         // フォルダMFTレコード番号が未登録の場合はエラー（ありえないケース）
                         if (!dicNoSortFolderNoCount[byteDriveID].ContainsKey(nFolderRecordNo))
                         {
-                            WriteLog(LogLevel.WARN, "ファイルリストパス順ソート : フォルダ内ファイル数 フォルダMFTレコード番号未登録 : " + nFolderRecordNo.ToString());
+                            WriteLog(LogLevel.WARNING, "ファイルリストパス順ソート : フォルダ内ファイル数 フォルダMFTレコード番号未登録 : " + nFolderRecordNo.ToString());
                             return false;
                         }
                         // フォルダ位置先頭位置が未登録の場合は追加
@@ -111,13 +111,13 @@ namespace TalsaRia
                         // ドライブIDが未登録の場合はエラー（ありえないケース）
                         if (!dicFolderNoSortList.ContainsKey(byteDriveID))
                         {
-                            WriteLog(LogLevel.WARN, "ファイルリストパス順ソート : フォルダ位置リスト ドライブID未登録 " + byteDriveID.ToString());
+                            WriteLog(LogLevel.WARNING, "ファイルリストパス順ソート : フォルダ位置リスト ドライブID未登録 " + byteDriveID.ToString());
                             return false;
                         }
                         // 親フォルダMFTレコード番号が未登録の場合はエラー（ありえないケース）
                         if (!dicFolderNoSortList[byteDriveID].ContainsKey(nFileParentRecordNo))
                         {
-                            WriteLog(LogLevel.WARN, "ファイルリストパス順ソート : フォルダ位置リスト 親MFTレコード番号未登録 " + clsDriveID.GetDriveLetter(byteDriveID) + "  親MFTレコード番号=" + nFileParentRecordNo.ToString() + "  MFTレコード番号=" + nFileRecordNo.ToString());
+                            WriteLog(LogLevel.WARNING, "ファイルリストパス順ソート : フォルダ位置リスト 親MFTレコード番号未登録 " + clsDriveID.GetDriveLetter(byteDriveID) + "  親MFTレコード番号=" + nFileParentRecordNo.ToString() + "  MFTレコード番号=" + nFileRecordNo.ToString());
                             return false;
                         }
                         // フォルダ内格納位置の取得、フォルダ内ファイル毎の位置の10バイト加算
@@ -135,7 +135,7 @@ namespace TalsaRia
                         // 件数オーバーの場合はエラー（ありえないケース）
                         if (nFolderSeqPos >= dicNoSortFolderNoCount[byteDriveID][nFileParentRecordNo])
                         {
-                            WriteLog(LogLevel.WARN, "ファイルリストパス順ソート : 登録件数オーバー : フォルダMFTレコード番号=" + nFileParentRecordNo.ToString());
+                            WriteLog(LogLevel.WARNING, "ファイルリストパス順ソート : 登録件数オーバー : フォルダMFTレコード番号=" + nFileParentRecordNo.ToString());
                             return false;
                         }
                         // Each 10-byte record goes to its folder's start offset plus 10 times the
@@ -150,7 +150,7 @@ namespace TalsaRia
                 // 件数の確認
                 if (nFileInfoCount != nTotalFileInfoCount)
                 {
-                    WriteLog(LogLevel.WARN, "ファイルリストパス順ソート : 新規検索結果格納件数不一致 : ソート前=" + nFileInfoCount.ToString() + "件  ソート後=" + nTotalFileInfoCount.ToString() + "件");
+                    WriteLog(LogLevel.WARNING, "ファイルリストパス順ソート : 新規検索結果格納件数不一致 : ソート前=" + nFileInfoCount.ToString() + "件  ソート後=" + nTotalFileInfoCount.ToString() + "件");
                     return false;
                 }
 
@@ -165,7 +165,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -219,7 +219,7 @@ namespace TalsaRia
                         // The parent number is looked up from the database, because the appended
                         // record was never placed under a matched folder.
                         int nParentMFTRecordNo = Program.mftDatabase.GetFileParentMftRecordNo(byteDriveID, nMFTRecordNo);
-                        WriteLog(LogLevel.INFO, "ソートリストマッチング対象外レコードを追加 : " + clsDriveID.GetDriveLetter(byteDriveID) + " 親レコード番号=" + nParentMFTRecordNo.ToString() + " レコード番号=" + nMFTRecordNo.ToString());
+                        WriteLog(LogLevel.INFORMATION, "ソートリストマッチング対象外レコードを追加 : " + clsDriveID.GetDriveLetter(byteDriveID) + " 親レコード番号=" + nParentMFTRecordNo.ToString() + " レコード番号=" + nMFTRecordNo.ToString());
                         // Appended records go at the current write offset, one 10-byte record
                         // each. The caller's buffer must have room for them. The byte offset and
                         // the record count both advance together.
@@ -236,7 +236,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally
@@ -268,26 +268,26 @@ namespace TalsaRia
                 // A null input is treated as nothing to sort and counts as success.
                 if (dicGetMftData == null)
                 {
-                    WriteLog(LogLevel.WARN, "全ドライブソートリスト作成 ソート対象なし");
+                    WriteLog(LogLevel.WARNING, "全ドライブソートリスト作成 ソート対象なし");
                     return true;
                 }
                 // Progress is reported as 5 at the start and 100 only on success. A failure leaves
                 // the progress at 5.
                 Program.mainData.SetCreateIndex(CREATE_DATA_PROGRESS.SORT_LIST, 5);
-                WriteLog(LogLevel.SYSTEM, "ソートリスト作成開始");
+                WriteLog(LogLevel.INFORMATION, "ソートリスト作成開始");
                 if (!CreateSortList(ref dicGetMftData, ref byteSortFolderList, ref nSortFileListBytes, ref nSortFileCount, ref byteResultBuf, ref nPathSortFolderListBytes, ref nPathSortFileCount))
                 {
                     WriteLog(LogLevel.ERROR, "ソートリスト作成エラー");
                     return false;
                 }
-                WriteLog(LogLevel.SYSTEM, "ソートリスト作成完了");
+                WriteLog(LogLevel.INFORMATION, "ソートリスト作成完了");
                 // GetTotalMemory(true) forces a collection, so the log shows memory before and
                 // after the large buffers are released.
-                WriteLog(LogLevel.SYSTEM, "ガベージコレクション実行(ソートリスト作成) メモリ使用量:" + String.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + String.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
-                WriteLog(LogLevel.SYSTEM, "ファイル名順ソートフォルダリスト : " + String.Format("{0:#,0}", nSortFolderNameListBytes) + "バイト");
-                WriteLog(LogLevel.SYSTEM, "ファイル名順ソートファイルリスト : " + String.Format("{0:#,0}", nSortFileListBytes) + "バイト");
-                WriteLog(LogLevel.SYSTEM, "パス名順ソートフォルダリスト : " + String.Format("{0:#,0}", nPathSortFolderListBytes) + "バイト");
-                WriteLog(LogLevel.SYSTEM, "パス名順ソートファイルリスト : " + String.Format("{0:#,0}", nPathSortFileListBytes) + "バイト");
+                WriteLog(LogLevel.INFORMATION, "ガベージコレクション実行(ソートリスト作成) メモリ使用量:" + String.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + String.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
+                WriteLog(LogLevel.INFORMATION, "ファイル名順ソートフォルダリスト : " + String.Format("{0:#,0}", nSortFolderNameListBytes) + "バイト");
+                WriteLog(LogLevel.INFORMATION, "ファイル名順ソートファイルリスト : " + String.Format("{0:#,0}", nSortFileListBytes) + "バイト");
+                WriteLog(LogLevel.INFORMATION, "パス名順ソートフォルダリスト : " + String.Format("{0:#,0}", nPathSortFolderListBytes) + "バイト");
+                WriteLog(LogLevel.INFORMATION, "パス名順ソートファイルリスト : " + String.Format("{0:#,0}", nPathSortFileListBytes) + "バイト");
 
                 Program.mainData.SetCreateIndex(CREATE_DATA_PROGRESS.SORT_LIST, 100);
                 return true;
@@ -295,7 +295,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally
@@ -319,7 +319,7 @@ namespace TalsaRia
                     }
                 }
 
-                WriteLog(LogLevel.SYSTEM, "ガベージコレクション実行(ソート処理完了) メモリ使用量:" + String.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + String.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
+                WriteLog(LogLevel.INFORMATION, "ガベージコレクション実行(ソート処理完了) メモリ使用量:" + String.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + String.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
             }
         }
         #endregion
@@ -439,7 +439,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }

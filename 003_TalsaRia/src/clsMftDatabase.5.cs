@@ -39,7 +39,7 @@ namespace TalsaRia
                 // check.
                 DateTime dtSortStartDate = DateTime.Now;
 
-                clsLogger.WriteLog(LogLevel.INFO, "ソートリストバッファサイズ集計開始");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ソートリストバッファサイズ集計開始");
                 dicFuzzyFolderNameHeadCodeCount = new Dictionary<ulong, int>();
                 dicFuzzyFileNameHeadCodeCount = new Dictionary<ulong, int>();
 
@@ -58,12 +58,12 @@ namespace TalsaRia
                     nSortPathFileListBufBytes += ((13 * dicGetMftData[byteKey].nFolderMftRecordNoListCount) + (nTotalFileMftRecordNoListBytes * 2));
                 }
 
-                clsLogger.WriteLog(LogLevel.INFO, "ソートリストバッファサイズ集計完了");
-                clsLogger.WriteLog(LogLevel.INFO, "フォルダMFTレコード番号リストバイト数 : " + string.Format("{0:#,0}", nTotalFolderMftRecordNoListBytes) + "バイト");
-                clsLogger.WriteLog(LogLevel.INFO, "ファイルMFTレコード番号リストバイト数 : " + string.Format("{0:#,0}", nTotalFileMftRecordNoListBytes) + "バイト");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ソートリストバッファサイズ集計完了");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "フォルダMFTレコード番号リストバイト数 : " + string.Format("{0:#,0}", nTotalFolderMftRecordNoListBytes) + "バイト");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ファイルMFTレコード番号リストバイト数 : " + string.Format("{0:#,0}", nTotalFileMftRecordNoListBytes) + "バイト");
 
                 //あいまい検索見出し別件数リストソート
-                clsLogger.WriteLog(LogLevel.INFO, "あいまい検索見出し種類別ソート開始");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "あいまい検索見出し種類別ソート開始");
                 // This gives the heading codes in code order. Later steps use these lists to lay
                 // out the per-heading start positions, so they must exist before the name lists
                 // are built.
@@ -72,29 +72,29 @@ namespace TalsaRia
                     clsLogger.WriteLog(LogLevel.ERROR, "あいまい検索見出し種類別ソートエラー");
                     return false;
                 }
-                clsLogger.WriteLog(LogLevel.INFO, "あいまい検索見出し種類別ソート完了  フォルダ=" + nFuzzyFolderNameHeadCodeList.Length.ToString() + "件  ファイル=" + nFuzzyFileNameHeadCodeList.Length.ToString() + "件");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "あいまい検索見出し種類別ソート完了  フォルダ=" + nFuzzyFolderNameHeadCodeList.Length.ToString() + "件  ファイル=" + nFuzzyFileNameHeadCodeList.Length.ToString() + "件");
                 // GetTotalMemory(false) runs before GetTotalMemory(true), because arguments are
                 // evaluated left to right. The log shows memory before and after a forced full
                 // collection.
-                clsLogger.WriteLog(LogLevel.INFO, "ガベージコレクション実行(あいまい検索見出し種類別ソート) "
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ガベージコレクション実行(あいまい検索見出し種類別ソート) "
                                         + "メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
 
                 //ドライブ情報変更チェック
                 if (Program.mainData.GetUpdateSettingDate().CompareTo(dtSortStartDate) > 0)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, " : 設定データ更新発生");
+                    clsLogger.WriteLog(LogLevel.WARNING, " : 設定データ更新発生");
                     // A settings change or drive change returns true, not false. Stopping early
                     // here is not treated as an error, unlike a failed step or a server exit.
                     return true;
                 }
                 if (Program.mainData.IsNtfsDriveAddRemove(dtSortStartDate))
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, " : ドライブ追加／削除発生");
+                    clsLogger.WriteLog(LogLevel.WARNING, " : ドライブ追加／削除発生");
                     return true;
                 }
 
                 //フォルダ名順ソートリスト作成＆DB登録①  ｺｰﾄﾞ変換
-                clsLogger.WriteLog(LogLevel.INFO, "初期ファイル名順ソートリスト作成開始");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "初期ファイル名順ソートリスト作成開始");
                 // This joins the per-drive record lists, merges the heading counts and fills the
                 // initial name-ordered folder and file lists. The parallel passes below work on
                 // the buffers made here.
@@ -105,18 +105,18 @@ namespace TalsaRia
                     clsLogger.WriteLog(LogLevel.ERROR, "初期ファイル名順ソートリスト作成エラー");
                     return false;
                 }
-                clsLogger.WriteLog(LogLevel.INFO, "初期ファイル名順ソートリスト作成完了");
-                clsLogger.WriteLog(LogLevel.INFO, "ガベージコレクション実行(初期ファイル名順ソートリスト作成) "
+                clsLogger.WriteLog(LogLevel.INFORMATION, "初期ファイル名順ソートリスト作成完了");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ガベージコレクション実行(初期ファイル名順ソートリスト作成) "
                                         + "メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
 
                 if (Program.mainData.GetUpdateSettingDate().CompareTo(dtSortStartDate) > 0)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, " : 設定データ更新発生");
+                    clsLogger.WriteLog(LogLevel.WARNING, " : 設定データ更新発生");
                     return true;
                 }
                 if (Program.mainData.IsNtfsDriveAddRemove(dtSortStartDate))
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, " : ドライブ追加／削除発生");
+                    clsLogger.WriteLog(LogLevel.WARNING, " : ドライブ追加／削除発生");
                     return true;
                 }
 
@@ -140,30 +140,30 @@ namespace TalsaRia
                     dicAllDriveFolderSortList.Add(nKey, nDrvCount);
                     nDrvCount++;
 
-                    clsLogger.WriteLog(LogLevel.INFO, "パス順ソートフォルダリスト作成開始");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "パス順ソートフォルダリスト作成開始");
                     if (!CreateSortPathFolderList(bDrvId, dicGetMftData, ref byteSortPathFolderList, ref nSortPathFolderListBytes, ref dicAllDriveFolderSortList, ref nDrvCount))
                     {
                         clsLogger.WriteLog(LogLevel.ERROR, "パス順ソートフォルダリスト登録エラー : " + bDrvId.ToString());
                         return false;
                     }
-                    clsLogger.WriteLog(LogLevel.INFO, "パス順ソートフォルダリスト作成完了 : " + string.Format("{0:#,0}", nSortPathFolderListBytes) + "バイト");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "パス順ソートフォルダリスト作成完了 : " + string.Format("{0:#,0}", nSortPathFolderListBytes) + "バイト");
                     // A server exit returns false, which tells the caller the lists were not
                     // completed.
                     if (Program.mainData.IsTalsaRiaExit() == true)
                     {
-                        clsLogger.WriteLog(LogLevel.INFO, "全ドライブソートリスト作成処理中断");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "全ドライブソートリスト作成処理中断");
                         return false;
                     }
                 }
 
                 if (Program.mainData.GetUpdateSettingDate().CompareTo(dtSortStartDate) > 0)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, " : 設定データ更新発生");
+                    clsLogger.WriteLog(LogLevel.WARNING, " : 設定データ更新発生");
                     return true;
                 }
                 if (Program.mainData.IsNtfsDriveAddRemove(dtSortStartDate))
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, " : ドライブ追加／削除発生");
+                    clsLogger.WriteLog(LogLevel.WARNING, " : ドライブ追加／削除発生");
                     return true;
                 }
                 // The path-ordered folder list is stored only after every drive has been added and
@@ -173,17 +173,17 @@ namespace TalsaRia
                     clsLogger.WriteLog(LogLevel.ERROR, "パス順ソートフォルダリスト DB登録エラー");
                     return false;
                 }
-                clsLogger.WriteLog(LogLevel.INFO, "ガベージコレクション実行(パス順ソートフォルダリスト作成・DB登録) "
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ガベージコレクション実行(パス順ソートフォルダリスト作成・DB登録) "
                                         + "メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
 
                 if (Program.mainData.GetUpdateSettingDate().CompareTo(dtSortStartDate) > 0)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, " : 設定データ更新発生");
+                    clsLogger.WriteLog(LogLevel.WARNING, " : 設定データ更新発生");
                     return true;
                 }
                 if (Program.mainData.IsNtfsDriveAddRemove(dtSortStartDate))
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, " : ドライブ追加／削除発生");
+                    clsLogger.WriteLog(LogLevel.WARNING, " : ドライブ追加／削除発生");
                     return true;
                 }
 
@@ -219,11 +219,11 @@ namespace TalsaRia
                 {
                     dicWorkGetMftData.Add(bDrvID, dicGetMftData[bDrvID]);
                 }
-                clsLogger.WriteLog(LogLevel.INFO, "ガベージコレクション実行(パス順ソートフォルダリスト作成・DB登録) "
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ガベージコレクション実行(パス順ソートフォルダリスト作成・DB登録) "
                                         + "メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
 
                 Program.mainData.SetCreateIndex(254, 20);
-                clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートフォルダリスト作成開始");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートフォルダリスト作成開始");
                 // The shared read counter is reset before each parallel pass. The folder pass and
                 // the file pass each read their list from the start.
                 this.nSortNameListReadBytes = 0;
@@ -231,7 +231,7 @@ namespace TalsaRia
                 {
                     CreateSortNameList(nThreadNo, true, ref listThreadValue, ref dicWorkGetMftData, ref dicAllDriveFolderSortList, ref byteSortFolderNameList, nSortFolderNameListBytes);
                 });
-                clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートフォルダリスト作成完了");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートフォルダリスト作成完了");
 
                 // The folder list is stored with its heading start positions only after every
                 // thread of the folder pass has returned, because Parallel.For blocks until then.
@@ -240,17 +240,17 @@ namespace TalsaRia
                     clsLogger.WriteLog(LogLevel.ERROR, "ファイル名順ソートフォルダリスト DB登録エラー");
                     return false;
                 }
-                clsLogger.WriteLog(LogLevel.INFO, "ガベージコレクション実行(ファイル名順ソートフォルダリスト作成／DB登録) "
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ガベージコレクション実行(ファイル名順ソートフォルダリスト作成／DB登録) "
                                         + "メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
 
                 if (Program.mainData.IsTalsaRiaExit() == true)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "全ドライブソートリスト作成処理中断");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "全ドライブソートリスト作成処理中断");
                     return false;
                 }
 
                 Program.mainData.SetCreateIndex(254, 30);
-                clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートファイルリスト作成開始");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートファイルリスト作成開始");
                 // The counter is reset again so the file pass does not go on from where the folder
                 // pass stopped.
                 this.nSortNameListReadBytes = 0;
@@ -264,19 +264,19 @@ namespace TalsaRia
                 {
                     CreateSortNameList(nThreadNo, false, ref listThreadValue, ref dicWorkGetMftData, ref dicAllDriveFolderSortList, ref byteWorkSortFileNameList, nWorkSortFileNameListBytes);
                 });
-                clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートファイルリスト作成完了");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートファイルリスト作成完了");
 
                 if (!RegistSortFileNameList(ref byteSortFileNameList, nSortFileNameListBytes, dicFuzzyFileNameHeadCodePosList, nFuzzyFileNameHeadCodeList))
                 {
                     clsLogger.WriteLog(LogLevel.ERROR, "ファイル名順ソートファイルリスト DB登録エラー");
                     return false;
                 }
-                clsLogger.WriteLog(LogLevel.INFO, "ガベージコレクション実行(ファイル名順ソートファイルリスト作成／DB登録) "
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ガベージコレクション実行(ファイル名順ソートファイルリスト作成／DB登録) "
                                         + "メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
 
                 if (Program.mainData.IsTalsaRiaExit() == true)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "全ドライブソートリスト作成処理中断");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "全ドライブソートリスト作成処理中断");
                     return false;
                 }
 
@@ -297,7 +297,7 @@ namespace TalsaRia
                         dicGetMftData[bKey].dicFuzzyFileNameHeadCount = null;
                     }
                 }
-                clsLogger.WriteLog(LogLevel.INFO, "ガベージコレクション実行（ファイルリストソートスレッド値リスト破棄） "
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ガベージコレクション実行（ファイルリストソートスレッド値リスト破棄） "
                                             + "メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
                 return true;
             }
@@ -306,7 +306,7 @@ namespace TalsaRia
                 // Any exception is logged with both traces and reported as false. It is not thrown
                 // on to the caller.
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + excpt.TargetSite.ToString() + " : " + excpt.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + excpt.TargetSite.ToString() + " : " + excpt.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally
@@ -444,17 +444,17 @@ namespace TalsaRia
                     }
                 }
 
-                clsLogger.WriteLog(LogLevel.INFO, "全ドライブ フォルダMFTレコード番号リストバイト数 : " + string.Format("{0:#,0}", nFolderMftRecordNoListBytes) + "バイト");
-                clsLogger.WriteLog(LogLevel.INFO, "全ドライブ ファイルMFTレコード番号リストバイト数 : " + string.Format("{0:#,0}", nFileMftRecordNoListBytes) + "バイト");
-                clsLogger.WriteLog(LogLevel.INFO, "全ドライブのあいまい検索フォルダ名見出し別件数 : " + nFuzzyFolderNameHeadTotalCount.ToString() + "件");
-                clsLogger.WriteLog(LogLevel.INFO, "全ドライブのあいまい検索ファイル名見出し別件数 : " + nFuzzyFileNameHeadTotalCount.ToString() + "件");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "全ドライブ フォルダMFTレコード番号リストバイト数 : " + string.Format("{0:#,0}", nFolderMftRecordNoListBytes) + "バイト");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "全ドライブ ファイルMFTレコード番号リストバイト数 : " + string.Format("{0:#,0}", nFileMftRecordNoListBytes) + "バイト");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "全ドライブのあいまい検索フォルダ名見出し別件数 : " + nFuzzyFolderNameHeadTotalCount.ToString() + "件");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "全ドライブのあいまい検索ファイル名見出し別件数 : " + nFuzzyFileNameHeadTotalCount.ToString() + "件");
 
                 //ファイル名順ソートフォルダ名リスト作成開始
                 //あいまい検索ファイル名ファイル読み込み
-                clsLogger.WriteLog(LogLevel.INFO, "あいまい検索ファイル名格納ファイル読み込み開始");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "あいまい検索ファイル名格納ファイル読み込み開始");
                 foreach (byte bKey in dicGetMftData.Keys)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "あいまい検索ファイル名 : " + dicGetMftData[bKey].sTemporaryFuzzyFileNamePath + "  " + string.Format("{0:#,0}", dicGetMftData[bKey].nTemporaryFuzzyFileNameBytes) + "バイト");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "あいまい検索ファイル名 : " + dicGetMftData[bKey].sTemporaryFuzzyFileNamePath + "  " + string.Format("{0:#,0}", dicGetMftData[bKey].nTemporaryFuzzyFileNameBytes) + "バイト");
                     // Each drive's fuzzy file name data is read back from its temporary file into
                     // memory.
                     using (FileStream fs = new FileStream(dicGetMftData[bKey].sTemporaryFuzzyFileNamePath, FileMode.Open, FileAccess.Read))
@@ -472,9 +472,9 @@ namespace TalsaRia
                     File.Delete(dicGetMftData[bKey].sTemporaryFuzzyFileNamePath);
                     dicGetMftData[bKey].sTemporaryFuzzyFileNamePath = "";
                 }
-                clsLogger.WriteLog(LogLevel.INFO, "あいまい検索ファイル名格納ファイル読み込み完了");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "あいまい検索ファイル名格納ファイル読み込み完了");
 
-                clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートフォルダリスト初期化開始");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートフォルダリスト初期化開始");
                 // The folder list buffer uses the size the caller estimated, not the combined
                 // record bytes. Its final length comes back through nSortFolderNameListBytes.
                 byteSortFolderNameList = new byte[nSortFolderNameListBufBytes];
@@ -486,9 +486,9 @@ namespace TalsaRia
                     clsLogger.WriteLog(LogLevel.ERROR, "ファイル名順ソートフォルダリスト初期化エラー");
                     return false;
                 }
-                clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートフォルダリスト初期化完了  ソート結果フォルダリスト=" + string.Format("{0:#,0}", nSortFolderNameListBytes) + "バイト  あいまい検索フォルダ名見出し別格納位置=" + dicFuzzyFolderNameHeadCodePosList.Count.ToString() + "件");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートフォルダリスト初期化完了  ソート結果フォルダリスト=" + string.Format("{0:#,0}", nSortFolderNameListBytes) + "バイト  あいまい検索フォルダ名見出し別格納位置=" + dicFuzzyFolderNameHeadCodePosList.Count.ToString() + "件");
 
-                clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートファイルリスト初期化開始");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートファイルリスト初期化開始");
                 byteSortFileNameList = new byte[nSortFileNameListBufBytes];
                 nSortFileNameListBytes = 0;
                 // The file list is built the same way from the file records and file heading
@@ -498,14 +498,14 @@ namespace TalsaRia
                     clsLogger.WriteLog(LogLevel.ERROR, "ファイル名順ソートファイルリスト初期化エラー");
                     return false;
                 }
-                clsLogger.WriteLog(LogLevel.INFO, "ファイル名順ソートファイルリスト初期化完了  ファイル名順ソートファイルリスト=" + string.Format("{0:#,0}", nSortFileNameListBytes) + "バイト  あいまい検索ファイル名見出し別格納位置=" + dicFuzzyFileNameHeadCodePosList.Count.ToString() + "件");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートファイルリスト初期化完了  ファイル名順ソートファイルリスト=" + string.Format("{0:#,0}", nSortFileNameListBytes) + "バイト  あいまい検索ファイル名見出し別格納位置=" + dicFuzzyFileNameHeadCodePosList.Count.ToString() + "件");
 
                 return true;
             }
             catch (Exception excpt)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + excpt.TargetSite.ToString() + " : " + excpt.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + excpt.TargetSite.ToString() + " : " + excpt.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally

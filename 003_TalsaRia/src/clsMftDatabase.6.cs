@@ -32,7 +32,7 @@ namespace TalsaRia
                 nSortFileNameListUseBytes = 0;
                 dicFuzzyHeadCodePosList = new Dictionary<ulong, int>();
 
-                clsLogger.WriteLog(LogLevel.Info, "あいまい検索見出しコード別に格納領域確保開始");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "あいまい検索見出しコード別に格納領域確保開始");
 
 
                 //--------------------------------------------------------------------------------------
@@ -56,7 +56,7 @@ namespace TalsaRia
                     if (dicFuzzyHeadCodePosList.ContainsKey(nFuzzyHeadCode))
                     {
                         // あいまい検索見出しコード重複なし
-                        clsLogger.WriteLog(LogLevel.Trace, "登録済あいまい検索見出しコード : 0x" + nFuzzyHeadCode.ToString("X"));
+                        clsLogger.WriteLog(LogLevel.DEBUG, "登録済あいまい検索見出しコード : 0x" + nFuzzyHeadCode.ToString("X"));
                         continue;
                     }
 
@@ -68,7 +68,7 @@ namespace TalsaRia
                     // rejected later.
                     if (nFuzzyHeadCodeCount <= 0)
                     {
-                        clsLogger.WriteLog(LogLevel.Trace, "あいまい検索見出しコード別件数 : " + nFuzzyHeadCodeCount + "件");
+                        clsLogger.WriteLog(LogLevel.DEBUG, "あいまい検索見出しコード別件数 : " + nFuzzyHeadCodeCount + "件");
                         continue;
                     }
 
@@ -78,7 +78,7 @@ namespace TalsaRia
                     if (byteSortFileNameList.Length < (nCurrentWritePos + (16 + nFuzzyHeadCodeMatchListAreaBytes * 10)))
                     {
                         int nNewSize = byteSortFileNameList.Length + 1000000 + 16 + nFuzzyHeadCodeMatchListAreaBytes * 10;
-                        clsLogger.WriteLog(LogLevel.Debug, "ソートリスト初期化 バッファサイズ拡張 : " + byteSortFileNameList.Length + "バイト→" + nNewSize + "バイト");
+                        clsLogger.WriteLog(LogLevel.DEBUG, "ソートリスト初期化 バッファサイズ拡張 : " + byteSortFileNameList.Length + "バイト→" + nNewSize + "バイト");
                         Array.Resize(ref byteSortFileNameList, nNewSize);
                     }
 
@@ -121,7 +121,7 @@ namespace TalsaRia
                     nCurrentWritePos = nCurrentWritePos + 16 + nFuzzyHeadCodeMatchListAreaBytes * 10;
 
                 }
-                clsLogger.WriteLog(LogLevel.Info, "あいまい検索見出しコード別に格納領域確保完了");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "あいまい検索見出しコード別に格納領域確保完了");
 
                 // Used bytes run to the end of the last reserved slot, whether or not its entries
                 // are filled.
@@ -132,7 +132,7 @@ namespace TalsaRia
                 //--------------------------------------------------------------------------------------
                 // MFTレコード番号リストからドライブID／親MFTレコード番号／MFTレコード番号を取得し、ファイル名順ソートリストに追加
                 //--------------------------------------------------------------------------------------
-                clsLogger.WriteLog(LogLevel.Info, "MFTレコード番号リストからドライブID／親MFTレコード番号／MFTレコード番号を取得し、ファイル名順ソートフォルダ／ファイルリストに追加開始");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "MFTレコード番号リストからドライブID／親MFTレコード番号／MFTレコード番号を取得し、ファイル名順ソートフォルダ／ファイルリストに追加開始");
 
                 int nMftRecordNoWritePos = 0;
                 byte byteDriveID = 0;
@@ -153,7 +153,7 @@ namespace TalsaRia
                     // therefore stops after six exceptions in a row (the count must exceed 5).
                     if (nErrorCount > 5)
                     {
-                        clsLogger.WriteLog(LogLevel.Error, "5回以上連続してエラーが発生したため、MFTレコード番号リスト書き込み中断");
+                        clsLogger.WriteLog(LogLevel.ERROR, "5回以上連続してエラーが発生したため、MFTレコード番号リスト書き込み中断");
                         break;
                     }
 
@@ -183,7 +183,7 @@ namespace TalsaRia
                             // ソートリストに親フォルダのMFTレコード番号、ドライブID、MFTレコード番号を格納
                             if (AddSortListMftRecordNo(byteDriveID, nParentMftRecordNo, nMftRecordNo, byteMultiFileNameIndex, nOffset + 4, nFuzzyFileNameBytes, ref dicGetMftData[byteDriveID].byteFuzzyFileNameBuf, dicFuzzyHeadCodePosList, ref byteSortFileNameList) == false)
                             {
-                                clsLogger.WriteLog(LogLevel.Error, "ソートリスト MFTレコード番号追加エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  MFTレコード番号=" + nMftRecordNo);
+                                clsLogger.WriteLog(LogLevel.ERROR, "ソートリスト MFTレコード番号追加エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  MFTレコード番号=" + nMftRecordNo);
                                 continue;
                             }
                         }
@@ -192,14 +192,14 @@ namespace TalsaRia
                             // 複数ファイル名
                             if (mftDataValue[byteDriveID].dicMultiFileInfoList[nMftRecordNo].ContainsKey(byteMultiFileNameIndex) == false)
                             {
-                                clsLogger.WriteLog(LogLevel.Error, "複数ファイル名情報インデックス未登録 : " + clsDriveID.GetDriveLetter(byteDriveID) + "  MFTレコード番号=" + nMftRecordNo + "  複数ファイル名情報インデックス=" + byteMultiFileNameIndex);
+                                clsLogger.WriteLog(LogLevel.ERROR, "複数ファイル名情報インデックス未登録 : " + clsDriveID.GetDriveLetter(byteDriveID) + "  MFTレコード番号=" + nMftRecordNo + "  複数ファイル名情報インデックス=" + byteMultiFileNameIndex);
                                 continue;
                             }
 
                             // ソートリストに親フォルダのMFTレコード番号、ドライブID、MFTレコード番号を格納
                             if (AddSortListMftRecordNo(byteDriveID, mftDataValue[byteDriveID].dicMultiFileInfoList[nMftRecordNo][byteMultiFileNameIndex].nParentMftRecordNo, nMftRecordNo, byteMultiFileNameIndex, 0, mftDataValue[byteDriveID].dicMultiFileInfoList[nMftRecordNo][byteMultiFileNameIndex].nFuzzyFileNameBytes, ref mftDataValue[byteDriveID].dicMultiFileInfoList[nMftRecordNo][byteMultiFileNameIndex].byteFuzzyFileName, dicFuzzyHeadCodePosList, ref byteSortFileNameList) == false)
                             {
-                                clsLogger.WriteLog(LogLevel.Error, "ソートリスト 複数ファイルMFTレコード番号追加エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  MFTレコード番号=" + nMftRecordNo + "  複数ファイル名情報インデックス=" + byteMultiFileNameIndex);
+                                clsLogger.WriteLog(LogLevel.ERROR, "ソートリスト 複数ファイルMFTレコード番号追加エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  MFTレコード番号=" + nMftRecordNo + "  複数ファイル名情報インデックス=" + byteMultiFileNameIndex);
                                 continue;
                             }
                         }
@@ -211,11 +211,11 @@ namespace TalsaRia
                     catch (Exception ex)
                     {
                         StackTrace stackTrace = new StackTrace();
-                        clsLogger.WriteLog(LogLevel.Exception, "例外エラー : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                        clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                         nErrorCount++;
                     }
                 }
-                clsLogger.WriteLog(LogLevel.Info, "MFTレコード番号リストからドライブID／親MFTレコード番号／MFTレコード番号を取得し、ファイル名順ソートフォルダ／ファイルリストに追加完了");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "MFTレコード番号リストからドライブID／親MFTレコード番号／MFTレコード番号を取得し、ファイル名順ソートフォルダ／ファイルリストに追加完了");
 
                 return true;
             }
@@ -223,7 +223,7 @@ namespace TalsaRia
             {
 
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Exception, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -279,7 +279,7 @@ namespace TalsaRia
                 if (dicFuzzyHeadCodePosList.ContainsKey(nTargetFuzzyCode) == false)
                 {
 
-                    clsLogger.WriteLog(LogLevel.Trace, "ソートリスト格納位置未登録エラー : 0x" + nTargetFuzzyCode.ToString("X"));
+                    clsLogger.WriteLog(LogLevel.DEBUG, "ソートリスト格納位置未登録エラー : 0x" + nTargetFuzzyCode.ToString("X"));
                     return false;
                 }
 
@@ -306,7 +306,7 @@ namespace TalsaRia
                 //--------------------------------------------------------------------------------------
                 if (nContentMatchListAreaBytes <= nStoragedCount)
                 {
-                    clsLogger.WriteLog(LogLevel.Trace, "レコード番号登録上限エラー : 0x" + nTargetFuzzyCode.ToString("X") + "  格納容量 =" + nContentMatchListAreaBytes + "件  登録済=" + nStoragedCount + "件");
+                    clsLogger.WriteLog(LogLevel.DEBUG, "レコード番号登録上限エラー : 0x" + nTargetFuzzyCode.ToString("X") + "  格納容量 =" + nContentMatchListAreaBytes + "件  登録済=" + nStoragedCount + "件");
                     return false;
                 }
 
@@ -356,7 +356,7 @@ namespace TalsaRia
             {
 
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Exception, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -410,7 +410,7 @@ namespace TalsaRia
                 //====================================
                 // 各フォルダの配下フォルダをソートし、その結果を追加
                 //====================================
-                clsLogger.WriteLog(LogLevel.Info, "各配下フォルダリストをソート開始 : " + byteDriveID);
+                clsLogger.WriteLog(LogLevel.INFORMATION, "各配下フォルダリストをソート開始 : " + byteDriveID);
 
                 // A one-element array, because SortFileList takes its work buffer and entry count
                 // through this type by reference.
@@ -438,7 +438,7 @@ namespace TalsaRia
                         // because the entries are rebuilt just below.
                         int nNewSortSize = clsThreadValue[0].byteWorkSortList.Length + ((1000 + childrenByParentMftRecordNo[i].Count) * 10);
                         clsThreadValue[0].byteWorkSortList = null;
-                        clsLogger.WriteLog(LogLevel.Info, "配下フォルダリストバッファサイズ更新 : " + nNewSortSize + "バイト");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "配下フォルダリストバッファサイズ更新 : " + nNewSortSize + "バイト");
                         clsThreadValue[0].byteWorkSortList = new byte[nNewSortSize];
                     }
 
@@ -466,7 +466,7 @@ namespace TalsaRia
                     if (SortFileList(dicGetMftData, dicAllDriveFolderSortList, 0, 0, false, ref clsThreadValue) == false)
                     {
                         // ファイル名順ソートリスト挿入エラー
-                        clsLogger.WriteLog(LogLevel.Error, "フォルダ配下毎のソート処理エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  MFTレコード番号=" + i);
+                        clsLogger.WriteLog(LogLevel.ERROR, "フォルダ配下毎のソート処理エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  MFTレコード番号=" + i);
                         return false;
                     }
 
@@ -474,7 +474,7 @@ namespace TalsaRia
                     {
                         int nNewSortSize = nAddAllFolderSortListBytes + ((clsThreadValue[0].nSortListCount + 1000) * 10);
                         byteAllFolderSortList = null;
-                        clsLogger.WriteLog(LogLevel.Info, "ソート済みリストバッファサイズ更新 : " + nNewSortSize + "バイト");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "ソート済みリストバッファサイズ更新 : " + nNewSortSize + "バイト");
                         byteAllFolderSortList = new byte[nNewSortSize];
                     }
 
@@ -490,7 +490,7 @@ namespace TalsaRia
 
                     nAddAllFolderSortListBytes = nAddAllFolderSortListBytes + (clsThreadValue[0].nSortListCount * 10);
                 }
-                clsLogger.WriteLog(LogLevel.Info, "各配下フォルダリストをソート完了");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "各配下フォルダリストをソート完了");
 
                 //====================================
                 // パス順ソートフォルダリスト登録（該当ドライブのルートフォルダから探索）
@@ -504,15 +504,15 @@ namespace TalsaRia
                 nSortPathFolderListBytes = nSortPathFolderListBytes + 5;
 
 
-                clsLogger.WriteLog(LogLevel.Info, "再帰呼び出しによりソート済み配下フォルダを、パス順ソートフォルダリストに登録開始 : " + byteDriveID);
+                clsLogger.WriteLog(LogLevel.INFORMATION, "再帰呼び出しによりソート済み配下フォルダを、パス順ソートフォルダリストに登録開始 : " + byteDriveID);
                 // The walk starts at record 5, so folders whose parent chain never reaches the
                 // root are not written.
                 if (WriteSortFolderList(5, ref byteAllFolderSortList, ref dicPos, ref dicValueSize, ref byteSortPathFolderList, ref nSortPathFolderListBytes, ref dicAllDriveFolderSortList, ref nAllDriveFolderSortListCount) == false)
                 {
-                    clsLogger.WriteLog(LogLevel.Error, "再帰呼び出しによりソート済み配下フォルダを、パス順ソートフォルダリストに登録エラー : " + byteDriveID);
+                    clsLogger.WriteLog(LogLevel.ERROR, "再帰呼び出しによりソート済み配下フォルダを、パス順ソートフォルダリストに登録エラー : " + byteDriveID);
                     return false;
                 }
-                clsLogger.WriteLog(LogLevel.Info, "再帰呼び出しによりソート済み配下フォルダを、パス順ソートフォルダリストに登録完了");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "再帰呼び出しによりソート済み配下フォルダを、パス順ソートフォルダリストに登録完了");
 
 
                 //----------
@@ -544,7 +544,7 @@ namespace TalsaRia
             {
 
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Exception, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }

@@ -15,19 +15,19 @@ namespace TalsaRia
             {
                 if (dicGetMftData == null)
                 {
-                    clsLogger.WriteLog(LogLevel.Error, "MFT取得データ未登録");
+                    clsLogger.WriteLog(LogLevel.ERROR, "MFT取得データ未登録");
                     return false;
                 }
 
                 if (nSortPathFolderListBytes <= 0)
                 {
-                    clsLogger.WriteLog(LogLevel.Information, "パス順ソートフォルダリストなし");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "パス順ソートフォルダリストなし");
                     return false;
                 }
 
                 if (nSortFileNameListBytes <= 0)
                 {
-                    clsLogger.WriteLog(LogLevel.Information, "ファイル名順ソートファイルリストなし");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートファイルリストなし");
                     return false;
                 }
 
@@ -126,7 +126,7 @@ namespace TalsaRia
                         nSortFolderListCount = dicParentMftRecordNoList[ulMftRecordNo];
                         if (nSortFolderListCount < 0)
                         {
-                            clsLogger.WriteLog(LogLevel.Warning, "親フォルダ別格納件数リスト 格納領域件数不正エラー : " + nSortFolderListCount.ToString());
+                            clsLogger.WriteLog(LogLevel.WARNING, "親フォルダ別格納件数リスト 格納領域件数不正エラー : " + nSortFolderListCount.ToString());
                             return false;
                         }
 
@@ -147,7 +147,7 @@ namespace TalsaRia
                         // that repeated growth stays rare; the array is passed by ref so the
                         // caller sees the resized buffer.
                         int nSize = nSortPathFileListBytes + (nSortPathFileListBytes + 13 + (5 * nFileListGroupCount)) + 1000000;
-                        clsLogger.WriteLog(LogLevel.Warning, "パス順ソートファイルリストバッファサイズ拡張 : " + byteSortPathFileList.Length.ToString() + "バイト→" + nSize.ToString() + "バイト");
+                        clsLogger.WriteLog(LogLevel.WARNING, "パス順ソートファイルリストバッファサイズ拡張 : " + byteSortPathFileList.Length.ToString() + "バイト→" + nSize.ToString() + "バイト");
                         Array.Resize(ref byteSortPathFileList, nSize);
                     }
 
@@ -171,7 +171,7 @@ namespace TalsaRia
                     nSortPathFileListBytes += (13 + (5 * nFileListGroupCount));
                 }
 
-                clsLogger.WriteLog(LogLevel.Information, "パス順ソートファイルリストバイト数 : " + nSortPathFileListBytes.ToString() + "バイト");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "パス順ソートファイルリストバイト数 : " + nSortPathFileListBytes.ToString() + "バイト");
                 // The name-ordered list is a run of blocks, each with a 16-byte header: 8 bytes
                 // before the capacity, capacity at offset 8, stored count at offset 12, followed
                 // by capacity × 10 bytes of entries of which only the stored count are read.
@@ -184,7 +184,7 @@ namespace TalsaRia
                     nSortFileListCount += (byteSortFileNameList[nIndex + 8 + 3] << 24);
                     if (nSortFileListCount < 0)
                     {
-                        clsLogger.WriteLog(LogLevel.Warning, "パス順ソートファイルリスト 格納領域件数不正エラー");
+                        clsLogger.WriteLog(LogLevel.WARNING, "パス順ソートファイルリスト 格納領域件数不正エラー");
                         return false;
                     }
 
@@ -210,7 +210,7 @@ namespace TalsaRia
                         {
                             if (!WriteSortPathListRecord(byteDriveID, nParentMftRecordNo, nMftRecordNo, dicParentMftRecordPosList, ref byteSortPathFileList))
                             {
-                                clsLogger.WriteLog(LogLevel.Warning, "パス順ソートファイルリストにドライブID／MFTレコード番号書き込みエラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  親レコード番号=" + nParentMftRecordNo.ToString());
+                                clsLogger.WriteLog(LogLevel.WARNING, "パス順ソートファイルリストにドライブID／MFTレコード番号書き込みエラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  親レコード番号=" + nParentMftRecordNo.ToString());
                                 return false;
                             }
                         }
@@ -222,7 +222,7 @@ namespace TalsaRia
                                 byte byteKey = (byte)nKey;
                                 if (!WriteSortPathListRecord(byteDriveID, mftDataValue[byteDriveID].dicMultiFileInfoList[nMftRecordNo][byteKey].nParentMftRecordNo, nMftRecordNo, dicParentMftRecordPosList, ref byteSortPathFileList))
                                 {
-                                    clsLogger.WriteLog(LogLevel.Warning, "パス順ソートファイルリストにドライブID／レコード番号書き込みエラー（複数ファイル名） : " + clsDriveID.GetDriveLetter(byteDriveID) + "  親レコード番号=" + nParentMftRecordNo.ToString());
+                                    clsLogger.WriteLog(LogLevel.WARNING, "パス順ソートファイルリストにドライブID／レコード番号書き込みエラー（複数ファイル名） : " + clsDriveID.GetDriveLetter(byteDriveID) + "  親レコード番号=" + nParentMftRecordNo.ToString());
                                     return false;
                                 }
                             }
@@ -239,7 +239,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Fatal, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -270,7 +270,7 @@ namespace TalsaRia
                     // group is reported as an error instead.
                     if (nSortFileListCount <= nGetCount)
                     {
-                        clsLogger.WriteLog(LogLevel.Warning, "レコード番号登録上限エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  親MFTレコード番号=" + nParentMftRecordNo.ToString() + "  格納容量=" + nSortFileListCount.ToString() + "件  登録済=" + nGetCount.ToString() + "件");
+                        clsLogger.WriteLog(LogLevel.WARNING, "レコード番号登録上限エラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  親MFTレコード番号=" + nParentMftRecordNo.ToString() + "  格納容量=" + nSortFileListCount.ToString() + "件  登録済=" + nGetCount.ToString() + "件");
                         return false;
                     }
                     else
@@ -296,7 +296,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Fatal, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -316,7 +316,7 @@ namespace TalsaRia
                     {
                         if (!AssignSortFileListThreadValue(nThreadNo, bFolder, ref listThreadValue[nThreadNo], ref byteSortNameList, nSortNameListBytes))
                         {
-                            clsLogger.WriteLog(LogLevel.Error, "ファイルリストソートスレッド値割り当て／ファイル名順ソートリスト更新エラー : スレッド番号=" + nThreadNo.ToString());
+                            clsLogger.WriteLog(LogLevel.ERROR, "ファイルリストソートスレッド値割り当て／ファイル名順ソートリスト更新エラー : スレッド番号=" + nThreadNo.ToString());
                             break;
                         }
                     }
@@ -325,14 +325,14 @@ namespace TalsaRia
                     // end of the list, so this thread stops.
                     if ((listThreadValue[nThreadNo] == null) || (listThreadValue[nThreadNo].nSortListCount <= 0))
                     {
-                        clsLogger.WriteLog(LogLevel.Information, "ファイルリストソートスレッド値割り当て終了 : スレッド番号=" + nThreadNo.ToString());
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "ファイルリストソートスレッド値割り当て終了 : スレッド番号=" + nThreadNo.ToString());
                         break;
                     }
 
                     // あいまい検索ファイル名見出し別MFTレコードソート
                     if (!SortFileList(dicGetMftData, dicAllDriveFolderSortList, 8, nThreadNo, true, ref listThreadValue))
                     {
-                        clsLogger.WriteLog(LogLevel.Error, "あいまい検索ファイル名見出し別MFTレコードソートエラー : スレッド番号=" + nThreadNo.ToString());
+                        clsLogger.WriteLog(LogLevel.ERROR, "あいまい検索ファイル名見出し別MFTレコードソートエラー : スレッド番号=" + nThreadNo.ToString());
                         // Clearing the slot stops the half-sorted work buffer of this thread from
                         // being copied back over the shared list.
                         listThreadValue[nThreadNo] = null;
@@ -345,7 +345,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Fatal, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -373,7 +373,7 @@ namespace TalsaRia
                 // ファイル名順ソートリスト外
                 if (nSortNameListReadBytes >= nSortNameListBytes)
                 {
-                    clsLogger.WriteLog(LogLevel.Information, "ファイル名順ソートリスト ソート完了");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル名順ソートリスト ソート完了");
                     threadValue.nSortListCount = 0;
                     return true;
                 }
@@ -403,7 +403,7 @@ namespace TalsaRia
                     // set to int.MaxValue and every other thread sees the list as finished.
                     if ((nAreaCount <= 0) || (nSortCount < 0) || (nAreaCount < nSortCount))
                     {
-                        clsLogger.WriteLog(LogLevel.Error, "件数エラー : 格納領域件数=" + nAreaCount.ToString() + "  件数=" + nSortCount.ToString());
+                        clsLogger.WriteLog(LogLevel.ERROR, "件数エラー : 格納領域件数=" + nAreaCount.ToString() + "  件数=" + nSortCount.ToString());
                         nSortNameListReadBytes = int.MaxValue;
                         return false;
                     }
@@ -452,7 +452,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.Fatal, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }

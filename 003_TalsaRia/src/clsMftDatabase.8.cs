@@ -325,13 +325,13 @@ namespace TalsaRia
             }
             catch (ThreadAbortException)
             {
-                common.clsLogger.WriteLog(common.LogLevel.INFO, "スレッド中断");
+                common.clsLogger.WriteLog(common.LogLevel.INFORMATION, "スレッド中断");
                 return false;
             }
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -374,7 +374,7 @@ namespace TalsaRia
                         // example, a length of 100 holding 95 bytes grows to 100 + 210 = 310. The
                         // check asks for 10 free bytes, although only 5 are written per entry.
                         int nWorkLength = byteSortPathFolderList.Length + (nSortPathFolderListBytes + 10) * 2;
-                        common.clsLogger.WriteLog(common.LogLevel.INFO, "ソート結果フォルダリストサイズ調整 : " + nWorkLength);
+                        common.clsLogger.WriteLog(common.LogLevel.INFORMATION, "ソート結果フォルダリストサイズ調整 : " + nWorkLength);
                         Array.Resize(ref byteSortPathFolderList, nWorkLength);
                     }
                     // Each output record is 5 bytes: the drive ID, then the 4-byte record number
@@ -417,7 +417,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }

@@ -8,10 +8,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
-using static common.clsTimerLog;
 using System.Collections.Concurrent;
 using Microsoft.Win32;
-using static TorriLia.clsUpdateFolderList;
 
 namespace TalsaRia
 {
@@ -115,7 +113,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally
@@ -245,7 +243,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -599,7 +597,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally
@@ -696,7 +694,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }

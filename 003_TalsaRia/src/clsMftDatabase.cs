@@ -483,7 +483,7 @@ namespace TalsaRia
                 var st = new StackTrace();
                 // On any exception the error and stack are logged and -1 is returned, matching the
                 // other failure paths the caller checks with < 0.
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return -1;
             }
             finally
@@ -725,7 +725,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 var st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return -1;
             }
         }
@@ -790,7 +790,7 @@ namespace TalsaRia
                             if (threadValue[nThreadNo].byteResultBuf.Length <= threadValue[nThreadNo].nResultBufWriteBytes)
                             {
                                 threadValue[nThreadNo].nNewResultBufBytes = threadValue[nThreadNo].nResultBufWriteBytes + 500000;//加算
-                                clsLogger.WriteLog(LogLevel.INFO, "パス順ソートフォルダリストマッチング 検索結果格納領域サイズ拡張 : " + threadValue[nThreadNo].byteResultBuf.Length.ToString() + "バイト→" + threadValue[nThreadNo].nNewResultBufBytes.ToString() + "バイト");
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "パス順ソートフォルダリストマッチング 検索結果格納領域サイズ拡張 : " + threadValue[nThreadNo].byteResultBuf.Length.ToString() + "バイト→" + threadValue[nThreadNo].nNewResultBufBytes.ToString() + "バイト");
                                 Array.Resize(ref threadValue[nThreadNo].byteResultBuf, threadValue[nThreadNo].nNewResultBufBytes);
                             }
 
@@ -809,7 +809,7 @@ namespace TalsaRia
                             // missing and is added back later with parent -1.
                             if (threadValue[nThreadNo].nCheckParentMftRecordNo == 0)
                             {
-                                clsLogger.WriteLog(LogLevel.INFO, "親レコード番号未登録 : " + threadValue[nThreadNo].byteCheckDriveID.ToString() + " " + threadValue[nThreadNo].nCheckMftRecordNo.ToString());
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "親レコード番号未登録 : " + threadValue[nThreadNo].byteCheckDriveID.ToString() + " " + threadValue[nThreadNo].nCheckMftRecordNo.ToString());
                             }
                             else
                             {
@@ -847,7 +847,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 var st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 // A thread failure is only logged. Parallel.For does not see it, and that thread's
                 // partial bytes up to nResultBufWriteBytes are still merged.
                 return false;
@@ -986,7 +986,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 var st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return -1;
             }
 

@@ -175,7 +175,7 @@ namespace TalsaRia
                                 {
                                     // A failed removal here is only logged; the multi-name entries
                                     // are still added below.
-                                    clsLogger.WriteLog(LogLevel.WARN, "更新ファイル情報削除エラー : ドライブID=" + byteDriveID + "  MFTレコード番号=" + nMftRecordNo + "  ファイル名=" + multiFileInfoValue.sFileName);
+                                    clsLogger.WriteLog(LogLevel.WARNING, "更新ファイル情報削除エラー : ドライブID=" + byteDriveID + "  MFTレコード番号=" + nMftRecordNo + "  ファイル名=" + multiFileInfoValue.sFileName);
                                 }
 
                                 // ファイル名ソートリスト更新情報
@@ -289,7 +289,7 @@ namespace TalsaRia
                                 false,
                                 true))
                             {
-                                clsLogger.WriteLog(LogLevel.WARN, "複数ファイル名更新情報値リスト 0件の場合、単一ファイル→複数ファイルのため、元ファイルの更新ファイル情報削除エラー : ドライブID=" + byteDriveID + "  レコード番号=" + nMftRecordNo);
+                                clsLogger.WriteLog(LogLevel.WARNING, "複数ファイル名更新情報値リスト 0件の場合、単一ファイル→複数ファイルのため、元ファイルの更新ファイル情報削除エラー : ドライブID=" + byteDriveID + "  レコード番号=" + nMftRecordNo);
                             }
 
                             // ファイル名ソートリスト更新情報
@@ -314,7 +314,7 @@ namespace TalsaRia
                             // logged; at most 254 names (1 to 254) are stored per record.
                             if(byteMultiFileNameIndex >= 255)
                             {
-                                clsLogger.WriteLog(LogLevel.WARN, "複数ファイル名更新情報リスト反映 登録件数オーバー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo + "  " + mftDataValue[byteDriveID].dicMultiFileInfoList[nMftRecordNo].Count + "件");
+                                clsLogger.WriteLog(LogLevel.WARNING, "複数ファイル名更新情報リスト反映 登録件数オーバー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo + "  " + mftDataValue[byteDriveID].dicMultiFileInfoList[nMftRecordNo].Count + "件");
                                 break;
                             }
                         }
@@ -325,7 +325,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -429,7 +429,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -608,7 +608,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }

@@ -62,7 +62,7 @@ namespace TalsaRia
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),
@@ -148,7 +148,7 @@ namespace TalsaRia
 				{
 					if (dicQuerySearchFolder.Count <= 0)
 					{
-						clsLogger.WriteLog(LogLevel.INFO, "検索条件 検索対象フォルダなし : " + searchQueryValue.sSearchFolder);
+						clsLogger.WriteLog(LogLevel.INFORMATION, "検索条件 検索対象フォルダなし : " + searchQueryValue.sSearchFolder);
 						bSearchFolderComplateFlag = true;
 						bSearchFileComplateFlag = true;
 						bool result = true;
@@ -171,7 +171,7 @@ namespace TalsaRia
 						}
 					}
 				}
-				clsLogger.WriteLog(LogLevel.INFO, "検索開始");
+				clsLogger.WriteLog(LogLevel.INFORMATION, "検索開始");
 				// Ascending order sends folders first and files second; descending reverses this.
 				// The search run last is given the complete flag, so the client sees completion
 				// only on the final block.
@@ -214,13 +214,13 @@ namespace TalsaRia
 					bSearchFolderComplateFlag = true;
 				}
 				Program.mainData.ComplateSearch();
-				clsLogger.WriteLog(LogLevel.INFO, "検索完了");
+				clsLogger.WriteLog(LogLevel.INFORMATION, "検索完了");
 				return true;
 			}
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),
@@ -277,7 +277,7 @@ namespace TalsaRia
 				catch (System.Exception ex2)
 				{
 					System.Diagnostics.StackTrace stackTrace2 = new System.Diagnostics.StackTrace();
-					clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+					clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 					{
 						"例外エラー(後処理) : ",
 						ex2.TargetSite.ToString(),
@@ -400,7 +400,7 @@ namespace TalsaRia
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),
@@ -474,7 +474,7 @@ namespace TalsaRia
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),
@@ -600,7 +600,7 @@ namespace TalsaRia
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),
@@ -655,7 +655,7 @@ namespace TalsaRia
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),
@@ -792,7 +792,7 @@ namespace TalsaRia
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),
@@ -900,7 +900,7 @@ namespace TalsaRia
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),
@@ -980,7 +980,7 @@ namespace TalsaRia
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),
@@ -1313,7 +1313,7 @@ namespace TalsaRia
 				clsLogger.WriteLog(LogLevel.DEBUG, "MFTデータベース フォルダMFTレコード番号抽出結果 : " + nTotalCount + "件");
 				if (nTotalCount <= 0)
 				{
-					clsLogger.WriteLog(LogLevel.INFO, "フォルダ検索結果 : 0件");
+					clsLogger.WriteLog(LogLevel.INFORMATION, "フォルダ検索結果 : 0件");
 					result = 0;
 				}
 				else
@@ -1407,7 +1407,7 @@ namespace TalsaRia
 										nSearchFolderResultBytes = nWriteBytes;
 									}
 									clsLogger.WriteLog(LogLevel.DEBUG, "検索結果応答メッセージ作成完了 : フォルダ検索結果バッファ=" + nSearchFolderResultBytes.ToString() + "バイト");
-									clsLogger.WriteLog(LogLevel.INFO, "フォルダ検索結果 : " + nTotalCount + "件");
+									clsLogger.WriteLog(LogLevel.INFORMATION, "フォルダ検索結果 : " + nTotalCount + "件");
 									clsLogger.WriteLog(LogLevel.DEBUG, "ガベージコレクション実行（フォルダ検索完了） メモリ使用量:" + string.Format("{0:#,0}", System.GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", System.GC.GetTotalMemory(true)) + " byte");
 									result = nTotalCount;
 								}
@@ -1419,7 +1419,7 @@ namespace TalsaRia
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),
@@ -1565,7 +1565,7 @@ namespace TalsaRia
 				clsLogger.WriteLog(LogLevel.DEBUG, "MFTデータベース ファイルMFTレコード番号抽出結果 : " + nTotalCount + "件");
 				if (nTotalCount <= 0)
 				{
-					clsLogger.WriteLog(LogLevel.INFO, "ファイル検索結果 : 0件");
+					clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル検索結果 : 0件");
 					result = 0;
 				}
 				else
@@ -1650,7 +1650,7 @@ namespace TalsaRia
 							{
 								nSendDetailCount = 0;
 							}
-							clsLogger.WriteLog(LogLevel.INFO, "ファイル検索結果 : " + nTotalCount + "件");
+							clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル検索結果 : " + nTotalCount + "件");
 							clsLogger.WriteLog(LogLevel.DEBUG, "ガベージコレクション実行（ファイル検索完了） メモリ使用量:" + string.Format("{0:#,0}", System.GC.GetTotalMemory(false)) + "→" + string.Format("{0:#,0}", System.GC.GetTotalMemory(true)) + " byte");
 							result = nTotalCount;
 						}
@@ -1660,7 +1660,7 @@ namespace TalsaRia
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),
@@ -1847,7 +1847,7 @@ namespace TalsaRia
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),
@@ -1897,7 +1897,7 @@ namespace TalsaRia
 				catch (System.Exception ex2)
 				{
 					System.Diagnostics.StackTrace stackTrace2 = new System.Diagnostics.StackTrace();
-					clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+					clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 					{
 						"例外エラー : ",
 						ex2.TargetSite.ToString(),
@@ -1943,7 +1943,7 @@ namespace TalsaRia
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),
@@ -2079,7 +2079,7 @@ namespace TalsaRia
 			catch (System.Exception ex)
 			{
 				System.Diagnostics.StackTrace stackTrace = new System.Diagnostics.StackTrace();
-				clsLogger.WriteLog(LogLevel.FATAL, string.Concat(new string[]
+				clsLogger.WriteLog(LogLevel.EXCEPTION, string.Concat(new string[]
 				{
 					"例外エラー : ",
 					ex.TargetSite.ToString(),

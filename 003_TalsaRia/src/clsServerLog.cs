@@ -15,7 +15,7 @@ namespace TalsaRia {
         /// ログ管理インスタンスを生成します
         /// </summary>
         /// <param name="logLevelLimit">制限するログレベル</param>
-        public clsServerLog(LogLevel logLevelLimit = LogLevel.info) {
+        public clsServerLog(LogLevel logLevelLimit = LogLevel.INFORMATION) {
             // Setup failure is logged, not rethrown, so construction always completes.
             try {
                 // The folder ends with a separator, so the file name is appended directly.
@@ -38,7 +38,7 @@ namespace TalsaRia {
                 // site's trace is already in ex.ToString().
                 StackTrace ST = new StackTrace();
 
-                clsLogger.WriteLog(LogLevel.fatal, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + ST.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + ST.ToString());
 
             }
         }

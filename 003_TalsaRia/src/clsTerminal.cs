@@ -30,7 +30,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
             }
 
             return;
@@ -56,7 +56,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
             }
 
             return;

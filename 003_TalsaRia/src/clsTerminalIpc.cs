@@ -81,7 +81,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
             }
        
         }
@@ -110,7 +110,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
             }
         }
 
@@ -173,7 +173,7 @@ namespace TalsaRia
         {
             try
             {
-                clsLogger.WriteLog(LogLevel.TRACE, "IPCサーバチャンネル登録開始");
+                clsLogger.WriteLog(LogLevel.DEBUG, "IPCサーバチャンネル登録開始");
 
                 // ローカルシステムアカウント名を取得する
                 NTAccount adminGroupAccount = new SecurityIdentifier(WellKnownSidType.LocalSystemSid, null).Translate(typeof(NTAccount)) as NTAccount;
@@ -197,13 +197,13 @@ namespace TalsaRia
                 channel = new IpcServerChannel(serverPropaties, null);
 
                 // IPCチャンネル登録
-                clsLogger.WriteLog(LogLevel.TRACE, "IPCチャンネル登録 : " + sIpcChannel);
+                clsLogger.WriteLog(LogLevel.DEBUG, "IPCチャンネル登録 : " + sIpcChannel);
                 // Passing true for ensureSecurity must match the "secure" property set above.
                 // Clients connecting to this port need a secure channel as well.
                 ChannelServices.RegisterChannel(channel, true);
 
                 // IPC受信クラスのメソッドを登録
-                clsLogger.WriteLog(LogLevel.TRACE, "イベントを登録 : message");
+                clsLogger.WriteLog(LogLevel.DEBUG, "イベントを登録 : message");
                 ipcRecv = new clsIpcFunction();
                 // The handler is attached before Marshal so that no message published at the
                 // "message" URI can arrive without a subscriber.
@@ -216,7 +216,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -236,7 +236,7 @@ namespace TalsaRia
                 if (channel != null)
                 {
                     // IPCチャンネル解放
-                    clsLogger.WriteLog(LogLevel.TRACE, "IPCチャンネル解放");
+                    clsLogger.WriteLog(LogLevel.DEBUG, "IPCチャンネル解放");
                     // Only the channel is unregistered. The object marshaled at "message" remains
                     // known to RemotingServices.
                     ChannelServices.UnregisterChannel(channel);
@@ -247,7 +247,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -270,7 +270,7 @@ namespace TalsaRia
                 // 受信データをバッファに格納
                 if (e.byteRecvBuffer == null)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "IPC受信メッセージ : NULLエラー");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "IPC受信メッセージ : NULLエラー");
                     return;
                 }
 
@@ -279,7 +279,7 @@ namespace TalsaRia
                 // is dropped.
                 if (clsIpcMessage.GetRecvMessageSeqNo(e.byteRecvBuffer, ref nMessageSeqNo) == false)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "IPC受信メッセージシーケンス番号取得エラー");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "IPC受信メッセージシーケンス番号取得エラー");
                     return;
                 }
 
@@ -288,17 +288,18 @@ namespace TalsaRia
                 switch (clsIpcMessage.GetIpcMessageType(e.byteRecvBuffer))
                 {
                     // 応答メッセージ
-                    case clsIpcConst.MESSAGE_TYPE.RESPONSE_START_TARGET:
-                    case clsIpcConst.MESSAGE_TYPE.RESPONSE_QUIT_TARGET:
-                    case clsIpcConst.MESSAGE_TYPE.RESPONSE_CONFIG_COMMON:
-                    case clsIpcConst.MESSAGE_TYPE.RESPONSE_CONFIG_ARTIFACT:
-                    case clsIpcConst.MESSAGE_TYPE.RESPONSE_CONFIG_SEARCH:
-                    case clsIpcConst.MESSAGE_TYPE.RESPONSE_PROGRESS:
+                    case clsIpcConst.MESSAGE_TYPE.RESPONSE_DRIVE_MFT_DATA:
+                    case clsIpcConst.MESSAGE_TYPE.RESPONSE_NTFS_DRIVE_INFO:
+                    case clsIpcConst.MESSAGE_TYPE.RESPONSE_MFT_RECORD:
+                    case clsIpcConst.MESSAGE_TYPE.RESPONSE_MFT_UPDATE:
+                    case clsIpcConst.MESSAGE_TYPE.RESPONSE_HEART_BEAT:
+                    case clsIpcConst.MESSAGE_TYPE.RESPONSE_SERVER_VERSION:
+                    case clsIpcConst.MESSAGE_TYPE.ERROR_RESPONSE:
                         bResponse = true;
                         break;
 
                     // リクエストメッセージ
-                    case clsIpcConst.MESSAGE_TYPE.REQUEST_SERVER_VERSION:
+                    case clsIpcConst.MESSAGE_TYPE.GET_SERVER_VERSION:
                         bRequest = true;
                         break;
 
@@ -314,7 +315,7 @@ namespace TalsaRia
                     // リクエストメッセージシーケンス番号で判定し、存在しなければ新規キーで追加する。
                     if (dicIpcResponseMessage.ContainsKey(nMessageSeqNo) == true)
                     {
-                        clsLogger.WriteLog(LogLevel.INFO, "受信応答メッセージ格納 同一メッセージシーケンス番号受信エラー : " + nMessageSeqNo.ToString());
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "受信応答メッセージ格納 同一メッセージシーケンス番号受信エラー : " + nMessageSeqNo.ToString());
                         return;
                     }
                     else
@@ -322,7 +323,7 @@ namespace TalsaRia
                         // The buffer is stored as a hex string and turned back into bytes when
                         // read. The stored copy is therefore independent of e.byteRecvBuffer.
                         dicIpcResponseMessage.Add(nMessageSeqNo, clsByteControl.BytesToHexString(e.byteRecvBuffer));
-                        clsLogger.WriteLog(LogLevel.TRACE, "IPC応答メッセージ受信 : " + e.byteRecvBuffer.Length.ToString() + "bytes  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
+                        clsLogger.WriteLog(LogLevel.DEBUG, "IPC応答メッセージ受信 : " + e.byteRecvBuffer.Length.ToString() + "bytes  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
                     }
                 }
                 // リクエストメッセージ
@@ -331,20 +332,20 @@ namespace TalsaRia
                     // リクエストメッセージシーケンス番号で判定し、存在しなければ新規キーで追加する。
                     if (dicIpcRequestMessage.ContainsKey(nMessageSeqNo) == true)
                     {
-                        clsLogger.WriteLog(LogLevel.INFO, "受信リクエストメッセージ格納 同一メッセージシーケンス番号受信エラー : " + nMessageSeqNo.ToString());
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "受信リクエストメッセージ格納 同一メッセージシーケンス番号受信エラー : " + nMessageSeqNo.ToString());
                         return;
                     }
                     else
                     {
                         dicIpcRequestMessage.Add(nMessageSeqNo, clsByteControl.BytesToHexString(e.byteRecvBuffer));
-                        clsLogger.WriteLog(LogLevel.TRACE, "IPCリクエストメッセージ受信 : " + e.byteRecvBuffer.Length.ToString() + "bytes  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
+                        clsLogger.WriteLog(LogLevel.DEBUG, "IPCリクエストメッセージ受信 : " + e.byteRecvBuffer.Length.ToString() + "bytes  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
                     }
                 }
 
                 // 受信メッセージ件数制限から越えていたら古いものから削除
                 if (dicIpcResponseMessage.Count > IPC_RECV_MESSAGE_STORE_LIMIT)
                 {
-                    clsLogger.WriteLog(LogLevel.TRACE, "IPC受信メッセージ格納バッファ格納件数上限オーバー : " + dicIpcResponseMessage.Count.ToString() + "件");
+                    clsLogger.WriteLog(LogLevel.DEBUG, "IPC受信メッセージ格納バッファ格納件数上限オーバー : " + dicIpcResponseMessage.Count.ToString() + "件");
 
                     // 削除タイミング時刻
                     long lSpanTime = System.DateTime.Now.Ticks - IPC_RECV_MESSAGE_STORE_LIMIT_TIME;
@@ -366,7 +367,7 @@ namespace TalsaRia
                     {
                         foreach (long lDeleteKey in hsDicDeleteKeys)
                         {
-                            clsLogger.WriteLog(LogLevel.INFO, "IPC受信メッセージ 保持期限オーバーにより削除 : " + lDeleteKey.ToString());
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "IPC受信メッセージ 保持期限オーバーにより削除 : " + lDeleteKey.ToString());
                             dicIpcResponseMessage.Remove(lDeleteKey);
                         }
 
@@ -379,7 +380,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
             }
         }
 
@@ -419,7 +420,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
 
                 // Zero bytes plus false separates a failure from "not yet arrived", which also
                 // reports 0 bytes but with true.
@@ -442,7 +443,7 @@ namespace TalsaRia
 
                 // 処理対象の受信データを取得
                 long nMessageSeqNo = dicIpcRequestMessage.First().Key;
-                clsLogger.WriteLog(LogLevel.TRACE, "処理対象受信データキー : " + nMessageSeqNo.ToString());
+                clsLogger.WriteLog(LogLevel.DEBUG, "処理対象受信データキー : " + nMessageSeqNo.ToString());
                 byte[] byteRecvBuffer = clsByteControl.HexStringToBytes(dicIpcRequestMessage[nMessageSeqNo]);
 
                 clsIpcConst.MESSAGE_TYPE eMessageKind = clsIpcMessage.GetIpcMessageType(byteRecvBuffer);
@@ -453,7 +454,7 @@ namespace TalsaRia
 
                 // 要求元への応答
                 bool bRequest = false;
-                if (eMessageKind == clsIpcConst.MESSAGE_TYPE.REQUEST_SERVER_VERSION)
+                if (eMessageKind == clsIpcConst.MESSAGE_TYPE.GET_SERVER_VERSION)
                 {
                     bRequest = true;
                     if (GetServerVersion(byteRecvBuffer) == false)
@@ -472,7 +473,7 @@ namespace TalsaRia
                     // エラー応答
                     if (string.IsNullOrEmpty(sProcErrorReason) == false)
                     {
-                        clsLogger.WriteLog(LogLevel.INFO, "受信メッセージ処理エラー発生 : " + nMessageSeqNo.ToString() + " : " + sProcErrorReason);
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "受信メッセージ処理エラー発生 : " + nMessageSeqNo.ToString() + " : " + sProcErrorReason);
 
                         // 受信メッセージからISXシーケンス番号取得してエラー応答
                         long nIsxSeqNo = 0;
@@ -480,14 +481,14 @@ namespace TalsaRia
                         // match the error to its own request.
                         if (clsIpcMessage.GetRecvMessageSeqNo(byteRecvBuffer, ref nIsxSeqNo) == false)
                         {
-                            clsLogger.WriteLog(LogLevel.INFO, "受信メッセージ処理 メッセージシーケンス番号取得エラー : " + nMessageSeqNo.ToString());
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "受信メッセージ処理 メッセージシーケンス番号取得エラー : " + nMessageSeqNo.ToString());
                         }
                         else
                         {
                             string sSender = clsIpcMessage.GetRecvSenderIpcChannel(byteRecvBuffer);
                             if (string.IsNullOrEmpty(sSender) == true)
                             {
-                                clsLogger.WriteLog(LogLevel.INFO, "受信メッセージ処理 要求元IPCチャンネル未登録 : " + nMessageSeqNo.ToString());
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "受信メッセージ処理 要求元IPCチャンネル未登録 : " + nMessageSeqNo.ToString());
                             }
                             else
                             {
@@ -517,7 +518,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -539,7 +540,7 @@ namespace TalsaRia
                 // requester matches it.
                 if (clsIpcMessage.GetRecvMessageSeqNo(byteRecvMessageBuf, ref nMessageSeqNo) == false)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "サーババージョン情報取得 受信メッセージシーケンス番号取得エラー");
+                    clsLogger.WriteLog(LogLevel.WARNING, "サーババージョン情報取得 受信メッセージシーケンス番号取得エラー");
                     return false;
                 }
 
@@ -547,7 +548,7 @@ namespace TalsaRia
                 string sSenderIpcChannel = clsIpcMessage.GetRecvSenderIpcChannel(byteRecvMessageBuf);
                 if (string.IsNullOrEmpty(sSenderIpcChannel) == true)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "サーババージョン情報取得 要求元IPCチャンネル未登録 : 受信メッセージシーケンス番号=" + nMessageSeqNo.ToString());
+                    clsLogger.WriteLog(LogLevel.WARNING, "サーババージョン情報取得 要求元IPCチャンネル未登録 : 受信メッセージシーケンス番号=" + nMessageSeqNo.ToString());
                     return false;
                 }
 
@@ -564,24 +565,24 @@ namespace TalsaRia
                 // サーババージョン情報送信
                 // ----------------------------------------
                 // IPC通信メッセージ
-                clsLogger.WriteLog(LogLevel.TRACE, "IPC通信メッセージ サーババージョン情報送信開始 : メッセージシーケンス番号=" + nMessageSeqNo.ToString() + "  サービスモジュールバージョン=" + dServiceModuleVersion.ToString("000.00"));
+                clsLogger.WriteLog(LogLevel.DEBUG, "IPC通信メッセージ サーババージョン情報送信開始 : メッセージシーケンス番号=" + nMessageSeqNo.ToString() + "  サービスモジュールバージョン=" + dServiceModuleVersion.ToString("000.00"));
                 clsLogger.WriteLog(LogLevel.DEBUG, "サーババージョン情報 : Ver." + dServiceModuleVersion.ToString("000.00"));
 
                 // byteRecvBuff is filled here with the outgoing response, not with received data.
                 if (clsIpcMessage.WriteResponseServerVersionBuf(nMessageSeqNo, "TalsaRiaIpcChannel", dServiceModuleVersion, ref byteRecvBuff, ref nResponceMessageBytes) == false)
                 {
                     // バッファIPC作成エラー
-                    clsLogger.WriteLog(LogLevel.WARN, "サーババージョン情報取得 バッファ作成エラー");
+                    clsLogger.WriteLog(LogLevel.WARNING, "サーババージョン情報取得 バッファ作成エラー");
                     return false;
                 }
 
                 // IPC通信でサーババージョン情報を送出
                 if (ipcSend.SendIpcData(sSenderIpcChannel, byteRecvBuff, nResponceMessageBytes) == false)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "IPC通信メッセージ サーババージョン情報応答送信エラー");
+                    clsLogger.WriteLog(LogLevel.WARNING, "IPC通信メッセージ サーババージョン情報応答送信エラー");
                     return false;
                 }
-                clsLogger.WriteLog(LogLevel.TRACE, "IPC通信メッセージ サーババージョン情報送信完了 : メッセージシーケンス番号=" + nMessageSeqNo.ToString());
+                clsLogger.WriteLog(LogLevel.DEBUG, "IPC通信メッセージ サーババージョン情報送信完了 : メッセージシーケンス番号=" + nMessageSeqNo.ToString());
 
 
                 // 成功終了
@@ -590,7 +591,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally
@@ -629,7 +630,7 @@ namespace TalsaRia
                     {
                         foreach (long lDeleteKey in hsDicDeleteKeys)
                         {
-                            clsLogger.WriteLog(LogLevel.INFO, "IPC受信メッセージ 保持期限オーバーにより削除 : " + lDeleteKey.ToString());
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "IPC受信メッセージ 保持期限オーバーにより削除 : " + lDeleteKey.ToString());
                             dicIpcResponseMessage.Remove(lDeleteKey);
                         }
 
@@ -641,7 +642,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }

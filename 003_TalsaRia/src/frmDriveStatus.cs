@@ -85,20 +85,20 @@ namespace TalsaRia
             // initialization fails.
             try
             {
-                common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブ情報フォーム コンストラクタ 開始");
+                common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブ情報フォーム コンストラクタ 開始");
 
                 InitDriveInfoFrameControl();
 
                 // Construction counts as a control action and refreshes the last control date.
                 Program.mainData.UpdateDriveStatusFormLastControlDate();
 
-                common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブ情報フォーム コンストラクタ 完了");
+                common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブ情報フォーム コンストラクタ 完了");
 
             }
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
 
             }
         }
@@ -113,7 +113,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
 
             }
         }
@@ -141,7 +141,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
 
             }
 
@@ -150,7 +150,7 @@ namespace TalsaRia
         {
             try
             {
-                common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブ情報 終了ボタン押下");
+                common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブ情報 終了ボタン押下");
 
                 // Set before Close so that FormClosing's hide is followed by no automatic reopen.
                 bManualClose = true;
@@ -160,7 +160,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
 
             }
 
@@ -169,7 +169,7 @@ namespace TalsaRia
         {
             try
             {
-                common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブ情報 フォームアクティブ");
+                common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブ情報 フォームアクティブ");
 
                 // Activating the window refreshes the last control date, the same as construction
                 // and manual toggling do.
@@ -179,7 +179,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
 
             }
        
@@ -225,7 +225,7 @@ namespace TalsaRia
         {
             try
             {
-                common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブ情報フレームコントロール初期化 開始");
+                common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブ情報フレームコントロール初期化 開始");
 
                 // The form is hidden and its controls cleared so initialization always rebuilds
                 // from an empty form.
@@ -323,14 +323,14 @@ namespace TalsaRia
                 driveStatusControl.lblDriveStatus.Dispose();
                 driveStatusControl = null;
 
-                common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブ情報フレームコントロール初期化 終了");
+                common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブ情報フレームコントロール初期化 終了");
 
                 return true;
             }
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
 
                 return false;
             }
@@ -343,7 +343,7 @@ namespace TalsaRia
         {
             try
             {
-                common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブ情報パネル作成開始 : " + sDrivePath);
+                common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブ情報パネル作成開始 : " + sDrivePath);
 
                 if (dicDriveStatusControl == null)
                 {
@@ -353,7 +353,7 @@ namespace TalsaRia
                 // fields are assigned new controls below.
                 if (dicDriveStatusControl.ContainsKey(byteDriveID) == false)
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブステータスコントロールリスト登録（未登録時） : " + sDrivePath);
+                    common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブステータスコントロールリスト登録（未登録時） : " + sDrivePath);
 
                     dicDriveStatusControl.Add(byteDriveID, new clsDriveStatusControl());
                 }
@@ -512,7 +512,7 @@ namespace TalsaRia
                 dicDriveStatusControl[byteDriveID].lblDriveStatus.Top = nDriveStatusPosTop;
                 dicDriveStatusControl[byteDriveID].lblDriveStatus.ForeColor = Color.WhiteSmoke;
 
-                common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブ情報パネル作成完了 : " + sDrivePath);
+                common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブ情報パネル作成完了 : " + sDrivePath);
 
                 //フレームの表示位置調整
                 if (Program.mainData.IsDriveStatusFormShow() == true)
@@ -542,7 +542,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
 
                 return false;
             }
@@ -556,14 +556,14 @@ namespace TalsaRia
             {
                 if(dicDriveStatusControl == null)
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブ情報コントロール未初期化 : " + byteDeleteDriveID.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブ情報コントロール未初期化 : " + byteDeleteDriveID.ToString());
 
                     return;
                 }
 
                 if (dicDriveStatusControl.ContainsKey(byteDeleteDriveID) == false)
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブ情報コントロール未登録 : " + byteDeleteDriveID.ToString());
+                    common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブ情報コントロール未登録 : " + byteDeleteDriveID.ToString());
 
                     return;
                 }
@@ -600,7 +600,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
 
             }
 
@@ -675,7 +675,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
 
                 return false;
             }
@@ -704,7 +704,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
             }
 
         }
@@ -751,7 +751,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
 
             }
 
@@ -767,7 +767,7 @@ namespace TalsaRia
                 bool bRedraw = false;
                 if (dicDriveStatusControl == null)
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブ情報ウィンドウ表示 : ドライブ情報未登録");
+                    common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブ情報ウィンドウ表示 : ドライブ情報未登録");
 
                     return true;
                 }
@@ -775,7 +775,7 @@ namespace TalsaRia
                 // until OpenDriveStatusForm clears the flag.
                 if(bManualClose == true)
                 {
-                    common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブ情報ウィンドウ表示 : 手動で閉じたため、自動表示しない");
+                    common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブ情報ウィンドウ表示 : 手動で閉じたため、自動表示しない");
 
                     return true;
                 }
@@ -849,7 +849,7 @@ namespace TalsaRia
                     {
                         dicDriveStatusControl[byteDriveID].lblDriveStatus.Text = sStatusText;
 
-                        common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブステータス表示更新 : " + dicDriveStatusControl[byteDriveID].lblDriveStatus.Text);
+                        common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブステータス表示更新 : " + dicDriveStatusControl[byteDriveID].lblDriveStatus.Text);
 
                         bRedraw = true;
                     }
@@ -896,7 +896,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
 
                 return false;
             }
@@ -940,7 +940,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
 
                 return false;
             }
@@ -955,7 +955,7 @@ namespace TalsaRia
             {
                 // Toggles visibility. The user-open flag is set before the toggle, and the hide
                 // branch clears it again.
-                common.clsLogger.WriteLog(common.LogLevel.Normal, "ドライブ情報ウィンドウ表示切り替え（手動）");
+                common.clsLogger.WriteLog(common.LogLevel.LOG, "ドライブ情報ウィンドウ表示切り替え（手動）");
 
                 Program.mainData.UpdateDriveStatusFormLastControlDate();
                 Program.mainData.SetDriveStatusFormUserOpen(true);
@@ -981,7 +981,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                common.clsLogger.WriteLog(common.LogLevel.Error, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                common.clsLogger.WriteLog(common.LogLevel.ERROR, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
 
                 return false;
             }

@@ -43,7 +43,7 @@ namespace TalsaRia
         {
             try
             {
-                clsLogger.WriteLog(LogLevel.INFO, "タスクバー初期化開始");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "タスクバー初期化開始");
 
                 // アイコン設定
                 TaskBarIcon.Icon = MainResource.kodama;
@@ -66,7 +66,7 @@ namespace TalsaRia
                 // loaded.
                 InitTaskBarMenu();
 
-                clsLogger.WriteLog(LogLevel.INFO, "タスクバー初期化完了");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "タスクバー初期化完了");
 
             } catch (Exception ex)
             {
@@ -202,7 +202,7 @@ namespace TalsaRia
 
                     // 終了
                     case TASKBAR_FUNCTION_ID.EXIT:
-                        clsLogger.WriteLog(LogLevel.INFO, "こだま検索サーバ終了処理実行");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "こだま検索サーバ終了処理実行");
                         if(frmSearchWindow.IsShow() == true )
                         {
                             frmSearchWindow.Instance().Close();
@@ -384,7 +384,7 @@ namespace TalsaRia
                 if ((nCounterDriveAddDelete >= INTERVAL_DRIVE_ADD_DELETE) || Program.mainData.IsMftLoading() == true
                     || Program.mainData.GetUpdateSettingDate().CompareTo(dtBeforeCheckDriveAddDelete) > 0)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "タイマー ドライブ追加／削除判定");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "タイマー ドライブ追加／削除判定");
 
                     // ドライブ追加／削除判定処理
                     Program.mainData.CheckDriveAddDelete();
@@ -406,15 +406,15 @@ namespace TalsaRia
                     // 最終検索実行時刻から10分以内の場合、あいまい検索ファイル名キャッシュクリア
                     if (Program.mftSearch.GetLastSearchTime().CompareTo(DateTime.Now.AddMinutes(-10)) > 0)
                     {
-                        clsLogger.WriteLog(LogLevel.INFO, "タイマー あいまい検索ファイル名キャッシュクリア");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "タイマー あいまい検索ファイル名キャッシュクリア");
                         Program.mftDatabase.ClearCacheFuzzyFileName();
 
                         // ファイル名N-gramインデックス格納MFTレコード番号リストキャッシュクリア
-                        clsLogger.WriteLog(LogLevel.INFO, "タイマー ファイル名N-gramインデックス格納MFTレコード番号リストキャッシュクリア");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "タイマー ファイル名N-gramインデックス格納MFTレコード番号リストキャッシュクリア");
                         Program.mftDatabase.ClearCacheNgramMftRecordNoList();
 
                         // 拡張子MFTレコード番号リストキャッシュクリア
-                        clsLogger.WriteLog(LogLevel.INFO, "タイマー 拡張子MFTレコード番号リストキャッシュクリア");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "タイマー 拡張子MFTレコード番号リストキャッシュクリア");
                         Program.mftDatabase.ClearCacheExtensionMftRecordNoList();
                     }
 
@@ -430,13 +430,13 @@ namespace TalsaRia
                 // 1時間経過後
                 if (nCounterHour >= INTERVAL_HOUR)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "タイマー 未処理IPC受信メッセージクリア");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "タイマー 未処理IPC受信メッセージクリア");
                     Program.terminalServer.GarbageIpcData();
 
-                    clsLogger.WriteLog(LogLevel.INFO, "タイマー パス順ソートフォルダリストバッファバイト数=" + string.Format("{0:#,0}", Program.mftDatabase.GetSortPathFolderListBytes()) + "バイト");
-                    clsLogger.WriteLog(LogLevel.INFO, "タイマー パス順ソートファイルリストバッファバイト数=" + string.Format("{0:#,0}", Program.mftDatabase.GetSortPathFileListBytes()) + "バイト");
-                    clsLogger.WriteLog(LogLevel.INFO, "タイマー ファイル名順ソートフォルダリストバッファバイト数=" + string.Format("{0:#,0}", Program.mftDatabase.GetSortFolderNameListBytes()) + "バイト");
-                    clsLogger.WriteLog(LogLevel.INFO, "タイマー ファイル名順ソートファイルリストバッファバイト数=" + string.Format("{0:#,0}", Program.mftDatabase.GetSortFileNameListBytes()) + "バイト");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "タイマー パス順ソートフォルダリストバッファバイト数=" + string.Format("{0:#,0}", Program.mftDatabase.GetSortPathFolderListBytes()) + "バイト");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "タイマー パス順ソートファイルリストバッファバイト数=" + string.Format("{0:#,0}", Program.mftDatabase.GetSortPathFileListBytes()) + "バイト");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "タイマー ファイル名順ソートフォルダリストバッファバイト数=" + string.Format("{0:#,0}", Program.mftDatabase.GetSortFolderNameListBytes()) + "バイト");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "タイマー ファイル名順ソートファイルリストバッファバイト数=" + string.Format("{0:#,0}", Program.mftDatabase.GetSortFileNameListBytes()) + "バイト");
 
                     // アップデート確認
                     if (Program.mainData.GetUpdateCheck() == true)
@@ -446,7 +446,7 @@ namespace TalsaRia
                         {
                             // The check needs a day since the previous one and no update window
                             // already open, so hourly runs do not stack dialogs.
-                            clsLogger.WriteLog(LogLevel.INFO, "アップデートチェック実行（タイマー）");
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "アップデートチェック実行（タイマー）");
                             new frmUpdateCheck(false);
                         }
                     }
@@ -465,7 +465,7 @@ namespace TalsaRia
 
                     // GC.GetTotalMemory(true) forces a full collection before measuring, so this
                     // log line is also what runs the hourly collection.
-                    clsLogger.WriteLog(LogLevel.INFO, "ガベージコレクション実行 メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "ガベージコレクション実行 メモリ使用量:" + string.Format("{0:#,0}", GC.GetTotalMemory(true)) + " byte");
 
                     // カウンターリセット
                     nCounterHour = 0;
@@ -494,14 +494,14 @@ namespace TalsaRia
                     switch (msg.WParam.ToInt32())
                     {
                         case 1:
-                            clsLogger.WriteLog(LogLevel.INFO, "Windowメッセージ受信 : 検索ウィンドウを開く");
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "Windowメッセージ受信 : 検索ウィンドウを開く");
 
                             frmSearchWindow.Instance().Show();
 
                             break;
 
                         case 99:
-                            clsLogger.WriteLog(LogLevel.INFO, "Windowメッセージ受信 : こだま検索サーバ終了");
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "Windowメッセージ受信 : こだま検索サーバ終了");
 
                             // The exit flag is set before Close here, and FormClosed sets it again
                             // on this path.
@@ -552,7 +552,7 @@ namespace TalsaRia
             {
                 // Reading Handle creates the window handle here, before Load, so WndProc can
                 // receive command messages from this point.
-                clsLogger.WriteLog(LogLevel.INFO, "こだま検索サーバ ハンドル=0x" + this.Handle.ToString("X"));
+                clsLogger.WriteLog(LogLevel.INFORMATION, "こだま検索サーバ ハンドル=0x" + this.Handle.ToString("X"));
 
                 // 起動引数の検索ウィンドウ表示フラグを保存
                 bArgSearchWindowOpenFlag = bArgSearchWindowOpen;
@@ -633,7 +633,7 @@ namespace TalsaRia
                 // 起動引数もしくは検索ウィンドウ開起動表示設定を参照して、検索ウィンドウを開く
                 if (bArgSearchWindowOpenFlag == true || Program.mainData.GetAutoOpenSearchWindow() == true)
                 {
-                    clsLogger.WriteLog(LogLevel.INFO, "検索ウィンドウ表示 : -OPENオプション=" + bArgSearchWindowOpenFlag.ToString() + "  起動時検索ウィンドウ表示フラグ=" + Program.mainData.GetAutoOpenSearchWindow().ToString());
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "検索ウィンドウ表示 : -OPENオプション=" + bArgSearchWindowOpenFlag.ToString() + "  起動時検索ウィンドウ表示フラグ=" + Program.mainData.GetAutoOpenSearchWindow().ToString());
                     frmSearchWindow.Instance().Show();
                 }
 
@@ -664,7 +664,7 @@ namespace TalsaRia
         {
             try
             {
-                clsLogger.WriteLog(LogLevel.INFO, "こだま検索サーバ 終了");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "こだま検索サーバ 終了");
 
                 // Stopping the timer keeps a tick from running against objects being shut down.
                 timerMain.Enabled = false;

@@ -18,7 +18,6 @@ namespace TalsaRia
         /// <summary>
         /// 検索ウィンドウアクティブ時刻
         /// </summary>
-        private static DateTime dtFormActive;
 
         /// <summary>
         /// ファイル名検索データベースを検索する
@@ -38,7 +37,7 @@ namespace TalsaRia
                 // 検索条件指定値取得
                 if (!GetSearchQueryValue(ref queryValue))
                 {
-                    clsLogger.WriteLog(LogLevel.NOTICE, "検索実行 : 検索条件値チェックエラー");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "検索実行 : 検索条件値チェックエラー");
                     return false;
                 }
 
@@ -47,7 +46,7 @@ namespace TalsaRia
                 {
                     toolStripStatusLabelStatus.Text = Program.messsageData.GetMessage("SEARCHWINDOW_NO_SEARCH_QUERY");
                     toolStripSearchProgressBar.Visible = false;
-                    clsLogger.WriteLog(LogLevel.NOTICE, "検索ウィンドウ ステータスバーメッセージ : " + toolStripStatusLabelStatus.Text);
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "検索ウィンドウ ステータスバーメッセージ : " + toolStripStatusLabelStatus.Text);
                     comboBoxSearchWord.Focus();
                     return false;
                 }
@@ -97,7 +96,7 @@ namespace TalsaRia
                 if (ctsSearchCancel != null)
                 {
                     // 検索中の場合は検索停止を指示する
-                    clsLogger.WriteLog(LogLevel.INFO, "前回検索処理中断 : " + sSearchWordLast);
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "前回検索処理中断 : " + sSearchWordLast);
                     // Cancel only signals the running task; the continuation below clears
                     // ctsSearchCancel to null, so this loop polls that field to learn that the
                     // previous search has really ended.
@@ -123,7 +122,7 @@ namespace TalsaRia
                         return false;
                     }
 
-                    clsLogger.WriteLog(LogLevel.INFO, "前回検索処理中断処理完了 : " + sSearchWordLast);
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "前回検索処理中断処理完了 : " + sSearchWordLast);
                 }
 
                 // キャンセル用トークン作成
@@ -145,7 +144,7 @@ namespace TalsaRia
                 // Shows a small starting value so the user can see that the search has begun.
                 toolStripSearchProgressBar.Value = 10;
                 toolStripSearchProgressBar.Visible = true;
-                clsLogger.WriteLog(LogLevel.NOTICE, "検索ウィンドウ 検索状況メッセージ : " + toolStripStatusLabelProgress.Text);
+                clsLogger.WriteLog(LogLevel.INFORMATION, "検索ウィンドウ 検索状況メッセージ : " + toolStripStatusLabelProgress.Text);
 
                 // DB検索タスク実行
                 Task.Run(() =>
@@ -181,7 +180,7 @@ namespace TalsaRia
                     // 後処理
 
                     // キャンセルトークン解放
-                    clsLogger.WriteLog(LogLevel.INFO, "検索タスク完了処理開始");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "検索タスク完了処理開始");
                     // This runs after the task whether it ran to completion, faulted or was
                     // cancelled; setting the field to null is the signal the wait loop above
                     // depends on.
@@ -190,7 +189,7 @@ namespace TalsaRia
                         ctsSearchCancel.Dispose();  // リソースの解放
                         ctsSearchCancel = null;
                     }
-                    clsLogger.WriteLog(LogLevel.INFO, "検索タスク完了処理完了");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "検索タスク完了処理完了");
                 });
 
                 // 検索履歴に保存
@@ -198,7 +197,7 @@ namespace TalsaRia
 
                 // nMessageSeqNo is set inside the task, so when this line logs it, the value may
                 // still be the one from the previous search.
-                clsLogger.WriteLog(LogLevel.INFO, "検索結果更新待ち開始 : " + nMessageSeqNo.ToString());
+                clsLogger.WriteLog(LogLevel.INFORMATION, "検索結果更新待ち開始 : " + nMessageSeqNo.ToString());
                 // The timer only has to be started once; after that it collects the results as the
                 // task writes them.
                 if (!timerSearchResult.Enabled)
@@ -356,7 +355,7 @@ namespace TalsaRia
                 {
                     this.StartPosition = FormStartPosition.WindowsDefaultLocation;
                 }
-                clsLogger.WriteLog(LogLevel.INFO, "検索ウィンドウ表示 : (" + this.Left.ToString() + "," + this.Top.ToString() + ")-(" + this.Width.ToString() + "," + this.Height.ToString() + ")");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "検索ウィンドウ表示 : (" + this.Left.ToString() + "," + this.Top.ToString() + ")-(" + this.Width.ToString() + "," + this.Height.ToString() + ")");
 
                 // The window is shown here, so a failure in any step above means it is never
                 // shown.
@@ -580,7 +579,7 @@ namespace TalsaRia
                             if (dicListViewParentFolderPath[driveID].ContainsKey(folderRecordNo))
                             {
                                 // データベースには存在しないレコード番号だけが入っているはず ※取得できない場合もある
-                                clsLogger.WriteLog(LogLevel.INFO, "登録済み親フォルダパス情報 : " + driveID.ToString() + " " + folderRecordNo.ToString() + "  " + dicParentFolderPath[driveID][folderRecordNo]);
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "登録済み親フォルダパス情報 : " + driveID.ToString() + " " + folderRecordNo.ToString() + "  " + dicParentFolderPath[driveID][folderRecordNo]);
 
                                 // リストビューにメモリに登録済みであれば何もしない
                             }
@@ -603,7 +602,7 @@ namespace TalsaRia
                     }
                     else if(listViewData.Length < nListViewDataCount + nFolderInfoCount)
                     {
-                        clsLogger.WriteLog(LogLevel.INFO, "リストビューデータリスト件数調整 : " + listViewData.Length.ToString() + "件→" + (nListViewDataCount + nFolderInfoCount).ToString() + "件");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "リストビューデータリスト件数調整 : " + listViewData.Length.ToString() + "件→" + (nListViewDataCount + nFolderInfoCount).ToString() + "件");
                         Array.Resize(ref listViewData, nListViewDataCount + nFolderInfoCount);
                     }
 
@@ -649,7 +648,7 @@ namespace TalsaRia
                     }
                     else if (listViewData.Length < nListViewDataCount + nFileInfoCount)
                     {
-                        clsLogger.WriteLog(LogLevel.INFO, "リストビューデータリスト件数調整 : " + listViewData.Length.ToString() + "件→" + (nListViewDataCount + nFileInfoCount).ToString() + "件");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "リストビューデータリスト件数調整 : " + listViewData.Length.ToString() + "件→" + (nListViewDataCount + nFileInfoCount).ToString() + "件");
                         Array.Resize(ref listViewData, nListViewDataCount + nFileInfoCount);
                     }
 
@@ -730,7 +729,7 @@ namespace TalsaRia
         {
             try
             {
-                clsLogger.WriteLog(LogLevel.INFO, "検索可能コントロール 有効／無効切替 : " + bEnable.ToString());
+                clsLogger.WriteLog(LogLevel.INFORMATION, "検索可能コントロール 有効／無効切替 : " + bEnable.ToString());
 
                 // A pending drive-add wait is finished once at least one drive is enabled; this
                 // message is shown whichever state is requested.
@@ -738,7 +737,7 @@ namespace TalsaRia
                 {
                     // データベース追加で検索不可である場合は処理を上書きする
                     toolStripStatusLabelStatus.Text = Program.messsageData.GetMessage("SEARCHWINDOW_CREATE_DATABASE");
-                    clsLogger.WriteLog(LogLevel.NOTICE, "検索ウィンドウ ステータスバーメッセージ : " + toolStripStatusLabelStatus.Text);
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "検索ウィンドウ ステータスバーメッセージ : " + toolStripStatusLabelStatus.Text);
                     toolStripSearchProgressBar.Visible = false;
                     bWaitAddDrive = false;
                 }
@@ -749,7 +748,7 @@ namespace TalsaRia
                 {
                     if (bEnable)
                     {
-                        clsLogger.WriteLog(LogLevel.INFO, "検索可能コントロール 有効切替");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "検索可能コントロール 有効切替");
                         comboBoxSearchWord.Enabled = true;
                         comboBoxSearchWord.Focus();
                         btnSearch.Enabled = true;
@@ -763,12 +762,12 @@ namespace TalsaRia
                         UpdateQueryText();
 
                         toolStripStatusLabelStatus.Text = Program.messsageData.GetMessage("SEARCHWINDOW_READY");
-                        clsLogger.WriteLog(LogLevel.NOTICE, "検索ウィンドウ ステータスバーメッセージ : " + toolStripStatusLabelStatus.Text);
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "検索ウィンドウ ステータスバーメッセージ : " + toolStripStatusLabelStatus.Text);
                         bWaitAddDrive = false;
                     }
                     else
                     {
-                        clsLogger.WriteLog(LogLevel.INFO, "検索可能コントロール 無効切替");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "検索可能コントロール 無効切替");
                         comboBoxSearchWord.Enabled = false;
                         btnSearch.Enabled = false;
                         btnQuery.Enabled = false;
@@ -783,7 +782,7 @@ namespace TalsaRia
                         {
                             // 通常は背面でデータベース作成中はここに到達しない
                             toolStripStatusLabelStatus.Text = Program.messsageData.GetMessage("SEARCHWINDOW_CREATE_DATABASE");
-                            clsLogger.WriteLog(LogLevel.NOTICE, "検索ウィンドウ ステータスバーメッセージ : " + toolStripStatusLabelStatus.Text);
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "検索ウィンドウ ステータスバーメッセージ : " + toolStripStatusLabelStatus.Text);
                             toolStripSearchProgressBar.Visible = false;
                             bWaitAddDrive = false;
                         }
@@ -791,7 +790,7 @@ namespace TalsaRia
                         {
                             // 通常はこちら
                             toolStripStatusLabelStatus.Text = Program.messsageData.GetMessage("SEARCHWINDOW_WAIT_ADD_DRIVE");
-                            clsLogger.WriteLog(LogLevel.NOTICE, "検索ウィンドウ ステータスバーメッセージ : " + toolStripStatusLabelStatus.Text);
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "検索ウィンドウ ステータスバーメッセージ : " + toolStripStatusLabelStatus.Text);
                             toolStripSearchProgressBar.Visible = false;
                             // No enabled drives yet, so the flag is set to wait for a drive to be
                             // added; the next call with a drive enabled shows the database

@@ -107,7 +107,7 @@ namespace TalsaRia
                 // setting is on.
                 if (WindowState == FormWindowState.Normal && Program.mainData.GetBeforeWindowSize())
                 {
-                    clsLogger.WriteLog(LogLevel.TRACE, "検索ウィンドウ位置・サイズ記憶 : (" + Left + "," + Top + ")-(" + Width + "," + Height + ")");
+                    clsLogger.WriteLog(LogLevel.DEBUG, "検索ウィンドウ位置・サイズ記憶 : (" + Left + "," + Top + ")-(" + Width + "," + Height + ")");
                     Program.mainData.SetSearchWindowLeft(Left);
                     Program.mainData.SetSearchWindowTop(Top);
                     Program.mainData.SetSearchWindowWidth(Width);
@@ -127,7 +127,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
             }
         }
         /// <summary>
@@ -157,7 +157,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 dtFormActive = default;
             }
         }
@@ -204,7 +204,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
             }
         }
         private bool RequestFileNameDetail(int nRequestItemIndex)
@@ -219,10 +219,10 @@ namespace TalsaRia
                     DateTime dtLimit = dtRequestFileName.AddSeconds(60);
                     if (dtLimit.CompareTo(DateTime.Now) > 0)
                     {
-                        clsLogger.WriteLog(LogLevel.TRACE, "前回のファイル名取得要求日時から60秒未満の場合、ファイル名を追加要求しない");
+                        clsLogger.WriteLog(LogLevel.DEBUG, "前回のファイル名取得要求日時から60秒未満の場合、ファイル名を追加要求しない");
                         return false;
                     }
-                    clsLogger.WriteLog(LogLevel.TRACE, "前回ファイル名取得要求中断");
+                    clsLogger.WriteLog(LogLevel.DEBUG, "前回ファイル名取得要求中断");
                     ctsRequestFileNameCancel.Cancel();
                     // Waits up to 30 × 100 ms = 3 seconds for the continuation below to dispose
                     // the old token source and set it to null. That null is the only sign that the
@@ -243,10 +243,10 @@ namespace TalsaRia
                         clsLogger.WriteLog(LogLevel.ERROR, "前回ファイル名取得要求中断エラー発生");
                         return false;
                     }
-                    clsLogger.WriteLog(LogLevel.TRACE, "前回ファイル名取得要求中断処理完了 : " + sSearchWordLast);
+                    clsLogger.WriteLog(LogLevel.DEBUG, "前回ファイル名取得要求中断処理完了 : " + sSearchWordLast);
                 }
                 ctsRequestFileNameCancel = new CancellationTokenSource();
-                clsLogger.WriteLog(LogLevel.TRACE, "ファイル名取得要求開始");
+                clsLogger.WriteLog(LogLevel.DEBUG, "ファイル名取得要求開始");
                 // Records when the request started for the 60-second throttle. The continuation
                 // resets it to DateTime(0), so a request made after completion is never throttled.
                 dtRequestFileName = DateTime.Now;
@@ -270,7 +270,7 @@ namespace TalsaRia
                     {
                         nItemTo = nListViewDataCount;
                     }
-                    clsLogger.WriteLog(LogLevel.TRACE, "ファイル名取得範囲 : " + nItemFrom + "～" + nItemTo);
+                    clsLogger.WriteLog(LogLevel.DEBUG, "ファイル名取得範囲 : " + nItemFrom + "～" + nItemTo);
                     int nReadMaxSize = 0;
                     ushort nFileAttribute = 0;
                     uint nFileCreateTime = 0;
@@ -298,7 +298,7 @@ namespace TalsaRia
                                 }
                                 else
                                 {
-                                    clsLogger.WriteLog(LogLevel.TRACE, "ファイル名取得 : " + clsDriveID.GetDriveLetter(listViewData[nFileCounter].byteDriveID) + "  MFTレコード番号=" + listViewData[nFileCounter].nMftRecordNo + "  " + sFileName);
+                                    clsLogger.WriteLog(LogLevel.DEBUG, "ファイル名取得 : " + clsDriveID.GetDriveLetter(listViewData[nFileCounter].byteDriveID) + "  MFTレコード番号=" + listViewData[nFileCounter].nMftRecordNo + "  " + sFileName);
                                     listViewData[nFileCounter].nFileAttribute = nFileAttribute;
                                     listViewData[nFileCounter].nCreateTime = nFileCreateTime;
                                     listViewData[nFileCounter].nUpdateTime = nFileUpdateTime;
@@ -318,7 +318,7 @@ namespace TalsaRia
                                 }
                                 else
                                 {
-                                    clsLogger.WriteLog(LogLevel.TRACE, "複数ファイル名取得 : " + clsDriveID.GetDriveLetter(listViewData[nFileCounter].byteDriveID) + "  MFTレコード番号=" + listViewData[nFileCounter].nMftRecordNo + "  複数ファイル名情報インデックス=" + listViewData[nFileCounter].byteMultiFileNameIndex + "  " + sFileName);
+                                    clsLogger.WriteLog(LogLevel.DEBUG, "複数ファイル名取得 : " + clsDriveID.GetDriveLetter(listViewData[nFileCounter].byteDriveID) + "  MFTレコード番号=" + listViewData[nFileCounter].nMftRecordNo + "  複数ファイル名情報インデックス=" + listViewData[nFileCounter].byteMultiFileNameIndex + "  " + sFileName);
                                     listViewData[nFileCounter].nFileAttribute = nFileAttribute;
                                     listViewData[nFileCounter].nCreateTime = nFileCreateTime;
                                     listViewData[nFileCounter].nUpdateTime = nFileUpdateTime;
@@ -345,14 +345,14 @@ namespace TalsaRia
                         ctsRequestFileNameCancel = null;
                     }
                     dtRequestFileName = new DateTime(0);
-                    clsLogger.WriteLog(LogLevel.TRACE, "ファイル名取得要求完了");
+                    clsLogger.WriteLog(LogLevel.DEBUG, "ファイル名取得要求完了");
                 });
                 return true;
             }
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -366,13 +366,10 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
-        private static DateTime dtFormActive;
-        private static bool bShow;
-        private static frmSearchWindow instance;
         private int nButtonSize = 32;
         private int nSearchComplateCounter = 3;
         private void frmSearchWindow_Activated(object sender, EventArgs e)
@@ -386,7 +383,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 dtFormActive = default;
             }
         }
@@ -399,7 +396,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 dtFormActive = default;
             }
         }
@@ -433,7 +430,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return instance;
             }
         }
@@ -454,7 +451,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
             }
         }
         /// <summary>
@@ -470,7 +467,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
             }
         }
         private void btnSearch_Click(object sender, EventArgs e)
@@ -482,7 +479,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
             }
         }
         private void btnQuery_Click(object sender, EventArgs e)
@@ -501,19 +498,19 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
             }
         }
         private void frmSearchWindow_KeyUp(object sender, KeyEventArgs e)
         {
             try
             {
-                clsLogger.WriteLog(LogLevel.TRACE, "frmSearchWindow_KeyUp キー押下 : " + listViewSearchResult.SelectedIndices.Count + "件選択");
+                clsLogger.WriteLog(LogLevel.DEBUG, "frmSearchWindow_KeyUp キー押下 : " + listViewSearchResult.SelectedIndices.Count + "件選択");
                 // While the search button is disabled, shortcuts are ignored, so no file action
                 // runs while searching is unavailable.
                 if (!btnSearch.Enabled)
                 {
-                    clsLogger.WriteLog(LogLevel.TRACE, "frmSearchWindow_KeyUp キー押下 : 入力不可のため、キー別処理未実施");
+                    clsLogger.WriteLog(LogLevel.DEBUG, "frmSearchWindow_KeyUp キー押下 : 入力不可のため、キー別処理未実施");
                 }
                 else
                 {
@@ -613,7 +610,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
             }
         }
         private void frmSearchWindow_KeyDown(object sender, KeyEventArgs e)
@@ -631,7 +628,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
             }
         }
         private void comboBoxSearchWord_KeyPress(object sender, KeyPressEventArgs e)
@@ -649,14 +646,14 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
             }
         }
         private void menuStripSearchWindow_MenuActivate(object sender, EventArgs e)
         {
             try
             {
-                clsLogger.WriteLog(LogLevel.TRACE, "menuStripSearchWindow_MenuActivate");
+                clsLogger.WriteLog(LogLevel.DEBUG, "menuStripSearchWindow_MenuActivate");
                 // The Send-to menu is rebuilt only when its folder has changed since the last
                 // check. The timestamp is passed by ref so the check can update it.
                 if (IsUpdateSendToFolder(ref dtSendToUpdateTimeMenu))
@@ -668,7 +665,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
             }
         }
     }

@@ -159,7 +159,7 @@ namespace TalsaRia
                     toolStripStatusLabelProgress.Text = Program.messsageData.GetMessage("SEARCHWINDOW_ITEM_COUNT", nListViewDataCount);
                     // This runs on every completion tick, so the same message is logged up to four
                     // times per sequence number.
-                    clsLogger.WriteLog(LogLevel.INFO, "検索ウィンドウ 検索状況メッセージ : " + toolStripStatusLabelProgress.Text);
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "検索ウィンドウ 検索状況メッセージ : " + toolStripStatusLabelProgress.Text);
 
                     //--------------------------
                     // リストビュー結果件数 = 0の場合“見つかりませんでした”を表示
@@ -213,7 +213,7 @@ namespace TalsaRia
                         toolStripSearchProgressBar.Value = 0;
                         toolStripSearchProgressBar.Visible = false;
                         timerSearchResult.Enabled = false;
-                        clsLogger.WriteLog(LogLevel.INFO, "検索結果取得タイマー終了");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "検索結果取得タイマー終了");
                     }
 
                 }
@@ -226,7 +226,7 @@ namespace TalsaRia
                     // This runs on every tick while either list is undrawn, so the message is
                     // logged once per tick. The bar is then held at a fixed 40, which shows that
                     // work is going on without measuring it.
-                    clsLogger.WriteLog(LogLevel.INFO, "検索ウィンドウ 検索状況メッセージ : " + toolStripStatusLabelProgress.Text);
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "検索ウィンドウ 検索状況メッセージ : " + toolStripStatusLabelProgress.Text);
 
                     //--------------------------
                     // プログレスバー処理中
@@ -259,7 +259,7 @@ namespace TalsaRia
                 // Stopping the timer keeps a failing tick from repeating and logging again on
                 // every interval.
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 timerSearchResult.Enabled = false;
             }
         }
@@ -268,7 +268,6 @@ namespace TalsaRia
         //-----------------------------
         // 検索ウィンドウ　アクティブ時刻
         //-----------------------------
-        private static DateTime dtFormActive = new DateTime();
 
         //-----------------------------
         // 検索ウィンドウ　アクティブ時刻参照
@@ -283,7 +282,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
                 return new DateTime();
             }
         }
@@ -300,7 +299,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
         //-----------------------------
@@ -341,7 +340,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -382,7 +381,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -397,7 +396,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -415,7 +414,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -431,7 +430,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -445,7 +444,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -459,7 +458,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -473,7 +472,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -487,7 +486,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -501,7 +500,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -541,7 +540,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -558,7 +557,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -575,7 +574,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -591,7 +590,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 
@@ -609,7 +608,7 @@ namespace TalsaRia
             catch (Exception ex)
             {
                 StackTrace stackTrace = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + stackTrace.ToString());
             }
         }
 

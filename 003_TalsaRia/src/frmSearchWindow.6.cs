@@ -1,11 +1,9 @@
 using System;
 using System.Windows.Forms;
 using TorriLia;
-using KodamaSearchClient;
 using TalsaRia;
 using Microsoft.VisualBasic;
 using System.Runtime.CompilerServices;
-using KodamaSearchEngine;
 
 
 namespace TalsaRia

@@ -88,177 +88,91 @@ namespace TalsaRia
 
 		private bool bSearchFileListViewComplate;
 
-		private IContainer components;
 
-		private StatusStrip statusStripSearchWindow;
 
-		private ToolStripStatusLabel toolStripStatusLabelStatus;
 
-		private MenuStrip menuStripSearchWindow;
 
-		private ComboBox comboBoxSearchWord;
 
-		private Button btnSearch;
 
-		private ContextMenuStrip contextMenuStripBase;
 
-		private ContextMenuStrip contextMenuStripColumnHeader;
 
-		private ContextMenuStrip contextMenuStripItem;
 
-		private ContextMenuStrip contextMenuStripSearchWindow;
 
-		private ContextMenuStrip contextMenuAddQuery;
 
-		private ToolStripMenuItem contextMenuToolStripMenuItem;
 
-		private System.Windows.Forms.Timer timerSearchResult;
 
-		private TextBox txtSearchQuery;
 
-		private Button btnQuery;
 
-		private Panel panelQuery;
 
-		private GroupBox groupBoxQuery;
 
-		private GroupBox groupBoxQueryFolder;
 
-		private GroupBox groupBoxFolderFile;
 
-		private RadioButton radioFileOnly;
 
-		private RadioButton radioFolderOnly;
 
-		private RadioButton radioFolderFileAll;
 
-		private Button btnSearchFolderBrowse;
 
-		private TextBox txtSearchFolder;
 
-		private Button btnClearQuery;
 
-		private GroupBox groupBoxUpdateTime;
 
-		private GroupBox groupBoxFileAttribute;
 
-		private CheckBox checkBoxFileAttributeSystem;
 
-		private CheckBox checkBoxFileAttributeHidden;
 
-		private CheckBox checkBoxFileAttributeReadOnly;
 
-		private GroupBox groupBoxCreateTime;
 
-		private DateTimePicker dateTimePickerCreateToTime;
 
-		private DateTimePicker dateTimePickerCreateToYMD;
 
-		private DateTimePicker dateTimePickerCreateFromTime;
 
-		private DateTimePicker dateTimePickerCreateFromYMD;
 
-		private DateTimePicker dateTimePickerUpdateToTime;
 
-		private DateTimePicker dateTimePickerUpdateToYMD;
 
-		private DateTimePicker dateTimePickerUpdateFromTime;
 
-		private DateTimePicker dateTimePickerUpdateFromYMD;
 
-		private GroupBox groupBoxFileSize;
 
-		private RadioButton radioButtonGB;
 
-		private RadioButton radioButtonMB;
 
-		private RadioButton radioButtonKB;
 
-		private RadioButton radioButtonBytes;
 
-		private NumericUpDown numericUpDownFileSizeMax;
 
-		private Label lblFileSizeBetween;
 
-		private NumericUpDown numericUpDownFileSizeMin;
 
-		private Label lblUpdateTimeBetween;
 
-		private CheckBox checkBoxFileSizeMax;
 
-		private CheckBox checkBoxFileSizeMin;
 
-		private Label lblCreateTimeBetween;
 
-		private RadioButton radioButtonAndUpdateTime;
 
-		private RadioButton radioButtonOrUpdateTime;
 
-		private ToolStripStatusLabel toolStripStatusLabelProgress;
 
-		private ToolStripProgressBar toolStripSearchProgressBar;
 
-		private Label lblNotFound;
 
-		private ToolStripMenuItem contextMenuItemFileOpen;
 
-		private ToolStripMenuItem contextMenuItemFileProgram;
 
-		private ToolStripMenuItem contextMenuItemFileOpenFileHere;
 
-		private ToolStripMenuItem contextMenuItemFileSend;
 
-		private ToolStripMenuItem contextMenuItemEditCut;
 
-		private ToolStripMenuItem contextMenuItemEditCopy;
 
-		private ToolStripMenuItem contextMenuItemEditCopyPath;
 
-		private ToolStripMenuItem contextMenuItemFileDelete;
 
-		private ToolStripMenuItem contextMenuItemFileRename;
 
-		private ToolStripMenuItem contextMenuItemFileProperty;
 
-		private ToolStripMenuItem contextMenuSearchExecute;
 
-		private ToolStripMenuItem contextMenuSearchQuery;
 
-		private ToolStripMenuItem contextMenuViewSort;
 
-		private ToolStripMenuItem contextMenuViewSortName;
 
-		private ToolStripMenuItem contextMenuViewSortFolder;
 
-		private ToolStripMenuItem contextMenuViewSortSize;
 
-		private ToolStripMenuItem contextMenuViewSortDate;
 
-		private ToolStripMenuItem contextMenuViewSortAttribute;
 
-		private ToolStripMenuItem contextMenuViewSortAscending;
 
-		private ToolStripMenuItem contextMenuViewSortDescending;
 
-		private ToolStripMenuItem contextMenuItemViewTextSize;
 
-		private ToolStripMenuItem contextMenuItemViewTextSizeMaximum;
 
-		private ToolStripMenuItem contextMenuItemViewTextSizeLarge;
 
-		private ToolStripMenuItem contextMenuItemViewTextSizeMedium;
 
-		private ToolStripMenuItem contextMenuItemViewTextSizeSmall;
 
-		private ToolStripMenuItem contextMenuItemViewTextSizeMinimum;
 
-		private ToolStripMenuItem contextMenuItemViewRefresh;
 
-		private ToolStripMenuItem contextMenuItemColumnInit;
 
-		private Dictionary<byte, Dictionary<int, string>> dicListViewParentFolderPath;
 
-		private int nColumnHeight;
 
 		/// <summary>
 		/// Fills the three context menus with localized text, command tags and click handlers. Each

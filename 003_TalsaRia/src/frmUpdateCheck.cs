@@ -163,7 +163,7 @@ namespace TalsaRia
 
                     if (this.downloadClient.IsBusy == true)
                     {
-                        clsLogger.WriteLog(LogLevel.NOTICE, "アップデートチェック中断");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "アップデートチェック中断");
 
                         // A download still running is cancelled before the client is disposed.
                         this.downloadClient.CancelAsync();
@@ -218,7 +218,7 @@ namespace TalsaRia
                 {
                     if (this.downloadClient != null)
                     {
-                        clsLogger.WriteLog(LogLevel.NOTICE, "アップデートチェック中断");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "アップデートチェック中断");
 
                         this.downloadClient.CancelAsync();
                     }
@@ -333,7 +333,7 @@ namespace TalsaRia
 
                 // テンポラリファイルを取得して処理を開始する
                 sUpdateCheckTempFilePath = Path.GetTempFileName();
-                clsLogger.WriteLog(LogLevel.INFO, "アップデートチェック実行（非同期） : " + "http://updates.example/download/kodama_version.html" +
+                clsLogger.WriteLog(LogLevel.INFORMATION, "アップデートチェック実行（非同期） : " + "http://updates.example/download/kodama_version.html" +
                     "  アップデートチェック用テンポラリファイル=" + sUpdateCheckTempFilePath);
 
                 // 非同期ファイルダウンロード開始
@@ -365,11 +365,11 @@ namespace TalsaRia
                     // ダウンロードエラー
                     if (e.Error.Message != null)
                     {
-                        clsLogger.WriteLog(LogLevel.WARN, "アップデートチェック実行エラー : エラーメッセージ=" + e.Error.Message);
+                        clsLogger.WriteLog(LogLevel.WARNING, "アップデートチェック実行エラー : エラーメッセージ=" + e.Error.Message);
                     }
                     else
                     {
-                        clsLogger.WriteLog(LogLevel.WARN, "アップデートチェック実行エラー : " + e.Error.ToString());
+                        clsLogger.WriteLog(LogLevel.WARNING, "アップデートチェック実行エラー : " + e.Error.ToString());
                     }
                     // Neither failure branch records a check status or a version. Only a
                     // downloaded file reaches SetUpdateCheckStatus and SetLastCheckVersion.
@@ -379,7 +379,7 @@ namespace TalsaRia
                 else if (e.Cancelled == true)
                 {
                     // ダウンロードキャンセル
-                    clsLogger.WriteLog(LogLevel.INFO, "アップデートチェック実行キャンセル");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "アップデートチェック実行キャンセル");
                     this.txtStatus.Text = Program.messsageData.GetMessage("UPDATE_CHECK_STATUS_CANCEL");
                     this.txtMessage.Text = "";
                 }
@@ -462,7 +462,7 @@ namespace TalsaRia
                     if (fileVersion <= 0.00)
                     {
                         // バージョン情報エラー
-                        clsLogger.WriteLog(LogLevel.NOTICE, "バージョン情報取得エラー");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "バージョン情報取得エラー");
 
                         this.txtStatus.Text = Program.messsageData.GetMessage("UPDATE_CHECK_STATUS_ERROR");
                         this.txtMessage.Text = "";
@@ -474,7 +474,7 @@ namespace TalsaRia
                     else
                     {
                         // バージョン情報取得成功
-                        clsLogger.WriteLog(LogLevel.INFO, "アップデートチェック : バージョン情報=Ver." + fileVersion.ToString("#0.00") +
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "アップデートチェック : バージョン情報=Ver." + fileVersion.ToString("#0.00") +
                             "  メッセージ=" + sMessage + "  最新版URL=" + sLatestVersionUrl);
 
                         this.txtLatestVersion.Text = "Ver." + fileVersion.ToString("#0.00");
@@ -557,7 +557,7 @@ namespace TalsaRia
                                 }
                                 else
                                 {
-                                    clsLogger.WriteLog(LogLevel.INFO, "自動バージョンチェック : ダイアログ表示スキップ");
+                                    clsLogger.WriteLog(LogLevel.INFORMATION, "自動バージョンチェック : ダイアログ表示スキップ");
                                 }
                             }
                         }
@@ -584,7 +584,7 @@ namespace TalsaRia
                 catch (Exception ex2)
                 {
                     System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace();
-                    clsLogger.WriteLog(LogLevel.WARN, "ダウンロードファイル削除エラー : " + ex2.ToString() + Environment.NewLine + st.ToString());
+                    clsLogger.WriteLog(LogLevel.WARNING, "ダウンロードファイル削除エラー : " + ex2.ToString() + Environment.NewLine + st.ToString());
                 }
 
                 // This runs after success, error and cancel alike, so IsRunUpdateCheck turns false

@@ -156,7 +156,7 @@ namespace DorviRa
         /// <summary>
         /// USNジャーナル構造体
         /// </summary>
-        private clsMft.strReadUsnJournalData readUsnJournalData = new clsMft.strReadUsnJournalData();
+        private clsMft.READ_USN_JOURNAL_DATA readUsnJournalData = new clsMft.READ_USN_JOURNAL_DATA();
 
         /// <summary>
         /// USNジャーナル出力構造体
@@ -239,7 +239,7 @@ namespace DorviRa
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return;
             }
         }
@@ -267,7 +267,7 @@ namespace DorviRa
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -290,7 +290,7 @@ namespace DorviRa
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -312,7 +312,7 @@ namespace DorviRa
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -336,7 +336,7 @@ namespace DorviRa
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -379,7 +379,7 @@ namespace DorviRa
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return;
             }
         }
@@ -427,7 +427,7 @@ namespace DorviRa
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -464,7 +464,7 @@ namespace DorviRa
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -489,7 +489,7 @@ namespace DorviRa
 
                         if (e == null)
                         {
-                            clsLogger.WriteLog(LogLevel.WARN, "受信データ取得エラー");
+                            clsLogger.WriteLog(LogLevel.WARNING, "受信データ取得エラー");
                             return;
                         }
                     }
@@ -509,7 +509,7 @@ namespace DorviRa
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return;
             }
         }
@@ -543,7 +543,7 @@ namespace DorviRa
                     switch (type)
                     {
                         // ドライブ別MFTデータ取得要求
-                        case clsIpcConst.MESSAGE_TYPE.MESSAGE_TYPE_GET_DRIVE_MFT_DATA:
+                        case clsIpcConst.MESSAGE_TYPE.GET_DRIVE_MFT_DATA:
                             dtRecvGetMftData = DateTime.Now;
 
                             if(GetDriveMftData(dicIpcRecvBuffer[nKey]) == false)
@@ -555,15 +555,15 @@ namespace DorviRa
                             break;
 
                         // MFT取得キャンセル要求
-                        case clsIpcConst.MESSAGE_TYPE.MESSAGE_TYPE_CANCEL:
-                            clsLogger.WriteLog(LogLevel.INFO, "処理キャンセル受信");
+                        case clsIpcConst.MESSAGE_TYPE.SERVICE_CANCEL:
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "処理キャンセル受信");
                             dtRecvCancel = DateTime.Now;
 
                             // レスポンスは別途行われるので、レスポンス処理不要
                             break;
 
                         // NTFSドライブ情報取得要求
-                        case clsIpcConst.MESSAGE_TYPE.MESSAGE_TYPE_NTFS_DRIVE_INFO:
+                        case clsIpcConst.MESSAGE_TYPE.GET_NTFS_DRIVE_INFO:
                             if (GetNtfsDriveInfo(dicIpcRecvBuffer[nKey]) == false)
                             {
                                 sErrMsg = "NTFSドライブ情報取得エラー";
@@ -573,7 +573,7 @@ namespace DorviRa
                             break;
 
                         // MFTレコード取得要求
-                        case clsIpcConst.MESSAGE_TYPE.MESSAGE_TYPE_GET_MFT_RECORD:
+                        case clsIpcConst.MESSAGE_TYPE.GET_MFT_RECORD:
                             if (GetMftRecord(dicIpcRecvBuffer[nKey]) == false)
                             {
                                 sErrMsg = "MFTレコード取得エラー";
@@ -583,7 +583,7 @@ namespace DorviRa
                             break;
 
                         // MFT更新情報取得要求
-                        case clsIpcConst.MESSAGE_TYPE.MESSAGE_TYPE_UPDATE_MFT:
+                        case clsIpcConst.MESSAGE_TYPE.GET_MFT_UPDATE:
                             if (GetMftUpdate(dicIpcRecvBuffer[nKey]) == false)
                             {
                                 sErrMsg = "MFT更新情報取得エラー";
@@ -593,7 +593,7 @@ namespace DorviRa
                             break;
 
                         // サービス起動確認要求
-                        case clsIpcConst.MESSAGE_TYPE.MESSAGE_TYPE_HEARTBEAT:
+                        case clsIpcConst.MESSAGE_TYPE.CHECK_HEART_BEAT:
                             if (RecvHeartBeat(dicIpcRecvBuffer[nKey]) == false)
                             {
                                 sErrMsg = "サービス起動チェックエラー";
@@ -603,7 +603,7 @@ namespace DorviRa
                             break;
 
                         default:
-                            clsLogger.WriteLog(LogLevel.WARN, "対象外受信メッセージ種類 : " + type.ToString());
+                            clsLogger.WriteLog(LogLevel.WARNING, "対象外受信メッセージ種類 : " + type.ToString());
                             break;
                     }
 
@@ -611,7 +611,7 @@ namespace DorviRa
                     {
                         // エラー発生
 
-                        clsLogger.WriteLog(LogLevel.WARN, "IPC受信データ処理 : 受信メッセージ処理エラー応答  受信キー=" + nKey.ToString() + "  " + sErrMsg);
+                        clsLogger.WriteLog(LogLevel.WARNING, "IPC受信データ処理 : 受信メッセージ処理エラー応答  受信キー=" + nKey.ToString() + "  " + sErrMsg);
 
                         long nSeqNo = 0;
                         if (clsIpcMessage.GetRecvMessageSeqNo(dicIpcRecvBuffer[nKey], ref nSeqNo) == true)
@@ -623,7 +623,7 @@ namespace DorviRa
                             {
                                 // エラーレスポンスの送信
 
-                                clsLogger.WriteLog(LogLevel.INFO, "IPC受信データ処理 : エラー応答送信  受信キー=" + nKey.ToString());
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "IPC受信データ処理 : エラー応答送信  受信キー=" + nKey.ToString());
                                 ipcSend.SendIpcData("TalsaRiaIpcChannel", byteSendBuffer, nSendDataBytes);
 
                             }
@@ -640,7 +640,7 @@ namespace DorviRa
             catch(Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -657,7 +657,7 @@ namespace DorviRa
         {
             try
             {
-                clsLogger.WriteLog(LogLevel.INFO, "IPC通信開始");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "IPC通信開始");
 
                 // USNジャーナル取得領域確保
                 pReadUsnJournal = Marshal.AllocHGlobal(Marshal.SizeOf(readUsnJournalData));
@@ -695,7 +695,7 @@ namespace DorviRa
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -712,7 +712,7 @@ namespace DorviRa
         {
             try
             {
-                clsLogger.WriteLog(LogLevel.INFO, "IPC通信停止");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "IPC通信停止");
 
                 // IPC受信タイマを無効にする
                 StopRecvTimer();
@@ -779,7 +779,7 @@ namespace DorviRa
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -820,7 +820,7 @@ namespace DorviRa
                     if (ctsGetMftCancel != null)
                     {
                         // 中断完了待ちタイムオーバー
-                        clsLogger.WriteLog(LogLevel.WARN, "前回ドライブ別MFTデータ取得中断エラー");
+                        clsLogger.WriteLog(LogLevel.WARNING, "前回ドライブ別MFTデータ取得中断エラー");
 
                         // 強制的にCTS廃棄
                         ctsGetMftCancel = null;
@@ -874,7 +874,7 @@ namespace DorviRa
                     return true;
                 }
 
-                clsLogger.WriteLog(LogLevel.INFO, "NTFSドライブデータ取得 : " + clsDriveID.GetDriveLetter(byteDriveID));
+                clsLogger.WriteLog(LogLevel.INFORMATION, "NTFSドライブデータ取得 : " + clsDriveID.GetDriveLetter(byteDriveID));
 
                 // サービスモジュールのバージョンにより処理を行うかを決定
                 double serviceVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.Major
@@ -1053,7 +1053,7 @@ namespace DorviRa
                             if (dicReadMftRecordList.ContainsKey(nReadStartPosition))
                             {
                                 // 登録済み
-                                clsLogger.WriteLog(LogLevel.WARN, "ドライブ別MFTデータ取得 読み込み順MFTレコード格納位置リスト キー重複エラー : " + nReadStartPosition.ToString());
+                                clsLogger.WriteLog(LogLevel.WARNING, "ドライブ別MFTデータ取得 読み込み順MFTレコード格納位置リスト キー重複エラー : " + nReadStartPosition.ToString());
                                 break;
                             }
 
@@ -1142,7 +1142,7 @@ namespace DorviRa
                                 if (dtRecvCancel.CompareTo(dtGetDriveMftData) > 0)
                                 {
                                     // MFT取得中断要求受信済み
-                                    clsLogger.WriteLog(LogLevel.INFO, "ドライブ別MFTデータ取得中断 : " + clsDriveID.GetDriveLetter(byteDriveID));
+                                    clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ別MFTデータ取得中断 : " + clsDriveID.GetDriveLetter(byteDriveID));
 
                                     // 処理中断
                                     bResult = false;
@@ -1152,7 +1152,7 @@ namespace DorviRa
                                 if (dtRecvGetMftData.CompareTo(dtGetDriveMftData) > 0)
                                 {
                                     // ドライブ別MFT取得要求受信済み(誤投入や取りこぼし時対応)
-                                    clsLogger.WriteLog(LogLevel.INFO, "ドライブ別MFTデータ取得を追加受信により中断 : " + clsDriveID.GetDriveLetter(byteDriveID));
+                                    clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ別MFTデータ取得を追加受信により中断 : " + clsDriveID.GetDriveLetter(byteDriveID));
 
                                     // 処理中断
                                     bResult = false;
@@ -1173,7 +1173,7 @@ namespace DorviRa
                                 if (nReadCount <= 0)
                                 {
                                     // 読み込んだバイト数がなかった場合は格納位置リストの読み込みを終了
-                                    clsLogger.WriteLog(LogLevel.INFO, "ドライブ別MFTデータ取得 NTFSドライブReadFileエラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  読み込み位置=" + nRecordPos.ToString() + "  " + (dicReadMftRecordList[nRecordPos] * 1024).ToString() + "バイト");
+                                    clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ別MFTデータ取得 NTFSドライブReadFileエラー : " + clsDriveID.GetDriveLetter(byteDriveID) + "  読み込み位置=" + nRecordPos.ToString() + "  " + (dicReadMftRecordList[nRecordPos] * 1024).ToString() + "バイト");
                                     bResult = true;
                                     break;
                                 }
@@ -1181,7 +1181,7 @@ namespace DorviRa
                                 // MFTレコード分割(1024バイト単位に切り分け)
                                 if ((dicReadMftRecordList[nRecordPos] * 1024) != nReadCount)
                                 {
-                                    clsLogger.WriteLog(LogLevel.WARN, "ドライブ別MFTデータ取得 NTFSドライブ読込バイト数不一致 : " + clsDriveID.GetDriveLetter(byteDriveID) + "  読み込み指定=" + (dicReadMftRecordList[nRecordPos] * 1024).ToString() + "バイト" + "  ReadFile関数バイト数=" + nReadCount.ToString() + "バイト");
+                                    clsLogger.WriteLog(LogLevel.WARNING, "ドライブ別MFTデータ取得 NTFSドライブ読込バイト数不一致 : " + clsDriveID.GetDriveLetter(byteDriveID) + "  読み込み指定=" + (dicReadMftRecordList[nRecordPos] * 1024).ToString() + "バイト" + "  ReadFile関数バイト数=" + nReadCount.ToString() + "バイト");
 
                                     if (nReadCount <= 0)
                                     {
@@ -1268,7 +1268,7 @@ namespace DorviRa
                                         if (dtRecvCancel.CompareTo(dtGetDriveMftData) > 0)
                                         {
                                             // MFT取得中断要求受信済み
-                                            clsLogger.WriteLog(LogLevel.INFO, "ドライブ別MFTデータ取得中断 : " + clsDriveID.GetDriveLetter(byteDriveID));
+                                            clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ別MFTデータ取得中断 : " + clsDriveID.GetDriveLetter(byteDriveID));
 
                                             // 処理中断
                                             bResult = false;
@@ -1278,7 +1278,7 @@ namespace DorviRa
                                         if (dtRecvGetMftData.CompareTo(dtGetDriveMftData) > 0)
                                         {
                                             // MFT取得要求受信済み(誤投入や取りこぼし時対応)
-                                            clsLogger.WriteLog(LogLevel.INFO, "ドライブ別MFTデータ取得を追加受信により中断 : " + clsDriveID.GetDriveLetter(byteDriveID));
+                                            clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ別MFTデータ取得を追加受信により中断 : " + clsDriveID.GetDriveLetter(byteDriveID));
 
                                             // 処理中断
                                             bResult = false;
@@ -1338,7 +1338,7 @@ namespace DorviRa
                     catch (Exception e)
                     {
                         StackTrace st = new StackTrace();
-                        clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                        clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                         bResult = false;
                         return;
                     }
@@ -1397,7 +1397,7 @@ namespace DorviRa
                         catch (Exception e)
                         {
                             StackTrace st = new StackTrace();
-                            clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                            clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                         }
                     }
                 },ctsGetMftCancel.Token).ContinueWith(task =>
@@ -1415,7 +1415,7 @@ namespace DorviRa
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
 
@@ -1495,7 +1495,7 @@ namespace DorviRa
                     if (dtRecvCancel.CompareTo(dtGetDriveMftData) > 0)
                     {
                         // MFT取得中断要求受信済み
-                        clsLogger.WriteLog(LogLevel.INFO, "ドライブ別MFTデータ取得中断");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ別MFTデータ取得中断");
 
                         // 処理中断
                         return false;
@@ -1504,7 +1504,7 @@ namespace DorviRa
                     if (dtRecvGetMftData.CompareTo(dtGetDriveMftData) > 0)
                     {
                         // ドライブ別MFT取得要求受信済み(誤投入や取りこぼし時対応)
-                        clsLogger.WriteLog(LogLevel.INFO, "ドライブ別MFTデータ取得を追加受信により中断");
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブ別MFTデータ取得を追加受信により中断");
 
                         // 処理中断
                         return false;
@@ -1644,7 +1644,7 @@ namespace DorviRa
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally
@@ -1716,7 +1716,7 @@ namespace DorviRa
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -1796,7 +1796,7 @@ namespace DorviRa
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
         }
@@ -1920,7 +1920,7 @@ namespace DorviRa
                 clsLogger.WriteLog(LogLevel.DEBUG, "ドライブオープン : " + sDrive.ToUpper().Trim().Substring(0,1) + "ドライブ(0x" + hFile.ToString("X") + ")");
 
                 #region [ReadFileでMFT取得]
-                clsLogger.WriteLog(LogLevel.INFO, "NTFSドライブ読込 : " + sDrive.ToUpper());
+                clsLogger.WriteLog(LogLevel.INFORMATION, "NTFSドライブ読込 : " + sDrive.ToUpper());
                 byteReadDriveBufferEntire = new byte[nSectorNum * 1024];
                 if (clsMft.ReadMftRecordBuffer(hFile,               // ドライブハンドル
                                                nPosition,           // 読み込み開始位置
@@ -1981,7 +1981,7 @@ namespace DorviRa
                     clsLogger.WriteLog(LogLevel.ERROR, "MFTレコード取得応答バッファ作成エラー : " + sDrive);
                     return false;
                 }
-                clsLogger.WriteLog(LogLevel.INFO, "ファイル情報取得 : " + sDrive.ToUpper() + " " + nSectorNum.ToString() + "件  データ=" + sendBytesSize.ToString() + "バイト");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "ファイル情報取得 : " + sDrive.ToUpper() + " " + nSectorNum.ToString() + "件  データ=" + sendBytesSize.ToString() + "バイト");
 
                 if (ipcSend.SendIpcData("TalsaRiaIpcChannel", sendBytes, sendBytesSize) == false)
                 {
@@ -1995,7 +1995,7 @@ namespace DorviRa
             catch (System.Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally
@@ -2017,7 +2017,7 @@ namespace DorviRa
                 catch (Exception ex)
                 {
                     StackTrace st = new StackTrace();
-                    clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                    clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 }
             }
         }
@@ -2120,7 +2120,7 @@ namespace DorviRa
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally
@@ -2226,7 +2226,7 @@ namespace DorviRa
                 // 取得したMFT更新レコード数が規定を超える場合はエラー
                 if (nMftUpdateRecordCount > 100000000)
                 {
-                    clsLogger.WriteLog(LogLevel.WARN, "MFT更新ジャーナル件数 最大値オーバー : " + sDriveLetter + "  " + nMftUpdateRecordCount.ToString() + "件");
+                    clsLogger.WriteLog(LogLevel.WARNING, "MFT更新ジャーナル件数 最大値オーバー : " + sDriveLetter + "  " + nMftUpdateRecordCount.ToString() + "件");
                     return false;
                 }
 
@@ -2236,7 +2236,7 @@ namespace DorviRa
                     int nWriteMemoryBytes = clsMft.GetMftJournalData(hFile, dicMftRecordList, ref byteReadUsnJournal);
                     if (nWriteMemoryBytes < 0)
                     {
-                        clsLogger.WriteLog(LogLevel.WARN, "MFT更新チェック 更新MFTジャーナルデータバッファ作成エラー : " + sDriveLetter);
+                        clsLogger.WriteLog(LogLevel.WARNING, "MFT更新チェック 更新MFTジャーナルデータバッファ作成エラー : " + sDriveLetter);
                         return false;
                     }
                     clsLogger.WriteLog(LogLevel.DEBUG, "更新MFTジャーナルデータバッファ作成 : " + nWriteMemoryBytes.ToString() + "バイト");
@@ -2264,7 +2264,7 @@ namespace DorviRa
                     {
                         sTemporaryPath = System.IO.Path.GetTempFileName();
 
-                        clsLogger.WriteLog(LogLevel.INFO, "MFT更新情報取得 テンポラリファイル書き込み : " + sTemporaryPath);
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "MFT更新情報取得 テンポラリファイル書き込み : " + sTemporaryPath);
 
                         using (System.IO.BinaryWriter writer = new System.IO.BinaryWriter(System.IO.File.OpenWrite(sTemporaryPath)))
                         {
@@ -2283,7 +2283,7 @@ namespace DorviRa
             catch (Exception e)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally
@@ -2312,7 +2312,7 @@ namespace DorviRa
                 catch (Exception e)
                 {
                     StackTrace st = new StackTrace();
-                    clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
+                    clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + st.ToString());
                 }
             }
         }
@@ -2347,7 +2347,7 @@ namespace DorviRa
 
                 clsLogger.WriteLog(LogLevel.DEBUG, "IPC通信メッセージ サービス起動チェック送信開始 : メッセージシーケンス番号=" + nSeqNo.ToString() + "  サービスモジュールバージョン=Ver" + serviceModuleVersion.ToString("0.00"));
 
-                clsLogger.WriteLog(LogLevel.INFO, "サービス起動チェック : サービスモジュールバージョン=Ver" + serviceModuleVersion.ToString("0.00"));
+                clsLogger.WriteLog(LogLevel.INFORMATION, "サービス起動チェック : サービスモジュールバージョン=Ver" + serviceModuleVersion.ToString("0.00"));
 
                 if (clsIpcMessage.WriteResponseHeartBeatBuf(nSeqNo,
                                                             "DorviRaIpcChannel",
@@ -2372,7 +2372,7 @@ namespace DorviRa
             catch (Exception ex)
             {
                 StackTrace st = new StackTrace();
-                clsLogger.WriteLog(LogLevel.FATAL, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + Environment.NewLine + st.ToString());
                 return false;
             }
             finally

@@ -1223,7 +1223,7 @@ namespace TorriLia
                 //*************************
                 //--- 更新情報取得対象ドライブ
                 sDriveLetter = Encoding.Unicode.GetString(byteIpcBuffer, IPC_COMMON_HEADER_BUF_BYTES, 2)
-                                    + Path.VolumeSeparatorChar + Path.DirectorySeparatorChar;
+                                    + ":\\";
 
                 //--- 指定したドライブの前回参照USN取得
                 nLastUsn = clsByteControl.ByteToLong(byteIpcBuffer, IPC_COMMON_HEADER_BUF_BYTES + 2);
@@ -1486,7 +1486,7 @@ namespace TorriLia
                 //*************************
                 //--- 更新後ドライブ
                 sDriveLetter = Encoding.Unicode.GetString(byteIpcBuffer, IPC_COMMON_HEADER_BUF_BYTES, 2)
-                                    + Path.VolumeSeparatorChar + Path.DirectorySeparatorChar;
+                                    + ":\\";
 
                 //--- 更新情報取得の成否
                 if (byteIpcBuffer[IPC_COMMON_HEADER_BUF_BYTES + 2] == 0)
@@ -1722,7 +1722,7 @@ namespace TorriLia
                 //*************************
                 //--- 更新情報取得対象ドライブ
                 sDriveLetter = Encoding.Unicode.GetString(byteIpcBuffer, IPC_COMMON_HEADER_BUF_BYTES, 2)
-                                    + Path.VolumeSeparatorChar + Path.DirectorySeparatorChar;
+                                    + ":\\";
 
                 //--- 取得するMFTレコードの格納開始位置
                 nMftRecordStorePos = clsByteControl.ByteToLong(byteIpcBuffer, IPC_COMMON_HEADER_BUF_BYTES + 2);
@@ -2005,7 +2005,7 @@ namespace TorriLia
 
                 //--- 更新情報取得対象ドライブ
                 return Encoding.Unicode.GetString(byteIpcRecvBuf, IPC_COMMON_HEADER_BUF_BYTES, 2)
-                                + Path.VolumeSeparatorChar + Path.DirectorySeparatorChar;
+                                + ":\\";
             }
             catch (Exception e)
             {
@@ -2231,7 +2231,7 @@ namespace TorriLia
                 //--- 取得対象ドライブ
                 //***************************
                 sDriveLetter = Encoding.Unicode.GetString(byteIpcBuffer, IPC_COMMON_HEADER_BUF_BYTES, 2)
-                                    + Path.VolumeSeparatorChar + Path.DirectorySeparatorChar;
+                                    + ":\\";
 
                 //***************************
                 //--- MFTレコード件数

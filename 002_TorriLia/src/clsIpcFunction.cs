@@ -61,8 +61,8 @@ namespace TorriLia
             {
                 if (clientChannel == null)
                 {
-                    clientChannel = new IpcClientChannel();
-                    ChannelServices.RegisterChannel(clientChannel, true);
+                    clientChannel = new IpcClientChannel(new System.Collections.Hashtable { { "name", "ipc client" } }, null);     // 既定名(Monoではunixでサーバと重複)を明示
+                    ChannelServices.RegisterChannel(clientChannel, Type.GetType("Mono.Runtime") == null);     // Mono(unixソケット)はセキュア指定不可
                 }
 
                 //---------------

@@ -106,6 +106,7 @@ namespace TalsaRia {
                 this.AddMessage("SEARCHWINDOW_ITEM_COPY", "{0} に{1}件コピーしました");
 
                 this.AddMessage("SEARCHWINDOW_NO_SEARCH_WORD", "検索したいファイル名や検索条件を入力してください");
+                this.AddMessage("SEARCHWINDOW_NO_SEARCH_QUERY", "検索文字列または検索条件を入力してください");
                 this.AddMessage("SEARCHWINDOW_SEARCH_NOT_FOUND", "検索条件に一致するファイルはありません。");
 
                 //リストビュー列

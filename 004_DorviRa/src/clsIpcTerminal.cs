@@ -412,7 +412,7 @@ namespace DorviRa
                 clsLogger.WriteLog(LogLevel.DEBUG, "IPCチャンネル登録 : " + sIpcChannel);
     
 				// IPCチャンネルの登録
-				ChannelServices.RegisterChannel(channel, true);
+				ChannelServices.RegisterChannel(channel, Type.GetType("Mono.Runtime") == null);     // Mono(unixソケット)はセキュア指定不可
 
                 // イベントの登録
                 clsLogger.WriteLog(LogLevel.DEBUG, "イベントを登録 : message");

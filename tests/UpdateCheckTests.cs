@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -23,7 +24,7 @@ namespace Tests
         public void Dispose()
         {
             if (server != null && !server.HasExited) { server.Kill(); server.WaitForExit(); }
-            Directory.Delete(dir, true);
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
         }
 
         // Serves versionFile as the version file (null: the server is stopped) and runs one check
@@ -34,11 +35,14 @@ namespace Tests
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Directory.CreateDirectory(Path.Combine(dir, "download"));
             if (versionFile != null)
             {
-                File.WriteAllText(Path.Combine(dir, "download", "kodama_version.html"), versionFile);
-                string script = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/update_server.py"));
+                // the version file's path as the fixed address in frmUpdateCheck.cs names it
+                string root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../"));
+                string urlPath = Regex.Match(File.ReadAllText(root + "003_TalsaRia/src/frmUpdateCheck.cs"), @"sDownloadFilePath = ""http://[^/]+/([^""]+)""").Groups[1].Value;
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, urlPath)));
+                File.WriteAllText(Path.Combine(dir, urlPath), versionFile);
+                string script = root + "stubs/update_server.py";
                 server = Process.Start(new ProcessStartInfo("python3", "\"" + script + "\" \"" + dir + "\" " + port) { UseShellExecute = false, RedirectStandardOutput = true });
                 server.StandardOutput.ReadLine();   // "serving ..." once it listens
             }

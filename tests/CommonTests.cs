@@ -3,6 +3,8 @@ using System.IO;
 using common;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     public class CommonTests

@@ -21,6 +21,7 @@ namespace Tests
             Program.messsageData.LoadMessageFile(Program.mainData.GetSettingMessageFilePath());
             Program.mftDatabase = new clsMftDatabase();
             Program.mftSearch = new clsMftSearch();
+            Program.mftControl = null;
         }
 
         private static T Find<T>(Form form, string sName) where T : Control

@@ -25,6 +25,8 @@ namespace Tests
         public readonly string sHelper;
         private readonly string sWork;
         private readonly Process dorviRa;
+        private readonly string sConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+        private bool bOwnTerminal;
 
         public IndexFixture()
         {
@@ -44,6 +46,14 @@ namespace Tests
             File.WriteAllText(Path.Combine(sSrc, "work", "old_notes.txt"), "x");
             File.WriteAllText(Path.Combine(sSrc, "readme.md"), "x");
             Assert.Equal(0, Run("bash", Quote(sHelper) + " " + Quote(sImage) + " 16 " + Quote(sSrc)));
+
+            // A bgwReadMft loop left by an earlier test (clsMftControl's constructor starts one) ends at its exit check, as
+            // frmMain_FormClosed ends it; one that waits in CheckDorviRa for a DorviRa process ends once it sees this one.
+            bool bEarlierData = Program.mainData != null;
+            if (bEarlierData)
+            {
+                Program.mainData.SetTalsaRiaExit();
+            }
 
             // DorviRa as the README starts it (foreground; the image is its drive W:; settings and logs in the work folder)
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(sWork, "config"));
@@ -71,12 +81,13 @@ namespace Tests
                     }
                 }
 
-                // frmMain_Load の順に生成。clsMftControl's constructor starts the bgwReadMft loop: each loop (also one left by an
-                // earlier test) stops at its cancel check, as its drive scan (DriveInfo) is the Windows host's; the test runs its steps.
-                if (Program.mftControl != null)
+                if (bEarlierData)
                 {
-                    StopLoop(Program.mftControl);
+                    Thread.Sleep(2000);     // CheckDorviRa looks for the process once a second
                 }
+
+                // frmMain_Load の順に生成。This clsMftControl's bgwReadMft loop stops at its cancel check, as its drive scan
+                // (DriveInfo) is the Windows host's: the test runs the loop's steps.
                 Program.mainData = new clsMainData();
                 Program.messsageData = new clsMessage();
                 Program.messsageData.LoadMessageFile(Program.mainData.GetSettingMessageFilePath());
@@ -84,6 +95,7 @@ namespace Tests
                 if (Program.terminalServer == null)
                 {
                     Program.terminalServer = new clsTerminal();     // IPCサーバチャンネル（TalsaRiaIpcChannel）はプロセスに1つ
+                    bOwnTerminal = true;
                 }
                 Program.mftDatabase = new clsMftDatabase();
                 Program.mftControl = new clsMftControl();
@@ -116,6 +128,15 @@ namespace Tests
             foreach (string s in Directory.GetFiles(Path.GetDirectoryName(sImage), Path.GetFileName(sImage) + "*"))
             {
                 File.Delete(s);
+            }
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", sConfigHome);
+            Environment.SetEnvironmentVariable("NTFS_IMAGE_W", null);
+            if (bOwnTerminal)
+            {
+                // ~clsTerminal stops its socket server, so a later test's clsTerminal can listen on the port
+                Program.terminalServer = null;
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
             }
         }
 
@@ -181,7 +202,7 @@ namespace Tests
                 else
                 {
                     Program.mainData.SetErrorMftLoadDrive(byteDriveID);
-                    File.Delete(value.sTemporaryFuzzyFileNamePath);
+                    DeleteFile(value.sTemporaryFuzzyFileNamePath);
                 }
             }
             if (dicGetMftData.Count > 0)
@@ -197,12 +218,17 @@ namespace Tests
                     {
                         Program.mainData.SetErrorMftLoadDrive(byteDriveID);
                     }
-                    if (!string.IsNullOrEmpty(dicGetMftData[byteDriveID].sTemporaryFuzzyFileNamePath))
-                    {
-                        File.Delete(dicGetMftData[byteDriveID].sTemporaryFuzzyFileNamePath);
-                    }
+                    DeleteFile(dicGetMftData[byteDriveID].sTemporaryFuzzyFileNamePath);     // as the loop drops the temporary fuzzy-name file
                 }
                 Program.mainData.SetSearchReady();
+            }
+        }
+
+        private static void DeleteFile(string sPath)
+        {
+            if (!string.IsNullOrEmpty(sPath))
+            {
+                File.Delete(sPath);
             }
         }
 

@@ -200,7 +200,7 @@ namespace TalsaRia
                 clsLogger.WriteLog(LogLevel.DEBUG, "IPCチャンネル登録 : " + sIpcChannel);
                 // Passing true for ensureSecurity must match the "secure" property set above.
                 // Clients connecting to this port need a secure channel as well.
-                ChannelServices.RegisterChannel(channel, true);
+                ChannelServices.RegisterChannel(channel, Type.GetType("Mono.Runtime") == null);     // Mono(unixソケット)はセキュア指定不可
 
                 // IPC受信クラスのメソッドを登録
                 clsLogger.WriteLog(LogLevel.DEBUG, "イベントを登録 : message");

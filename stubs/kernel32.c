@@ -309,6 +309,14 @@ static void usn_flush(int jfd, i64 *next, queue_t *q)
 	free(q->b); q->b = NULL; q->n = 0;
 }
 
+/* reverse the order of the queued records */
+static void usn_reverse(queue_t *q)
+{
+	u8 *r = malloc(q->n ? q->n : 1);
+	for (size_t o = 0, e = q->n; o < q->n; o += g32(q->b + o)) { e -= g32(q->b + o); memcpy(r + e, q->b + o, g32(q->b + o)); }
+	free(q->b); q->b = r;
+}
+
 typedef struct { finfo *old; i64 nold; int emit, snapfd; vol_t *v; queue_t dels, rest; } scan_ctx;
 static void snap_write(int fd, i64 n, const finfo *f)
 {
@@ -367,6 +375,7 @@ static void journal_update(vol_t *v, const char *img, int jfd, jhdr *h, int forc
 	c.snapfd = open(tp, O_WRONLY | O_CREAT | O_TRUNC, 0644);
 	if (c.snapfd >= 0) {
 		mft_scan(v, scan_cb, &c);
+		usn_reverse(&c.dels);   /* NTFS deletes a folder's children before the folder */
 		usn_flush(jfd, &next, &c.dels); usn_flush(jfd, &next, &c.rest);
 		close(c.snapfd);
 		rename(tp, sp);

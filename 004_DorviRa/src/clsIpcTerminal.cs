@@ -1377,7 +1377,7 @@ namespace DorviRa
                                 // 共有メモリへ書き込み
                                 if (WriteSharedMemoryMftRecord(nMessageSeqNo,
                                                                dtGetDriveMftData,
-                                                               false,
+                                                               true,
                                                                false,
                                                                byteMftReadBuffer,
                                                                0,

@@ -67,8 +67,8 @@ static void p16(u8 *p, u16 v) { memcpy(p, &v, 2); }
 static void p32(u8 *p, u32 v) { memcpy(p, &v, 4); }
 static void p64(u8 *p, u64 v) { memcpy(p, &v, 8); }
 
-/* UTF-16 (NUL-terminated) -> malloc'ed UTF-8 */
-static char *u16to8(const u16 *s)
+/* UTF-16 (NUL-terminated) -> malloc'ed UTF-8 (user32 uses it too) */
+API char *u16to8(const u16 *s)
 {
 	size_t n = 0; while (s[n]) n++;
 	char *o = malloc(n * 3 + 1), *q = o;

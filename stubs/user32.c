@@ -22,22 +22,7 @@ typedef uint16_t u16; typedef uint32_t u32;
 extern void SetLastError(u32 e);       /* from libkernel32.so */
 static int fail(u32 e) { SetLastError(e); return 0; }
 
-/* UTF-16 (NUL-terminated) -> malloc'ed UTF-8 */
-static char *u16to8(const u16 *s)
-{
-	size_t n = 0; while (s[n]) n++;
-	char *o = malloc(n * 3 + 1), *q = o;
-	for (size_t i = 0; i < n; i++) {
-		u32 c = s[i];
-		if (c >= 0xD800 && c < 0xDC00 && s[i + 1] >= 0xDC00 && s[i + 1] < 0xE000)
-			c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
-		if (c < 0x80) *q++ = c;
-		else if (c < 0x800) { *q++ = 0xC0 | c >> 6; *q++ = 0x80 | (c & 63); }
-		else if (c < 0x10000) { *q++ = 0xE0 | c >> 12; *q++ = 0x80 | (c >> 6 & 63); *q++ = 0x80 | (c & 63); }
-		else { *q++ = 0xF0 | c >> 18; *q++ = 0x80 | (c >> 12 & 63); *q++ = 0x80 | (c >> 6 & 63); *q++ = 0x80 | (c & 63); }
-	}
-	*q = 0; return o;
-}
+extern char *u16to8(const u16 *s);   /* from libkernel32.so */
 
 /* ---- RegisterWindowMessage: FNV-1a of the upper-cased UTF-8 name into 0xC000..0xFFFF ---- */
 static u32 reg_msg(const char *s)

@@ -2,15 +2,15 @@
  * Stand-in for kernel32.dll (Windows) under Mono on Linux.
  *
  * Provides only the entry points the project calls:
- *  - NTFS volume access: CreateFile(W/A) on "\\.\X:" opens the NTFS image file named by the
- *    environment variable NTFS_IMAGE_X; ReadFile, SetFilePointer(Ex), CloseHandle, and
+ *  - NTFS volume access: CreateFileW on "\\.\X:" opens the NTFS image file named by the
+ *    environment variable NTFS_IMAGE_X; ReadFile, SetFilePointerEx, CloseHandle, and
  *    DeviceIoControl with FSCTL_GET_NTFS_VOLUME_DATA, FSCTL_GET_NTFS_FILE_RECORD and the USN
  *    change journal FSCTLs (the journal is kept in "<image>.usnjrnl" + "<image>.usnjrnl.snap",
  *    built by comparing the image's MFT with a snapshot of it).
- *  - Named shared memory: CreateFileMapping(W/A), OpenFileMapping(W/A), MapViewOfFile,
+ *  - Named shared memory: CreateFileMapping, OpenFileMapping, MapViewOfFile,
  *    UnmapViewOfFile, VirtualQuery, on POSIX shm_open objects.
- *  - GetLastError, Zero/Copy/Move/FillMemory, GetLongPathName(W/A), GetVolumeInformation(W/A),
- *    GetDriveType(W/A).
+ *  - GetLastError (SetLastError for advapi32/user32), RtlZeroMemory, GetLongPathNameW,
+ *    GetVolumeInformationW.
  * Mono passes strings as UTF-16 to the ...W names (CharSet.Unicode) and as UTF-8 to the others.
  * Errors: errno is set to the Win32 error code (Mono's Marshal.GetLastWin32Error reads errno)
  * and kept per thread for GetLastError.
@@ -50,14 +50,8 @@ static u32 win_err(int e)
 API u32 GetLastError(void) { return last_err; }
 API void SetLastError(u32 e) { set_err(e); }
 
-/* ---- memory helpers (the dllmap replaces Mono's own kernel32 map, which had these) ---- */
+/* ---- memory helper (the dllmap replaces Mono's own kernel32 map, which had it) ---- */
 API void RtlZeroMemory(void *d, u32 n) { memset(d, 0, n); }
-API void ZeroMemory(void *d, u32 n) { memset(d, 0, n); }
-API void RtlMoveMemory(void *d, const void *s, u32 n) { memmove(d, s, n); }
-API void CopyMemory(void *d, const void *s, u32 n) { memmove(d, s, n); }
-API void MoveMemory(void *d, const void *s, u32 n) { memmove(d, s, n); }
-API void RtlFillMemory(void *d, u32 n, u8 v) { memset(d, v, n); }
-API void FillMemory(void *d, u32 n, u8 v) { memset(d, v, n); }
 
 /* ---- little-endian field access and string conversion ---- */
 static u16 g16(const u8 *p) { u16 v; memcpy(&v, p, 2); return v; }
@@ -539,10 +533,6 @@ static void *create_file(const char *p, u32 access, u32 disp)
 }
 API void *CreateFileW(const u16 *n, u32 acc, u32 sh, void *sa, u32 disp, u32 fl, void *tpl)
 { char *p = u16to8(n); void *h = create_file(p, acc, disp); free(p); return h; }
-API void *CreateFileA(const char *n, u32 acc, u32 sh, void *sa, u32 disp, u32 fl, void *tpl)
-{ return create_file(n, acc, disp); }
-API void *CreateFile(const char *n, u32 acc, u32 sh, void *sa, u32 disp, u32 fl, void *tpl)
-{ char *p = any_to8(n); void *h = create_file(p, acc, disp); free(p); return h; }
 
 API int ReadFile(void *h, void *buf, u32 n, u32 *got, void *ovl)
 {
@@ -564,13 +554,6 @@ API int SetFilePointerEx(void *h, i64 dist, i64 *newpos, u32 method)
 	if (base + dist < 0) return fail(131); /* ERROR_NEGATIVE_SEEK */
 	o->pos = base + dist; if (newpos) *newpos = o->pos;
 	set_err(0); return 1;
-}
-API u32 SetFilePointer(void *h, int32_t lo, int32_t *hi, u32 method)
-{
-	i64 d = hi ? ((i64)*hi << 32) | (u32)lo : lo, np;
-	if (!SetFilePointerEx(h, d, &np, method)) return 0xFFFFFFFF;
-	if (hi) *hi = (int32_t)(np >> 32);
-	return (u32)np;
 }
 
 /* ======================= shared memory ======================= */
@@ -616,15 +599,8 @@ static void *open_mapping(const char *name)
 	set_err(0);
 	return hnew(o);
 }
-API void *CreateFileMappingW(void *f, void *sa, u32 p, u32 hi, u32 lo, const u16 *n)
-{ char *s = n ? u16to8(n) : NULL; void *h = create_mapping(f, p, hi, lo, s); u32 e = last_err; free(s); set_err(e); return h; }
-API void *CreateFileMappingA(void *f, void *sa, u32 p, u32 hi, u32 lo, const char *n)
-{ return create_mapping(f, p, hi, lo, n); }
 API void *CreateFileMapping(void *f, void *sa, u32 p, u32 hi, u32 lo, const char *n)
 { char *s = n ? any_to8(n) : NULL; void *h = create_mapping(f, p, hi, lo, s); u32 e = last_err; free(s); set_err(e); return h; }
-API void *OpenFileMappingW(u32 acc, int inh, const u16 *n)
-{ char *s = n ? u16to8(n) : NULL; void *h = open_mapping(s); u32 e = last_err; free(s); set_err(e); return h; }
-API void *OpenFileMappingA(u32 acc, int inh, const char *n) { return open_mapping(n); }
 API void *OpenFileMapping(u32 acc, int inh, const char *n)
 { char *s = n ? any_to8(n) : NULL; void *h = open_mapping(s); u32 e = last_err; free(s); set_err(e); return h; }
 
@@ -764,21 +740,6 @@ API u32 GetLongPathNameW(const u16 *s, u16 *out, u32 cch)
 	memcpy(out, res, (n + 1) * 2); free(res);
 	set_err(0); return (u32)n;
 }
-API u32 GetLongPathNameA(const char *s, char *out, u32 cch)
-{
-	if (!s) return fail(87);
-	u16 *w = malloc((strlen(s) + 1) * 4), *r = malloc(65536 * 2);
-	u8to16(s, w, (strlen(s) + 1) * 2);
-	u32 n = GetLongPathNameW(w, r, 65536), e = last_err;
-	char *p = n && n < 65536 ? u16to8(r) : NULL;
-	free(w); free(r);
-	if (!p) { set_err(e); return n; }
-	n = strlen(p);
-	if (n + 1 > cch || !out) { free(p); return n + 1; }
-	memcpy(out, p, n + 1); free(p);
-	return n;
-}
-API u32 GetLongPathName(const char *s, char *out, u32 cch) { return GetLongPathNameA(s, out, cch); }
 
 /* drive letter of a root path "X:\" (also "X:", "\\.\X:\", "\\?\X:\"), or 0 */
 static char root_letter(const char *p)
@@ -821,20 +782,4 @@ static int get_volume_info(const char *root, u16 *vn, u32 vns, u32 *ser, u32 *ma
 }
 API int GetVolumeInformationW(const u16 *root, u16 *vn, u32 vns, u32 *ser, u32 *maxc, u32 *flags, u16 *fs, u32 fss)
 { char *r = root ? u16to8(root) : NULL; int ok = get_volume_info(r, vn, vns, ser, maxc, flags, fs, fss); u32 e = last_err; free(r); set_err(e); return ok; }
-API int GetVolumeInformationA(const char *root, char *vn, u32 vns, u32 *ser, u32 *maxc, u32 *flags, char *fs, u32 fss)
-{
-	u16 v[261], f[16];
-	if (!get_volume_info(root, v, 261, ser, maxc, flags, f, 16)) return 0;
-	char *a = u16to8(v), *b = u16to8(f); int ok = 1;
-	if (vn) { if (strlen(a) < vns) strcpy(vn, a); else ok = fail(122); }
-	if (fs) { if (strlen(b) < fss) strcpy(fs, b); else ok = fail(122); }
-	free(a); free(b); return ok;
-}
-API int GetVolumeInformation(const char *root, char *vn, u32 vns, u32 *ser, u32 *maxc, u32 *flags, char *fs, u32 fss)
-{ return GetVolumeInformationA(root, vn, vns, ser, maxc, flags, fs, fss); }
 
-/* DRIVE_FIXED for a letter mapped to an image, DRIVE_NO_ROOT_DIR otherwise */
-static u32 drive_type(const char *root) { char c = root ? root_letter(root) : 0; return c && image_for(c) ? 3 : 1; }
-API u32 GetDriveTypeW(const u16 *root) { char *r = root ? u16to8(root) : NULL; u32 t = drive_type(r); free(r); return t; }
-API u32 GetDriveTypeA(const char *root) { return drive_type(root); }
-API u32 GetDriveType(const char *root) { return drive_type(root); }

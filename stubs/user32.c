@@ -1,11 +1,11 @@
 /*
  * Stand-in for user32.dll (Windows) under Mono on Linux.
- *  - RegisterWindowMessage(W/A): one id in 0xC000..0xFFFF per name (case-insensitive, like
+ *  - RegisterWindowMessageW: one id in 0xC000..0xFFFF per name (case-insensitive, like
  *    Windows atoms), the same in every process: a hash of the name.
- *  - FindWindowEx(W/A): a top-level X11 window found by its title (_NET_WM_NAME or WM_NAME);
+ *  - FindWindowExW: a top-level X11 window found by its title (_NET_WM_NAME or WM_NAME);
  *    the HWND is the X window id. libX11 is loaded at run time (dlopen), so the library builds
  *    without X headers. No DISPLAY / no libX11 -> NULL with ERROR_INVALID_WINDOW_HANDLE.
- *  - PostMessage(W/A): WM_CLOSE becomes the window manager's close request (ClientMessage
+ *  - PostMessageW: WM_CLOSE becomes the window manager's close request (ClientMessage
  *    WM_PROTOCOLS / WM_DELETE_WINDOW) to that X window; other messages cannot reach Mono's
  *    message queue from here and fail with ERROR_ACCESS_DENIED.
  * Errors go through the kernel32 stand-in's SetLastError (errno + GetLastError).
@@ -33,9 +33,7 @@ static u32 reg_msg(const char *s)
 	SetLastError(0);
 	return 0xC000 + (h ^ h >> 16) % 0x4000;
 }
-API u32 RegisterWindowMessageA(const char *s) { return reg_msg(s); }
 API u32 RegisterWindowMessageW(const u16 *s) { char *p = s ? u16to8(s) : NULL; u32 r = reg_msg(p); free(p); return r; }
-API u32 RegisterWindowMessage(const char *s) { return reg_msg(s); }
 
 /* ---- minimal Xlib, bound at run time ---- */
 typedef unsigned long XID;
@@ -135,10 +133,6 @@ API void *FindWindowExW(void *parent, void *after, const u16 *cls, const u16 *ti
 	void *h = find_window(parent, after, c, t);
 	free(c); free(t); return h;
 }
-API void *FindWindowExA(void *parent, void *after, const char *cls, const char *title)
-{ return find_window(parent, after, cls && !is_atom(cls) ? cls : NULL, title); }
-API void *FindWindowEx(void *parent, void *after, const char *cls, const char *title)
-{ return FindWindowExA(parent, after, cls, title); }
 
 /* ---- PostMessage: WM_CLOSE only ---- */
 static int post_message(void *hwnd, u32 msg)
@@ -170,5 +164,3 @@ static int post_message(void *hwnd, u32 msg)
 	return 1;
 }
 API int PostMessageW(void *h, u32 m, intptr_t w, intptr_t l) { return post_message(h, m); }
-API int PostMessageA(void *h, u32 m, intptr_t w, intptr_t l) { return post_message(h, m); }
-API int PostMessage(void *h, u32 m, intptr_t w, intptr_t l) { return post_message(h, m); }

@@ -10,10 +10,6 @@ namespace common
     public static class clsDriveID
     {
         #region 定数定義
-        /// <summary>ドライブID数</summary>
-        public const int DRIVE_ID_COUNT = 27;
-        /// <summary>全ドライブを表すID</summary>
-        public const byte ALL_DRIVE_ID = 0xFE;
         /// <summary>無効なドライブID</summary>
         public const byte INVALID_DRIVE_ID = 0xFF;
         #endregion

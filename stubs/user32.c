@@ -3,11 +3,13 @@
  *  - RegisterWindowMessageW: one id in 0xC000..0xFFFF per name (case-insensitive, like
  *    Windows atoms), the same in every process: a hash of the name.
  *  - FindWindowExW: a top-level X11 window found by its title (_NET_WM_NAME or WM_NAME);
- *    the HWND is the X window id. libX11 is loaded at run time (dlopen), so the library builds
+ *    the HWND is its client child, the X window that Mono's Form.Handle is (the titled window
+ *    itself if it has no child). libX11 is loaded at run time (dlopen), so the library builds
  *    without X headers. No DISPLAY / no libX11 -> NULL with ERROR_INVALID_WINDOW_HANDLE.
- *  - PostMessageW: WM_CLOSE becomes the window manager's close request (ClientMessage
- *    WM_PROTOCOLS / WM_DELETE_WINDOW) to that X window; other messages cannot reach Mono's
- *    message queue from here and fail with ERROR_ACCESS_DENIED.
+ *  - PostMessageW: any message, with its wParam and lParam, becomes the ClientMessage that
+ *    Mono's X11 WinForms driver takes as a posted message (_SWF_PostMessageAtom: l[0] = HWND,
+ *    l[1] = message, l[2] = wParam, l[3] = lParam), sent to that X window; it then reaches the
+ *    window's WndProc. A window that does not exist -> ERROR_INVALID_WINDOW_HANDLE.
  * Errors go through the kernel32 stand-in's SetLastError (errno + GetLastError).
  */
 #include <dlfcn.h>
@@ -117,6 +119,9 @@ static void *find_window(void *parent, void *after, const char *cls, const char 
 		int passed = after == NULL; x_error = 0;
 		XID top = parent ? (XID)parent : X.DefaultRootWindow(dpy);
 		hit = x_find(top, parent ? 1 : 2, cls, title, (XID)after, &passed);
+		XID root, up, *kids = NULL; unsigned n = 0;   /* Mono's Form.Handle: the client child */
+		if (hit && X.QueryTree(dpy, hit, &root, &up, &kids, &n) && n) hit = kids[0];
+		if (kids) X.Free(kids);
 		X.Sync(dpy, 0);
 		X.SetErrorHandler(old);
 	}
@@ -134,33 +139,31 @@ API void *FindWindowExW(void *parent, void *after, const u16 *cls, const u16 *ti
 	free(c); free(t); return h;
 }
 
-/* ---- PostMessage: WM_CLOSE only ---- */
-static int post_message(void *hwnd, u32 msg)
+/* ---- PostMessage: Mono's own posted-message ClientMessage (wParam, lParam: int, as clsWinAPI declares them) ---- */
+static int post_message(void *hwnd, u32 msg, int32_t wp, int32_t lp)
 {
 	if (!hwnd) return fail(1400);
-	int ok = 0, err = 1400;
+	int ok = 0;
 	pthread_mutex_lock(&xmx);
 	if (x_open()) {
 		XErrH old = X.SetErrorHandler(on_x_error);
 		XID root, parent, *kids = NULL; unsigned n; x_error = 0;
 		if (X.QueryTree(dpy, (XID)hwnd, &root, &parent, &kids, &n) && !x_error) {   /* the window exists */
 			if (kids) X.Free(kids);
-			if (msg == 0x10) {
-				XEvent e; memset(&e, 0, sizeof e);
-				e.c.type = 33; /* ClientMessage */ e.c.window = (XID)hwnd; e.c.format = 32;
-				e.c.message_type = X.InternAtom(dpy, "WM_PROTOCOLS", 0);
-				e.c.l[0] = (long)X.InternAtom(dpy, "WM_DELETE_WINDOW", 0);
-				X.SendEvent(dpy, (XID)hwnd, 0, 0, &e);
-				X.Sync(dpy, 0);
-				ok = !x_error;
-			} else err = 5; /* ERROR_ACCESS_DENIED: no way into Mono's message queue */
+			XEvent e; memset(&e, 0, sizeof e);
+			e.c.type = 33; /* ClientMessage */ e.c.window = (XID)hwnd; e.c.format = 32;
+			e.c.message_type = X.InternAtom(dpy, "_SWF_PostMessageAtom", 0);
+			e.c.l[0] = (long)hwnd; e.c.l[1] = (long)msg; e.c.l[2] = (long)wp; e.c.l[3] = (long)lp;
+			X.SendEvent(dpy, (XID)hwnd, 0, 0, &e);
+			X.Sync(dpy, 0);
+			ok = !x_error;
 		}
 		X.Sync(dpy, 0);
 		X.SetErrorHandler(old);
 	}
 	pthread_mutex_unlock(&xmx);
-	if (!ok) return fail(err);
+	if (!ok) return fail(1400);
 	SetLastError(0);
 	return 1;
 }
-API int PostMessageW(void *h, u32 m, intptr_t w, intptr_t l) { return post_message(h, m); }
+API int PostMessageW(void *h, u32 m, int32_t w, int32_t l) { return post_message(h, m, w, l); }

@@ -260,6 +260,11 @@ namespace common
                                 clsLogger.WriteLog(LogLevel.LOG,"アスペクト比:" + dAspectRatio.ToString());
                                 nWidth = (int)(imageTarget.Width * dAspectRatio);
                             }
+                            else
+                            {
+                                nWidth = imageTarget.Width;
+                                nHeight = imageTarget.Height;
+                            }
                         }
                         else if (imageTarget.Width > imageTarget.Height)
                         {

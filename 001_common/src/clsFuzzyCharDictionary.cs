@@ -428,6 +428,9 @@ namespace common
                         if (nConvBuf >= SEARCH_INDEX_START && nConvBuf <= SEARCH_INDEX_END) {
                             sConvertBuf += sConvertChar[nConvBuf];
                             i += nConversLength;
+                        } else {
+                            sConvertBuf += sSrcString.Substring(i, 1);
+                            i += 1;
                         }
                     }
                 }

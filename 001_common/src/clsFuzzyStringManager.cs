@@ -343,15 +343,15 @@ namespace common
                 } else {
                     // The first piece is ENDS_WITH unless the search text does not begin with it,
                     // in which case it is EQUAL.
-                    searchPosList[0] = sSearchWordList.Length - 2;
+                    searchPosList[0] = 0;
                     searchList[0] = SEARCH_TYPE.ENDS_WITH;
                     if (!sSearchWord.StartsWith(sSearchWordList[0])) searchList[0] = SEARCH_TYPE.EQUAL;
 
-                    // Middle pieces are recorded as EQUAL. Their modes are written from slot 0
+                    // Middle pieces are recorded as EQUAL. Their modes are written from slot 1
                     // upward, and their positions are stored alongside.
                     if (sSearchWordList.Length > 2) {
                         //!< 中間の語句は含む
-                        int nSPos = 0;
+                        int nSPos = 1;
                         for (int i = 1; i < sSearchWordList.Length - 1; i++)
                         {
                             searchList[nSPos] = SEARCH_TYPE.EQUAL;
@@ -367,6 +367,9 @@ namespace common
                     searchList[sSearchWordList.Length - 1] = SEARCH_TYPE.STARTS_WITH;
                     if (!sSearchWord.EndsWith(sSearchWordList[sSearchWordList.Length - 1])) searchList[sSearchWordList.Length - 1] = SEARCH_TYPE.EQUAL;
                 }
+
+                for (int i = 0; i < sSearchWordList.Length; i++)
+                    sSearchWordList[i] = fuzzyDictionary.GetFuzzyString(sSearchWordList[i]);
 
                 for (int i = 0; i < sSearchWordList.Length; i++) {
                     //!< 対象となったキーをリストに登録してから探しに行く

@@ -125,7 +125,7 @@ namespace common
 						}
 
 						// +1すると正常に取得できないのであえてこう書いてる
-						ptr = new IntPtr( ptr.ToInt32() + nShareInfoSize );
+						ptr = new IntPtr( ptr.ToInt64() + nShareInfoSize );
 					}
 
 					// 確保したメモリ開放

@@ -219,7 +219,7 @@ namespace common
 						}
 
 						//次の要素へポインタを進める
-						p = ( IntPtr )( ( int )p + Marshal.SizeOf( retNetResource.GetType() ) );
+						p = new IntPtr( p.ToInt64() + Marshal.SizeOf( retNetResource.GetType() ) );
 
 						if( retNetResource.dwDisplayType == RESOURCE_DISPLAYTYPE.RESOURCEDISPLAYTYPE_SERVER ) {
 

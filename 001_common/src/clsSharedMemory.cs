@@ -360,9 +360,10 @@ namespace common
 		public static bool WriteSharedMemory( string sSharedMemoryName, byte[] byteBuffer, int nBufferOffset, UInt32 nWriteBytes )
 		{
 			IntPtr mBaseAddress = IntPtr.Zero;
+			IntPtr hFileMapping = IntPtr.Zero;
 
 			try {
-				IntPtr hFileMapping = OpenFileMapping( FILE_MAP_ALL_ACCESS, false, sSharedMemoryName );
+				hFileMapping = OpenFileMapping( FILE_MAP_ALL_ACCESS, false, sSharedMemoryName );
 				if( hFileMapping == IntPtr.Zero ) {
 					clsLogger.WriteLog( LogLevel.ERROR, "共有メモリオープンエラー : " + sSharedMemoryName + "  書き込み対象バイト数=" + nWriteBytes.ToString() + "バイト  エラーコード=" + clsWinAPI.GetLastError().ToString() );
 					return false;
@@ -387,6 +388,8 @@ namespace common
 				try {
 					if( mBaseAddress != IntPtr.Zero )
 						UnmapViewOfFile( mBaseAddress );
+					if( hFileMapping != IntPtr.Zero )
+						CloseHandle( hFileMapping );
 				} catch( System.Exception ex ) {
 					System.Diagnostics.StackTrace objStackTrace = new System.Diagnostics.StackTrace();
 					clsLogger.WriteLog( LogLevel.EXCEPTION, "例外エラー : " + ex.TargetSite.ToString() + " : " + ex.ToString() + System.Environment.NewLine + objStackTrace.ToString() );
@@ -408,9 +411,10 @@ namespace common
 		public static bool ReadSharedMemory( string sSharedMemoryName, uint nReadSize, ref byte[] byteBuffer )
 		{
 			IntPtr mBaseAddress  = IntPtr.Zero;
+			IntPtr hFileMapping = IntPtr.Zero;
 
 			try {
-				IntPtr hFileMapping = OpenFileMapping( FILE_MAP_READ, false, sSharedMemoryName );
+				hFileMapping = OpenFileMapping( FILE_MAP_READ, false, sSharedMemoryName );
 				if( hFileMapping == IntPtr.Zero ) {
 					clsLogger.WriteLog( LogLevel.ERROR, "共有メモリオープンエラー : " + sSharedMemoryName + "  読み込みバイト数=" + nReadSize.ToString() + "バイト  エラーコード=" + clsWinAPI.GetLastError().ToString() );
 					return false;
@@ -441,6 +445,8 @@ namespace common
 				try {
 					if( mBaseAddress != IntPtr.Zero )
 						UnmapViewOfFile( mBaseAddress );
+					if( hFileMapping != IntPtr.Zero )
+						CloseHandle( hFileMapping );
 
 				} catch( System.Exception ex ) {
 					System.Diagnostics.StackTrace objStackTrace = new System.Diagnostics.StackTrace();

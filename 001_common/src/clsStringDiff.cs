@@ -65,7 +65,7 @@ namespace common
 
                 if (nIdx > 0)
                 {
-                    int nLast = sSrcValue.IndexOf(sSrcValues[nIdx], nCutPos);
+                    int nLast = sSrcValue.ToUpper().IndexOf(sSrcValues[nIdx], nCutPos);
                     if (nLast < sSrcValue.Length)
                     {
                         return sSrcValue.Substring(0, nLast);

@@ -29,9 +29,9 @@ namespace common
             try
             {
                 gdictionaryDuplication = new Dictionary<string, UInt64>();
-                // The thread is not a background thread, so it keeps the process alive until it is
-                // aborted.
+                // The thread is a background thread, so it does not keep the process alive.
                 threadFlush = new Thread(FlushTimerThread);
+                threadFlush.IsBackground = true;
                 threadFlush.Start();
             }
             catch (Exception ex)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using common;
 using Xunit;
 
@@ -88,7 +89,9 @@ namespace Tests
             string sFolder = Path.Combine(Path.GetTempPath(), "store_" + Guid.NewGuid().ToString("N"));
             clsStringStore store = new clsStringStore();
             Assert.True(store.InitStore(42, sFolder, "store", "secret-key"));
-            long[] keys = store.AddValue(new[] { "C:\\フォルダ\\", "abc.txt", "C:\\フォルダ\\" });
+            // 3300 bytes encrypt to 3312: 13 sectors of 255 bytes less the start sector's 4-byte length hold only 3311
+            string sLong = string.Concat(Enumerable.Repeat("0123456789", 330));
+            long[] keys = store.AddValue(new[] { "C:\\フォルダ\\", "abc.txt", "C:\\フォルダ\\", sLong });
             Assert.Equal(keys[0], keys[2]);
             Assert.True(store.FlushDataFile());
             foreach (string sFile in Directory.GetFiles(sFolder))
@@ -100,6 +103,7 @@ namespace Tests
             Assert.True(reopened.InitStore(42, sFolder, "store", "secret-key"));
             Assert.Equal("C:\\フォルダ\\abc.txt", reopened.GetString(new[] { keys[0], keys[1] }));
             Assert.Equal(keys[1], reopened.SearchString("abc.txt"));
+            Assert.Equal(sLong, reopened.GetString(new[] { keys[3] }));
         }
     }
 }

@@ -482,6 +482,21 @@ namespace common
                             string sValue = GetSectorValue(br, i, (int)fileInfo.sectorByteType, out nSectorCount);
                             if (!string.IsNullOrEmpty(sValue))
                             {
+                                // An earlier string with the same hash in this file is read through
+                                // this reader, since the file is not listed yet and is held open.
+                                int nHashCode = sValue.GetHashCode();
+                                if ((!dictionaryMultiHashList.ContainsKey(nHashCode)) && (dictionaryStringHashList.ContainsKey(nHashCode))
+                                    && ((dictionaryStringHashList[nHashCode] >> DATA_FILE_BIT_SHIFT) == fileInfo.nDataFileIndex)
+                                    && (dictionaryStringHashList[nHashCode] != (nBaseKey + i)))
+                                {
+                                    long nOldKey = dictionaryStringHashList[nHashCode];
+                                    int nOldSectorCount = 0;
+                                    string sOldValue = GetSectorValue(br, (int)(nOldKey & MAX_SECTOR_COUNT), (int)fileInfo.sectorByteType, out nOldSectorCount);
+                                    Dictionary<string, long> dicHash = new Dictionary<string, long>();
+                                    dicHash.Add(sOldValue, nOldKey);
+                                    dictionaryMultiHashList.Add(nHashCode, dicHash);
+                                    dictionaryStringHashList.Remove(nHashCode);
+                                }
                                 AddStringHashList(sValue, (nBaseKey + i));
                             }
                             // After a multi-sector start, its continuation sectors are skipped so
@@ -542,17 +557,33 @@ namespace common
                             }
                             bCheckFlag = true;
                         }
+                        else if (dictionaryMultiHashList.ContainsKey(nHashCode))
+                        {
+                            clsRegistKey addKey = new clsRegistKey();
+                            addKey.nStringKey = dictionaryMultiHashList[nHashCode][sAddStringList[i]];
+                            addKey.bRegist = false;
+                            dicAddNewString.Add(sAddStringList[i], addKey);
+                            bCheckFlag = true;
+                        }
 
                         if (!bCheckFlag)
                         {
                             //対象ハッシュが存在する場合は、存在チェック必要
                             if (dictionaryStringHashList.ContainsKey(nHashCode))
                             {
-                                // Strings with the same hash share one candidate key, and only the
-                                // first of them is put on the check list.
+                                // Strings with the same hash share one candidate key; the first of
+                                // them is put on the check list and the others are searched directly.
                                 if (!dicCheckList.ContainsKey(dictionaryStringHashList[nHashCode]))
                                 {
                                     dicCheckList.Add(dictionaryStringHashList[nHashCode], sAddStringList[i]);
+                                }
+                                else if (!dicCheckList[dictionaryStringHashList[nHashCode]].Equals(sAddStringList[i]))
+                                {
+                                    long nExistKey = SearchString(sAddStringList[i]);
+                                    clsRegistKey addKey = new clsRegistKey();
+                                    addKey.nStringKey = (nExistKey >= 0) ? nExistKey : IGNORE_STRING_KEY;
+                                    addKey.bRegist = (nExistKey < 0);
+                                    dicAddNewString.Add(sAddStringList[i], addKey);
                                 }
                             }
                             else if (!dicAddNewString.ContainsKey(sAddStringList[i]))
@@ -672,9 +703,9 @@ namespace common
                                 int nWriteSectorCount = 1;
                                 if ((sectorByteType == SECTOR_BYTE_TYPE.BYTE_255) && (addValueCache.byteCrypt.Length > (int)SECTOR_BYTE_TYPE.BYTE_255))
                                 {
-                                    // One sector per 255 bytes, plus one. Example: 600 encrypted
-                                    // bytes give 600 / 255 + 1 = 3 sectors.
-                                    nWriteSectorCount = (addValueCache.byteCrypt.Length / (int)SECTOR_BYTE_TYPE.BYTE_255) + 1;
+                                    // The start sector holds 4 bytes less, so those are counted too.
+                                    // Example: 600 encrypted bytes give (600 + 3) / 255 + 1 = 3 sectors.
+                                    nWriteSectorCount = ((addValueCache.byteCrypt.Length + DATA_FILE_SECTOR_LEN_VALUE_SIZE - 1) / (int)SECTOR_BYTE_TYPE.BYTE_255) + 1;
                                     clsLogger.WriteLog(LogLevel.LOG, "暗号化文字列長さ : " + addValueCache.byteCrypt.Length.ToString()
                                                                                     + "  書き込みセクタ数 : " + nWriteSectorCount.ToString());
                                 }
@@ -968,7 +999,7 @@ namespace common
                                             // one sector.
                                             if (sortedValueCacheList[nCacheKey].byteCrypt.Length > nSectorByteType)
                                             {
-                                                nWriteSectorCount = (sortedValueCacheList[nCacheKey].byteCrypt.Length / nSectorByteType) + 1;
+                                                nWriteSectorCount = ((sortedValueCacheList[nCacheKey].byteCrypt.Length + DATA_FILE_SECTOR_LEN_VALUE_SIZE - 1) / nSectorByteType) + 1;
                                             }
                                             clsLogger.WriteLog(LogLevel.LOG, "セクタバイト数=255バイト時の登録セクタ数 : " + nWriteSectorCount.ToString());
                                         }
@@ -1137,7 +1168,7 @@ namespace common
                 bSearchAbort = false;
                 foreach (int nDataFileIndex in dataFileInfoList.Keys)
                 {
-                    if ((int)dataFileInfoList[nDataFileIndex].sectorByteType >= nUseSectorByteType)
+                    if ((int)dataFileInfoList[nDataFileIndex].sectorByteType >= Math.Min(nUseSectorByteType, (int)SECTOR_BYTE_TYPE.BYTE_255))
                     {
                         using (FileStream fs = new FileStream(dataFileInfoList[nDataFileIndex].sPath, FileMode.Open, FileAccess.Read))
                         {
@@ -1450,7 +1481,7 @@ namespace common
 
                     // This is the same formula as on the write side, so both sides agree on the
                     // span.
-                    nSectorCount = (nCryptStringLength / nSectorSize) + 1;
+                    nSectorCount = ((nCryptStringLength + DATA_FILE_SECTOR_LEN_VALUE_SIZE - 1) / nSectorSize) + 1;
                 }
                 return true;
             }
@@ -1485,7 +1516,7 @@ namespace common
                         SeekOrigin.Begin);
 
                     int nCryptStringLength = br.ReadInt32();
-                    int nSectorCount = (nCryptStringLength / nSectorSize) + 1;
+                    int nSectorCount = ((nCryptStringLength + DATA_FILE_SECTOR_LEN_VALUE_SIZE - 1) / nSectorSize) + 1;
 
                     int nGathedLength = 0;
 

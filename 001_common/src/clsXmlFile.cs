@@ -63,7 +63,7 @@ namespace common
         {
             try
             {
-                if (!Directory.Exists(Path.GetDirectoryName(sFilePath)))
+                if (!string.IsNullOrEmpty(Path.GetDirectoryName(sFilePath)) && !Directory.Exists(Path.GetDirectoryName(sFilePath)))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(sFilePath));
                 }

@@ -585,19 +585,20 @@ namespace TorriLia
                     //Indexが 0 の文字は配列の先頭に並んでいるはずなので、0 の文字が含まれない配列にする
                     if (byteSearchFileNameIndex[byteSearchIndexPos[0]] == 0)
                     {
-                        // The shift runs over the whole buffer length, not only the sorted count.
-                        // The size is reduced by ii, so entries past the new size are ignored.
-                        for (int ii = 1; ii < byteSearchIndexPos.Length; ii++)
+                        // The shift runs over the sorted count only. The size becomes the count
+                        // minus ii, or 0 when every entry is 0.
+                        nSearchIndexPosSize = 0;
+                        for (int ii = 1; ii < nSearchIndexCounter; ii++)
                         {
                             if (byteSearchFileNameIndex[byteSearchIndexPos[ii]] != 0)
                             {
                                 int d = 0;
-                                for (int e = ii; e < byteSearchIndexPos.Length; e++)
+                                for (int e = ii; e < nSearchIndexCounter; e++)
                                 {
                                     byteSearchIndexPos[d] = byteSearchIndexPos[e];
                                     d += 1;
                                 }
-                                nSearchIndexPosSize = nSearchIndexPosSize - ii;
+                                nSearchIndexPosSize = nSearchIndexCounter - ii;
                                 break;
                             }
                         }

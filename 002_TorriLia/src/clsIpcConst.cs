@@ -158,7 +158,7 @@ namespace TorriLia
         public enum RESPONSE_MFT_UPDATE_BYTES
         {
             DRIVE_LETTER = 2,              // ドライブレター（A-Z）
-            RESULT_CODE = 2,               // エラーコード
+            RESULT_CODE = 1,               // エラーコード
             LAST_USN = 8,                  // 最終USN番号
             USN_JOURNAL_ID = 8,            // USNジャーナルID
             MFT_UPDATE_RECORD_COUNT = 4,   // MFT更新レコード数

@@ -113,7 +113,7 @@ namespace TorriLia
                 //---------------------------
                 // 復帰値セット
                 //---------------------------
-                return (true);
+                return (!ipcSendResult);
             }
             catch (Exception e)
             {

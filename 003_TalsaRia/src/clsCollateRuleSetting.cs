@@ -136,7 +136,7 @@ namespace TalsaRia
 	new string[]{"+", "＋"},
 	new string[]{",", "，", "、"},
 	new string[]{"-", "－", "～", "ー", "ｰ", "~", "―"},
-	new string[]{"．", "。"},
+	new string[]{".", "．", "。"},
 	new string[]{"/", "／", "÷"},
 	new string[]{":", "："},
 	new string[]{";", "；"},

@@ -1618,7 +1618,7 @@ namespace TalsaRia
                                 (nTmpStartPos + nTmpBytes) > nExtensionFilePos + (Int32)FILE_EXTENSION_DETAIL_POS.EXTENSION_STRING_BYTES)
                             {
                                 Int32 nTmpChkExtensionBytes = (int)ByteToInt(byteReadBuf, (Int32)(nExtensionFilePos - nTmpStartPos));
-                                if ((nTmpStartPos + nTmpBytes) > (Int32)(nExtensionFilePos - nTmpStartPos) + nTmpChkExtensionBytes)
+                                if (nTmpBytes > (Int32)(nExtensionFilePos - nTmpStartPos) + nTmpChkExtensionBytes)
                                 {
                                     nPos = (Int32)(nExtensionFilePos - nTmpStartPos);
                                 }

@@ -493,6 +493,17 @@ namespace TalsaRia
 								//照合コード短縮
 								nMultiFuzzyCodeBytes = (short)(nMultiFuzzyCodeBytes - 2);
 							}
+
+							//一致なしの場合はそのまま生のコードを登録
+							if (nMultiFuzzyCodeBytes <= 0)
+							{
+								byteConvertFuzzyFileNameBuf[nFuzzyWritePos + 0] = byteSrcFileName[nSrcFileNamePos + nCheckCharPos + 0];
+								byteConvertFuzzyFileNameBuf[nFuzzyWritePos + 1] = byteSrcFileName[nSrcFileNamePos + nCheckCharPos + 1];
+
+								nFuzzyWritePos += 2;
+								nConvertFuzzyFileNameBytes += 2;
+								nConvertFuzzyFileNameExtensionBytes += 2;
+							}
 						}
 					}
 					//単一文字コード

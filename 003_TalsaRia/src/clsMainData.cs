@@ -1497,7 +1497,7 @@ namespace TalsaRia
                                 //有効ドライブ追加の処理が動くようフラグ立て
                                 dtLastNtfsDriveAddRemove = DateTime.Now;
 
-                                break;
+                                continue;
                             }
                         }
                         else
@@ -1514,7 +1514,7 @@ namespace TalsaRia
                                     //ドライブ削除は有効ドライブ追加の処理が動くようフラグ立て
                                     dtLastNtfsDriveAddRemove = DateTime.Now;
 
-                                    break;
+                                    continue;
                                 }
                             }
                         }

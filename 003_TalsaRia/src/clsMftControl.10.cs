@@ -1253,9 +1253,9 @@ namespace TalsaRia
                             threadValue[nThreadNo].sLongPath = "";
                         }
 
-                        // When the long path is empty, byteWorkLongFileName still holds the
-                        // previous entry's bytes, and the fuzzy-name step below runs on them
-                        // anyway. Keep these two blocks in step when changing either one.
+                        // When the long path is empty, both the long name registration and the
+                        // fuzzy-name step below are skipped for this entry. Keep these two blocks
+                        // in step when changing either one.
                         if (string.IsNullOrEmpty(threadValue[nThreadNo].sLongPath) == false)
                         {
                             //ロングファイル名登録
@@ -1323,7 +1323,11 @@ namespace TalsaRia
                         #region 変換後ファイル名でのあいまい検索ファイル名及び拡張子の解析を行う。
 
                         //あいまい検索ファイル名登録
-                        if (Program.mftDatabase.ConvertFuzzyFileName(threadValue[nThreadNo].byteWorkLongFileName, 0, threadValue[nThreadNo].byteWorkLongFileName.Length, threadValue[nThreadNo].bExtensionFlag, 0, ref threadValue[nThreadNo].byteWorkFuzzyFileName, ref threadValue[nThreadNo].nWorkFuzzyFileNameBytes, ref threadValue[nThreadNo].nWorkFuzzyFileTitleBytes, ref threadValue[nThreadNo].nExtensionBytes, ref threadValue[nThreadNo].nWorkFuzzyFileName_FuzzyWritePos, ref threadValue[nThreadNo].nWorkFuzzyFileName_CharCode , ref threadValue[nThreadNo].nWorkFuzzyFileName_MultiFuzzyCodeBytes, ref threadValue[nThreadNo].sWorkFuzzyFileName_CheckMultiCode, ref threadValue[nThreadNo].nWorkFuzzyFileName_CheckCharPos, ref threadValue[nThreadNo].nWorkFuzzyFileName_SrcPos, ref threadValue[nThreadNo].nWorkFuzzyFileName_ConvertBytes) == false)
+                        if (string.IsNullOrEmpty(threadValue[nThreadNo].sLongPath) == true)
+                        {
+                            // No long name was resolved for this entry, so nothing is recorded.
+                        }
+                        else if (Program.mftDatabase.ConvertFuzzyFileName(threadValue[nThreadNo].byteWorkLongFileName, 0, threadValue[nThreadNo].byteWorkLongFileName.Length, threadValue[nThreadNo].bExtensionFlag, 0, ref threadValue[nThreadNo].byteWorkFuzzyFileName, ref threadValue[nThreadNo].nWorkFuzzyFileNameBytes, ref threadValue[nThreadNo].nWorkFuzzyFileTitleBytes, ref threadValue[nThreadNo].nExtensionBytes, ref threadValue[nThreadNo].nWorkFuzzyFileName_FuzzyWritePos, ref threadValue[nThreadNo].nWorkFuzzyFileName_CharCode , ref threadValue[nThreadNo].nWorkFuzzyFileName_MultiFuzzyCodeBytes, ref threadValue[nThreadNo].sWorkFuzzyFileName_CheckMultiCode, ref threadValue[nThreadNo].nWorkFuzzyFileName_CheckCharPos, ref threadValue[nThreadNo].nWorkFuzzyFileName_SrcPos, ref threadValue[nThreadNo].nWorkFuzzyFileName_ConvertBytes) == false)
                         {
                             // When the fuzzy conversion fails, the entry keeps its long name but
                             // gets no fuzzy, title or extension records.

@@ -270,9 +270,9 @@ namespace Tests
         }
 
         /// <summary>
-        /// clsMftSearch.SearchMftDatabase: the files found, each as "folder path|name"
+        /// clsMftSearch.SearchMftDatabase: the files found, each as "folder path|name" (and their sizes into listSize)
         /// </summary>
-        public static List<string> Search(string sWord)
+        public static List<string> Search(string sWord, List<long> listSize = null)
         {
             byte[] byteFolderResult = null, byteFileResult = null;
             int nFolderBytes = 0, nFileBytes = 0;
@@ -294,6 +294,7 @@ namespace Tests
             for (int i = 0; i < nFileCount; i++)
             {
                 list.Add(dicPath[files[i].byteDriveID][files[i].nParentMftRecordNo] + "|" + files[i].sFileName);
+                listSize?.Add(files[i].nFileSize);
             }
             return list;
         }
@@ -363,9 +364,13 @@ namespace Tests
         public void FilesAddedRenamedDeletedOnImage_NextUpdateRoundShowsThemInSearch()
         {
             Assert.Equal(0, IndexFixture.Run("bash", IndexFixture.Quote(fixture.sHelper) + " --exec " + IndexFixture.Quote(fixture.sImage)
-                + " 'echo y > 資料/新しい企画書.txt; mv work/report_draft.docx work/報告書_確定.docx; rm work/old_notes.txt'"));
+                + " 'echo y > 資料/新しい企画書.txt; mv work/report_draft.docx work/報告書_確定.docx; rm work/old_notes.txt; head -c 5000 /dev/zero > work/図面.bin'"));
             IndexFixture.UpdateRound(IndexFixture.DRIVE);
             Assert.Equal(new[] { IndexFixture.FolderPath("資料") + "|新しい企画書.txt" }, IndexFixture.Search("企画"));
+            // a file too large for its MFT record keeps its data outside it: the size comes from that $DATA attribute
+            List<long> listSize = new List<long>();
+            Assert.Equal(new[] { IndexFixture.FolderPath("work") + "|図面.bin" }, IndexFixture.Search("図面", listSize));
+            Assert.Equal(new long[] { 5000 }, listSize);
             Assert.Equal(new[] { IndexFixture.FolderPath("work") + "|報告書_確定.docx" }, IndexFixture.Search("報告書"));
             Assert.Empty(IndexFixture.Search("report_draft"));
             Assert.Empty(IndexFixture.Search("old_notes"));

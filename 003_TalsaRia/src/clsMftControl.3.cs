@@ -69,6 +69,7 @@ namespace TalsaRia {
 				// ルートフォルダ更新は登録対象外
 				if ( nUpdateMftRecordNo == 5 ) {
 					common.clsLogger.WriteLog( LogLevel.DEBUG, "更新MFTジャーナルデータ反映 ルートフォルダのため対象外 : " + common.clsDriveID.GetDriveLetter( byteDriveID ) + "  MFTレコード番号=" + nUpdateMftRecordNo.ToString() );
+					nReadBytes = 12 + nUpdateMftBytes;
 					return true;
 				}
 
@@ -226,7 +227,7 @@ namespace TalsaRia {
 				nAttribute = 0;
 
 				// ファイルサイズ
-				nFileSize = 0;
+				nFileSize = -1;
 
 				// 標準情報取得済みフラグ
 				bHardLinkChangeFlag = false;
@@ -489,7 +490,7 @@ namespace TalsaRia {
 								case 0x80:	// $DATA
 									// ファイルサイズ未取得の場合は非常駐$DATA属性から取得
 									if ( fileType == FILE_TYPE.FILE && nFileSize < 0 ) {
-										nFileSize = (long)BitConverter.ToUInt64( byteMftJournalDataBuf, nNextReadPos + BPB_POS_MFT_RECORD_START_POS );
+										nFileSize = (long)BitConverter.ToUInt64( byteMftJournalDataBuf, nNextReadPos - nMftAttributeHeaderSize + BPB_POS_MFT_RECORD_START_POS );
 									}
 									break;
 							}

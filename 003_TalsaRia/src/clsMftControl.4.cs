@@ -454,10 +454,8 @@ namespace TalsaRia
                                 if (Program.mainData.IsTalsaRiaExit() || bCancelGetMft == true)
                                 {
                                     clsLogger.WriteLog(LogLevel.INFORMATION, "ドライブデータ取得処理中断");
-                                    // This break leaves only the per-block loop. The block's
-                                    // record count is still added below, and the outer loop
-                                    // carries on.
-                                    break;
+                                    // Reading ends here, as with the other cancel checks.
+                                    return false;
                                 }
                             }
 

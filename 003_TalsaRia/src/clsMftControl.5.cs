@@ -151,6 +151,7 @@ namespace TalsaRia
                     + common.clsDriveID.GetDriveLetter(byteDriveID)
                     + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
                 bool bRecvResult = false;
+                bool bGetRecv = false;
                 // Each poll sleeps first and then checks for exit or cancel, so even a reply that
                 // is already waiting is read only after the first sleep.
                 for (int i = 0; i < 600; i++)
@@ -244,6 +245,7 @@ namespace TalsaRia
                                     return false;
                                 }
 
+                                    bGetRecv = true;
                                     // その他のOK
                                     if (String.IsNullOrEmpty(common.clsDriveID.GetDriveLetter(byteDriveID)))
                                     {
@@ -261,14 +263,20 @@ namespace TalsaRia
                                                                                  + common.clsDriveID.GetDriveLetter(byteDriveID)
                                                                                  + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString()
                                                                                  + "  エラーメッセージ=" + strGetErrMessage);
-                                break;
+                                return false;
                             }
                         }
                     }
                 }
                 // This point is reached either on a matching reply or when all 600 polls are used
-                // up. In both cases the method returns true, so a caller that needs to tell them
-                // apart must inspect the out values.
+                // up. A timeout returns false here.
+                if (bGetRecv == false)
+                {
+                    common.clsLogger.WriteLog(common.LogLevel.ERROR, "ドライブデータ取得応答 受信タイムアウトエラー : "
+                        + common.clsDriveID.GetDriveLetter(byteDriveID)
+                        + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
+                    return false;
+                }
                 common.clsLogger.WriteLog(common.LogLevel.DEBUG, "ドライブデータ取得応答待ち完了 : "
                     + common.clsDriveID.GetDriveLetter(byteDriveID)
                     + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
@@ -495,9 +503,9 @@ namespace TalsaRia
                     }
                 }
 
-                // The method returns true even when every retry failed, so callers must check that
-                // dicMftRecordStoreList is not null.
-                return true;
+                // The method returns false when every retry failed, leaving dicMftRecordStoreList
+                // null.
+                return dicMftRecordStoreList != null;
             }
             catch (System.Threading.ThreadAbortException)
             {
@@ -599,9 +607,9 @@ namespace TalsaRia
                 common.clsLogger.WriteLog(common.LogLevel.DEBUG, "ドライブデータ取得要求完了 : "
                     + sDriveLetter
                     + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
-                // This point is also reached after three failed attempts, so a true result does
-                // not prove the request was sent.
-                return true;
+                // This point is also reached after three failed attempts, in which case false is
+                // returned.
+                return bSendResult;
             }
             catch (System.Threading.ThreadAbortException)
             {

@@ -283,10 +283,9 @@ namespace TalsaRia
                             if (!Program.mftDatabase.RegistExtensionMftRecordNoList(byteDriveID, sExtension, nRegistExtensionBufBytes, ref byteRegistExtensionBuf))
                             {
                                 common.clsLogger.WriteLog(common.LogLevel.ERROR, "拡張子ファイル登録エラー : " + sExtension);
-                                // A failed write leaves the current thread's buffer without
-                                // clearing this extension's entries. That data is reported as
-                                // unregistered after the loop.
-                                break;
+                                // A failed write ends the registration and is reported as a
+                                // failure through the return value.
+                                return (false);
                             }
                             dicExtension.Remove(sExtension);
                             dicExtensionCount.Remove(sExtension);
@@ -475,7 +474,7 @@ namespace TalsaRia
                                 if (!Program.mftDatabase.RegistNgramIndexMftRecordNoList(byteDriveID, nNgramIndex, 12 + nNgramIndexBytes, ref byteRegistNgramIndexBuf))
                                 {
                                     common.clsLogger.WriteLog(common.LogLevel.ERROR, "ファイル名N-gramインデックス登録エラー : " + nNgramIndex.ToString());
-                                    break;
+                                    return (false);
                                 }
                                 dicNgramIndexBuf.Remove(nNgramIndex);
                                 dicNgramIndexBufCount.Remove(nNgramIndex);

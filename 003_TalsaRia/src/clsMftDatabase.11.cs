@@ -458,7 +458,8 @@ namespace TalsaRia
                         {
                             // ソートリストにあるファイル名取得エラー
                             clsLogger.WriteLog(LogLevel.ERROR, "あいまい検索ファイル名取得エラー : " + clsDriveID.GetDriveLetter(byteLoadedDriveID) + "  " + nLoadedMftRecordNo.ToString());
-                            break;
+                            nMftRecordNoListCount = nSourceEndPosition / nMftRecordInfoBytes;
+                            return false;
                         }
                         nMfrCompare = fuzzyDictionary.CompareFileName(
                             byteAddFuzzyFileName, 0, nFuzzyFileNameBytes, byteFuzzyFileName, 0, nLoadedFuzzyFileNameBytes,

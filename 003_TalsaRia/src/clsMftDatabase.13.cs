@@ -801,6 +801,8 @@ namespace TalsaRia
                 multiFileInfoValue.nFileAttribute = nFileAttribute;
                 multiFileInfoValue.nCreateTime = nCreateTime;
                 multiFileInfoValue.nUpdateTime = nUpdateTime;
+                multiFileInfoValue.nFileSize = nFileSize;
+                multiFileInfoValue.nExtensionBytes = nExtensionBytes;
 
                 mftDataValue[byteDriveID].dicMultiFileInfoList[nMftRecordNo].Add(iStartKey, multiFileInfoValue);
                 return true;

@@ -97,7 +97,7 @@ namespace TalsaRia
 
                         if ((updateFileInfo != null) && (updateFileInfo.ContainsKey(byteDriveID)))
                         {
-                            if (updateFileInfo[byteDriveID].listUpdateMftRecordNo != null)
+                            if ((updateFileInfo[byteDriveID].listUpdateMftRecordNo != null) && (sortedSetFileMftRecordNo != null))
                             {
                                 // Records listed as updated are taken out of the on-disk result
                                 // because their current names live only in the update index, which
@@ -143,7 +143,7 @@ namespace TalsaRia
                         }
 
                         // デバッグログ出力
-                        clsLogger.WriteLog(LogLevel.DEBUG, "更新ファイル名N-gramインデックス文字別リスト 追加抽出結果 : " + sortedSetFileMftRecordNo.Count.ToString() + "件");
+                        clsLogger.WriteLog(LogLevel.DEBUG, "更新ファイル名N-gramインデックス文字別リスト 追加抽出結果 : " + ((sortedSetFileMftRecordNo == null) ? "0" : sortedSetFileMftRecordNo.Count.ToString()) + "件");
                     }
                 }
                 else if (nSearchWordBytes == 4)
@@ -198,7 +198,7 @@ namespace TalsaRia
                         /* 抽出したMFTレコード番号から、更新ファイルのMFTレコード番号を排除（一致要素を排除） */
                         if ((updateFileInfo != null) && (updateFileInfo.ContainsKey(byteDriveID)))
                         {
-                            if (updateFileInfo[byteDriveID].listUpdateMftRecordNo != null)
+                            if ((updateFileInfo[byteDriveID].listUpdateMftRecordNo != null) && (sortedSetFileMftRecordNo != null))
                             {
                                 sortedSetFileMftRecordNo.ExceptWith(updateFileInfo[byteDriveID].listUpdateMftRecordNo);
 

@@ -239,19 +239,15 @@ namespace TalsaRia
                             }
                         }
 
-                        // 前回の拡張子が今回の拡張子を含む場合、前回の拡張子から当該レコード番号を削除する
+                        // 前回の拡張子が存在する場合、前回の拡張子から当該レコード番号を削除する
                         if (nBeforeExtensionBytes > 0)
                         {
                             // Only the old extension key is touched here. The new extension is
                             // registered separately further down.
-                            string strStack = strBeforeExtension16;
-                            if (strStack.Contains(strThisExtension16) == true)
+                            if ((updateFileInfo[byteDriveID].dicUpdateExtensionList.ContainsKey(strBeforeExtension16) == true) && (updateFileInfo[byteDriveID].dicUpdateExtensionList[strBeforeExtension16].Contains(nMftRecordNo) == true))
                             {
-                                if ((updateFileInfo[byteDriveID].dicUpdateExtensionList.ContainsKey(strBeforeExtension16) == true) && (updateFileInfo[byteDriveID].dicUpdateExtensionList[strBeforeExtension16].Contains(nMftRecordNo) == true))
-                                {
-                                    updateFileInfo[byteDriveID].dicUpdateExtensionList[strBeforeExtension16].Remove(nMftRecordNo);
-                                    lcl.WriteLog(lv.DEBUG, "削除更新拡張子 : " + strBeforeExtension16);
-                                }
+                                updateFileInfo[byteDriveID].dicUpdateExtensionList[strBeforeExtension16].Remove(nMftRecordNo);
+                                lcl.WriteLog(lv.DEBUG, "削除更新拡張子 : " + strBeforeExtension16);
                             }
                         }
                     }
@@ -874,6 +870,7 @@ namespace TalsaRia
                 else
                 {
                     // リストが間の場合
+                    nIndex = nFuzzyHeadCodeList.Length;
                     for (int i = 0; i < nFuzzyHeadCodeList.Length; i++)
                     {
                         if (fuzzyDictionary.CompareFileNameHead(nFuzzyHeadCodeList[i], nFuzzyHeadCode, bCompareFile, true) > 0)

@@ -75,9 +75,9 @@ namespace TalsaRia
                     //--------------------------------------------------------------------------------------
                     // バッファサイズ動的拡張
                     //--------------------------------------------------------------------------------------
-                    if (byteSortFileNameList.Length < (nCurrentWritePos + (16 + nFuzzyHeadCodeMatchListAreaBytes * 10)))
+                    if (byteSortFileNameList.Length < (nCurrentWritePos + (16 + nFuzzyHeadCodeCount * 10)))
                     {
-                        int nNewSize = byteSortFileNameList.Length + 1000000 + 16 + nFuzzyHeadCodeMatchListAreaBytes * 10;
+                        int nNewSize = byteSortFileNameList.Length + 1000000 + 16 + nFuzzyHeadCodeCount * 10;
                         clsLogger.WriteLog(LogLevel.DEBUG, "ソートリスト初期化 バッファサイズ拡張 : " + byteSortFileNameList.Length + "バイト→" + nNewSize + "バイト");
                         Array.Resize(ref byteSortFileNameList, nNewSize);
                     }

@@ -428,12 +428,17 @@ namespace TalsaRia
                         clsLogger.WriteLog(LogLevel.DEBUG, "パス順ソートフォルダリスト挿入開始 : MFTレコード番号="
                             + dicAddPathList[u64NowInsertMftID][nMftRecordOrderList[nMftRecordOrderListNO]].nMftRecordNo);
                         nInsertAddCount = 0;        //  挿入ポイント前に挿入するMFTレコード数。挿入ポイントまでの到達時にnInsertAddCountをコピーしてnWorkBytesを進めるのに使用。
-                        bool bAddValueCheck = true;     //  リスト内にMFTレコードが既に存在する場合の二重登録防止
+                        bool bAddValueCheck = hsRemainAddMftRecordOrderList.Contains((ulong)dicAddPathList[u64NowInsertMftID][nMftRecordOrderList[nMftRecordOrderListNO]].nMftRecordNo
+                            + ((ulong)dicAddPathList[u64NowInsertMftID][nMftRecordOrderList[nMftRecordOrderListNO]].byteDriveID << 32));     //  リスト内にMFTレコードが既に存在する場合の二重登録防止
 
                         // Once the end of the subtree has been reached, every remaining insert
                         // goes at that same point, one after another, with nothing copied before
                         // it.
-                        if (bListEnd)   //  ループ途中で親フォルダの配下末尾の場合はスキャン不要
+                        if (!bAddValueCheck)
+                        {
+                            clsLogger.WriteLog(LogLevel.ERROR, "パス順ソートフォルダリスト挿入 : 同一ドライブID／レコード番号挿入済のため、挿入対象外");
+                        }
+                        else if (bListEnd)   //  ループ途中で親フォルダの配下末尾の場合はスキャン不要
                         {
                             clsLogger.WriteLog(LogLevel.DEBUG, "パス順ソートフォルダリスト挿入 : リスト末尾に値を追加のため、判定不要");
                         }

@@ -294,9 +294,9 @@ namespace TalsaRia
                         || (searchSortColumnType == SEARCH_SORT_COLUMN_TYPE.ATTRIBUTE)
                     )
                     {
-                        // The descending order was already set by filling slots in reverse. This
-                        // sort always runs ascending on time or attribute, so for these two
-                        // columns the asc/desc flag has no effect beyond the tie order.
+                        // Filling slots in reverse sets the tie order for descending requests.
+                        // This sort then orders on time or attribute in the requested
+                        // direction.
                         if (listFolderCount >= 2)
                         {
                             //テーブル作成 clsMftDatabase_MatchSortFolderListFunction_2_2_0
@@ -389,6 +389,11 @@ namespace TalsaRia
                                         }
                                     }
 
+
+                                    if (bSortOrderAsc == false)
+                                    {
+                                        nCompareResult = -nCompareResult;
+                                    }
 
                                     if (nCompareResult == 0)
                                     {

@@ -410,11 +410,12 @@ namespace TalsaRia
                 // its Keys are being enumerated.
                 foreach (int nParentMftRecordNo in hashSet)
                 {
-                    // Only the first entry with a matching parent is removed per parent; the break
-                    // also stops the enumeration before it sees the changed dictionary.
+                    // Only the entry matching both the parent and the missing name is removed per
+                    // parent; the break also stops the enumeration before it sees the changed
+                    // dictionary.
                     foreach (byte byteMultiFileNameIndex in mftDataValue[byteDriveID].dicMultiFileInfoList[nMftRecordNo].Keys)
                     {
-                        if (mftDataValue[byteDriveID].dicMultiFileInfoList[nMftRecordNo][byteMultiFileNameIndex].nParentMftRecordNo == nParentMftRecordNo)
+                        if ((mftDataValue[byteDriveID].dicMultiFileInfoList[nMftRecordNo][byteMultiFileNameIndex].nParentMftRecordNo == nParentMftRecordNo) && (mftDataValue[byteDriveID].dicMultiFileInfoList[nMftRecordNo][byteMultiFileNameIndex].sFileName == dicUpdateSortList[nParentMftRecordNo].sFileName))
                         {
                             mftDataValue[byteDriveID].dicMultiFileInfoList[nMftRecordNo].Remove(byteMultiFileNameIndex);
                             break;

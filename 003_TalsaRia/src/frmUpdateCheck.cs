@@ -422,7 +422,7 @@ namespace TalsaRia
                                         // handled like a missing one at the check below. A later
                                         // Version line overwrites an earlier one, including with
                                         // 0.
-                                        float.TryParse(items[1], out fileVersion);
+                                        float.TryParse(items[1], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out fileVersion);
                                     }
                                 }
                                 else if (sTextUTF8.IndexOf(UPDATE_MESSAGE_ITEM_NAME) >= 0)

@@ -527,6 +527,7 @@ namespace DorviRa
             try
             {
                 lock (lockDataProc)
+                lock (lockIpcRecv)
                 {
                     if (dicIpcRecvBuffer.Count <= 0)
                     {
@@ -1311,7 +1312,7 @@ namespace DorviRa
                                                                    byteMftReadBuffer,
                                                                    nReadCount,
                                                                    nMftReadCount,
-                                                                   nMftReadSumCount,
+                                                                   nMftReadSumCount + nGetMaxCount,
                                                                    nDriveMftRecordCount,
                                                                    nSharedMemoryCount,
                                                                    ref byteGetMftRecordBuffer,
@@ -1374,6 +1375,8 @@ namespace DorviRa
                                     );
 
                                 clsLogger.WriteLog(LogLevel.DEBUG, "MFTレコード情報取得エラー 共有メモリ書き込み");
+                                // 共有メモリ管理情報(20バイト)書き込み用バッファ
+                                byteGetMftRecordBuffer = new byte[20];
                                 // 共有メモリへ書き込み
                                 if (WriteSharedMemoryMftRecord(nMessageSeqNo,
                                                                dtGetDriveMftData,

@@ -45,6 +45,7 @@ namespace Tests
             File.WriteAllText(Path.Combine(sSrc, "work", "report_draft.docx"), "x");
             File.WriteAllText(Path.Combine(sSrc, "work", "old_notes.txt"), "x");
             File.WriteAllText(Path.Combine(sSrc, "readme.md"), "x");
+            File.WriteAllText(Path.Combine(sSrc, "work", "設計図.bin"), new string('x', 5000));
             Assert.Equal(0, Run("bash", Quote(sHelper) + " " + Quote(sImage) + " 16 " + Quote(sSrc)));
 
             // A bgwReadMft loop left by an earlier test (clsMftControl's constructor starts one) ends at its exit check, as
@@ -332,6 +333,10 @@ namespace Tests
             Assert.Equal(new[] { IndexFixture.FolderPath("資料", "2024年") + "|会議の議事録.txt" }, IndexFixture.Search("議事"));
             Assert.Equal(new[] { IndexFixture.FolderPath("資料") + "|見積書_最終.xlsx" }, IndexFixture.Search("見積"));
             Assert.Equal(new[] { IndexFixture.DRIVE + "|readme.md" }, IndexFixture.Search("eadm"));
+            // a file too large for its MFT record keeps its data outside it: the size comes from that $DATA attribute
+            List<long> listSize = new List<long>();
+            Assert.Equal(new[] { IndexFixture.FolderPath("work") + "|設計図.bin" }, IndexFixture.Search("設計", listSize));
+            Assert.Equal(new long[] { 5000 }, listSize);
         }
 
         [Fact]

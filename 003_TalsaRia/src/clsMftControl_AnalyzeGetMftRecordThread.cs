@@ -439,12 +439,12 @@ namespace TalsaRia
                                     // The size is set here only if the header branch above did not
                                     // already set it, since -1 means unset. For a second 0x80
                                     // attribute the size is kept from the first one. The value is
-                                    // read as UInt64 at BPB_POS_MFT_RECORD_START_POS past the body
-                                    // start, then cast to Int64.
+                                    // read as UInt64 at BPB_POS_MFT_RECORD_START_POS past the
+                                    // attribute start, then cast to Int64.
                                     if (analyzeThreadValue[nThreadNo].workThreadValue.nFileSize < 0)
                                     {
                                         // ファイルサイズの位置
-                                        analyzeThreadValue[nThreadNo].workThreadValue.nFileSize = (Int64)BitConverter.ToUInt64(byteMftReadBuffer, analyzeThreadValue[nThreadNo].workThreadValue.nMftAttribute_ReadPos + BPB_POS_MFT_RECORD_START_POS);
+                                        analyzeThreadValue[nThreadNo].workThreadValue.nFileSize = (Int64)BitConverter.ToUInt64(byteMftReadBuffer, analyzeThreadValue[nThreadNo].workThreadValue.nMftAttribute_ReadPos - analyzeThreadValue[nThreadNo].workThreadValue.nMftAttribute_ResidentBytes + BPB_POS_MFT_RECORD_START_POS);
                                     }
                                 }
                             }

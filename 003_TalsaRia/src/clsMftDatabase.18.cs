@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using TorriLia;
-using lcid = common.clsByteControl;
-using lcl = common.clsLogger;
-using lv = common.LogLevel;
+using common;
 
 namespace TalsaRia
 {
@@ -77,7 +75,7 @@ namespace TalsaRia
                     // title length, which would be passed on as a byte count.
                     if (nThisFuzzyFileNameTitleBytes < 0) { nThisFuzzyFileNameTitleBytes = 0; }
                 }
-                lcl.WriteLog(lv.DEBUG, "あいまい検索ファイル名タイトルバイト数 : " + nThisFuzzyFileNameTitleBytes.ToString());
+                clsLogger.WriteLog(LogLevel.DEBUG, "あいまい検索ファイル名タイトルバイト数 : " + nThisFuzzyFileNameTitleBytes.ToString());
 
                 //-----------------------------
                 // 前回あいまい検索ファイル名
@@ -96,7 +94,7 @@ namespace TalsaRia
                         nBeforeFuzzyFileNameBytes = updateFileInfo[byteDriveID].dicUpdateFileInfoValueList[nMftRecordNo].nFuzzyFileNameBytes;
                     }
                 }
-                lcl.WriteLog(lv.DEBUG, "前回あいまい検索ファイル名バイト数 : " + nBeforeFuzzyFileNameBytes.ToString());
+                clsLogger.WriteLog(LogLevel.DEBUG, "前回あいまい検索ファイル名バイト数 : " + nBeforeFuzzyFileNameBytes.ToString());
 
                 // 前回あいまい検索ファイル名タイトルバイト数
                 int nBeforeFuzzyFileNameTitleBytes = 0;
@@ -113,7 +111,7 @@ namespace TalsaRia
                         if (nBeforeFuzzyFileNameTitleBytes < 0) { nBeforeFuzzyFileNameTitleBytes = 0; }
                     }
                 }
-                lcl.WriteLog(lv.DEBUG, "前回あいまい検索ファイル名タイトルバイト数 : " + nBeforeFuzzyFileNameTitleBytes.ToString());
+                clsLogger.WriteLog(LogLevel.DEBUG, "前回あいまい検索ファイル名タイトルバイト数 : " + nBeforeFuzzyFileNameTitleBytes.ToString());
 
                 // 前回あいまい検索拡張子バイト数
                 int nBeforeExtensionBytes = 0;
@@ -124,7 +122,7 @@ namespace TalsaRia
                         nBeforeExtensionBytes = updateFileInfo[byteDriveID].dicUpdateFileInfoValueList[nMftRecordNo].nExtensionBytes;
                     }
                 }
-                lcl.WriteLog(lv.DEBUG, "前回あいまい検索拡張子バイト数 : " + nBeforeExtensionBytes.ToString());
+                clsLogger.WriteLog(LogLevel.DEBUG, "前回あいまい検索拡張子バイト数 : " + nBeforeExtensionBytes.ToString());
 
                 // 前回あいまい検索拡張子(16進数文字列)
                 string strBeforeExtension16 = "";
@@ -132,9 +130,9 @@ namespace TalsaRia
                 {
                     // The old extension is read at title + 2, the same layout used for the new
                     // name, so both hex strings are comparable keys in dicUpdateExtensionList.
-                    strBeforeExtension16 = lcid.BytesToHexString(updateFileInfo[byteDriveID].dicUpdateFileInfoValueList[nMftRecordNo].byteFuzzyFileName, nBeforeFuzzyFileNameTitleBytes + 2, nBeforeExtensionBytes);
+                    strBeforeExtension16 = clsByteControl.BytesToHexString(updateFileInfo[byteDriveID].dicUpdateFileInfoValueList[nMftRecordNo].byteFuzzyFileName, nBeforeFuzzyFileNameTitleBytes + 2, nBeforeExtensionBytes);
                 }
-                lcl.WriteLog(lv.DEBUG, "前回あいまい検索拡張子(16進数文字列) : " + strBeforeExtension16);
+                clsLogger.WriteLog(LogLevel.DEBUG, "前回あいまい検索拡張子(16進数文字列) : " + strBeforeExtension16);
 
                 //--------------------------------
                 // Ngramインデックス対象バイト作成
@@ -149,14 +147,14 @@ namespace TalsaRia
                     if (GetNgramIndexList(updateFileInfo[byteDriveID].dicUpdateFileInfoValueList[nMftRecordNo].byteFuzzyFileName, 0, nBeforeFuzzyFileNameTitleBytes, ref nBeforeNgramIndexList) == false)
                     {
                         //エラー時、リスト取得は無し扱い
-                        lcl.WriteLog(lv.ERROR, "前回あいまい検索フォルダ名Ngramインデックスリスト取得エラー : " + nMftRecordNo.ToString());
+                        clsLogger.WriteLog(LogLevel.ERROR, "前回あいまい検索フォルダ名Ngramインデックスリスト取得エラー : " + nMftRecordNo.ToString());
                         // On failure the callee sets the list to null. Replacing it with an empty
                         // set lets the later Count and ExceptWith calls run and treats the old
                         // name as having no n-grams.
                         nBeforeNgramIndexList = new HashSet<ulong>();
                     }
                 }
-                lcl.WriteLog(lv.DEBUG, "登録済あいまい検索ファイル名のN-gramインデックス : " + nBeforeNgramIndexList.Count.ToString() + "件");
+                clsLogger.WriteLog(LogLevel.DEBUG, "登録済あいまい検索ファイル名のN-gramインデックス : " + nBeforeNgramIndexList.Count.ToString() + "件");
 
                 // 今回のあいまい検索ファイル名からNgramインデックスリストを取得
                 string strThisExtension16 = "";
@@ -167,19 +165,19 @@ namespace TalsaRia
                     if (GetNgramIndexList(byteFuzzyFileName, 0, nThisFuzzyFileNameTitleBytes, ref nAfterNgramIndexList) == false)
                     {
                         //エラー時、リスト取得は無し扱い
-                        lcl.WriteLog(lv.ERROR, "新規／更新あいまい検索フォルダ名Ngramインデックスリスト取得エラー : " + nMftRecordNo.ToString());
+                        clsLogger.WriteLog(LogLevel.ERROR, "新規／更新あいまい検索フォルダ名Ngramインデックスリスト取得エラー : " + nMftRecordNo.ToString());
                         // Same null-to-empty replacement as for the old list. A failed build
                         // registers nothing for the new name rather than aborting the update.
                         nAfterNgramIndexList = new HashSet<ulong>();
                     }
                     if (nExtensionBytes > 0)
                     {
-                        strThisExtension16 = lcid.BytesToHexString(byteFuzzyFileName, nThisFuzzyFileNameTitleBytes + 2, nExtensionBytes);
+                        strThisExtension16 = clsByteControl.BytesToHexString(byteFuzzyFileName, nThisFuzzyFileNameTitleBytes + 2, nExtensionBytes);
                     }
                 }
 
-                lcl.WriteLog(lv.DEBUG, "新規／更新対象のあいまい検索ファイル名のN-gramインデックス : " + nAfterNgramIndexList.Count.ToString() + "件");
-                lcl.WriteLog(lv.DEBUG, "新規／更新対象のあいまい検索拡張子(16進数文字列) : " + strThisExtension16);
+                clsLogger.WriteLog(LogLevel.DEBUG, "新規／更新対象のあいまい検索ファイル名のN-gramインデックス : " + nAfterNgramIndexList.Count.ToString() + "件");
+                clsLogger.WriteLog(LogLevel.DEBUG, "新規／更新対象のあいまい検索拡張子(16進数文字列) : " + strThisExtension16);
 
                 // 今回／前回あいまい検索ファイル名のバイトデータ比較
                 bool bSameFuzzyFileName = false;
@@ -202,7 +200,7 @@ namespace TalsaRia
                         }
                     }
                 }
-                lcl.WriteLog(lv.DEBUG, "前回／今回あいまい検索ファイル名の同一チェック : " + bSameFuzzyFileName.ToString());
+                clsLogger.WriteLog(LogLevel.DEBUG, "前回／今回あいまい検索ファイル名の同一チェック : " + bSameFuzzyFileName.ToString());
 
                 if (bSameFuzzyFileName == false)
                 {
@@ -226,14 +224,14 @@ namespace TalsaRia
                             {
                                 if (updateFileInfo[byteDriveID].dicUpdateFileNameNgramIndex.ContainsKey(nNgramIndex) == false)
                                 {
-                                    lcl.WriteLog(lv.DEBUG, "あいまい検索ファイル名Ngramインデックス未登録 : 0x" + nNgramIndex.ToString("X"));
+                                    clsLogger.WriteLog(LogLevel.DEBUG, "あいまい検索ファイル名Ngramインデックス未登録 : 0x" + nNgramIndex.ToString("X"));
                                     //----------------------
                                     // 未登録なので処理なし
                                     //----------------------
                                 }
                                 else if (updateFileInfo[byteDriveID].dicUpdateFileNameNgramIndex[nNgramIndex].Contains(nMftRecordNo) == true)
                                 {
-                                    lcl.WriteLog(lv.DEBUG, "削除Ngramインデックス : 0x" + nNgramIndex.ToString("X") + "  MFTレコード番号=" + nMftRecordNo.ToString());
+                                    clsLogger.WriteLog(LogLevel.DEBUG, "削除Ngramインデックス : 0x" + nNgramIndex.ToString("X") + "  MFTレコード番号=" + nMftRecordNo.ToString());
                                     updateFileInfo[byteDriveID].dicUpdateFileNameNgramIndex[nNgramIndex].Remove(nMftRecordNo); // Ngramインデックスからレコード番号要素を削除
                                 }
                             }
@@ -247,7 +245,7 @@ namespace TalsaRia
                             if ((updateFileInfo[byteDriveID].dicUpdateExtensionList.ContainsKey(strBeforeExtension16) == true) && (updateFileInfo[byteDriveID].dicUpdateExtensionList[strBeforeExtension16].Contains(nMftRecordNo) == true))
                             {
                                 updateFileInfo[byteDriveID].dicUpdateExtensionList[strBeforeExtension16].Remove(nMftRecordNo);
-                                lcl.WriteLog(lv.DEBUG, "削除更新拡張子 : " + strBeforeExtension16);
+                                clsLogger.WriteLog(LogLevel.DEBUG, "削除更新拡張子 : " + strBeforeExtension16);
                             }
                         }
                     }
@@ -284,7 +282,7 @@ namespace TalsaRia
                                 // SortedSet, so adding a record number that is already present is
                                 // a no-op.
                                 updateFileInfo[byteDriveID].dicUpdateFileNameNgramIndex[nNgramIndex].Add(nMftRecordNo);
-                                lcl.WriteLog(lv.DEBUG, "登録Ngramインデックス : 0x" + nNgramIndex.ToString("X"));
+                                clsLogger.WriteLog(LogLevel.DEBUG, "登録Ngramインデックス : 0x" + nNgramIndex.ToString("X"));
                             }
                         }
 
@@ -302,7 +300,7 @@ namespace TalsaRia
                             // extension that contains it.
                             for (i = nThisFuzzyFileNameTitleBytes + 2; i < nFuzzyFileNameBytes; i = i + 2)  // 区切りの2バイト分をスキップする
                             {
-                                ushort nCharCode = lcid.ByteToUShort(byteFuzzyFileName, i);
+                                ushort nCharCode = clsByteControl.ByteToUShort(byteFuzzyFileName, i);
 
                                 if (updateFileInfo[byteDriveID].dicUpdateExtensionCharIndexList == null) { updateFileInfo[byteDriveID].dicUpdateExtensionCharIndexList = new Dictionary<ushort, HashSet<string>>(); }
                                 if (updateFileInfo[byteDriveID].dicUpdateExtensionCharIndexList.ContainsKey(nCharCode) == false) { updateFileInfo[byteDriveID].dicUpdateExtensionCharIndexList.Add(nCharCode, new HashSet<string>()); }
@@ -312,7 +310,7 @@ namespace TalsaRia
                             // The record number is added after the character map is built. Calling
                             // this again with the same extension leaves both sets unchanged.
                             updateFileInfo[byteDriveID].dicUpdateExtensionList[strThisExtension16].Add(nMftRecordNo);
-                            lcl.WriteLog(lv.DEBUG, "更新拡張子リスト登録 : " + strThisExtension16);
+                            clsLogger.WriteLog(LogLevel.DEBUG, "更新拡張子リスト登録 : " + strThisExtension16);
                         }
                     }
                 }
@@ -323,7 +321,7 @@ namespace TalsaRia
             {
                 StackTrace stackTrace = new StackTrace();
 
-                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
             finally
@@ -368,7 +366,7 @@ namespace TalsaRia
             {
                 StackTrace stackTrace = new StackTrace();
 
-                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -457,14 +455,14 @@ namespace TalsaRia
             catch (System.Threading.ThreadAbortException)
             {
                 // スレッド中断エラー
-                lcl.WriteLog(lv.INFORMATION, "スレッド中断");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "スレッド中断");
 
                 return false;
             }
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 return false;
             }
@@ -607,14 +605,14 @@ namespace TalsaRia
             catch (System.Threading.ThreadAbortException)
             {
                 // スレッド中断エラー
-                lcl.WriteLog(lv.INFORMATION, "スレッド中断");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "スレッド中断");
 
                 return false;
             }
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 return false;
             }
@@ -640,7 +638,7 @@ namespace TalsaRia
                     //----------
                     // 未初期化
                     //----------
-                    lcl.WriteLog(lv.INFORMATION, "圧縮済レコード番号リストバッファ未登録");
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "圧縮済レコード番号リストバッファ未登録");
                     return false;
                 }
                 // The byte count must fit in the array. Otherwise the decoding loop would read
@@ -650,7 +648,7 @@ namespace TalsaRia
                     //----------
                     // バイト数以下
                     //----------
-                    lcl.WriteLog(lv.INFORMATION, "圧縮済レコード番号リストバッファサイズ不足 : " + nCompressMftRecordNoListBytes.ToString());
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "圧縮済レコード番号リストバッファサイズ不足 : " + nCompressMftRecordNoListBytes.ToString());
                     return false;
                 }
 
@@ -680,7 +678,7 @@ namespace TalsaRia
                     if ((nMftRecordNoBytes <= 0) || (nMftRecordNoBytes >= 5))
                     {
                         // エラー
-                        lcl.WriteLog(lv.INFORMATION, "基準レコード番号バイト数範囲エラー : " + nMftRecordNoBytes.ToString());
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "基準レコード番号バイト数範囲エラー : " + nMftRecordNoBytes.ToString());
                         return false;
                     }
 
@@ -691,7 +689,7 @@ namespace TalsaRia
                     if ((nNumberCountBytes < 0) || (nNumberCountBytes >= 5))
                     {
                         // エラー
-                        lcl.WriteLog(lv.INFORMATION, "繰り返し数バイト数範囲エラー : " + nNumberCountBytes.ToString());
+                        clsLogger.WriteLog(LogLevel.INFORMATION, "繰り返し数バイト数範囲エラー : " + nNumberCountBytes.ToString());
                         return false;
                     }
 
@@ -744,14 +742,14 @@ namespace TalsaRia
             catch (System.Threading.ThreadAbortException)
             {
                 // スレッド中断エラー
-                lcl.WriteLog(lv.INFORMATION, "スレッド中断");
+                clsLogger.WriteLog(LogLevel.INFORMATION, "スレッド中断");
 
                 return false;
             }
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 return false;
             }
@@ -820,7 +818,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
 
                 // On failure the list is null. Callers replace it with an empty set.
                 nNgramIndexList = null;
@@ -849,7 +847,7 @@ namespace TalsaRia
                 if ((nFuzzyHeadCodeList == null) || (nFuzzyHeadCodeList.Length == 0))
                 {
                     nFuzzyHeadCodeList = new ulong[] { nFuzzyHeadCode };
-                    lcl.WriteLog(lv.DEBUG, "あいまい見出しコードリストが未登録の場合、挿入対象あいまい見出しコードをリストに変換 : 0x" + nFuzzyHeadCode.ToString("X"));
+                    clsLogger.WriteLog(LogLevel.DEBUG, "あいまい見出しコードリストが未登録の場合、挿入対象あいまい見出しコードをリストに変換 : 0x" + nFuzzyHeadCode.ToString("X"));
                     return true;
                 }
 
@@ -865,7 +863,7 @@ namespace TalsaRia
                 else if (fuzzyDictionary.CompareFileNameHead(nFuzzyHeadCodeList[nFuzzyHeadCodeList.Length - 1], nFuzzyHeadCode, bCompareFile, true) < 0)
                 {
                     nIndex = nFuzzyHeadCodeList.Length;
-                    lcl.WriteLog(lv.DEBUG, "あいまい見出しコードリスト挿入 : 末尾追加  0x" + nFuzzyHeadCode.ToString("X"));
+                    clsLogger.WriteLog(LogLevel.DEBUG, "あいまい見出しコードリスト挿入 : 末尾追加  0x" + nFuzzyHeadCode.ToString("X"));
                 }
                 else
                 {
@@ -881,7 +879,7 @@ namespace TalsaRia
                     }
                 }
 
-                lcl.WriteLog(lv.DEBUG, "あいまい見出しコードリスト挿入 : 位置=" + nIndex.ToString());
+                clsLogger.WriteLog(LogLevel.DEBUG, "あいまい見出しコードリスト挿入 : 位置=" + nIndex.ToString());
 
                 // The array is copied into a list to insert and then rebuilt, so the caller's
                 // reference is replaced rather than modified in place.
@@ -894,7 +892,7 @@ namespace TalsaRia
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }
@@ -913,7 +911,7 @@ namespace TalsaRia
                 byte nDriveID = 0;
                 int nMftRecordNo = 0;
 
-                lcl.WriteLog(lv.DEBUG, "パス順ソートフォルダリスト出力開始");
+                clsLogger.WriteLog(LogLevel.DEBUG, "パス順ソートフォルダリスト出力開始");
                 // Each entry is 5 bytes: a drive ID byte followed by a 4-byte record number. Only
                 // the first nSortPathFolderListBytes bytes of the buffer are read.
                 for (int i = 0; i < nSortPathFolderListBytes; i = i + 5)  // 5バイト毎（DriveID1バイト＋レコード番号4バイト）
@@ -922,21 +920,21 @@ namespace TalsaRia
                     // MFTレコード情報変数セット
                     //-------------------------
                     nDriveID = byteSortPathFolderList[i];
-                    nMftRecordNo = lcid.ByteToInt(byteSortPathFolderList, i + 1);
+                    nMftRecordNo = clsByteControl.ByteToInt(byteSortPathFolderList, i + 1);
 
                     //-------------------------------
                     // パス順ソートフォルダリスト出力
                     //-------------------------------
-                    lcl.WriteLog(lv.DEBUG, "  " + nDriveID.ToString() + " : " + nMftRecordNo.ToString() + " : " + Program.mftDatabase.GetFolderPath(nDriveID, nMftRecordNo));
+                    clsLogger.WriteLog(LogLevel.DEBUG, "  " + nDriveID.ToString() + " : " + nMftRecordNo.ToString() + " : " + Program.mftDatabase.GetFolderPath(nDriveID, nMftRecordNo));
                 }
-                lcl.WriteLog(lv.DEBUG, "パス順ソートフォルダリスト出力完了");
+                clsLogger.WriteLog(LogLevel.DEBUG, "パス順ソートフォルダリスト出力完了");
 
                 return true;
             }
             catch (Exception e)
             {
                 StackTrace stackTrace = new StackTrace();
-                lcl.WriteLog(lv.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
+                clsLogger.WriteLog(LogLevel.EXCEPTION, "例外エラー : " + e.TargetSite.ToString() + " : " + e.ToString() + Environment.NewLine + stackTrace.ToString());
                 return false;
             }
         }

@@ -89,12 +89,12 @@ namespace TalsaRia
                 // MFT更新情報解析数
 
                 common.clsLogger.WriteLog(common.LogLevel.DEBUG, "MFT更新情報取得応答待ち開始 : " + strDriveLetter + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
-                // The wait is at most 600 polls of JOIN_BUF_INIT_COUNT each; when it runs out
+                // The wait is at most 600 polls of 100 ms each; when it runs out
                 // without a reply, the method still falls through and returns true with the
                 // outputs still at their starting values.
                 for (int i = 0; i < 600; i++)
                 {
-                    Thread.Sleep(JOIN_BUF_INIT_COUNT);
+                    Thread.Sleep(100);
                     // Server shutdown or a cancel request stops the wait with false, leaving the
                     // outputs at their starting values.
                     if (Program.mainData.IsTalsaRiaExit() == true || bCancelGetMft == true)

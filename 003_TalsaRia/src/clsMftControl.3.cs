@@ -275,7 +275,7 @@ namespace TalsaRia {
 					}
 
 					// MFT属性はMFTレコード先頭位置から何バイト目に存在するかデータを取得
-					int nNextReadPos = (int)BitConverter.ToInt16( byteMftJournalDataBuf, nReadPos + FILENAME_NGRAM_BYTES_LIMIT );
+					int nNextReadPos = (int)BitConverter.ToInt16( byteMftJournalDataBuf, nReadPos + 20 );
 					// The first-attribute offset must fall inside the 1024-byte record that this
 					// parser assumes. The loop below scans only up to nReadPos + 1024.
 					if ( nNextReadPos < 0 || nNextReadPos >= 1024 ) {
@@ -331,7 +331,7 @@ namespace TalsaRia {
 										return false;
 									}
 
-									Int64 nTemp = byteMftJournalDataBuf[ nNextReadPos ] + ( (long)byteMftJournalDataBuf[ nNextReadPos + 1 ] << 8 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 2 ] << 16 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 3 ] << 24 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 4 ] << 32 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 5 ] << 40 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 6 ] << BPB_POS_MFT_RECORD_START_POS ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 7 ] << 56 );
+									Int64 nTemp = byteMftJournalDataBuf[ nNextReadPos ] + ( (long)byteMftJournalDataBuf[ nNextReadPos + 1 ] << 8 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 2 ] << 16 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 3 ] << 24 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 4 ] << 32 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 5 ] << 40 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 6 ] << 48 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 7 ] << 56 );
 									nCreateTime = 0;
 									// FILETIME counts 100 ns ticks from 1601. 116444736000000000
 									// is the tick count at 1970-01-01, and dividing by 10000000
@@ -345,7 +345,7 @@ namespace TalsaRia {
 									}
 
 									// 更新日時（FILETIMEをUnix時間に変換）
-									nTemp = byteMftJournalDataBuf[ nNextReadPos + 8 ] + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 1 ] << 8 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 2 ] << 16 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 3 ] << 24 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 4 ] << 32 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 5 ] << 40 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 6 ] << BPB_POS_MFT_RECORD_START_POS ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 7 ] << 56 );
+									nTemp = byteMftJournalDataBuf[ nNextReadPos + 8 ] + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 1 ] << 8 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 2 ] << 16 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 3 ] << 24 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 4 ] << 32 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 5 ] << 40 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 6 ] << 48 ) + ( (long)byteMftJournalDataBuf[ nNextReadPos + 8 + 7 ] << 56 );
 									nUpdateTime = 0;
 									if ( nTemp >= 116444736000000000 && nTemp <= 159394408950000000 ) {
 										nUpdateTime = (uint)( ( nTemp - 116444736000000000 ) / 10000000 );
@@ -490,7 +490,7 @@ namespace TalsaRia {
 								case 0x80:	// $DATA
 									// ファイルサイズ未取得の場合は非常駐$DATA属性から取得
 									if ( fileType == FILE_TYPE.FILE && nFileSize < 0 ) {
-										nFileSize = (long)BitConverter.ToUInt64( byteMftJournalDataBuf, nNextReadPos - nMftAttributeHeaderSize + BPB_POS_MFT_RECORD_START_POS );
+										nFileSize = (long)BitConverter.ToUInt64( byteMftJournalDataBuf, nNextReadPos - nMftAttributeHeaderSize + 0x30 );
 									}
 									break;
 							}

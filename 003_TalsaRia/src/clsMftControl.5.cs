@@ -78,9 +78,9 @@ namespace TalsaRia
                         common.clsLogger.WriteLog(common.LogLevel.DEBUG, "ドライブデータ取得サービス送信 再送のため5秒待機 : " + common.clsDriveID.GetDriveLetter(byteDriveID));
 
                         // 5秒停止
-                        for (int j = 0; j < PROC_PERFORMANCE_MIN; j++)
+                        for (int j = 0; j < 50; j++)
                         {
-                            System.Threading.Thread.Sleep(JOIN_BUF_INIT_COUNT);
+                            System.Threading.Thread.Sleep(100);
 
                             if (Program.mainData.IsTalsaRiaExit() || bCancelGetMft == true)
                             {
@@ -156,7 +156,7 @@ namespace TalsaRia
                 // is already waiting is read only after the first sleep.
                 for (int i = 0; i < 600; i++)
                 {
-                    System.Threading.Thread.Sleep(JOIN_BUF_INIT_COUNT);
+                    System.Threading.Thread.Sleep(100);
 
                     if (Program.mainData.IsTalsaRiaExit() || bCancelGetMft == true)
                     {
@@ -360,9 +360,9 @@ namespace TalsaRia
                         common.clsLogger.WriteLog(common.LogLevel.DEBUG, "再送 5秒待機 : " + sDriveLetter);
 
                         // 5秒停止
-                        for (int nLoop = 0; nLoop < PROC_PERFORMANCE_MIN; nLoop++)
+                        for (int nLoop = 0; nLoop < 50; nLoop++)
                         {
-                            System.Threading.Thread.Sleep(JOIN_BUF_INIT_COUNT);
+                            System.Threading.Thread.Sleep(100);
 
                             if (Program.mainData.IsTalsaRiaExit() || bCancelGetMft == true)
                             {
@@ -421,7 +421,7 @@ namespace TalsaRia
                         // NTFSドライブ情報取得の応答受信
                         for (int i = 0; i < 600; i++)
                         {
-                            System.Threading.Thread.Sleep(JOIN_BUF_INIT_COUNT);
+                            System.Threading.Thread.Sleep(100);
 
                             if (Program.mainData.IsTalsaRiaExit() || bCancelGetMft == true)
                             {
@@ -595,7 +595,7 @@ namespace TalsaRia
                     }
 
                     // 送信失敗なら、1秒待って再送検討
-                    System.Threading.Thread.Sleep(COMPRESS_MFT_RECORD_BUF_BYTES);
+                    System.Threading.Thread.Sleep(1000);
 
                     if (Program.mainData.IsTalsaRiaExit() || bCancelGetMft == true)
                     {
@@ -731,7 +731,7 @@ namespace TalsaRia
                     common.clsLogger.WriteLog(common.LogLevel.DEBUG, "ドライブデータ取得応答受信待ち : "
                         + sDriveLetter + "  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
 
-                    System.Threading.Thread.Sleep(JOIN_BUF_INIT_COUNT);
+                    System.Threading.Thread.Sleep(100);
                 }
                 // 正常受信できない場合
                 if (bGetRecv == false)

@@ -237,7 +237,7 @@ namespace TalsaRia
                     analyzeThreadValue[nLoopCounter].workThreadValue.nMftRecordReadPos = 0;
                     analyzeThreadValue[nLoopCounter].workThreadValue.nDriveReadPos = 0;
                     analyzeThreadValue[nLoopCounter].workThreadValue.nWritePos = 0;
-                    analyzeThreadValue[nLoopCounter].workThreadValue.nUpdateSeqOffset = BPB_POS_MFT_RECORD_START_POS;
+                    analyzeThreadValue[nLoopCounter].workThreadValue.nUpdateSeqOffset = 0x30;
                     analyzeThreadValue[nLoopCounter].workThreadValue.nMftAttribute_ReadPos = 0x38;
                     analyzeThreadValue[nLoopCounter].workThreadValue.nBeforeMftAttributeReadPos = 0x38;
                     analyzeThreadValue[nLoopCounter].workThreadValue.byte_MftAttribute_Type = 0x00;

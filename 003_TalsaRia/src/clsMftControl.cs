@@ -609,7 +609,7 @@ namespace TalsaRia
           }
 
           // This pauses 1000 ms between passes.
-          Thread.Sleep(COMPRESS_MFT_RECORD_BUF_BYTES);
+          Thread.Sleep(1000);
         }
       }
       catch (Exception ex)

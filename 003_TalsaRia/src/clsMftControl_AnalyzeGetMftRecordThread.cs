@@ -43,7 +43,7 @@ namespace TalsaRia
                 // Each worker handles only its own slice of record positions, from
                 // nReadOffsetRecordPos up to nReadOffsetRecordPos + nReadMftRecordCount - 1. Slots
                 // are fixed 1024-byte records, so slot n of the slice starts at
-                // FILENAME_NGRAM_BYTES_LIMIT + n * 1024 in the shared buffer. For example, slot 3
+                // 20 + n * 1024 in the shared buffer. For example, slot 3
                 // starts 3072 bytes past that base.
                 while (analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordPos < analyzeThreadValue[nThreadNo].nReadOffsetRecordPos + analyzeThreadValue[nThreadNo].nReadMftRecordCount)
                 {
@@ -62,7 +62,7 @@ namespace TalsaRia
 
                         // MFTレコードの読み込み位置を算出
                         analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordReadPos =
-                            FILENAME_NGRAM_BYTES_LIMIT + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordPos * 1024;
+                            20 + analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordPos * 1024;
 
                         // エラー防止にバッファサイズ以上は参照しないようにチェック
                         if (byteMftReadBuffer.Length < analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordReadPos + 3)
@@ -216,8 +216,8 @@ namespace TalsaRia
 
                         // MFT属性開始位置を設定( 固定位置 )
                         analyzeThreadValue[nThreadNo].workThreadValue.nMftAttribute_ReadPos =
-                            byteMftReadBuffer[analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordReadPos + FILENAME_NGRAM_BYTES_LIMIT] +
-                            (Int16)(byteMftReadBuffer[analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordReadPos + FILENAME_NGRAM_BYTES_LIMIT + 1] << 8);
+                            byteMftReadBuffer[analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordReadPos + 20] +
+                            (Int16)(byteMftReadBuffer[analyzeThreadValue[nThreadNo].workThreadValue.nMftRecordReadPos + 20 + 1] << 8);
                         // The attribute start offset is read as a 16-bit little-endian value
                         // relative to the record start. It must fall inside the record. It is made
                         // absolute on the next line, so the attribute loop below works on buffer
@@ -439,12 +439,12 @@ namespace TalsaRia
                                     // The size is set here only if the header branch above did not
                                     // already set it, since -1 means unset. For a second 0x80
                                     // attribute the size is kept from the first one. The value is
-                                    // read as UInt64 at BPB_POS_MFT_RECORD_START_POS past the
+                                    // read as UInt64 at 0x30 past the
                                     // attribute start, then cast to Int64.
                                     if (analyzeThreadValue[nThreadNo].workThreadValue.nFileSize < 0)
                                     {
                                         // ファイルサイズの位置
-                                        analyzeThreadValue[nThreadNo].workThreadValue.nFileSize = (Int64)BitConverter.ToUInt64(byteMftReadBuffer, analyzeThreadValue[nThreadNo].workThreadValue.nMftAttribute_ReadPos - analyzeThreadValue[nThreadNo].workThreadValue.nMftAttribute_ResidentBytes + BPB_POS_MFT_RECORD_START_POS);
+                                        analyzeThreadValue[nThreadNo].workThreadValue.nFileSize = (Int64)BitConverter.ToUInt64(byteMftReadBuffer, analyzeThreadValue[nThreadNo].workThreadValue.nMftAttribute_ReadPos - analyzeThreadValue[nThreadNo].workThreadValue.nMftAttribute_ResidentBytes + 0x30);
                                     }
                                 }
                             }

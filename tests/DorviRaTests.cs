@@ -105,6 +105,35 @@ namespace Tests
         }
 
         [Fact]
+        public void Service_StoppedSoonAfterStart_ItsLogKeepsTheStopLines()
+        {
+            // started and stopped as the README does (mono-service, then kill), settings and log in a folder of its own
+            string sConfig = Path.Combine(Path.GetTempPath(), "dorvira_log_" + Guid.NewGuid().ToString("N"));
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "/usr/lib/mono/4.5/mono-service.exe -l:\"" + sConfig + ".lock\" \"" + typeof(DorviRa.DorviRaService).Assembly.Location + "\"");
+            psi.UseShellExecute = false;
+            psi.EnvironmentVariables["XDG_CONFIG_HOME"] = sConfig;
+            Process service = Process.Start(psi);
+            clsIpcFunction.InitIpcClient();
+            for (DateTime dtLimit = DateTime.Now.AddSeconds(30); ; System.Threading.Thread.Sleep(200))
+            {
+                try
+                {
+                    ((clsIpcFunction)Activator.GetObject(typeof(clsIpcFunction), "ipc://DorviRaIpcChannel/message")).Counter.ToString();
+                    break;
+                }
+                catch (Exception) when (DateTime.Now < dtLimit && !service.HasExited)
+                {
+                }
+            }
+            Process.Start("kill", service.Id.ToString()).WaitForExit();
+            Assert.True(service.WaitForExit(10000));
+
+            string sLog = File.ReadAllText(Directory.GetFiles(sConfig, "DorviRa_*.log", SearchOption.AllDirectories)[0], Encoding.Unicode);
+            Assert.Contains("サービス停止", sLog);
+            Directory.Delete(sConfig, true);
+        }
+
+        [Fact]
         public void UnknownDrive_FailsToOpenAndGivesNoDriveInfo()
         {
             Environment.SetEnvironmentVariable("NTFS_IMAGE_Q", null);

@@ -17,8 +17,7 @@ namespace common
         private static clsLogWriter logWriter = null;
 
         /// <summary>
-        /// Guards creating the writer and every write call; file flushes on the timer thread do not
-        /// take this lock.
+        /// Guards creating the writer, every write call and the flushes on the timer thread.
         /// </summary>
         private static object thisLock = new object();
         /// <summary>ログレベル指定のログ出力を行う
@@ -183,6 +182,12 @@ namespace common
 
             // End about produce log message
 
+            // コンストラクタ（プロセス終了時にバッファの未記録分をファイルへ転記する）
+            public clsLogWriter()
+            {
+                AppDomain.CurrentDomain.ProcessExit += (sender, e) => { lock (thisLock) { this.FlushLogFile(); } };
+            }
+
             // デストラクタ
             ~clsLogWriter()
             {
@@ -193,7 +198,7 @@ namespace common
                     // against a finalized object.
                     timerFileWrite?.Dispose();
                     timerFileWrite = null;
-                    // Lines still in the buffer are written only if finalization runs; on a hard
+                    // Lines still in the buffer are written here or at process exit; on a hard
                     // exit they are lost.
                     this.FlushLogFile();
 
@@ -396,9 +401,12 @@ namespace common
             {
                 try
                 {
-                    this.FlushLogFile();
-                    timerFileWrite?.Dispose();
-                    timerFileWrite = null;
+                    lock (thisLock)
+                    {
+                        this.FlushLogFile();
+                        timerFileWrite?.Dispose();
+                        timerFileWrite = null;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -409,8 +417,6 @@ namespace common
             {
                 try
                 {
-                    // Runs on the timer thread without the logger lock, so a line appended while
-                    // this flush runs can be lost.
                     if ((!string.IsNullOrEmpty(sLogPath)) && (sLogBuffer.Length > 0))
                     {
                         //ログバッファをファイルへ追記する

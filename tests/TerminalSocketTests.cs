@@ -1,5 +1,8 @@
+using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using common;
 using TalsaRia;
 using TorriLia;
@@ -57,6 +60,37 @@ namespace Tests
                 for (int r; (r = client.GetStream().Read(recv, nRecv, recv.Length - nRecv)) > 0;) nRecv += r;
             }
             Assert.Equal(clsSocketValueConst.SOCKET_STATUS_RECV_RESULT.FAILED, clsSocketAnalyze.GetServerStatus(recv, nRecv));
+        }
+
+        [Fact]
+        public void SocketSend_ReadsAReplyOfSeveralChunksToItsEnd_RefusedConnectIsAFailure()
+        {
+            // a server whose reply is longer than one 1024-byte receive; it closes after writing
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int nPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            byte[] reply = Enumerable.Range(0, 3000).Select(i => (byte)i).ToArray();
+            Task server = Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                {
+                    client.GetStream().Read(new byte[64], 0, 64);
+                    client.GetStream().Write(reply, 0, reply.Length);
+                }
+            });
+            byte[] frame = null, recv = null;
+            int n = clsSocketData.CreateServerStatusSend("pw", ref frame);
+            clsSocketSend send = new clsSocketSend();
+            Assert.True(send.Send("localhost", nPort, "127.0.0.1", true, frame, n, true));
+            int nRecv = send.GetRecvData(ref recv);
+            Assert.Equal(reply, recv.Take(nRecv).ToArray());
+            server.Wait();
+            listener.Stop();
+
+            // nothing listens there now: the connect fails, which is no break by the user
+            string sErrorTarget = "";
+            Assert.False(send.Send("localhost", nPort, "127.0.0.1", true, frame, n, true));
+            Assert.Equal("SETTING_DIALOG_NETWORK_COMPUTER_TEST_FAILD_MESSAGE", send.GetErrorMessageCode(ref sErrorTarget));
         }
     }
 }

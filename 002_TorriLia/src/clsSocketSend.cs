@@ -145,6 +145,7 @@ namespace TorriLia
                             socketSend = new Socket(ipAddressList[i].AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 
                             clsLogger.WriteLog(LogLevel.INFORMATION, "接続開始 : " + sComputerName + "(" + ipAddressList[i]?.ToString() + ")");
+                            sErrorMessageCode = "";
                             connectDone.Reset();
                             socketSend.BeginConnect(ipEndpointServer,
                                        new AsyncCallback(CallbackConnect), socketSend);
@@ -155,7 +156,7 @@ namespace TorriLia
                             {
                                 clsLogger.WriteLog(LogLevel.INFORMATION, "接続待機 : " + nCount.ToString());
 
-                                if (connectDone.WaitOne(WAIT_TIME, false))
+                                if (connectDone.WaitOne(WAIT_TIME, false) && string.IsNullOrEmpty(sErrorMessageCode))
                                 {
                                     //接続成功
                                     clsLogger.WriteLog(LogLevel.INFORMATION, "接続成功 : " + sComputerName + "(" + ipAddressList[i]?.ToString() + ")");
@@ -524,7 +525,8 @@ namespace TorriLia
                 sErrorMessageString = sComputerName;
 
                 clsLogger.WriteLog(LogLevel.WARNING, "送信処理 connectエラー");
-                bTerm = false;
+                // 中断ではないので次のIPアドレスへ（待機側は接続エラーとして扱う）
+                connectDone.Set();
             }
             catch (Exception ex)
             {
@@ -598,9 +600,12 @@ namespace TorriLia
                                                  new AsyncCallback(CallbackRecv),
                                                  recvData);
                 }
-
-                clsLogger.WriteLog(LogLevel.INFORMATION, "受信終了");
-                receiveDone.Set();
+                else
+                {
+                    // サーバの切断で受信完了
+                    clsLogger.WriteLog(LogLevel.INFORMATION, "受信終了");
+                    receiveDone.Set();
+                }
 
             }
             catch (SocketException ex)

@@ -278,7 +278,7 @@ namespace TalsaRia
                                 Array.Copy(dicAddFuzzyHeadList[ulFuzzyHead][nAddFuzzyHeadListKeys[nListPos2]].byteFuzzyFileName, 0, byteFuzzyFolderName2, 0, nFileNameBytes2);
                             }
 
-                            // 通常の場合は登録済MFTレコード番号 新規登録データとMFTレコード番号が一致した場合はリストに挿入しない
+                            // 通常の場合は登録済MFTレコード番号 新規登録データとMFTレコード番号が一致した場合は登録済の方をリストに残さない
                             byte byteDriveID = byteMftRecordNoList[nListPos];
                             int nMftRecordNo = byteMftRecordNoList[nListPos + 5];
                             nMftRecordNo += byteMftRecordNoList[nListPos + 5 + 1] << 8;
@@ -286,22 +286,25 @@ namespace TalsaRia
                             nMftRecordNo += byteMftRecordNoList[nListPos + 5 + 3] << 24;
 
                             // If the pending insert is already present (same drive and record
-                            // number), the merge stops here. The list is then rebuilt from the
-                            // output written so far plus all remaining inserts, so stored records
-                            // after this point are not copied.
+                            // number), the stored copy is skipped, so the insert takes its place
+                            // in the merged order and the record appears once.
                             if ((byteDriveID == dicAddFuzzyHeadList[ulFuzzyHead][nAddFuzzyHeadListKeys[nListPos2]].byteDriveID) && (nMftRecordNo == dicAddFuzzyHeadList[ulFuzzyHead][nAddFuzzyHeadListKeys[nListPos2]].nMftRecordNo))
                             {
                                 clsLogger.WriteLog(LogLevel.WARNING, "追加対象MFTレコード登録済 : 0x" + ulFuzzyHead.ToString("X") + "  " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo.ToString());
-                                break;
+                                nListPos += 10;
+                                continue;
                             }
 
                             int nFileNameBytes = 0;
-                            // When a stored record's name cannot be read, the merge stops in the
-                            // same way as for a duplicate.
+                            // When a stored record's name cannot be read, it is copied unchanged
+                            // and the merge goes on with the next stored record.
                             if (GetFuzzyFolderName(byteDriveID, nMftRecordNo, ref byteFuzzyFolderName, ref nFileNameBytes) == false)
                             {
                                 clsLogger.WriteLog(LogLevel.ERROR, "あいまい検索フォルダ名取得エラー : 0x" + ulFuzzyHead.ToString("X") + "  " + clsDriveID.GetDriveLetter(byteDriveID) + "  レコード番号=" + nMftRecordNo.ToString());
-                                break;
+                                Array.Copy(byteMftRecordNoList, nListPos, byteNewListBuf, nNewListPos, 10);
+                                nNewListPos += 10;
+                                nListPos += 10;
+                                continue;
                             }
 
                             nCompareRet2 = fuzzyDictionary.CompareFileName(

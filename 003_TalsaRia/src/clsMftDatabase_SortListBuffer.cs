@@ -386,6 +386,7 @@ namespace TalsaRia
                     {
                         clsLogger.WriteLog(LogLevel.WARNING, "親フォルダレコード番号不一致エラー : " + clsDriveID.GetDriveLetter(byteParentDriveID) + "  親レコード番号=" + nParentMftRecordNo.ToString());
                         nFileInfoPos = -1;
+                        nMoveBefPos = -1;   // 他フォルダの格納領域なので件数クリアしない
                     }
                     else
                     {
@@ -416,7 +417,7 @@ namespace TalsaRia
 
                     // 確保件数×データサイズ確保確認
                     int nTempBufferSize = 13 + 5 * nDecCount;
-                    if (this.byteSortPathFileList.Length < nFileInfoPos + nTempBufferSize)
+                    if (this.byteSortPathFileList == null || this.byteSortPathFileList.Length < nFileInfoPos + nTempBufferSize)
                     {
                         // On growth the array becomes the write position plus twice the block
                         // size, leaving room for further appended blocks before the next resize.
@@ -588,6 +589,7 @@ namespace TalsaRia
                     {
                         clsLogger.WriteLog(LogLevel.WARNING, "あいまい検索見出しコードチェックエラー : 0x" + nFuzzyHeadCode.ToString("X") + "  格納値=0x" + clsByteControl.ByteToULong(this.byteSortFolderNameList, nFolderNameDecBytes).ToString("X"));
                         nFolderNameDecBytes = -1;
+                        nOldMftRecordBuf = -1;  // 他の見出しの格納領域なので件数クリアしない
                     }
                     // 登録済みバッファ＋格納サイズ
                     else if (clsByteControl.ByteToInt(this.byteSortFolderNameList, nFolderNameDecBytes + 8) < nMftRecordNoListCount)
@@ -609,7 +611,7 @@ namespace TalsaRia
                     // which is 16 + 60 = 76 bytes.
                     int nTempBufferSize = 16 + (nStoreMftRecordCount * 10);     // 16バイト + (バッファ格納件数 * 10バイト)
                     nFolderNameDecBytes = this.nSortFolderNameListBytes;
-                    if (this.byteSortFolderNameList.Length < nFolderNameDecBytes + nTempBufferSize)
+                    if (this.byteSortFolderNameList == null || this.byteSortFolderNameList.Length < nFolderNameDecBytes + nTempBufferSize)
                     {
                         int nSizeUp = nFolderNameDecBytes + nTempBufferSize * 2;
 

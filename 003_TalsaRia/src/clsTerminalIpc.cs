@@ -313,65 +313,74 @@ namespace TalsaRia
                 if (bResponse == true)
                 {
                     // リクエストメッセージシーケンス番号で判定し、存在しなければ新規キーで追加する。
-                    if (dicIpcResponseMessage.ContainsKey(nMessageSeqNo) == true)
+                    lock (dicIpcResponseMessage)
                     {
-                        clsLogger.WriteLog(LogLevel.INFORMATION, "受信応答メッセージ格納 同一メッセージシーケンス番号受信エラー : " + nMessageSeqNo.ToString());
-                        return;
-                    }
-                    else
-                    {
-                        // The buffer is stored as a hex string and turned back into bytes when
-                        // read. The stored copy is therefore independent of e.byteRecvBuffer.
-                        dicIpcResponseMessage.Add(nMessageSeqNo, clsByteControl.BytesToHexString(e.byteRecvBuffer));
-                        clsLogger.WriteLog(LogLevel.DEBUG, "IPC応答メッセージ受信 : " + e.byteRecvBuffer.Length.ToString() + "bytes  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
+                        if (dicIpcResponseMessage.ContainsKey(nMessageSeqNo) == true)
+                        {
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "受信応答メッセージ格納 同一メッセージシーケンス番号受信エラー : " + nMessageSeqNo.ToString());
+                            return;
+                        }
+                        else
+                        {
+                            // The buffer is stored as a hex string and turned back into bytes when
+                            // read. The stored copy is therefore independent of e.byteRecvBuffer.
+                            dicIpcResponseMessage.Add(nMessageSeqNo, clsByteControl.BytesToHexString(e.byteRecvBuffer));
+                            clsLogger.WriteLog(LogLevel.DEBUG, "IPC応答メッセージ受信 : " + e.byteRecvBuffer.Length.ToString() + "bytes  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
+                        }
                     }
                 }
                 // リクエストメッセージ
                 else if (bRequest == true)
                 {
                     // リクエストメッセージシーケンス番号で判定し、存在しなければ新規キーで追加する。
-                    if (dicIpcRequestMessage.ContainsKey(nMessageSeqNo) == true)
+                    lock (dicIpcRequestMessage)
                     {
-                        clsLogger.WriteLog(LogLevel.INFORMATION, "受信リクエストメッセージ格納 同一メッセージシーケンス番号受信エラー : " + nMessageSeqNo.ToString());
-                        return;
-                    }
-                    else
-                    {
-                        dicIpcRequestMessage.Add(nMessageSeqNo, clsByteControl.BytesToHexString(e.byteRecvBuffer));
-                        clsLogger.WriteLog(LogLevel.DEBUG, "IPCリクエストメッセージ受信 : " + e.byteRecvBuffer.Length.ToString() + "bytes  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
+                        if (dicIpcRequestMessage.ContainsKey(nMessageSeqNo) == true)
+                        {
+                            clsLogger.WriteLog(LogLevel.INFORMATION, "受信リクエストメッセージ格納 同一メッセージシーケンス番号受信エラー : " + nMessageSeqNo.ToString());
+                            return;
+                        }
+                        else
+                        {
+                            dicIpcRequestMessage.Add(nMessageSeqNo, clsByteControl.BytesToHexString(e.byteRecvBuffer));
+                            clsLogger.WriteLog(LogLevel.DEBUG, "IPCリクエストメッセージ受信 : " + e.byteRecvBuffer.Length.ToString() + "bytes  メッセージシーケンス番号=" + nMessageSeqNo.ToString());
+                        }
                     }
                 }
 
-                // 受信メッセージ件数制限から越えていたら古いものから削除
-                if (dicIpcResponseMessage.Count > IPC_RECV_MESSAGE_STORE_LIMIT)
+                lock (dicIpcResponseMessage)
                 {
-                    clsLogger.WriteLog(LogLevel.DEBUG, "IPC受信メッセージ格納バッファ格納件数上限オーバー : " + dicIpcResponseMessage.Count.ToString() + "件");
-
-                    // 削除タイミング時刻
-                    long lSpanTime = System.DateTime.Now.Ticks - IPC_RECV_MESSAGE_STORE_LIMIT_TIME;
-
-                    // 削除対象のキーを集める
-                    HashSet<long> hsDicDeleteKeys = new HashSet<long>();
-                    // Keys are collected first and removed afterwards, because removing from a
-                    // SortedDictionary while enumerating its Keys throws.
-                    foreach (long lKey in dicIpcResponseMessage.Keys)
+                    // 受信メッセージ件数制限から越えていたら古いものから削除
+                    if (dicIpcResponseMessage.Count > IPC_RECV_MESSAGE_STORE_LIMIT)
                     {
-                        if (lKey < lSpanTime)
-                        {
-                            hsDicDeleteKeys.Add(lKey);
-                        }
-                    }
+                        clsLogger.WriteLog(LogLevel.DEBUG, "IPC受信メッセージ格納バッファ格納件数上限オーバー : " + dicIpcResponseMessage.Count.ToString() + "件");
 
-                    // 削除実行
-                    if (hsDicDeleteKeys.Count > 0)
-                    {
-                        foreach (long lDeleteKey in hsDicDeleteKeys)
+                        // 削除タイミング時刻
+                        long lSpanTime = System.DateTime.Now.Ticks - IPC_RECV_MESSAGE_STORE_LIMIT_TIME;
+
+                        // 削除対象のキーを集める
+                        HashSet<long> hsDicDeleteKeys = new HashSet<long>();
+                        // Keys are collected first and removed afterwards, because removing from a
+                        // SortedDictionary while enumerating its Keys throws.
+                        foreach (long lKey in dicIpcResponseMessage.Keys)
                         {
-                            clsLogger.WriteLog(LogLevel.INFORMATION, "IPC受信メッセージ 保持期限オーバーにより削除 : " + lDeleteKey.ToString());
-                            dicIpcResponseMessage.Remove(lDeleteKey);
+                            if (lKey < lSpanTime)
+                            {
+                                hsDicDeleteKeys.Add(lKey);
+                            }
                         }
 
-                        hsDicDeleteKeys.Clear();
+                        // 削除実行
+                        if (hsDicDeleteKeys.Count > 0)
+                        {
+                            foreach (long lDeleteKey in hsDicDeleteKeys)
+                            {
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "IPC受信メッセージ 保持期限オーバーにより削除 : " + lDeleteKey.ToString());
+                                dicIpcResponseMessage.Remove(lDeleteKey);
+                            }
+
+                            hsDicDeleteKeys.Clear();
+                        }
                     }
                 }
 
@@ -400,22 +409,25 @@ namespace TalsaRia
         {
             try
             {
-                // A missing key is not treated as an error. See the caller contract on
-                // GetIpcRecvMessage.
-                if (dicIpcResponseMessage.ContainsKey(nMessageSeqNo) == false)
+                lock (dicIpcResponseMessage)
                 {
-                    // 指定したキーが存在しない
-                    nIpcRecvMessageBytes = 0;
+                    // A missing key is not treated as an error. See the caller contract on
+                    // GetIpcRecvMessage.
+                    if (dicIpcResponseMessage.ContainsKey(nMessageSeqNo) == false)
+                    {
+                        // 指定したキーが存在しない
+                        nIpcRecvMessageBytes = 0;
+                        return true;
+                    }
+
+                    // 辞書に書き込まれていれば、それはIPC受信メッセージ
+                    // その該当するDictionaryのValueをIPCメッセージ受信バッファにチェックイン
+                    nIpcRecvMessageBytes = clsByteControl.HexStringToBytes(dicIpcResponseMessage[nMessageSeqNo], ref byteIpcRecvMessage);
+
+                    // 該当するメッセージシーケンス番号の受信メッセージを削除
+                    dicIpcResponseMessage.Remove(nMessageSeqNo);
                     return true;
                 }
-
-                // 辞書に書き込まれていれば、それはIPC受信メッセージ
-                // その該当するDictionaryのValueをIPCメッセージ受信バッファにチェックイン
-                nIpcRecvMessageBytes = clsByteControl.HexStringToBytes(dicIpcResponseMessage[nMessageSeqNo], ref byteIpcRecvMessage);
-
-                // 該当するメッセージシーケンス番号の受信メッセージを削除
-                dicIpcResponseMessage.Remove(nMessageSeqNo);
-                return true;
             }
             catch (Exception e)
             {
@@ -436,15 +448,20 @@ namespace TalsaRia
         {
             try
             {
-                if (dicIpcRequestMessage == null || dicIpcRequestMessage.Count == 0)
+                long nMessageSeqNo;
+                byte[] byteRecvBuffer;
+                lock (dicIpcRequestMessage)
                 {
-                    return true;
-                }
+                    if (dicIpcRequestMessage == null || dicIpcRequestMessage.Count == 0)
+                    {
+                        return true;
+                    }
 
-                // 処理対象の受信データを取得
-                long nMessageSeqNo = dicIpcRequestMessage.First().Key;
-                clsLogger.WriteLog(LogLevel.DEBUG, "処理対象受信データキー : " + nMessageSeqNo.ToString());
-                byte[] byteRecvBuffer = clsByteControl.HexStringToBytes(dicIpcRequestMessage[nMessageSeqNo]);
+                    // 処理対象の受信データを取得
+                    nMessageSeqNo = dicIpcRequestMessage.First().Key;
+                    clsLogger.WriteLog(LogLevel.DEBUG, "処理対象受信データキー : " + nMessageSeqNo.ToString());
+                    byteRecvBuffer = clsByteControl.HexStringToBytes(dicIpcRequestMessage[nMessageSeqNo]);
+                }
 
                 clsIpcConst.MESSAGE_TYPE eMessageKind = clsIpcMessage.GetIpcMessageType(byteRecvBuffer);
 
@@ -507,7 +524,10 @@ namespace TalsaRia
                     }
 
                     //  受信処理対象のリクエストメッセージを受信辞書から削除
-                    dicIpcRequestMessage.Remove(nMessageSeqNo);
+                    lock (dicIpcRequestMessage)
+                    {
+                        dicIpcRequestMessage.Remove(nMessageSeqNo);
+                    }
                 }
 
 
@@ -610,31 +630,34 @@ namespace TalsaRia
             {
                 if (dicIpcResponseMessage != null)
                 {
-                    // 削除タイミング時刻
-                    long lSpanTime = System.DateTime.Now.Ticks - IPC_RECV_MESSAGE_STORE_LIMIT_TIME;
-
-                    // 削除対象のキーを集める
-                    HashSet<long> hsDicDeleteKeys = new HashSet<long>();
-                    // This follows the same tick cutoff as the overflow purge in the receive
-                    // handler, but runs without the count condition.
-                    foreach (long lKey in dicIpcResponseMessage.Keys)
+                    lock (dicIpcResponseMessage)
                     {
-                        if (lKey < lSpanTime)
-                        {
-                            hsDicDeleteKeys.Add(lKey);
-                        }
-                    }
+                        // 削除タイミング時刻
+                        long lSpanTime = System.DateTime.Now.Ticks - IPC_RECV_MESSAGE_STORE_LIMIT_TIME;
 
-                    // 削除実行
-                    if (hsDicDeleteKeys.Count > 0)
-                    {
-                        foreach (long lDeleteKey in hsDicDeleteKeys)
+                        // 削除対象のキーを集める
+                        HashSet<long> hsDicDeleteKeys = new HashSet<long>();
+                        // This follows the same tick cutoff as the overflow purge in the receive
+                        // handler, but runs without the count condition.
+                        foreach (long lKey in dicIpcResponseMessage.Keys)
                         {
-                            clsLogger.WriteLog(LogLevel.INFORMATION, "IPC受信メッセージ 保持期限オーバーにより削除 : " + lDeleteKey.ToString());
-                            dicIpcResponseMessage.Remove(lDeleteKey);
+                            if (lKey < lSpanTime)
+                            {
+                                hsDicDeleteKeys.Add(lKey);
+                            }
                         }
 
-                        hsDicDeleteKeys.Clear();
+                        // 削除実行
+                        if (hsDicDeleteKeys.Count > 0)
+                        {
+                            foreach (long lDeleteKey in hsDicDeleteKeys)
+                            {
+                                clsLogger.WriteLog(LogLevel.INFORMATION, "IPC受信メッセージ 保持期限オーバーにより削除 : " + lDeleteKey.ToString());
+                                dicIpcResponseMessage.Remove(lDeleteKey);
+                            }
+
+                            hsDicDeleteKeys.Clear();
+                        }
                     }
                 }
                 return true;

@@ -55,6 +55,22 @@ namespace Tests
         }
 
         [Fact]
+        public void DriveStatus_ClosedByItsButton_TrayMenuToggleShowsItAgain()
+        {
+            Program.driveStatusForm = new frmDriveStatus();
+            Program.driveStatusForm.AddDriveInfoPanelControl(common.clsDriveID.GetDriveID("C:\\"), "C:\\", "C:\\", "", true, true);
+            Program.driveStatusForm.OpenDriveStatusForm();
+            Assert.True(Program.mainData.IsDriveStatusFormShow());
+            ((Button)Program.driveStatusForm.Controls.Find("btnClose", true)[0]).PerformClick();
+            Assert.False(Program.mainData.IsDriveStatusFormShow());
+
+            // the tray menu's Drive info, once
+            Program.driveStatusForm.OpenDriveStatusForm();
+            Assert.True(Program.mainData.IsDriveStatusFormShow());
+            Assert.True(Program.driveStatusForm.Visible);
+        }
+
+        [Fact]
         public void SelectDrive_OkStoresChoice()
         {
             // ここのマウントはどれもNTFSではない

@@ -962,9 +962,9 @@ namespace TalsaRia
 
                 if (Program.mainData.IsDriveStatusFormShow() == false)
                 {
-                    ShowDriveStatusForm();
-
                     bManualClose = false; //手動でクローズしないと仕様に変更（バルーン表示で対応に変更）
+
+                    ShowDriveStatusForm();
                 }
                 else
                 {

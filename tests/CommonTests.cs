@@ -84,6 +84,17 @@ namespace Tests
         }
 
         [Fact]
+        public void StringQueList_PutsValueFirstInTheCallersList()
+        {
+            string[] list = { "a", "b" };
+            Assert.True(clsStringQueList.RegistValue("c", ref list));
+            Assert.Equal(new[] { "c", "a", "b" }, list);
+            // at the limit the last one falls off
+            Assert.True(clsStringQueList.RegistValue("d", ref list, 3));
+            Assert.Equal(new[] { "d", "c", "a" }, list);
+        }
+
+        [Fact]
         public void StringStore_StoresEncryptedAndReadsBackAfterReopen()
         {
             string sFolder = Path.Combine(Path.GetTempPath(), "store_" + Guid.NewGuid().ToString("N"));

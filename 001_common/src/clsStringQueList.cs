@@ -9,14 +9,13 @@ namespace common
         /// </summary>
         private const int IGNORE_MAX_LIST_COUNT = -1;
         /// <summary>
-        /// Moves sValue to index 0. Because the array is passed by value, a resized array is never
-        /// seen by the caller, so the caller only ever sees a fixed-length list shifted in place.
+        /// Moves sValue to index 0. A grown list is handed back to the caller through sStringList.
         /// </summary>
-        public static bool RegistValue(string sValue, string[] sStringList)
+        public static bool RegistValue(string sValue, ref string[] sStringList)
         {
-            return RegistValue(sValue, sStringList, IGNORE_MAX_LIST_COUNT);
+            return RegistValue(sValue, ref sStringList, IGNORE_MAX_LIST_COUNT);
         }
-        public static bool RegistValue(string sValue, string[] sStringList, int nMaxListCount)
+        public static bool RegistValue(string sValue, ref string[] sStringList, int nMaxListCount)
         {
             try
             {

@@ -360,10 +360,10 @@ namespace TalsaRia
               }
 
               bAddDelete = false;
-            }
 
-            // ドライブファイル構成情報取得完了日時更新
-            dtGetMftDate = DateTime.Now;
+              // ドライブファイル構成情報取得完了日時更新（作成開始時のみ：作成中のドライブ追加／削除を検出するため）
+              dtGetMftDate = DateTime.Now;
+            }
 
             // 検索可能フラグをFalseにしておく
             bCanSearch = false;

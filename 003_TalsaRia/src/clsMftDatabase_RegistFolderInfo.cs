@@ -132,6 +132,7 @@ namespace TalsaRia
                     {
                         WriteLog(LogLevel.WARNING, "あいまい検索ファイル名見出し不一致 : 登録あいまい検索ファイル名見出し=0x" + nFuzzyHeadCode.ToString("X") + "  ファイル名順ソートリスト格納値=0x" + clsByteControl.ByteToULong(byteSortFileNameList, iPosition).ToString("X"));
                         iPosition = -1;
+                        iBeforePosition = -1;   // 他の見出しの格納領域なので件数初期化しない
                     }
 
                     //反映可能件数不足（格納領域より登録件数が多い→ファイル名順ソートファイルリストバッファ末尾に移動）
@@ -160,13 +161,13 @@ namespace TalsaRia
                     int nAddStorageBytes = 16 + (10 * nStorageCount);
 
                     //ファイル名順ソートファイルリストバッファ領域サイズ拡張
-                    if (byteSortFileNameList.Length < iPosition + nAddStorageBytes)
+                    if (byteSortFileNameList == null || byteSortFileNameList.Length < iPosition + nAddStorageBytes)
                     {
                         // The array grows to twice the new slot size past its current end, so
                         // several appends can follow before the next resize. With the 116-byte
                         // slot at offset 1000, the array becomes 1232 bytes.
                         int nLength = iPosition + (nAddStorageBytes  * 2);
-                        WriteLog(LogLevel.DEBUG, "ファイル名順ソートファイルリストバッファ領域サイズ拡張 : " + byteSortFileNameList.Length.ToString() + "バイト→" + nLength.ToString() + "バイト");
+                        WriteLog(LogLevel.DEBUG, "ファイル名順ソートファイルリストバッファ領域サイズ拡張 : " + byteSortFileNameList?.Length.ToString() + "バイト→" + nLength.ToString() + "バイト");
                         Array.Resize<byte>(ref byteSortFileNameList, nLength);
                     }
 

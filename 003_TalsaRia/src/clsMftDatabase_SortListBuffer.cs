@@ -424,7 +424,7 @@ namespace TalsaRia
                         // Writing a 43-byte block at offset 1000 gives 1000 + 86 = 1086 bytes.
                         int nSizeUp = nFileInfoPos + nTempBufferSize * 2; // 上記必要サイズを満たすので、今後多数追記する分を見込み、さらにその２倍を確保したらコピーが少なくなるのではないか
 
-                        clsLogger.WriteLog(LogLevel.DEBUG, "パス順ソートファイルリストバッファ領域サイズ拡張 : " + this.byteSortPathFileList.Length.ToString() + "バイト→" + nSizeUp.ToString() + "バイト");
+                        clsLogger.WriteLog(LogLevel.DEBUG, "パス順ソートファイルリストバッファ領域サイズ拡張 : " + this.byteSortPathFileList?.Length.ToString() + "バイト→" + nSizeUp.ToString() + "バイト");
 
                         Array.Resize(ref this.byteSortPathFileList, nSizeUp);
                     }
@@ -615,7 +615,7 @@ namespace TalsaRia
                     {
                         int nSizeUp = nFolderNameDecBytes + nTempBufferSize * 2;
 
-                        clsLogger.WriteLog(LogLevel.DEBUG, "ファイル名順ソートフォルダリストバッファ領域サイズ拡張 : " + this.byteSortFolderNameList.Length.ToString() + "バイト→" + nSizeUp.ToString() + "バイト");
+                        clsLogger.WriteLog(LogLevel.DEBUG, "ファイル名順ソートフォルダリストバッファ領域サイズ拡張 : " + this.byteSortFolderNameList?.Length.ToString() + "バイト→" + nSizeUp.ToString() + "バイト");
 
                         Array.Resize(ref this.byteSortFolderNameList, nSizeUp);
                     }

@@ -599,13 +599,11 @@ namespace TorriLia
                     recvData.socket.BeginReceive(recvData.byteRecvBuffer, 0, recvData.byteRecvBuffer.Length, 0,
                                                  new AsyncCallback(CallbackRecv),
                                                  recvData);
+                    return;     // 受信完了はサーバの切断（0バイト受信）時
                 }
-                else
-                {
-                    // サーバの切断で受信完了
-                    clsLogger.WriteLog(LogLevel.INFORMATION, "受信終了");
-                    receiveDone.Set();
-                }
+
+                clsLogger.WriteLog(LogLevel.INFORMATION, "受信終了");
+                receiveDone.Set();
 
             }
             catch (SocketException ex)
